@@ -1,0 +1,7 @@
+namespace Alsanor.CoreServices.Utilities.RequestCache
+{
+  internal class Stats
+  {
+    public long TotalSize { get; set; }
+  }
+}

@@ -1,0 +1,16 @@
+/*
+ * Holds a key-value store record that pairs two string identifiers with an SbsKeyValueStoreData
+ * payload.
+ */
+using UnityEngine.Scripting;
+using Alsanor.Services.Core.Network.Serializer;
+
+namespace Alsanor.Services.KeyValueStore
+{
+    public class SbsKeyValueStoreFbData
+    {
+        public string fb_id;
+        public string user_id;
+        public SbsKeyValueStoreData data;
+    }
+}

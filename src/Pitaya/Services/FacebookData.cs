@@ -1,0 +1,10 @@
+using System;
+
+
+namespace Pitaya.Services{
+	[Serializable]
+	public class FacebookData{
+		public  string link { get; set; }
+
+	}
+}

@@ -1,0 +1,15 @@
+/*
+ * An empty component that declares no fields or methods of its own.
+ */
+using TorreDor;
+
+using UnityEngine;
+using System.Diagnostics;
+using GAF.Asset.Data;
+using Alsanor.Abtest;
+using Debug = UnityEngine.Debug;
+
+public class PocoManager : MonoBehaviour
+{
+	
+}

@@ -1,0 +1,47 @@
+/*
+ * Holds power-up counts keyed by item id, loaded from and saved to a single JSON string under one
+ * key.
+ */
+using System.Collections.Generic;
+
+using Alsanor.Foundation.Json;
+using Alsanor.Foundation.Json.Encoding.JsonFx;
+using Alsanor.Coroutines;
+
+using UnityEngine;
+
+using TorreDor;
+
+namespace TorreDor{
+	public class Bagpack{
+		
+		private const string BACKPACK = "BAGPACK";
+		
+		private Dictionary<int, int> skillItems = new Dictionary<int, int>();
+		
+		public void Update(JSONNode data){
+			skillItems.Clear();
+			// The deserialized dictionary replaces the old one, so clearing first only affects
+			// other holders of the old reference.
+			skillItems = JSON.Deserialize<Dictionary<int, int>>(data.GetString(BACKPACK, null));
+		}
+		
+		public IDictionary<string, string>Export(){
+			Dictionary<string, string> map = new Dictionary<string, string>();
+			map[BACKPACK] = JSON.Serialize(skillItems);
+			
+			return map;
+		}
+		
+		public int GetBuffNumByID( int id )
+		{
+			int num = 0;
+			
+			// TryGetValue leaves num at 0 for an id that is not held.
+			skillItems.TryGetValue( id , out num );
+			
+			return num;
+		}
+		
+	}
+}

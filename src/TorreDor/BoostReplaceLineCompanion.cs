@@ -1,0 +1,9 @@
+namespace TorreDor {
+	public class BoostReplaceLineCompanion : BoostPlaceSpecialCompanion
+	{
+		protected override void InitSpecial(Entity item, int index)
+		{
+			itemFactory.InitBullet(item, index);
+		}
+	}
+}

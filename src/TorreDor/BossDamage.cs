@@ -1,0 +1,9 @@
+/*
+ * Carries a damage amount for a boss item.
+ */
+namespace TorreDor {
+	public class BossDamage : Hex4Component {
+		public int amount;
+    }
+
+}

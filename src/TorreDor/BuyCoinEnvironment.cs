@@ -1,0 +1,13 @@
+using System;
+
+namespace TorreDor
+{
+	public class BuyCoinEnvironment : IBuyCoinEnvironment
+	{
+    public Action completeHandler
+    {
+        get;
+        set;
+    }
+}
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace TorreDor
+{
+
+	public class BuyLivesEnvironment : IBuyLivesEnvironment
+	{
+    public Action completeHandler
+    {
+        get;
+        set;
+    }
+}
+}

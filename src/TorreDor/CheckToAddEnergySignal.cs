@@ -1,0 +1,6 @@
+namespace TorreDor
+{
+    public class CheckToAddEnergySignal : strange.extensions.signal.impl.Signal
+    {
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using strange.extensions.command.impl;
+
+namespace TorreDor
+{
+	public class CheckToAddLife : Command
+	{
+		[Inject]
+		public IUser user { get; set; }
+
+		[Inject]
+		public ISettings settings { get; set; }
+
+		[Inject]
+		public SaveUserSignal saveUser { get; set; }
+
+		public override void Execute()
+		{
+			int now = ThreadSafe.Time.EpochTime();
+			if (user.lives < settings.maxLives && user.nextLiveAt <= now)
+			{
+				int addCount = (now - (user.nextLiveAt - settings.lifeUpdateInterval)) / settings.lifeUpdateInterval;
+				user.lives = Math.Min(settings.maxLives, user.lives + addCount);
+				user.nextLiveAt = now + settings.lifeUpdateInterval;
+
+				saveUser.Dispatch(true);
+			}
+		}
+	}
+
+}

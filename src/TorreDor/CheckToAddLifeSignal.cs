@@ -1,0 +1,6 @@
+namespace TorreDor
+{
+    public class CheckToAddLifeSignal : strange.extensions.signal.impl.Signal
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace TorreDor
+{
+    public class CheckToRefillBoostsSignal : strange.extensions.signal.impl.Signal
+    {
+    }
+}

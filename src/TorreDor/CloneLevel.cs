@@ -1,0 +1,15 @@
+using strange.extensions.command.impl;
+using UnityEngine;
+using Alsanor.Sessions;
+
+namespace TorreDor
+{
+    public class CloneLevel : NewLevelBase
+    {
+        [Inject] public int index { get; set; }
+        
+        public override void Execute()
+        {
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using Entitas;
+using UnityEngine;
+
+namespace TorreDor
+{
+	public class ColorExplodingSystem : ColorHandlingSystem
+	{
+		[Inject]
+		public SpawnItemOnColorsSignal spawnItemOnColors { get; set; }
+		[Inject]
+		public ISettings settings { get; set; }
+		[Inject]
+		public RemoveAndScoreItemSignal removeAndScoreItem { get; set; }
+		[Inject]
+		public IItemFactory itemFactory { get; set; }
+
+		protected override int[] GetTypeIds()
+		{
+			return new int[3] { CId.BoardPosition, CId.ColorExploding, CId.Activated };
+		}
+
+		protected override void Process(Entity item)
+		{
+			int index = item.GetComponent<BoardPosition>(CId.BoardPosition).index;
+			ColorId colorId = GetColorId(item);
+			HitItem(item);
+			item.RemoveComponent(CId.ColorExploding);
+			ItemEvents itemEvents = item.EnsureComponent<ItemEvents>(CId.ItemEvents);
+			ItemEvents.Event item2 = new ItemEvents.Event
+			{
+				id = ItemEventId.Activated
+			};
+			itemEvents.events.Add(item2);
+			List<int> list = new List<int>();
+			ReturnValue<ColorId> returnValue = new ReturnValue<ColorId>
+			{
+				value = colorId
+			};
+			spawnItemOnColors.Dispatch(returnValue, "b", list, index);
+			item.EnsureComponent<Damage>(CId.Damage).destroy = true;
+			item.AddComponent<PlaySound>(CId.PlaySound).audioId = AudioId.Rainbomb;
+		}
+	}
+}

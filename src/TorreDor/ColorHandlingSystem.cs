@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using Entitas;
+
+namespace TorreDor
+{
+	public abstract class ColorHandlingSystem : Hex4System
+	{
+		private class IndexDistance
+		{
+			public int index;
+
+			public float distance;
+		}
+
+		[Inject]
+		public HitAllLayersSignal hitAllLayers { get; set; }
+		[Inject]
+		public IBoard board { get; set; }
+
+		protected void HitItem(Entity item)
+		{
+			int index = item.GetComponent<BoardPosition>(CId.BoardPosition).index;
+			hitAllLayers.Dispatch(index, false);
+		}
+
+		protected ColorId GetColorId(Entity item)
+		{
+			return item.GetComponent<Activated>(CId.Activated).color;
+		}
+
+		protected float AddAnimationDelay(List<int> affectedIndices, float delay, int delayComponent)
+		{
+			int i = 0;
+			for (int count = affectedIndices.Count; i < count; i++)
+			{
+				int index = affectedIndices[i];
+				IList<Entity> itemsAt = board.GetItemsAt(index);
+				int j = 0;
+				for (int count2 = itemsAt.Count; j < count2; j++)
+				{
+					Entity entity = itemsAt[j];
+					if (!entity.HasComponent(CId.Empty))
+					{
+						entity.EnsureComponent<Delay>(delayComponent).delay = delay;
+					}
+				}
+			}
+			return delay;
+		}
+
+		private List<int> SortIndices(List<int> indices)
+		{
+			List<IndexDistance> list = new List<IndexDistance>();
+			int i = 0;
+			for (int count = indices.Count; i < count; i++)
+			{
+				int num = indices[i];
+				IndexDistance item = new IndexDistance
+				{
+					index = num,
+					distance = board.GetDistance(0, num)
+				};
+				list.Add(item);
+			}
+			list.Sort((IndexDistance a, IndexDistance b) => a.distance.CompareTo(b.distance));
+			int j = 0;
+			for (int count2 = list.Count; j < count2; j++)
+			{
+				IndexDistance indexDistance = list[j];
+				indices[j] = indexDistance.index;
+			}
+			return indices;
+		}
+
+		protected void AddCountDownEvent(Entity item, int roundCount)
+		{
+			ItemEvents itemEvents = item.EnsureComponent<ItemEvents>(CId.ItemEvents);
+			ItemEvents.Event item2 = new ItemEvents.Event
+			{
+				id = ItemEventId.CountDown
+			};
+			itemEvents.events.Add(item2);
+			item2.options["count_down"] = roundCount;
+		}
+	}
+}

@@ -1,0 +1,6 @@
+namespace TorreDor
+{
+    public class CommonSignal: strange.extensions.signal.impl.Signal<string, object>
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using strange.extensions.command.impl;
+using Alsanor.Signals;
+
+namespace TorreDor {
+	public class CustomLevelCommand : Command {
+
+		[Inject]
+		public ILevel level { get; set; }
+
+		public override void Execute() { }
+	}
+}

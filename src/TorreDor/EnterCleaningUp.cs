@@ -1,0 +1,7 @@
+namespace TorreDor {
+    public class EnterCleaningUp : EnterPhase {
+        public override void Execute() {
+            Enter(PhaseType.CleaningUp);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorreDor {
+    public class EnterRenderRefilling : EnterPhase {
+        public override void Execute() {
+            Enter(PhaseType.RenderRefilling);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using strange.extensions.signal.impl;
+
+namespace TorreDor
+{
+    public class EscSignal : Signal { }
+
+}

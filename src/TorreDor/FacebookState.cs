@@ -1,0 +1,12 @@
+/*
+ * Facebook login progress: logged out, logging in or logged in.
+ */
+namespace TorreDor
+{
+    public enum FacebookState
+    {
+        LoggedOut = 0,
+        LoggingIn = 1,
+        LoggedIn = 2,
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using Alsanor.Strange.Mediators;
+using OptimizeBundle;
+
+namespace TorreDor
+{
+    public interface IBoostsView : IMediatableView
+    {
+        event Action<int, int, int> activateBoost;
+        bool visible { set; }
+
+        void ShowBubble(bool visible);
+        void ActivateAcceptButton(bool isActive);
+    }
+
+}

@@ -1,0 +1,8 @@
+namespace TorreDor
+{
+    public interface ICoin
+    {
+        int maxCoin { get; }
+        CoinPackage currentPackage { get; set; }
+    }
+}

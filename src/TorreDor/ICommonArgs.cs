@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using TorreDor.Config;
+
+namespace TorreDor
+{
+    public interface ICommonArgs
+    {
+        Dictionary<string, object> args { get; set; }
+        void AddArg(string key, object value);
+        object PopArg(string key);
+        void Reset();
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using Alsanor.Strange.Mediators;
+using UnityEngine;
+using Alsanor.Foundation.Json;
+using Alsanor.Android;
+
+namespace TorreDor
+{
+    public interface IConnectButtonView : IMediatableView
+    {
+        event Action onClick;
+        string loginButtonText {set;}
+        bool isActive {set;}
+        bool isVisible {set;}
+        bool canLogout { get; }
+        void Refresh();
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using strange.extensions.signal.impl;
+
+namespace TorreDor
+{
+    public interface ICrossContextSignalCache
+    {
+        IList<BaseSignal> signals { get; }
+    }
+}

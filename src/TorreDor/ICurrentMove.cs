@@ -1,0 +1,9 @@
+namespace TorreDor
+{
+    public interface ICurrentMove
+    {
+        int origin { get; set; }
+        int target { get; set; }
+        bool dragStarted { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace TorreDor
+{
+	public interface IEnergy
+	{
+		int maxEnergy { get; }
+		EnergyPackage currentPackage { get; set; }
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+using Entitas;
+
+
+namespace TorreDor
+{
+	public interface IEntityCache
+	{
+		Entity CreateEntity();
+		void DestroyEntity(Entity item);
+		EntityCollection GetCollection(int[] typeIds);
+		EntityRepository repo { get; }
+	}
+}

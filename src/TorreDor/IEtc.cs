@@ -1,0 +1,11 @@
+using Alsanor.Foundation.Json;
+
+
+namespace TorreDor
+{
+	public interface IEtc : IUpdateable
+	{		
+		int gacha_cost { get ; set ; }
+	}
+		
+}

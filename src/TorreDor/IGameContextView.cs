@@ -1,0 +1,16 @@
+using UnityEngine;
+using Alsanor.Strange.Mediators;
+
+namespace TorreDor
+{
+	public interface IGameContextView : IContextView, IMediatableView
+	{
+		ITutorialView tutorialView { get; }
+		IDebugConnectorView debugView { get; }
+		IMediatableView backgroundView { get; }
+		Vector2 position { set; }
+
+		void OnGameStarted(bool editorActive);
+		IMediatableView CreateSubView(string prefabId);
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace TorreDor
+{
+	public interface IImageCachingService
+	{
+		Sprite GetImage (string id);
+		Sprite GetFallbackPicture ();
+	}
+}

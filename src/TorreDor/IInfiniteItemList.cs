@@ -1,0 +1,10 @@
+using Alsanor.Foundation.Json;
+
+namespace TorreDor
+{
+	public interface IInfiniteItemList : IUpdateable 
+	{
+		int GetInfiniteHeartMinutes(int id);
+
+	}
+}

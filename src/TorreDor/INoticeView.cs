@@ -1,0 +1,15 @@
+using System;
+using Alsanor.Foundation;
+using Alsanor.Foundation.Json;
+using TorreDor.Level;
+using Alsanor.Strange.Mediators;
+
+namespace TorreDor
+{
+	public interface INoticeView : IWireableView, IMediatableView
+	{
+		event Action onCancel;
+        event Action onNotice;
+        void OnEsc();
+    }
+}

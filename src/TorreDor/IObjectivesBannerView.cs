@@ -1,0 +1,18 @@
+using System;
+using Alsanor.Foundation;
+using Alsanor.Foundation.Json;
+using TorreDor.Level;
+using Alsanor.Strange.Mediators;
+
+namespace TorreDor
+{
+	public interface IObjectivesBannerView : IWireableView, IMediatableView, IObjectivesView
+	{
+		event Action onContinue;
+        event Action onHidden;
+        event Action onClick;
+
+        string objectivesDescriptionText { set; }
+        void SetBonusItem(string iconName,string itemName,int rare);
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace TorreDor
+{
+    public interface IObjectivesView
+    {
+        IList<ObjectiveProgress> progress { set; }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using Alsanor.Foundation.Json;
+using TorreDor.Level;
+
+namespace TorreDor
+{
+    public interface IOnLineActivityConfigList : IUpdateable
+    {
+        int dayOfWeek { get; set; }
+        List<OnLineItemConfig> AllDailyMissionConfigs { get; }
+        List<OnLineItemConfig> DailyMissionConfigs { get; }
+        OnLineItemConfig GetItemById(int id);
+    }
+}

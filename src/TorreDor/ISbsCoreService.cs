@@ -1,0 +1,13 @@
+using Alsanor.Sbs;
+
+namespace TorreDor
+{
+
+    public interface ISbsCoreService
+    {
+        AuthState state { get; }
+        SyncUserSignal syncUser { set; }
+        FBLoginOKSignal fbLoginOKSignal { set; }
+        void Reset();
+    }
+}

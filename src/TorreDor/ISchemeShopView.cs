@@ -1,0 +1,11 @@
+using System;
+using Alsanor.Foundation;
+using Alsanor.Strange.Mediators;
+
+namespace TorreDor
+{
+    public interface ISchemeShopView : IWireableView, IMediatableView
+    {
+        event Action onCancel;
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorreDor
+{
+    public interface ISocial
+    {
+        bool showPlayWithFriends { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace TorreDor
+{
+	public interface IStoryPlayer
+	{
+		void Play();
+		event System.Action<bool> onAnimationEnd;
+		void Stop();
+	}
+}

@@ -1,0 +1,8 @@
+using System;
+namespace TorreDor
+{
+	public interface ITickService
+	{
+		event Action<float> onFrameUpdate;
+    }
+}

@@ -1,0 +1,7 @@
+namespace TorreDor
+{
+	public interface ITreasureSpawnList : IUpdateable
+	{
+		int GetBoxIndex(int levelId, ILevelList levelList);
+	}
+}

@@ -1,0 +1,7 @@
+namespace TorreDor
+{
+    public interface ITutorialList : IUpdateable
+    {
+        ITutorial GetTutorial(string levelName);
+    }
+}

@@ -1,0 +1,12 @@
+namespace TorreDor
+{
+	public interface IUITransitionState
+	{
+		bool transitionsActive{ get;}
+		int amountViewsInTransition{ get;}
+		float transitionDuration{ get;}
+		void RegisterTransition ();
+		void UnregisterTransition ();
+		void RegisterTransitionDuration (float duration);
+	}
+}

@@ -1,0 +1,13 @@
+using System;
+using Alsanor.Strange.Mediators;
+
+namespace TorreDor
+{
+    public interface IUniteView : IWireableView, IMediatableView
+    {
+        void SetContext(IMissionConfig missionConfig, IReward reward, string des);
+
+        event Action onClose;
+        event Action onLinkTo;
+    }
+}

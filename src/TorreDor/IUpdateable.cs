@@ -1,0 +1,9 @@
+using Alsanor.Foundation.Json;
+
+namespace TorreDor
+{
+    public interface IUpdateable
+    {
+        void Update(JSONNode data);
+    }
+}

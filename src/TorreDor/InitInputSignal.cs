@@ -1,0 +1,8 @@
+using strange.extensions.signal.impl;
+
+namespace TorreDor
+{
+    public class InitInputSignal : Signal
+    {
+    }
+}

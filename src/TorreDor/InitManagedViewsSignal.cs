@@ -1,0 +1,10 @@
+using UnityEngine;
+using strange.extensions.signal.impl;
+using Alsanor.Strange.Mediators;
+
+namespace TorreDor
+{
+	public class InitManagedViewsSignal : Signal<IUIRootView[]>
+	{
+	}
+}

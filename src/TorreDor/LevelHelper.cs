@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using UnityEngine.SceneManagement;
+using UnityEngine.EventSystems;
+using UnityEngine;
+using Alsanor.Utils.Math;
+using Alsanor.Coroutines;
+using Alsanor.Foundation.App;
+using Alsanor.Lambda;
+using UnityEngine.Events;
+using Alsanor.UserAccount;
+using DG.Tweening;
+using Alsanor.Foundation.Json;
+namespace TorreDor
+{
+    public class LevelHelper
+    {
+        public int levelIndex { get; set; }
+        public string users { get; set; }
+
+        public LevelHelper()
+        {
+            users = "";
+        }
+
+        public int Count()
+        {
+            return users.Split(new char[] { ',' }).Length;
+        }
+
+        public List<string> UserList()
+        {
+            List<string> ret = new List<string>();
+            string[] strs = users.Split(new char[] { ',' });
+            foreach (string s in strs)
+            {
+                ret.Add(s);
+            }
+            return ret;
+        }
+    }
+}

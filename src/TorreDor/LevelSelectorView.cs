@@ -1,0 +1,6 @@
+using UnityEngine;
+using Alsanor.Strange;
+
+namespace TorreDor {
+	public class LevelSelectorView : MonoBehaviour {}
+}

@@ -1,0 +1,124 @@
+using Milkshake;
+using System.Collections;
+using UnityEngine;
+
+namespace TorreDor
+{
+	public class MissionItemView : MonoBehaviour
+	{
+		public UISprite itemIcon;
+
+		public UILabel num;
+
+		public UILabel desc;
+
+		public UILabel goalLabel;
+
+		public UILabel getLabel;
+
+        public UILabel completeLabel;
+
+		public UISprite overSprite;
+
+		public UISprite itemBg;
+
+        public UISprite iconBg;
+
+		public UISprite progress;
+
+		public GameObject getBt;
+
+        public UISprite corner;
+        public GameObject LinkBt;
+
+        public System.Action<IMissionConfig, IReward> getAward;
+
+        public System.Action<IMissionConfig> LinkTo;
+
+		private IReward reward;
+
+		private IMissionConfig missionConfigs;
+
+		public void SetMissionInfo(IMissionConfig missionConfigs, int missionData, IReward reward, string goal_title)
+		{
+            if (missionConfigs.goalType != 17)
+            {
+                LinkBt.SetActive(false);
+                corner.gameObject.SetActive(false);
+                missionData = ((missionData < 0) ? 0 : missionData);
+                this.reward = reward;
+                this.missionConfigs = missionConfigs;
+                int num = missionData / 1000;
+                int num2 = missionData % 1000;
+                desc.text = missionConfigs.missionName;
+                this.num.text = "x" + reward.GetMissionRewardNum(missionConfigs);
+                itemIcon.spriteName = reward.icon;
+                goalLabel.text = string.Concat(num2, "/", missionConfigs.goalPara1);
+                progress.fillAmount = (float)num2 / (float)missionConfigs.goalPara1;
+                progress.transform.parent.gameObject.SetActive(num == 0);
+                overSprite.gameObject.SetActive(num != 0);
+                getBt.gameObject.SetActive(num != 0);
+                getLabel.text = ModelInstance.Instance.localizationService.GetText("mission_getbutton");
+                completeLabel.text = ModelInstance.Instance.localizationService.GetText("mission_already_get");
+                if (num == 1)
+                {
+                    completeLabel.gameObject.SetActive(false);
+                }
+                else
+                {
+                    getLabel.gameObject.SetActive(false);
+                }
+                getBt.GetComponentInChildren<BoxCollider>().enabled = (num == 1);
+                getBt.GetComponent<UISprite>().spriteName = ((num == 1) ? "common_button_pink" : "common_button_gray");
+                itemBg.spriteName = ((num == 0) ? "activityrewardItemBg" : "activityrewardItemBg1");
+            }
+            else
+            {
+                missionData = ((missionData < 0) ? 0 : missionData);
+                this.reward = reward;
+                this.missionConfigs = missionConfigs;
+                int num = missionData / 1000;
+                int num2 = missionData % 1000;
+                desc.text = missionConfigs.missionName;
+                this.num.text = "x" + reward.GetMissionRewardNum(missionConfigs);
+                itemIcon.spriteName = reward.icon;
+                progress.transform.parent.gameObject.SetActive(false);
+                overSprite.gameObject.SetActive(num!=0);
+                getBt.gameObject.SetActive(num==1);
+                LinkBt.SetActive(num==0);
+                corner.gameObject.SetActive(true);
+                itemBg.spriteName = ((num == 0) ? "friend_text_bg" : "friend_text_bg0");
+                getBt.GetComponent<UISprite>().spriteName = ((num == 1) ? "common_button_pink" : "common_button_gray");
+                iconBg.spriteName = "bg_orange";
+            }
+		}
+
+		public void OnGetAward()
+		{
+			if(getAward != null)
+            {
+                DefaultButton.audioService.Play(AudioId.NeutralButtonReal);
+
+                if (!NGUIMask.CurrentInstance.LockUI(1f))
+                {
+                    return;
+                }
+                StartCoroutine(DelayInvoke());
+            }
+		}
+        private IEnumerator DelayInvoke()
+        {
+            yield return new WaitForSeconds(0.4f);
+            getAward(missionConfigs, reward);
+        }
+
+        public void OnGoToLink()
+        {
+            if (LinkTo != null)
+            {
+                DefaultButton.audioService.Play(AudioId.NeutralButtonReal);
+                LinkTo(missionConfigs);
+            }
+        }
+	}
+}

@@ -1,0 +1,7 @@
+using strange.extensions.signal.impl;
+
+namespace TorreDor
+{
+	/// <summary>Mission stage clean event.</summary>
+	public class MissionStageCleanSignal : Signal {}
+}

@@ -1,0 +1,144 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace TorreDor
+{
+    public class ObjectiveCollectionView : MonoBehaviour
+    {
+        public GameObject objectiveIconPrefab;
+        public float[] distanceBetweenIcons;
+        public BossProgressView bossProgressView;
+        public bool showObjectiveFailedIcon;
+
+        public void InitIcons(IList<ObjectiveProgress> progress, bool animate = false)
+        {
+            unusedObjectives.Clear();
+            unusedObjectives.AddRange(objectivesToDisplay);
+            if (bossProgressView != null && progress.Count == 1 && progress[0].isBossObjective)
+            {
+                NGUITools.SetActive(bossProgressView.gameObject, true);
+                bossProgressView.UpdateProgress(progress[0]);
+            }
+            else
+            {
+                if (bossProgressView != null)
+                {
+                    NGUITools.SetActive(bossProgressView.gameObject, false);
+                }
+                foreach (ObjectiveProgress op in progress)
+                {
+                    AddOrUpdateIcon(op.objectives, op.target - op.collected, animate, op.isComplete, op.isBossObjective || op.isHideLabel);
+                }
+            }
+            RemoveUnusedObjectives();
+            LayoutObjectiveIcons();
+        }
+
+        public void SetDifficultyFlags(bool isDifficultLevel)
+        {
+            for (int i = 0; i < objectivesToDisplay.Count; i++)
+            {
+                objectivesToDisplay[i].SetDifficultyFlags
+                    (isDifficultLevel);
+            }
+        }
+
+        public void SetBossFlags(bool isBossLevel)
+        {
+            for (int i = 0; i < objectivesToDisplay.Count; i++)
+            {
+                objectivesToDisplay[i].SetBossFlags
+                    (isBossLevel);
+            }
+        }
+
+        void RemoveUnusedObjectives()
+        {
+            for (int i = 0; i < unusedObjectives.Count; i++)
+            {
+                var obj = unusedObjectives[i];
+                Destroy(obj.gameObject);
+                objectivesToDisplay.Remove(obj);
+            }
+            unusedObjectives.Clear();
+        }
+
+        void AddOrUpdateIcon(IList<string> icons, int value, bool animate, bool objectiveReached, bool hideLabel = false)
+        {
+            var objectiveView = FindIcon(icons);
+            if (objectiveView == null)
+            {
+                var go = NGUITools.AddChild(gameObject, objectiveIconPrefab);
+                objectiveView = go.GetComponent<ObjectiveView>();
+                objectiveView.SetSprites(icons);
+                objectivesToDisplay.Add(objectiveView);
+            }
+            objectiveView.SetValue(value, animate, hideLabel);
+            objectiveView.SetCheckmarkVisible(objectiveReached);
+            objectiveView.SetObjectiveFailedVisible(showObjectiveFailedIcon
+                ? !objectiveReached
+                : false);
+
+            unusedObjectives.Remove(objectiveView);
+        }
+
+        ObjectiveView FindIcon(IList<string> icons)
+        {
+            for (int i = 0; i < objectivesToDisplay.Count; i++)
+            {
+                var elem = objectivesToDisplay[i];
+                var isMatch = true;
+                if (elem.spriteNames.Count == icons.Count)
+                {
+                    for (int j = 0; j < elem.spriteNames.Count; j++)
+                    {
+                        var itemIcon = elem.spriteNames[j];
+                        if (!icons.Contains(itemIcon))
+                        {
+                            isMatch = false;
+                            break;
+                        }
+                    }
+                }
+                else
+                {
+                    isMatch = false;
+                }
+
+                if (isMatch)
+                {
+                    return elem;
+                }
+            }
+            return null;
+        }
+
+        private void LayoutObjectiveIcons()
+        {
+            float distance = objectivesToDisplay.Count < distanceBetweenIcons.Length ? distanceBetweenIcons[objectivesToDisplay.Count]
+                : distanceBetweenIcons.Length > 0 ? distanceBetweenIcons[distanceBetweenIcons.Length - 1] : 30;
+            float totalDistance = -distance;
+            for (int i = 0; i < objectivesToDisplay.Count; i++)
+            {
+                var obj = objectivesToDisplay[i];
+                UISprite sprite = obj.GetComponent<UISprite>();
+                totalDistance += (sprite.width + distance);
+            }
+            float initX = -(totalDistance / 2);
+            for (int i = 0; i < objectivesToDisplay.Count; i++)
+            {
+                var obj = objectivesToDisplay[i];
+                UISprite sprite = obj.GetComponent<UISprite>();
+                var transform = sprite.transform;
+
+                var localPos = transform.localPosition;
+                localPos.x = initX + sprite.width / 2f;
+                transform.localPosition = localPos;
+                initX += (sprite.width + distance);
+            }
+        }
+
+        List<ObjectiveView> objectivesToDisplay = new List<ObjectiveView>();
+        List<ObjectiveView> unusedObjectives = new List<ObjectiveView>();
+    }
+}

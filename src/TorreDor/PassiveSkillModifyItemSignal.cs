@@ -1,0 +1,6 @@
+using strange.extensions.signal.impl;
+
+namespace TorreDor
+{
+    public class PassiveSkillModifyItemSignal : Signal { }
+}

@@ -1,0 +1,9 @@
+/*
+ * Selects the projectile kind; Hand is zero, so it is what an unset field holds.
+ */
+namespace TorreDor {
+	public enum ProjectileType {
+		Hand = 0,
+		Rocket = 1,
+	}
+}

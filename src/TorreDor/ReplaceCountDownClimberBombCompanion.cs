@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+using Entitas;
+using UnityEngine;
+using Alsanor.Utils;
+
+namespace TorreDor
+{
+    public class ReplaceCountDownClimberBombCompanion : SkillPlaceSpecialCompanion
+    {
+        protected override void AddSpecial(int index)
+        {
+            InitSpecial(null, index);
+            this.skillType = CompanionTypeId.S_ReplaceCountDownClimberBomb;
+        }
+
+        protected override void InitSpecial(Entity item, int index)
+        {
+            var skill =skillDic.getSkillByID(this.companion.skillID);
+            int num = skill.param_1;
+            string str = skill.param_3;
+            int countDown = skill.param_2;
+            IEnumerable<Entity> itemsWithComponent = this.board.FindItemsWithComponent(LayerId.Items, CId.ItemColor);
+            var normalGems = new List<int>();
+            this.GetNormalGems(itemsWithComponent, normalGems);
+            var normalList = new List<int>();
+            normalList.Add(index);
+            this.AddFlyIndices(normalGems, normalList, num);
+            int gemIndex = 0;
+            for (int i = 0; i < normalList.Count; i++)
+            {
+                gemIndex = normalList[i];
+                Entity gem = null;
+                gem = this.RemoveItem(gemIndex);
+                this.itemFactory.InitCountdownClimberBomb(gem, this.GetMoveStartIndex(), str, countDown);
+                gem.AddComponent(CId.Companion_Skill_Add);
+                this.AddMoveAnimation(gem, gemIndex, this.GetMoveDelay(i));
+            }
+        }
+
+        protected override void EnterHandleItemsPhase()
+        {
+            this.phases.Enter(PhaseType.RenderBoostAnimation);
+        }
+    }
+}

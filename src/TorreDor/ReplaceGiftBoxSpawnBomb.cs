@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using Entitas;
+
+namespace TorreDor {
+    public class ReplaceGiftBoxSpawnBomb : SkillPlaceSpecialCompanion {
+        [Inject]
+        public IColors colors { get; set; }
+
+        protected override void AddSpecial(int index) {
+            InitSpecial(null, index);
+            skillType = CompanionTypeId.S_ReplaceGiftBoxSpawnBomb;
+        }
+
+        protected override void InitSpecial(Entity item, int index) {
+            ISkill skill = skillDic.getSkillByID(companion.skillID);
+            var count = skill.param_1;
+            int ratio = skill.param_2;
+            string bomb_skill_name = skill.param_3;
+            bool target_random = skill.isTargetRandom > 0;
+            var items = board.FindItemsWithComponent(LayerId.Items, CId.ItemColor);
+            List<int> endIndices = new List<int>();
+            GetNormalGems(items, endIndices);
+
+            List<int> flyIndices = new List<int>();
+            if (!target_random) {
+                flyIndices.Add(index);
+            }
+
+            AddFlyIndices(endIndices, flyIndices, count);
+            int endIndex = 0;
+            for (int i = 0; i < flyIndices.Count; i++) {
+                endIndex = flyIndices[i];
+                Entity item2 = board.GetItemAt(LayerId.Items, endIndex);
+                ColorId new_ratio = Alsanor.Utils.EnumUtils.ParseEnum<ColorId>(ratio.ToString());
+                item2 = RemoveItem(endIndex);
+                List<string> bomb_ids = new List<string>(bomb_skill_name.Split(','));
+                itemFactory.InitSpawnItemChangeType(item2, GetMoveStartIndex(), new_ratio);
+                item2.AddComponent(CId.Companion_Skill_Add);
+                item2.AddComponent<SpawnItemByChangeType>(CId.SpawnItemByChangeType).spawnItemIDs = bomb_ids;
+
+                AddMoveAnimation(item2, endIndex, GetMoveDelay(i));
+            }
+        }
+
+        protected override void EnterHandleItemsPhase() {
+            phases.Enter(PhaseType.RenderBoostAnimation);
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using Entitas;
+
+namespace TorreDor {
+    public class ReplaceSkillQuestionCompanion_R : SkillPlaceSpecialCompanion {
+        [Inject]
+        public IColors colors { get; set; }
+
+        protected override void AddSpecial(int index) {
+            InitSpecial(null, 0);
+            skillType = CompanionTypeId.S_ReplaceQuestion;
+        }
+
+        protected override void InitSpecial(Entity item, int index) {
+            ISkill skill = skillDic.getSkillByID(companion.skillID);
+            int maxCount = skill.param_1;
+            string setName = skill.param_3;
+
+            var items = board.FindItemsWithComponent(LayerId.Items, CId.ItemColor);
+            List<int> endIndices = new List<int>();
+            GetNormalGems(items, endIndices);
+
+            List<int> flyIndices = new List<int>();
+            AddFlyIndices(endIndices, flyIndices, maxCount);
+            int endIndex = 0;
+            for (int i = 0; i < flyIndices.Count; i++) {
+                endIndex = flyIndices[i];
+                Entity item2 = board.GetItemAt(LayerId.Items, endIndex);
+                ItemColor item2_color = item2.GetComponent<ItemColor>(CId.ItemColor);
+                ColorId color = ColorId.Color0;
+                if (item2_color != null) {
+                    color = item2_color.id;
+                }
+                else {
+                    color = colors.GetRandColor();
+                    //get random color
+                }
+
+                item2 = RemoveItem(endIndex);
+                itemFactory.InitQuestionBox(item2, GetMoveStartIndex(), color);
+                item2.AddComponent(CId.Companion_Skill_Add);
+                item2.AddComponent<SpawnSet>(CId.SpawnSet).spawnSetName = setName;
+                AddMoveAnimation(item2, endIndex, GetMoveDelay(i));
+            }
+        }
+
+        protected override void EnterHandleItemsPhase() {
+            phases.Enter(PhaseType.RenderBoostAnimation);
+        }
+    }
+}

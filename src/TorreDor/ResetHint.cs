@@ -1,0 +1,34 @@
+using strange.extensions.command.impl;
+using Alsanor.Signals;
+
+namespace TorreDor {
+	public class ResetHint : Command {
+
+		[Inject]
+		public IBoard board { get; set; }
+
+		[Inject]
+		public IHint hint { get; set; }
+
+		public override void Execute() {
+			if (hint.suggestedMove != null) {
+				for (int i = 0; i < hint.hintedItems.Count; i++) {
+					var item = hint.hintedItems[i];
+					ResetEffects(item);
+				}
+				hint.hintedItems.Clear();
+				hint.suggestedMove = null;
+			}
+		}
+
+		void ResetEffects(Entitas.Entity item) {
+			var component = item.GetComponent<ViewComponent>(CId.ViewComponent);
+			if(component != null && component.view != null){
+				var itemEvents = item.EnsureComponent<ItemEvents>(CId.ItemEvents);
+				ItemEvents.Event ev = new ItemEvents.Event();
+				ev.id = ItemEventId.Idle;
+				itemEvents.events.Add(ev);
+			}
+		}
+	}
+}

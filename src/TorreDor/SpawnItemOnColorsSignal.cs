@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+using strange.extensions.signal.impl;
+
+namespace TorreDor
+{
+    public class SpawnItemOnColorsSignal : Signal<ReturnValue<ColorId>, string, List<int>, int> { }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using strange.extensions.signal.impl;
+
+namespace TorreDor
+{
+	public class SyncInitContextSignal : Signal
+	{
+	}
+}

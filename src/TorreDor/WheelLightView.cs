@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace TorreDor
+{
+	public class WheelLightView : MonoBehaviour
+	{
+		public ColorId color;
+    }
+}

@@ -1,0 +1,733 @@
+using System;
+using System.Collections.Generic;
+using Pitaya.Services;
+using UnityEngine;
+using TorreDor;
+
+public class WorldMapActivityLevel : WorldMapActivity
+{
+	private static WorldMapActivityLevel _intance;
+
+	public static WorldMapActivityLevel getInstance()
+	{
+		if (_intance == null)
+		{
+			_intance = new WorldMapActivityLevel();
+		}
+		return _intance;
+	}
+
+	public override int getLevelIdByIndex(int indexLevel, IUser userService)
+	{
+		return indexLevel + LevelType.EVENT_AREAR_START_LEVEL;
+	}
+
+	public override void refreshActivity(IPitayaService pitayaService, IActivityConfig activityConfig, IUser userService, IEventWorldMapView view, INewActivityConfigList newActivityConfigList)
+	{
+		base.refreshActivity(pitayaService, activityConfig, userService, view, newActivityConfigList);
+		List<GameObject> currentEventWorldMaps = view.GetCurrentEventWorldMaps();
+		int maxShowMapCount = ModelInstance.Instance.acitivtyConfigService.GetMaxShowMapCount();
+		int num = ((maxShowMapCount >= currentEventWorldMaps.Count) ? currentEventWorldMaps.Count : maxShowMapCount);
+		List<int> hasBeenGetRewardLevelIDs = GetHasBeenGetRewardLevelIDs(activityConfig.currentEventMapId);
+		List<int> clearedLevelIDConditionLevelIDs = GetClearedLevelIDConditionLevelIDs(activityConfig.currentEventMapId);
+		for (int num2 = num - 1; num2 >= 0; num2--)
+		{
+			Transform transform = currentEventWorldMaps[num2].transform.Find("nodes");
+			Transform transform2 = currentEventWorldMaps[num2].transform.Find("points");
+			for (int num3 = transform.childCount - 1; num3 >= 0; num3--)
+			{
+				Transform child = transform.GetChild(num3);
+				int num4 = child.name.ToInt(0) + LevelType.EVENT_AREAR_START_LEVEL;
+				if (transform2 != null)
+				{
+					transform2.transform.Find(child.name).gameObject.SetActive(ModelInstance.Instance.user.GetStars(num4 - 1) > 0);
+				}
+				bool flag = clearedLevelIDConditionLevelIDs.Contains(num4);
+				bool flag2 = hasBeenGetRewardLevelIDs.Contains(num4);
+				if (flag)
+				{
+					Transform transform3 = child.Find("open");
+					Transform transform4 = child.Find("close");
+					if (null != transform3 && transform4 != null)
+					{
+						transform3.gameObject.SetActive(flag2);
+						transform4.gameObject.SetActive(!flag2);
+						if (transform2 != null)
+						{
+							transform2.transform.Find("star").GetComponent<UISprite>().spriteName = ((!flag2) ? "star_gray" : "star_yellow");
+						}
+					}
+				}
+			}
+			LongChallengeLevelView componentInChildren = currentEventWorldMaps[num2].transform.GetComponentInChildren<LongChallengeLevelView>();
+			if (null != componentInChildren)
+			{
+				componentInChildren.RefreshView();
+				if (!newActivityConfigList.IsHasActivityId(ModelInstance.Instance.acitivtyConfigService.currentEventMapId))
+				{
+					componentInChildren.CheckPopupAndReward();
+					continue;
+				}
+				componentInChildren.CheckBoxState();
+				foreach (NewActivityItemConfig item in newActivityConfigList.GetConfigListByActivityId(ModelInstance.Instance.acitivtyConfigService.currentEventMapId))
+				{
+					if (item.type != 2 || !LevelType.IsLongChallengeLevel(item.startLevelId - 1))
+					{
+						continue;
+					}
+					int num5 = 0;
+					for (int num6 = item.startLevelId - 1; num6 < item.endLevelId; num6++)
+					{
+						if (ModelInstance.Instance.user.GetStars(num6) <= 0)
+						{
+							break;
+						}
+						num5++;
+					}
+					if (num5 < item.endLevelId - item.startLevelId + 1)
+					{
+						ModelInstance.Instance.user.activityRewardMissionData.SetMissionData(item.id, num5);
+					}
+					else if (ModelInstance.Instance.user.activityRewardMissionData.GetMissionState(item.id) == 0)
+					{
+						ModelInstance.Instance.user.activityRewardMissionData.SetMissionData(item.id, 1000001);
+					}
+				}
+			}
+		}
+	}
+
+	public override void checkClearLevelReward(ManagedViewEventSignal managedViewEvent, IUser userService, IPitayaService pitayaService, ILevelList levelService, IUIState uiState)
+	{
+		base.checkClearLevelReward(managedViewEvent, userService, pitayaService, levelService, uiState);
+		GetClearEventLevelReward(managedViewEvent, uiState);
+	}
+
+	public void CheckClearEventLevelReward(ManagedViewEventSignal managedViewEvent, IUser userService, IPitayaService pitayaService, IUIState uiState, INewActivityConfigList newActivityConfigList)
+	{
+		if (newActivityConfigList.IsHasActivityId(ModelInstance.Instance.acitivtyConfigService.currentEventMapId))
+		{
+			RefreshActivityRewardProgress(newActivityConfigList);
+			ModelInstance.Instance.saveUser.Dispatch(force: false);
+		}
+		else
+		{
+			GetClearEventLevelReward(managedViewEvent, uiState);
+		}
+	}
+
+	private void RefreshActivityRewardProgress(INewActivityConfigList newActivityConfigList)
+	{
+		IActivityConfig acitivtyConfigService = ModelInstance.Instance.acitivtyConfigService;
+		IUser user = ModelInstance.Instance.user;
+		int currentEventMapId = acitivtyConfigService.currentEventMapId;
+		int num = 0;
+		int num2 = 0;
+		for (int i = LevelType.EVENT_AREAR_START_LEVEL; i <= LevelType.EVENT_AREAR_MAX_LEVEL; i++)
+		{
+			int stars = user.GetStars(i);
+			if (stars > 0)
+			{
+				num2 += stars;
+				num++;
+			}
+		}
+		foreach (NewActivityItemConfig item in newActivityConfigList.GetConfigListByActivityId(currentEventMapId))
+		{
+			switch (item.type)
+			{
+			case 1:
+				if (num < item.levelCount)
+				{
+					user.activityRewardMissionData.SetMissionData(item.id, num);
+				}
+				else if (user.activityRewardMissionData.GetMissionState(item.id) == 0)
+				{
+					user.activityRewardMissionData.SetMissionData(item.id, 1000001);
+				}
+				break;
+			case 2:
+				if (LevelType.IsSerialLevel(item.startLevelId))
+				{
+					if (item.time == 0)
+					{
+						if (user.activityRewardMissionData.GetSerialDone(item.activityId).Contains(item.id))
+						{
+							break;
+						}
+						List<int> list2 = new List<int>();
+						for (int num5 = item.startLevelId - 1; num5 < item.endLevelId; num5++)
+						{
+							list2.Add(num5);
+						}
+						int serialLevelState = ModelInstance.Instance.uIState.serialLevel.GetSerialLevelState(list2);
+						if (serialLevelState == 0)
+						{
+							if (user.activityRewardMissionData.GetMissionState(item.id) == 0)
+							{
+								user.activityRewardMissionData.SetMissionData(item.id, 1000001);
+								user.activityRewardMissionData.SetSerialDone(item.activityId, item.id);
+							}
+						}
+						else
+						{
+							int data2 = list2.IndexOf(serialLevelState);
+							user.activityRewardMissionData.SetMissionData(item.id, data2);
+						}
+					}
+					else
+					{
+						List<string> serialDoneData = user.activityRewardMissionData.GetSerialDoneData(currentEventMapId);
+						List<int> list3 = new List<int>();
+						for (int num6 = item.startLevelId - 1; num6 < item.endLevelId; num6++)
+						{
+							list3.Add(num6);
+						}
+						if (HasEarnedAuto(serialDoneData, item.id, item.preMissionId) && ModelInstance.Instance.uIState.serialLevel.GetSerialLevelState(list3) == 0)
+						{
+							user.activityRewardMissionData.SetMissionState(item.id, 2);
+							Debug.Log("~~~~~worldmapactivity 第二天");
+						}
+						else if (ModelInstance.Instance.uIState.serialLevel.IsFirstSerialLevelClear(list3[0]))
+						{
+							user.activityRewardMissionData.SetMissionData(item.id, 0);
+						}
+						else
+						{
+							int serialLevelState2 = ModelInstance.Instance.uIState.serialLevel.GetSerialLevelState(list3);
+							if (serialLevelState2 == 0)
+							{
+								if (user.activityRewardMissionData.GetMissionState(item.id) == 0)
+								{
+									user.activityRewardMissionData.SetMissionData(item.id, 1000001);
+									user.activityRewardMissionData.SetSerialDone(item.activityId, item.id);
+									if (ModelInstance.Instance.settings.autoSerialReward)
+									{
+										user.AddLocalMail(item.mailId);
+										user.activityRewardMissionData.SetMissionState(item.id, 2);
+										Debug.Log("~~~~~worldmapactivity 今日完成");
+										user.activityRewardMissionData.SetSerialDoneData(item.activityId, item.id, DateTime.Now.ToString("_yyyy-MM-dd"));
+										Debug.Log("~~~~~~~~~ add activity serial auto reward : activity id = " + item.activityId + " mission id = " + item.id);
+									}
+								}
+							}
+							else
+							{
+								int data = list3.IndexOf(serialLevelState2);
+								user.activityRewardMissionData.SetMissionData(item.id, data);
+							}
+						}
+					}
+				}
+				else if (!LevelType.IsLongChallengeLevel(item.startLevelId))
+				{
+					int num4 = 0;
+					for (int num7 = item.startLevelId - 1; num7 < item.endLevelId; num7++)
+					{
+						if (user.GetStars(num7) > 0)
+						{
+							num4++;
+						}
+					}
+					if (num4 < item.endLevelId - item.startLevelId + 1)
+					{
+						user.activityRewardMissionData.SetMissionData(item.id, num4);
+					}
+					else if (user.activityRewardMissionData.GetMissionState(item.id) == 0)
+					{
+						user.activityRewardMissionData.SetMissionData(item.id, 1000001);
+					}
+				}
+				break;
+			case 4:
+				if (num2 < item.star)
+				{
+					user.activityRewardMissionData.SetMissionData(item.id, num2);
+				}
+				else if (user.activityRewardMissionData.GetMissionState(item.id) == 0)
+				{
+					user.activityRewardMissionData.SetMissionData(item.id, 1000001);
+				}
+				break;
+			case 3:
+				break;
+			case 8:
+				break;
+			}
+		}
+		List<NewActivityItemConfig> configListByActivityIdForRewardCount = newActivityConfigList.GetConfigListByActivityIdForRewardCount(currentEventMapId);
+		List<NewActivityItemConfig> configListByActivityRewardConfigs = newActivityConfigList.GetConfigListByActivityRewardConfigs(currentEventMapId);
+		int doneMissionNum = user.activityRewardMissionData.GetDoneMissionNum(configListByActivityIdForRewardCount);
+		foreach (NewActivityItemConfig item2 in configListByActivityRewardConfigs)
+		{
+			if (doneMissionNum < item2.rewardCount)
+			{
+				user.activityRewardMissionData.SetMissionData(item2.id, doneMissionNum);
+			}
+			else if (user.activityRewardMissionData.GetMissionState(item2.id) == 0)
+			{
+				user.activityRewardMissionData.SetMissionData(item2.id, 1000001);
+			}
+		}
+	}
+
+	private bool HasEarnedAuto(List<string> record, int missionid, int preid)
+	{
+		bool result = false;
+		List<string> list = new List<string>();
+		foreach (string item in record)
+		{
+			if (item.StartsWith(missionid + "_"))
+			{
+				list.Add(item.Substring(item.IndexOf('_') + 1));
+			}
+		}
+		if (list.Count == 0)
+		{
+			return false;
+		}
+		foreach (string item2 in list)
+		{
+			if (item2.CompareTo(DateTime.Now.ToString("yyyy-MM-dd")) >= 0)
+			{
+				result = true;
+				break;
+			}
+		}
+		return result;
+	}
+
+	private void GetClearEventLevelReward(ManagedViewEventSignal managedViewEvent, IUIState uiState)
+	{
+		List<ActivityConfig.ActivityMapData.PopupCondition> popupCleardConditions = GetPopupCleardConditions();
+		OpenPopupViewWithPopupConditions(popupCleardConditions, managedViewEvent, uiState);
+		CheckPopupConditionsReward(popupCleardConditions);
+		SavePopupConditionsToUserData(popupCleardConditions);
+	}
+
+	private List<ActivityConfig.ActivityMapData.PopupCondition> GetPopupCleardConditions()
+	{
+		List<ActivityConfig.ActivityMapData.PopupCondition> list = new List<ActivityConfig.ActivityMapData.PopupCondition>();
+		IActivityConfig acitivtyConfigService = ModelInstance.Instance.acitivtyConfigService;
+		IUser user = ModelInstance.Instance.user;
+		int currentEventMapId = acitivtyConfigService.currentEventMapId;
+		List<string> hasBeenClearedPopupIDs = GetHasBeenClearedPopupIDs(currentEventMapId);
+		ActivityConfig.ActivityMapData activityMapDataByID = acitivtyConfigService.GetActivityMapDataByID(currentEventMapId);
+		int num = 0;
+		int num2 = 0;
+		for (int i = LevelType.EVENT_AREAR_START_LEVEL; i <= LevelType.EVENT_AREAR_MAX_LEVEL; i++)
+		{
+			int stars = user.GetStars(i);
+			if (stars > 0)
+			{
+				num2 += stars;
+				num++;
+			}
+		}
+		foreach (KeyValuePair<string, ActivityConfig.ActivityMapData.PopupCondition> popupCondition2 in activityMapDataByID.popupConditions)
+		{
+			ActivityConfig.ActivityMapData.PopupCondition value = popupCondition2.Value;
+			int num3 = 0;
+			int num4 = 0;
+			string text = value.popupID.ToString();
+			if (value.IsPopupConditionType(ActivityConfig.ActivityMapData.PopupCondition.ConditionType.CleardLevelIDRange) && LevelType.IsSerialLevel(value.clearedLevelIDRangeMin - 1))
+			{
+				text += DateTime.Now.ToString("yyyy-MM-dd");
+			}
+			if (hasBeenClearedPopupIDs.Contains(text))
+			{
+				continue;
+			}
+			if (value.IsPopupConditionType(ActivityConfig.ActivityMapData.PopupCondition.ConditionType.ClearedLevelCount))
+			{
+				if (value.clearedLevelCount <= num)
+				{
+					num3++;
+				}
+				num4++;
+			}
+			if (value.IsPopupConditionType(ActivityConfig.ActivityMapData.PopupCondition.ConditionType.CollectionStarsCount))
+			{
+				if (value.collectionStarsCount <= num2)
+				{
+					num3++;
+				}
+				num4++;
+			}
+			if (value.IsPopupConditionType(ActivityConfig.ActivityMapData.PopupCondition.ConditionType.CleardLevelIDRange))
+			{
+				if (IsClearedAllLevelByRange(value, value.clearedLevelIDRangeMin, value.clearedLevelIDRangeMax))
+				{
+					num3++;
+				}
+				num4++;
+			}
+			if (num4 > 0 && num4 == num3)
+			{
+				list.Add(value);
+			}
+		}
+		return list;
+	}
+
+	private void OpenPopupViewWithPopupConditions(List<ActivityConfig.ActivityMapData.PopupCondition> conditions, ManagedViewEventSignal managedViewEvent, IUIState uiState)
+	{
+		EventWorldMapMediator.havePopup = false;
+		for (int i = 0; i < conditions.Count; i++)
+		{
+			ActivityConfig.ActivityMapData.PopupCondition popupCondition = conditions[i];
+			if (popupCondition.isGetFirstReward)
+			{
+				if (!string.IsNullOrEmpty(popupCondition.firstPopupPictureFileName))
+				{
+					uiState.popupComplete.prefixPic.Add(popupCondition.firstPopupPictureFileName);
+					EventWorldMapMediator.havePopup = true;
+				}
+				if (!string.IsNullOrEmpty(popupCondition.directPopupPictureFileName))
+				{
+					uiState.popupComplete.prefixPic.Add(popupCondition.directPopupPictureFileName);
+					EventWorldMapMediator.havePopup = true;
+				}
+			}
+			else
+			{
+				if (!string.IsNullOrEmpty(popupCondition.popupPictureFileName))
+				{
+					EventWorldMapMediator.havePopup = true;
+					uiState.popupComplete.prefixPic.Add(popupCondition.popupPictureFileName);
+				}
+				if (!string.IsNullOrEmpty(popupCondition.directPopupPictureFileName))
+				{
+					uiState.popupComplete.prefixPic.Add(popupCondition.directPopupPictureFileName);
+					EventWorldMapMediator.havePopup = true;
+				}
+			}
+		}
+		if (uiState.popupComplete.prefixPic.Count > 0)
+		{
+			managedViewEvent.Dispatch("!ShowPopupComplete");
+		}
+	}
+
+	private void CheckPopupConditionsReward(List<ActivityConfig.ActivityMapData.PopupCondition> conditions)
+	{
+		_ = ModelInstance.Instance.user;
+		for (int i = 0; i < conditions.Count; i++)
+		{
+			ActivityConfig.ActivityMapData.PopupCondition popupCondition = conditions[i];
+			if (popupCondition.isGetFirstReward)
+			{
+				AddRewardMails(popupCondition.firstRewardMailsID);
+				AddDirectPopupReward(popupCondition.firstdirectPopupRewardID);
+			}
+			else
+			{
+				AddRewardMails(popupCondition.rewardMailsID);
+				AddDirectPopupReward(popupCondition.directPopupRewardID);
+			}
+		}
+	}
+
+	private void AddDirectPopupReward(List<string> rewardID)
+	{
+		foreach (string item in rewardID)
+		{
+			if (int.TryParse(item, out var result))
+			{
+				IReward itemByID = ModelInstance.Instance.rewardDic.GetItemByID(result);
+				OnReceiveAwardWithConfirm(itemByID);
+			}
+			else
+			{
+				Log.Error("ActiivtyConfig GetPopupConditionInfo error: invalid rewardID.");
+			}
+		}
+	}
+
+	private void OnReceiveAwardWithConfirm(IReward reward, bool showConfirm = false)
+	{
+		IUser user = ModelInstance.Instance.user;
+		IPitayaService pitayaService = ModelInstance.Instance.pitayaService;
+		ICommonConfirm commonConfirmContext = ModelInstance.Instance.commonConfirmContext;
+		ILocalizationService localizationService = ModelInstance.Instance.localizationService;
+		ManagedViewEventSignal managedViewEvent = ModelInstance.Instance.managedViewEvent;
+		IGachaItemDic gachaItemDic = ModelInstance.Instance.gachaItemDic;
+		SaveUserSignal saveUser = ModelInstance.Instance.saveUser;
+		UpdateEventShopCurrency updateEventCurrency = ModelInstance.Instance.updateEventCurrency;
+		IBuyBoostsEnvironment buyBoostsEnvironment = ModelInstance.Instance.buyBoostsEnvironment;
+		BuyBoostsSignal buyBoost = ModelInstance.Instance.buyBoost;
+		IBoostPurchase boostPurchase = ModelInstance.Instance.boostPurchase;
+		int num = reward.num;
+		if (num < 0)
+		{
+			num = -num;
+		}
+		if (reward.type == 0)
+		{
+			if (num > 999)
+			{
+				num = 999;
+			}
+			ResultData resultData = user.HandleCurrency(num, false, "MailR" + reward.id, 1L);
+			pitayaService.syncEcnomicLaw(resultData, "MailR" + reward.id);
+		}
+		else if (reward.type == 1)
+		{
+			user.energy += num;
+		}
+		else if (reward.type == 4)
+		{
+			user.friendPoint += num;
+		}
+		else if (reward.type == 5)
+		{
+			user.friendPoint += num;
+		}
+		else if (reward.type == 2)
+		{
+			ResultData resultData2 = user.HandleCoin(0, 0, num);
+			pitayaService.syncEcnomicLaw(resultData2, "MailR" + reward.id);
+		}
+		else if (reward.type == 3)
+		{
+			user.gachaData.gachaTicket += num;
+		}
+		else if (Reward.IsSpecialTicket(reward.type))
+		{
+			user.gachaData.AddSpeiciTicket(reward.type, reward.num);
+		}
+		else if (reward.type == 21 || reward.type == 81 || reward.type == 78)
+		{
+			user.eventShopData.AddEventCurrency(reward.type, num);
+			updateEventCurrency.Dispatch();
+		}
+		else if (reward.type == 7)
+		{
+			user.add_heart_limit += num;
+		}
+		else if (reward.type == 9)
+		{
+			user.avatarHeart += num;
+		}
+		else if (reward.type == 10)
+		{
+			user.reviveTicket += num;
+		}
+		else if (RewardHelper.IsInfiniteHeart(reward.type))
+		{
+			int infiniteHeartMinutes = ModelInstance.Instance.infiniteItemList.GetInfiniteHeartMinutes(reward.type);
+			user.AddInfiniteHeartEndDateTime(infiniteHeartMinutes);
+		}
+		else if (RewardHelper.IsAvatarHead(reward.type))
+		{
+			showConfirm = false;
+			if (reward.type > 10000)
+			{
+				user.AddGiftDHead(reward.type);
+			}
+			else
+			{
+				user.AddGiftHead(reward.type % 1000);
+			}
+			commonConfirmContext.Reset();
+			commonConfirmContext.descLabel = localizationService.GetText(reward.desc_key);
+			commonConfirmContext.icon = reward.icon;
+			commonConfirmContext.num = num;
+			commonConfirmContext.btnLabel = localizationService.GetText("code_ok");
+			commonConfirmContext.state = 1;
+			managedViewEvent.Dispatch("!ShowCommonView");
+		}
+		else if (RewardHelper.IsAvatarBanner(reward.type))
+		{
+			showConfirm = false;
+			if (!user.totalBanners.Contains(reward.type.ToString()))
+			{
+				user.totalBanners.Add(reward.type.ToString());
+			}
+			commonConfirmContext.Reset();
+			commonConfirmContext.descLabel = localizationService.GetText(reward.desc_key);
+			commonConfirmContext.icon = reward.icon;
+			commonConfirmContext.num = num;
+			commonConfirmContext.btnLabel = localizationService.GetText("code_ok");
+			commonConfirmContext.state = 1;
+			managedViewEvent.Dispatch("!ShowCommonView");
+		}
+		else if (reward.type == 8)
+		{
+			int num2 = int.Parse(reward.item);
+			List<int> allItems = user.gachaData.GetAllItems();
+			if (num2 > 0 && !allItems.Contains(num2))
+			{
+				int themeIDByID = gachaItemDic.GetThemeIDByID(num2);
+				if (themeIDByID >= 0)
+				{
+					user.gachaData.AddGachaItemOfPool(themeIDByID, num2);
+				}
+				else
+				{
+					Debug.LogError("Mail avatar item has no pool ,item id is " + num2);
+				}
+			}
+		}
+		else if (reward.type > 100)
+		{
+			buyBoostsEnvironment.completeHandler = null;
+			boostPurchase.type = (BoostType)reward.type;
+			buyBoost.Dispatch(num, normalConsume: false);
+		}
+		saveUser.Dispatch(force: false);
+		if (showConfirm)
+		{
+			commonConfirmContext.Reset();
+			commonConfirmContext.descLabel = localizationService.GetText(reward.desc_key);
+			commonConfirmContext.icon = reward.icon;
+			commonConfirmContext.num = num;
+			commonConfirmContext.btnLabel = localizationService.GetText("code_ok");
+			commonConfirmContext.state = 1;
+			managedViewEvent.Dispatch("!ShowCommonView");
+		}
+	}
+
+	private void AddRewardMails(List<string> mails)
+	{
+		IUser user = ModelInstance.Instance.user;
+		for (int i = 0; i < mails.Count; i++)
+		{
+			string mailID = mails[i];
+			if (!HasDuplicateHeadOrBanner(mailID))
+			{
+				user.AddLocalMail(mailID);
+			}
+		}
+	}
+
+	private bool HasDuplicateHeadOrBanner(string mailID)
+	{
+		LocalMailData mailByID = ModelInstance.Instance.localMailDic.GetMailByID(mailID);
+		if (mailByID == null)
+		{
+			return false;
+		}
+		IReward itemByID = ModelInstance.Instance.rewardDic.GetItemByID(mailByID.reward_id);
+		if (itemByID == null)
+		{
+			return false;
+		}
+		if (RewardHelper.IsAvatarBanner(itemByID.type))
+		{
+			return ModelInstance.Instance.user.totalBanners.Contains(itemByID.type.ToString());
+		}
+		if (RewardHelper.IsAvatarHead(itemByID.type))
+		{
+			return ModelInstance.Instance.user.GetGiftHeadList().Contains(itemByID.type % 1000);
+		}
+		return false;
+	}
+
+	private void SavePopupConditionsToUserData(List<ActivityConfig.ActivityMapData.PopupCondition> conditions)
+	{
+		IUser user = ModelInstance.Instance.user;
+		IActivityConfig acitivtyConfigService = ModelInstance.Instance.acitivtyConfigService;
+		for (int i = 0; i < conditions.Count; i++)
+		{
+			ActivityConfig.ActivityMapData.PopupCondition popupCondition = conditions[i];
+			if (!user.mapActivityPopupIDs.TryGetValue(acitivtyConfigService.currentEventMapId, out var value))
+			{
+				value = new List<string>();
+				user.mapActivityPopupIDs.Add(acitivtyConfigService.currentEventMapId, value);
+			}
+			string text = popupCondition.popupID.ToString();
+			if (popupCondition.IsPopupConditionType(ActivityConfig.ActivityMapData.PopupCondition.ConditionType.CleardLevelIDRange) && LevelType.IsSerialLevel(popupCondition.clearedLevelIDRangeMin - 1))
+			{
+				text += DateTime.Now.ToString("yyyy-MM-dd");
+			}
+			if (value.Contains(text))
+			{
+				Debug.LogError("WorldMapActivityLevel SavePopupConditionsToUserData error: has added popup id=" + popupCondition.popupID);
+			}
+			else
+			{
+				value.Add(text);
+			}
+		}
+		ModelInstance.Instance.saveUser.Dispatch(force: false);
+	}
+
+	private List<string> GetHasBeenClearedPopupIDs(int activityType)
+	{
+		ModelInstance.Instance.user.mapActivityPopupIDs.TryGetValue(activityType, out var value);
+		if (value == null)
+		{
+			value = new List<string>();
+		}
+		return value;
+	}
+
+	private List<int> GetHasBeenGetRewardLevelIDs(int activityType)
+	{
+		IActivityConfig acitivtyConfigService = ModelInstance.Instance.acitivtyConfigService;
+		_ = ModelInstance.Instance.user;
+		List<int> list = new List<int>();
+		List<string> hasBeenClearedPopupIDs = GetHasBeenClearedPopupIDs(activityType);
+		for (int i = 0; i < hasBeenClearedPopupIDs.Count; i++)
+		{
+			ActivityConfig.ActivityMapData.PopupCondition popupConditionInfo = acitivtyConfigService.GetPopupConditionInfo(activityType, hasBeenClearedPopupIDs[i]);
+			if (popupConditionInfo != null && popupConditionInfo.IsPopupConditionType(ActivityConfig.ActivityMapData.PopupCondition.ConditionType.CleardLevelIDRange) && IsClearedAllLevelByRange(popupConditionInfo, popupConditionInfo.clearedLevelIDRangeMin, popupConditionInfo.clearedLevelIDRangeMax))
+			{
+				list.Add(popupConditionInfo.clearedLevelIDRangeMax);
+			}
+		}
+		return list;
+	}
+
+	private List<int> GetClearedLevelIDConditionLevelIDs(int activityType)
+	{
+		List<int> list = new List<int>();
+		Dictionary<string, ActivityConfig.ActivityMapData.PopupCondition> popupConditionsInfo = ModelInstance.Instance.acitivtyConfigService.GetPopupConditionsInfo(activityType);
+		if (popupConditionsInfo != null)
+		{
+			foreach (KeyValuePair<string, ActivityConfig.ActivityMapData.PopupCondition> item in popupConditionsInfo)
+			{
+				if (item.Value.IsPopupConditionType(ActivityConfig.ActivityMapData.PopupCondition.ConditionType.CleardLevelIDRange))
+				{
+					list.Add(item.Value.clearedLevelIDRangeMax);
+				}
+			}
+		}
+		return list;
+	}
+
+	private bool IsClearedAllLevelByRange(ActivityConfig.ActivityMapData.PopupCondition conditionInfo, int minLevelID, int maxLevelID)
+	{
+		IUser user = ModelInstance.Instance.user;
+		bool result = true;
+		if (LevelType.IsSerialLevel(minLevelID - 1))
+		{
+			bool isGetFirstReward = false;
+			for (int i = minLevelID - 1; i < maxLevelID; i++)
+			{
+				if (!ModelInstance.Instance.uIState.serialLevel.IsSerialLevelClear(i))
+				{
+					result = false;
+				}
+				if (ModelInstance.Instance.uIState.serialLevel.IsFirstSerialLevelClear(i))
+				{
+					isGetFirstReward = true;
+				}
+			}
+			conditionInfo.isGetFirstReward = isGetFirstReward;
+		}
+		else
+		{
+			for (int j = minLevelID - 1; j < maxLevelID; j++)
+			{
+				if (user.GetStars(j) <= 0)
+				{
+					result = false;
+					break;
+				}
+			}
+		}
+		return result;
+	}
+}
