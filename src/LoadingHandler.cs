@@ -11,7 +11,7 @@ using System.Collections;
 using System.IO;
 using calmefen;
 using Tracking = Alsanor.Tracking.Tracking;
-using Wooget.Alsanor.SDK.Logging;
+using Log = TorreDor.Log;
 
 public class LoadingHandler : MonoBehaviour
 {

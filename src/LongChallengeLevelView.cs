@@ -42,7 +42,7 @@ public class LongChallengeLevelView : MonoBehaviour
         int tmpCurrentActivityId = TorreDor.ModelInstance.Instance.acitivtyConfigService.currentEventMapId;
         if (tmpInfo == null)
         {
-            calmefen.Log.Info("LongChallengeLevelView OnClickDoorCallBack error: not found condition information by id=" + tmpCurrentActivityId);
+            TorreDor.Log.Info("LongChallengeLevelView OnClickDoorCallBack error: not found condition information by id=" + tmpCurrentActivityId);
             return;
         }
         if (TorreDor.ModelInstance.Instance.user.dicLongChallengeLevelProgress.ContainsKey(tmpInfo.conditionID))
@@ -86,7 +86,7 @@ public class LongChallengeLevelView : MonoBehaviour
         //检查关卡是否已解锁
         if (!TorreDor.ModelInstance.Instance.levelListService.longchallengeOpenedLevelIDs.ContainsKey(tmpLevelID))
         {
-            calmefen.Log.Info("LongChallengeLevelView OnClickLevelNode error: unopened level id=" + tmpLevelID);
+            TorreDor.Log.Info("LongChallengeLevelView OnClickLevelNode error: unopened level id=" + tmpLevelID);
             TorreDor.ICommonConfirm parameter = TorreDor.ModelInstance.Instance.commonConfirmContext;
             TorreDor.ILocalizationService localizationService = TorreDor.ModelInstance.Instance.localizationService;
             parameter.Reset();
@@ -98,7 +98,7 @@ public class LongChallengeLevelView : MonoBehaviour
         }
         else if (userService.GetStars(tmpLevelID) > 0)
         {
-            calmefen.Log.Info("LongChallengeLevelNode OnClickLevelNode: has played level id=" + tmpLevelID);
+            TorreDor.Log.Info("LongChallengeLevelNode OnClickLevelNode: has played level id=" + tmpLevelID);
             return;
         }
         levelListService.currentLevelIndex = tmpLevelID;
@@ -396,7 +396,7 @@ public class LongChallengeLevelView : MonoBehaviour
         TorreDor.LongChallengeConfig.LongChallengeInfo tmpResult = TorreDor.ModelInstance.Instance.longChallengeConfig.GetChallengeInfo(tmpCurrentActivityId, longchallengeID);
         if (tmpResult == null)
         {
-            calmefen.Log.Error("LongChallengeLevelView GetConditionInfo error: not found condition information by activity id=" + tmpCurrentActivityId + " challenge id=" + longchallengeID);
+            TorreDor.Log.Error("LongChallengeLevelView GetConditionInfo error: not found condition information by activity id=" + tmpCurrentActivityId + " challenge id=" + longchallengeID);
             return null;
         }
         return tmpResult;

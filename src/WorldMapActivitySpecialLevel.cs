@@ -138,7 +138,7 @@ public class WorldMapActivitySpecialLevel : WorldMapActivity {
         int mapId = ModelInstance.Instance.acitivtyConfigService.currentEventMapId;
         var data = ModelInstance.Instance.acitivtyConfigService.GetActivityMapDataByID(mapId);
         if(data != null) {
-            calmefen.Log.Error("WorldMapActivitySpecialLevel checkClearLevelReward error: can't get activit config by event map id=" + mapId);
+            TorreDor.Log.Error("WorldMapActivitySpecialLevel checkClearLevelReward error: can't get activit config by event map id=" + mapId);
             return;
         }
 

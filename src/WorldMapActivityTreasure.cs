@@ -102,7 +102,7 @@ public class WorldMapActivityTreasure : WorldMapActivity {
         var data = ModelInstance.Instance.acitivtyConfigService.GetActivityMapDataByID(mapId);
         // Without map data for the current event map id, the check logs and stops.
         if(data == null) {
-            calmefen.Log.Error("WorldMapActivityTreasure checkClearLevelReward error: can't get activit config by event map id=" + mapId);
+            TorreDor.Log.Error("WorldMapActivityTreasure checkClearLevelReward error: can't get activit config by event map id=" + mapId);
             return;
         }
 	}

@@ -53,7 +53,7 @@ namespace TorreDor
             bonusResult.Dispatch(bonus);
 
 			if(triggerBlessOfGod)
-				calmefen.Log.Info($"God of corner: trigger... rare_type={diceBuff.rare_type} item_id={diceBuff.item_id}");
+				TorreDor.Log.Info($"God of corner: trigger... rare_type={diceBuff.rare_type} item_id={diceBuff.item_id}");
 
 
 			if (isGoldBonus)
@@ -111,7 +111,7 @@ namespace TorreDor
 				var cdRecoveryDate = DateTime.FromBinary(charge.cdRecover);
 				var passTimespan = ModelInstance.Instance.pitayaService.serverDate - cdRecoveryDate;
 				var passMinutes = (int)passTimespan.TotalMinutes;
-				calmefen.Log.Info($"God of corner: count down(minutes)={level.blessOfGodCornerTime - passMinutes}");
+				TorreDor.Log.Info($"God of corner: count down(minutes)={level.blessOfGodCornerTime - passMinutes}");
 				if(passMinutes >= level.blessOfGodCornerTime)
 				{
 					charge.cdRecover = 0;

@@ -101,7 +101,7 @@ namespace TorreDor
             if (blessOfGodCorner.cdRecover == 0)
             {
                 blessOfGodCorner.progress++;
-                calmefen.Log.Info("God of corner: current charge progress=" + blessOfGodCorner.progress);
+                TorreDor.Log.Info("God of corner: current charge progress=" + blessOfGodCorner.progress);
             }
         }
     }

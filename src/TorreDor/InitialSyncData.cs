@@ -107,7 +107,7 @@ namespace TorreDor
 						OnInitialSyncDataCompleted ();
 						return;
 					}
-					calmefen.Log.Error ("check update version error: msg=" + importWWW.GetLastError());
+					TorreDor.Log.Error ("check update version error: msg=" + importWWW.GetLastError());
 				}
         }
 

@@ -1015,7 +1015,7 @@ namespace TorreDor
                 commonConfirmContext.titleLabel = "";
                 commonConfirmContext.cancleCallBack = (() =>
                 {
-                    calmefen.Log.Info("evaluate cancelled...");
+                    TorreDor.Log.Info("evaluate cancelled...");
                     try
                     {
                         var tempDict = new Dictionary<string, string>();
@@ -1030,7 +1030,7 @@ namespace TorreDor
                 });
                 commonConfirmContext.callback =  () =>
                 {
-                    calmefen.Log.Info("open android evaluate url="+settingsService.evaluateUrlAndroid);
+                    TorreDor.Log.Info("open android evaluate url="+settingsService.evaluateUrlAndroid);
                     Application.OpenURL(settingsService.evaluateUrlAndroid);
 
                     try

@@ -13,6 +13,7 @@ namespace calmefen
     using System.Collections.Generic;
     using System;
     using calmefen.Base;
+    using Log = TorreDor.Log;
 
     public class AudioManager : MonoBehaviour
     {

@@ -206,7 +206,7 @@ namespace Alsanor.Services.Core.Network {
 		{
 			// The entry is built only when Debug-level logging is enabled, but it is written at
 			// Info level.
-			if (Dradeto.Alsanor.SDK.Logging.Log.MinSeverity <= Dradeto.Alsanor.SDK.Logging.Severity.Debug)
+			if (TorreDor.Log.MinSeverity <= Alsanor.Foundation.Tools.SeverityId.Debug)
 			{
 				var sb = new StringBuilder();
 				sb.AppendLine("SBS Request: " + sbsRequest.Method + " " +
@@ -221,13 +221,13 @@ namespace Alsanor.Services.Core.Network {
 				sb.Append("Body: ");
 				sb.AppendLine(string.IsNullOrEmpty(sbsRequest.Body) ? "<EMPTY BODY>" : ("\n" + sbsRequest.Body));
 
-				Dradeto.Alsanor.SDK.Logging.Log.Info(sb.ToString());
+				TorreDor.Log.Info(sb.ToString());
 			}
 		}
 
 		private void LogResponse(SbsResponse sbsResponse)
 		{
-			if (Dradeto.Alsanor.SDK.Logging.Log.MinSeverity <= Dradeto.Alsanor.SDK.Logging.Severity.Debug)
+			if (TorreDor.Log.MinSeverity <= Alsanor.Foundation.Tools.SeverityId.Debug)
 			{
 				var sb = new StringBuilder();
 				// Prints both the number and the enum name, e.g. "500 InternalServerError".
@@ -235,7 +235,7 @@ namespace Alsanor.Services.Core.Network {
 				sb.AppendLine("Etag: " + (string.IsNullOrEmpty(sbsResponse.ETag) ? "<none>" : sbsResponse.ETag));
 				sb.Append("Body: ");
 				sb.AppendLine(string.IsNullOrEmpty(sbsResponse.BodyString) ? "<EMPTY BODY>" : ("\n" + sbsResponse.BodyString));
-				Dradeto.Alsanor.SDK.Logging.Log.Info(sb.ToString());
+				TorreDor.Log.Info(sb.ToString());
 			}
 		}
 

@@ -1,0 +1,203 @@
+// Stands in for UnityEngine.Resources and UnityEngine.TextAsset: text data is read from files under Resources.root
+// (set by the host); prefabs are blank placeholder GameObjects and other assets blank objects (no art ships).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        readonly byte[] data;
+
+        public TextAsset() : this("")
+        {
+        }
+
+        public TextAsset(string text)
+        {
+            data = Encoding.UTF8.GetBytes(text ?? "");
+        }
+
+        internal TextAsset(string name, byte[] bytes)
+        {
+            this.name = name;
+            data = bytes;
+        }
+
+        public string text
+        {
+            get
+            {
+                string s = Encoding.UTF8.GetString(data);
+                return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
+            }
+        }
+
+        public byte[] bytes
+        {
+            get { return data; }
+        }
+
+        public override string ToString()
+        {
+            return text;
+        }
+    }
+
+    public static class Resources
+    {
+        static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+
+        // The folder that plays the part of the Resources folders (set by the host).
+        public static string root { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+
+        public static Object Load(string path)
+        {
+            return Load(path, typeof(Object));
+        }
+
+        public static T Load<T>(string path) where T : Object
+        {
+            return (T)Load(path, typeof(T));
+        }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            string key = systemTypeInstance.FullName + ":" + path;
+            lock (loaded)
+            {
+                if (loaded.TryGetValue(key, out Object cached) && cached)
+                {
+                    return cached;
+                }
+                Object asset = Make(path, systemTypeInstance);
+                if (asset != null)
+                {
+                    loaded[key] = asset;
+                }
+                return asset;
+            }
+        }
+
+        static Object Make(string path, Type type)
+        {
+            string name = Path.GetFileName(path);
+            if (type.IsAssignableFrom(typeof(TextAsset)))
+            {
+                string file = FindFile(path);
+                if (file != null)
+                {
+                    return new TextAsset(name, File.ReadAllBytes(file));
+                }
+                if (type == typeof(TextAsset))
+                {
+                    return null;
+                }
+            }
+            if (type.IsAssignableFrom(typeof(GameObject)))
+            {
+                return new GameObject(name, false);
+            }
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                return type.IsAbstract ? null : new GameObject(name, false).AddComponent(type);
+            }
+            if (!typeof(Object).IsAssignableFrom(type) || type.IsAbstract)
+            {
+                return null;
+            }
+            try
+            {
+                var asset = (Object)Activator.CreateInstance(type, true);
+                asset.name = name;
+                return asset;
+            }
+            catch (MissingMethodException)
+            {
+                return null;
+            }
+        }
+
+        static string FindFile(string path)
+        {
+            string full = Path.Combine(root, path);
+            string dir = Path.GetDirectoryName(full);
+            if (!Directory.Exists(dir))
+            {
+                return null;
+            }
+            string[] files = Directory.GetFiles(dir, Path.GetFileName(full) + ".*");
+            Array.Sort(files, StringComparer.Ordinal);
+            foreach (string f in files)
+            {
+                if (Path.GetFileNameWithoutExtension(f) == Path.GetFileName(full) && !f.EndsWith(".meta", StringComparison.Ordinal))
+                {
+                    return f;
+                }
+            }
+            return null;
+        }
+
+        public static Object[] LoadAll(string path)
+        {
+            return LoadAll(path, typeof(Object));
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            Object[] all = LoadAll(path, typeof(T));
+            var result = new T[all.Length];
+            Array.Copy(all, result, all.Length);
+            return result;
+        }
+
+        // Text files in the folder and its subfolders; other asset kinds have none.
+        public static Object[] LoadAll(string path, Type systemTypeInstance)
+        {
+            var result = new List<Object>();
+            if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
+            {
+                return result.ToArray();
+            }
+            string dir = Path.Combine(root, path);
+            if (Directory.Exists(dir))
+            {
+                string[] files = Directory.GetFiles(dir, "*", SearchOption.AllDirectories);
+                Array.Sort(files, StringComparer.Ordinal);
+                foreach (string f in files)
+                {
+                    if (!f.EndsWith(".meta", StringComparison.Ordinal))
+                    {
+                        result.Add(new TextAsset(Path.GetFileNameWithoutExtension(f), File.ReadAllBytes(f)));
+                    }
+                }
+            }
+            else
+            {
+                Object one = Load(path, typeof(TextAsset));
+                if (one != null)
+                {
+                    result.Add(one);
+                }
+            }
+            return result.ToArray();
+        }
+
+        public static void UnloadAsset(Object assetToUnload)
+        {
+        }
+
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            lock (loaded)
+            {
+                loaded.Clear();
+            }
+            var op = new AsyncOperation(null);
+            op.isDone = true;
+            return op;
+        }
+    }
+}
