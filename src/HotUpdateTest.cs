@@ -104,7 +104,7 @@ public class HotUpdateTest : MonoBehaviour
 		UnityEngine.Object objSpine = calmefen.HotUpdateDataCache.read(SpinePath, SpineName);
 		_readSpine = GameObject.Instantiate(objSpine) as GameObject;
 		_readSpine.ResetShader();
-		UnityHepler.changeParentLocalPosition(_readSpine, NGUIRoot);
+		UnityHelper.ChangeParentLocalPosition(_readSpine, NGUIRoot);
 	}
 
 	void OnLoadLargeFileByMemoryCallBack ()

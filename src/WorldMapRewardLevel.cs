@@ -1,3 +1,4 @@
+using System;
 using Spine.Unity;
 using UnityEngine;
 using Object = UnityEngine.Object;

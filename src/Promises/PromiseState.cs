@@ -6,6 +6,7 @@ namespace Promises
 	public enum PromiseState : byte
 	{
 		Unfulfilled = 0,
+		Pending = Unfulfilled,
 		Failed = 1,
 		Fulfilled = 2
 	}

@@ -4,6 +4,7 @@ using TorreDor;
 using TorreDor.Objectives;
 using Alsanor.Utils;
 using System.Collections.Generic;
+using Entitas;
 
 namespace TorreDor
 {

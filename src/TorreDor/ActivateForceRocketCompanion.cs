@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using AlviLio.Entitas.Extension;
 using Entitas;
 using strange.extensions.injector.api;
 using Alsanor.Utils;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Entitas;
 using Alsanor.Foundation.Json;
 using Alsanor.Utils;
-using AlviLio.Entitas.Extension;
 using strange.extensions.command.impl;
 
 namespace TorreDor

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using strange.extensions.command.impl;
 using strange.extensions.injector.api;
 using Entitas;
-using AlviLio.Entitas.Extension;
 using Alsanor.Utils;
 using TorreDor;
 

@@ -4,7 +4,6 @@ using Entitas;
 using Alsanor.Foundation.Json;
 using Alsanor.Utils;
 using strange.extensions.command.impl;
-using AlviLio.Entitas.Extension;
 
 namespace TorreDor
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Entitas;
 using Alsanor.Utils;
-using AlviLio.Entitas.Extension;
 using strange.extensions.command.impl;
 
 namespace TorreDor

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Entitas;
 using Alsanor.Utils;
 using strange.extensions.command.impl;
-using AlviLio.Entitas.Extension;
 
 namespace TorreDor
 {

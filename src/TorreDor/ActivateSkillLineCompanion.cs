@@ -1,5 +1,4 @@
 using UnityEngine;
-using AlviLio.Entitas.Extension;
 using Entitas;
 
 namespace TorreDor

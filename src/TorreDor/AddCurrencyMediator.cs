@@ -9,6 +9,7 @@ using Alsanor.Events;
 using Alsanor.Signal;
 using UnityEngine.Purchasing.Security;
 using Pitaya.Services;
+using Alsanor.Utils;
 
 namespace TorreDor
 {

@@ -216,7 +216,7 @@ namespace TorreDor
 
         void UpdateEnergyTimer()
         {
-            var timeSpan = TimeSpan.FromSeconds(user.nextEnergyAt - Time.EpochTime());
+            var timeSpan = TimeSpan.FromSeconds(user.nextEnergyAt - Alsanor.ThreadSafe.Time.EpochTime());
             if (user.energy < energy.maxEnergy)
             {
                 var seconds = timeSpan.TotalSeconds;
@@ -369,7 +369,7 @@ namespace TorreDor
                 {
                     long num = jSONNode.GetLong("content", 0L);
                     pitayaService.serverDate = pitayaService.DateTimeFromUnixTimestampMillis(num * 1000).AddHours(9.0);
-                    pitayaService.gameTimeOfLastSynServer = Time.realtimeSinceStartup;
+                    pitayaService.gameTimeOfLastSynServer = UnityEngine.Time.realtimeSinceStartup;
                     pitayaService.isServerConect = true;
                     RefreshAdView();
                 }
@@ -419,7 +419,7 @@ namespace TorreDor
                 rewardHelper.AddRewardByID(reward.id);
 
                 view.ConfirmShowVedioAd();
-                var now =pitayaService.serverDate.AddSeconds( Time.realtimeSinceStartup- pitayaService.gameTimeOfLastSynServer);
+                var now =pitayaService.serverDate.AddSeconds( UnityEngine.Time.realtimeSinceStartup- pitayaService.gameTimeOfLastSynServer);
                 var nextTime=now.AddSeconds(config.interval);
                 user.lastVedioAdDateTime_2 = now.ToString();
                 user.lastVedioAdTimes_2 += 1;
@@ -455,7 +455,7 @@ namespace TorreDor
 
        void RefreshAdView()
         {
-            var now = pitayaService.serverDate.AddSeconds(Time.realtimeSinceStartup - pitayaService.gameTimeOfLastSynServer);
+            var now = pitayaService.serverDate.AddSeconds(UnityEngine.Time.realtimeSinceStartup - pitayaService.gameTimeOfLastSynServer);
             var config = adConfigDic.GetAdConfig(AdType.AddEnergyType);
             if (string.IsNullOrEmpty(user.lastVedioAdDateTime_2))
             {

@@ -103,7 +103,7 @@ namespace TorreDor
             view.buttonAskFriendsText = localizationService.GetText("button_aksfriends_lives");
             view.nextLifeInText = localizationService.GetText("ui_addlives_next_life_in_text");
             view.refillLivesPriceText = pricing.refillLivesPrice.ToString();
-            var timeSpan = TimeSpan.FromSeconds(user.nextLiveAt - Time.EpochTime());
+            var timeSpan = TimeSpan.FromSeconds(user.nextLiveAt - Alsanor.ThreadSafe.Time.EpochTime());
             if (user.lives < settings.maxLives && timeSpan.TotalSeconds > 0)
                 view.nextLifeTimeText = timeSpan.Minutes + ":" + (timeSpan.Seconds < 10 ? "0" : "") + timeSpan.Seconds;
             else

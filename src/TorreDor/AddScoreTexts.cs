@@ -2,6 +2,7 @@ using Alsanor.Entitas;
 using Alsanor.Ecs;
 using Alsanor.Data;
 using Alsanor.Signals;
+using Entitas;
 
 namespace TorreDor
 {

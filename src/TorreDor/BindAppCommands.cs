@@ -1,5 +1,5 @@
 using strange.extensions.command.impl;
-using Alsanor.Strange.Core.Mediators.Command;
+using Alsanor.Wallet;
 
 namespace TorreDor
 {

@@ -1,6 +1,5 @@
 using strange.extensions.command.impl;
 
-using Alsanor.Strange.Core.Mediators.Mediator;
 
 namespace TorreDor
 {

@@ -22,8 +22,8 @@ namespace TorreDor
 		public override void Execute ()
 		{
 			//Mediator Mapping
-			Bind<Strange.Mediators.IMediatorMapping, Strange.Mediators.MediatorMapping>();
-			Bind<Strange.Mediators.IMediatorCache, Strange.Mediators.MediatorCache>();
+			Bind<Alsanor.Strange.Mediators.IMediatorMapping, Alsanor.Strange.Mediators.MediatorMapping>();
+			Bind<Alsanor.Strange.Mediators.IMediatorCache, Alsanor.Strange.Mediators.MediatorCache>();
 
 			Bind<ITimeTicker, TimeTicker> ().CrossContext ();
 			Bind<IGeneral, General> ().CrossContext ();

@@ -330,7 +330,7 @@ namespace TorreDor
             {
                 int gridX = GetGridX(targetIndex);
                 int gridY = GetGridY(targetIndex) + scrollOffset;
-                int blockInt = int.Parse(global::ModelInstance.Instance.levelListService.level.GetFromBlockEdge(gridX, gridY));
+                int blockInt = int.Parse(TorreDor.ModelInstance.Instance.levelListService.level.GetFromBlockEdge(gridX, gridY));
                 switch (direction)
                 {
                     case 2:

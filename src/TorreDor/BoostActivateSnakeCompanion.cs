@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Alsanor.Utils;
+using Entitas;
 
 namespace TorreDor
 {

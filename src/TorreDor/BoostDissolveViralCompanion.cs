@@ -1,3 +1,5 @@
+using strange.extensions.command.impl;
+using Entitas;
 namespace TorreDor {
 
 	public class BoostDissolveViralCompanion : Command

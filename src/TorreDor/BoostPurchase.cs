@@ -3,7 +3,6 @@ using Alsanor.Utils;
 
 namespace TorreDor
 {
-    using BoostType = BoostConstants.BoostType;
     public class BoostPurchase : IBoostPurchase
     {
         public int x { get; set; }

@@ -1,3 +1,4 @@
+using Entitas;
 namespace TorreDor {
 	public class BoostReplaceDoubleBombCompanion : BoostPlaceSpecialCompanion
 	{

@@ -6,7 +6,6 @@ using Alsanor.Utils;
 
 namespace TorreDor
 {
-    using BoostType = BoostConstants.BoostType;
     public class BoostsConfig : IBoostsConfig
     {
         private const string KEY_CLIMBER_CONTINUE_PRICE = "climberContinuePrice";

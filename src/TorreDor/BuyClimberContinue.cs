@@ -91,16 +91,16 @@ namespace TorreDor
 					{
 						if (activityConfig.eventReplaceMusic)
 						{
-							audioService.FadeIn(Alsanor.Audio.MusicStreamId.Chrismas_Game);
+							audioService.FadeIn(MusicStreamId.Chrismas_Game);
 						}
 						else
 						{
-							audioService.FadeIn(Alsanor.Audio.MusicStreamId.Game);
+							audioService.FadeIn(MusicStreamId.Game);
 						}
 					}
 					else
 					{
-						audioService.FadeIn(Alsanor.Audio.MusicStreamId.Game);
+						audioService.FadeIn(MusicStreamId.Game);
 					}
 				}
 				else 

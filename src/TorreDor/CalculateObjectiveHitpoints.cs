@@ -1,6 +1,7 @@
 using Alsanor.Entitas;
 using Alsanor.Ecs;
 using strange.extensions.command.impl;
+using Entitas;
 
 namespace TorreDor
 {

@@ -8,6 +8,7 @@
  */
 using System.Collections.Generic;
 using strange.extensions.command.impl;
+using Entitas;
 
 namespace TorreDor
 {

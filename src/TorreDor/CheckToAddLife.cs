@@ -16,7 +16,7 @@ namespace TorreDor
 
 		public override void Execute()
 		{
-			int now = ThreadSafe.Time.EpochTime();
+			int now = Alsanor.ThreadSafe.Time.EpochTime();
 			if (user.lives < settings.maxLives && user.nextLiveAt <= now)
 			{
 				int addCount = (now - (user.nextLiveAt - settings.lifeUpdateInterval)) / settings.lifeUpdateInterval;

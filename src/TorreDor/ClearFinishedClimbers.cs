@@ -1,5 +1,6 @@
 using strange.extensions.command.impl;
 using Entitas.Unity;
+using Entitas;
 
 namespace TorreDor
 {

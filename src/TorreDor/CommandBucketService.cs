@@ -137,7 +137,7 @@ namespace TorreDor {
 		public void MarkAsProcessed(string id, bool success) {
 			Log.Info("COMMAND BUCKET SERVICE: MARKING AS PROCESSED " + id + " " + success);
 			SbsCommandData command = commands.Find (c => c.id == id);
-			command.completed_at = ThreadSafe.Time.EpochTime ();
+			command.completed_at = Alsanor.ThreadSafe.Time.EpochTime ();
 			command.success = success;
 			
 			uncompletedCommandsCount = GetIncompleteCommands ().Count;

@@ -9,6 +9,7 @@
 using System.Collections.Generic;
 using strange.extensions.command.impl;
 using Alsanor.Utils;
+using Entitas;
 
 namespace TorreDor
 {

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using strange.extensions.command.impl;
 using Alsanor.Utils;
 using UnityEngine;
+using Entitas;
 
 namespace TorreDor
 {

@@ -20,7 +20,7 @@ namespace TorreDor
 			repo.PushToPool(item);
 		}
 
-		public EntityCollection GetCollection(int[] typeIds)
+		public EntityCollection GetCollection(params int[] typeIds)
 		{
 			IEntityMatcher matcher = EntityMatcher.AllOf(typeIds);
 			return repo.GetCollection(matcher);

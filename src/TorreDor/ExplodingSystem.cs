@@ -8,6 +8,7 @@
  * queues animation, events and sound, then either re-arms the bomb or marks it destroyed.
  */
 using System.Collections.Generic;
+using Entitas;
 
 namespace TorreDor
 {

@@ -4,7 +4,6 @@
  * label taken from the UI screen history, so tracking can tell where the player came from.
  */
 using strange.extensions.command.impl;
-using Alsanor.Json;
 using UnityEngine;
 
 namespace TorreDor

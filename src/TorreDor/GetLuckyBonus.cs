@@ -6,7 +6,6 @@ using Alsanor.Components;
 using Alsanor.Hex6Core;
 using Pitaya;
 using Pitaya.Services;
-using JsonFx.Json;
 using Alsanor.Services;
 using CodeStage;
 using Alsanor.Services.ClockService;

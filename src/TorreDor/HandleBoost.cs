@@ -1,3 +1,4 @@
+using strange.extensions.command.impl;
 namespace TorreDor
 {
     public abstract class HandleBoost : Command

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using strange.extensions.command.impl;
 using Alsanor.Utils;
+using Entitas;
 
 namespace TorreDor {
 	public class HandleDroppable : Command {

@@ -1,5 +1,6 @@
 using strange.extensions.command.impl;
 using System.Collections.Generic;
+using Entitas;
 
 namespace TorreDor
 {

@@ -1,6 +1,7 @@
 using strange.extensions.command.impl;
 using System.Collections.Generic;
 using Alsanor.Utils;
+using Entitas;
 
 namespace TorreDor
 {

@@ -79,15 +79,15 @@ namespace TorreDor
             }
         }
 
-        public IDictionary<string, Strange.Mediators.IMediatableView> attachedPrefabs
+        public IDictionary<string, Alsanor.Strange.Mediators.IMediatableView> attachedPrefabs
         {
             get
             {
-                return new Dictionary<string, Strange.Mediators.IMediatableView>();
+                return new Dictionary<string, Alsanor.Strange.Mediators.IMediatableView>();
             }
         }
 
-        public  Strange.Mediators.IMediatableView CreateSubView(string prefabId)
+        public  Alsanor.Strange.Mediators.IMediatableView CreateSubView(string prefabId)
         {
             Log.Info("IGNORING SUB VIEW CREATION "+prefabId);
             return null; 

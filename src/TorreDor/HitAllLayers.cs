@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using strange.extensions.command.impl;
+using Entitas;
 
 namespace TorreDor
 {
@@ -43,7 +44,7 @@ namespace TorreDor
 			{
 				Entitas.Entity item = itemStack[itemIndex];
 				items.Add(item);
-				Components.PlaySound playsound = item.GetComponent<Components.PlaySound>(CId.PlaySoundAtLayerHit);
+				TorreDor.PlaySound playsound = item.GetComponent<TorreDor.PlaySound>(CId.PlaySoundAtLayerHit);
 				if(playsound != null)
 				{
 					sound = (int) playsound.audioId;

@@ -2,6 +2,7 @@ using strange.extensions.command.impl;
 
 using Alsanor.Utils;
 using System.Collections.Generic;
+using Entitas;
 
 namespace TorreDor
 {
@@ -59,7 +60,7 @@ namespace TorreDor
 			}
 			else if (item.HasComponent(CId.Hitpoints))
 			{
-				Components.Damage damage = item.EnsureComponent<Components.Damage>(CId.Damage);
+				TorreDor.Damage damage = item.EnsureComponent<TorreDor.Damage>(CId.Damage);
 				damage.destroy |= destroy;
 			}
 

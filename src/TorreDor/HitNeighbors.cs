@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using strange.extensions.command.impl;
+using Entitas;
 
 namespace TorreDor
 {
@@ -42,7 +43,7 @@ namespace TorreDor
 				Entitas.Entity combi = board.GetItemAt(LayerId.Items, items[i]);
 				if(combi.HasComponent(CId.ItemColor))
 				{
-					Components.ItemColor itemColor = combi.GetComponent<Components.ItemColor>(CId.ItemColor);
+					TorreDor.ItemColor itemColor = combi.GetComponent<TorreDor.ItemColor>(CId.ItemColor);
 					HitWheelData data = new HitWheelData();
 					data.comboIndices = items;
 					data.neighborIndices = neighbors;

@@ -145,7 +145,7 @@ namespace TorreDor
 		/// <summary>
 		/// UpdateMapData takes raw JSON, while UpdateActivityMapData takes only an event id.
 		/// </summary>
-		void UpdateMapData(Foundation.Json.JSONNode data);
+		void UpdateMapData(JSONNode data);
 		void UpdateActivityMapData(int eventId);
 		/// <summary>
 		/// Popup conditions are keyed by activity type and a string popup id. The plural form

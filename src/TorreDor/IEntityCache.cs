@@ -8,7 +8,7 @@ namespace TorreDor
 	{
 		Entity CreateEntity();
 		void DestroyEntity(Entity item);
-		EntityCollection GetCollection(int[] typeIds);
+		EntityCollection GetCollection(params int[] typeIds);
 		EntityRepository repo { get; }
 	}
 }

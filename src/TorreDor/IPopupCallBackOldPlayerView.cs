@@ -1,7 +1,6 @@
 using System;
 using Alsanor.Foundation;
 using Alsanor.Foundation.Json;
-using TorreDor.Level;
 using Alsanor.Strange.Mediators;
 
 namespace TorreDor

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Alsanor.Foundation;
 using Alsanor.Foundation.Json;
-using TorreDor.Level;
 using Alsanor.Strange.Mediators;
 
 namespace TorreDor

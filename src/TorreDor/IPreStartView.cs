@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Alsanor.Foundation;
 using Alsanor.Foundation.Json;
-using TorreDor.Level;
 using Alsanor.Strange.Mediators;
 using Alsanor.Unibill;
 using Spine;

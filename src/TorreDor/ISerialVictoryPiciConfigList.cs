@@ -1,6 +1,5 @@
 using Alsanor.Foundation.Json;
 using System;
-using TorreDor.Level;
 
 namespace TorreDor
 {

@@ -9,6 +9,7 @@
  */
 using System.Collections.Generic;
 using UnityEngine;
+using Pitaya.Services;
 using mygame.Scripts.Alsanor.Userflow.Views;
 using Alsanor.Foundation.MVC;
 using Alsanor.UnityFramework;

@@ -4,7 +4,7 @@ using Alsanor.Foundation.Json;
 using Alsanor.ThreadSafe;
 using Alsanor.Services;
 using TorreDor.Networking;
-using Pitaya;
+using Pitaya.Services;
 
 namespace TorreDor {
     public class InitUser : Command {

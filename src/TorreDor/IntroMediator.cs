@@ -12,7 +12,7 @@ using Pitaya.Services;
 using calmefen.Base;
 using System;
 using System.Collections.Specialized;
-using TrackForceUpdate;
+using static TorreDor.TrackForceUpdate;
 using UnityEngine;
 using Alsanor.Foundation.Json;
 using TorreDor;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using TorreDor;
 using Alsanor.Utils.Math;
 using UnityEngine;
+using Entitas;
 
 namespace TorreDor
 {

@@ -3,6 +3,7 @@ using TorreDor;
 using Alsanor.Utils;
 using Alsanor.Utils.Math;
 using UnityEngine;
+using Entitas;
 
 namespace TorreDor
 {

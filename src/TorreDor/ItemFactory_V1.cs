@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Alsanor.Utils.Math;
 using UnityEngine;
+using Entitas;
 namespace TorreDor
 {
 	public partial class ItemFactory : IItemFactory

@@ -7,8 +7,8 @@ using Alsanor.Foundation.Json;
 using Alsanor.Services.Core.Data;
 using Alsanor.Services.Core.Storage;
 using Alsanor.Services.KeyValueStore;
-using Alsanor.Services.SBS;
-using Alsanor.ThreadSafe.Unity3D;
+using Services = Alsanor.Services;
+using static Alsanor.ThreadSafe.Unity3D;
 
 #endregion
 

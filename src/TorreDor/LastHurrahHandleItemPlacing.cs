@@ -2,6 +2,7 @@ using System;
 using strange.extensions.command.impl;
 using TorreDor;
 using Alsanor.Utils;
+using Entitas;
 
 namespace TorreDor {
 	public class LastHurrahHandleItemPlacing : Command {

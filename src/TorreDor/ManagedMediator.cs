@@ -5,8 +5,8 @@
  * is active. OnRegister uses _managedView, so SetView must have set it first.
  */
 using System;
-using Strange.Extensions.Signal.Impl;
-using UIFlow;
+using strange.extensions.signal.impl;
+using static TorreDor.UIFlow;
 using UnityEngine.Purchasing;
 using Alsanor.Foundation.Localization;
 using TorreDor.UI;

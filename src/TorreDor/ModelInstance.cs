@@ -5,7 +5,6 @@ using Alsanor.Foundation.Json;
 using Alsanor.Hex6Core;
 using Alsanor.Wallet;
 using TrackCurrencyTransaction = TorreDor.TrackCurrencyTransaction;
-using JsonFx.Json;
 
 namespace TorreDor
 {

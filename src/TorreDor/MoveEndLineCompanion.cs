@@ -1,6 +1,5 @@
 using UnityEngine.Assertions;
 using Entitas;
-using AlviLio.Entitas.Extension;
 using strange.extensions.injector.api;
 
 namespace TorreDor

@@ -1,4 +1,5 @@
 using strange.extensions.command.impl;
+using Entitas;
 
 namespace TorreDor
 {

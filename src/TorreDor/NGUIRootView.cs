@@ -1,4 +1,4 @@
-using Strange.Extensions.Context.Impl;
+using strange.extensions.context.impl;
 using UnityEngine;
 
 namespace TorreDor

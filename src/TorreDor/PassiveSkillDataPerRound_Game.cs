@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using strange.extensions.context.api;
 using TorreDor;
 using Entitas;
+using static TorreDor.SkillDic;
 using UnityEngine;
 
 namespace TorreDor

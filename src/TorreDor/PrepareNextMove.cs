@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using strange.extensions.command.impl;
+using Entitas;
 
 
 namespace TorreDor

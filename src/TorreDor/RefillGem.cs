@@ -29,7 +29,7 @@ namespace TorreDor {
                 return;
             }
 
-            int boardIndex = item.GetComponent(CId.BoardPosition).index;
+            int boardIndex = item.GetComponent<BoardPosition>(CId.BoardPosition).index;
             int x = board.GetGridX(boardIndex);
             int y = board.GetGridY(boardIndex);
 
@@ -102,8 +102,8 @@ namespace TorreDor {
                             if(lockPosition.HasComponent(CId.Lock)){
                                 lockHitpoints = 0;
                                 foundLockCoverOnBoard = true;
-                                ItemColor keyColor = lockPosition.GetComponent(CId.Lock_Color);
-                                Hitpoints lockHP = lockPosition.GetComponent(CId.Lock_Hitpoints);
+                                ItemColor keyColor = lockPosition.GetComponent<ItemColor>(CId.Lock_Color);
+                                Hitpoints lockHP = lockPosition.GetComponent<Hitpoints>(CId.Lock_Hitpoints);
                                 entityLockKeyIDOnBoard = ItemTypeId.Key+"_"+(int)keyColor.id;
                                 lockPosKeyIdCountMap.TryGetValue(entityLockKeyIDOnBoard, out lockHitpoints);
                                 lockPosKeyIdCountMap[entityLockKeyIDOnBoard] = Math.Max(lockHP.amount, lockHitpoints);
@@ -118,7 +118,7 @@ namespace TorreDor {
                                 foreach (Entity entityKey in entities)
                                 {
                                     amountOnBoard = 0;
-                                    ItemColor keyColor = entityKey.GetComponent(CId.ItemColor);
+                                    ItemColor keyColor = entityKey.GetComponent<ItemColor>(CId.ItemColor);
 
                                     entityLockKeyIDOnBoard = ItemTypeId.Key+"_"+(int)keyColor.id;
                                     entityAmountOnBoard.TryGetValue (entityLockKeyIDOnBoard, out amountOnBoard);
@@ -167,7 +167,7 @@ namespace TorreDor {
                         foreach (Entity entityDirt in entitiesDirt)
                         {
                             amountOnBoard = 0;
-                            Hitpoints dirtHp = entityDirt.GetComponent(CId.Hitpoints);
+                            Hitpoints dirtHp = entityDirt.GetComponent<Hitpoints>(CId.Hitpoints);
 
                             entityLockKeyIDOnBoard = ItemTypeId.Dirt+"_"+dirtHp.amount;
                             entityAmountOnBoard.TryGetValue (entityLockKeyIDOnBoard, out amountOnBoard);

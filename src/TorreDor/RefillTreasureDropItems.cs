@@ -65,11 +65,11 @@ namespace TorreDor
                 int boxID = TreasureBoxConstants.GetBoxID(levelList.currentLevelIndex, index);
                 ItemTypeId itemTypeId = TreasureBoxConstants.treasureItemTypeID[index];
 
-                BoardPosition position = itemToReplace.GetComponent(CId.BoardPosition);
-                Moving moving = itemToReplace.GetComponent(CId.Moving);
+                BoardPosition position = itemToReplace.GetComponent<BoardPosition>(CId.BoardPosition);
+                Moving moving = itemToReplace.GetComponent<Moving>(CId.Moving);
 
                 var field = board.GetItemAt(LayerId.Fields, position.index);
-                TreasureBox treasureBox = field.GetComponent(CId.TreasrureBoxID);
+                TreasureBox treasureBox = field.GetComponent<TreasureBox>(CId.TreasrureBoxID);
 
                 itemFactor.InitTreasureBoxDroppingItem(itemToReplace, position.index, boxID, itemTypeId);
 

@@ -31,18 +31,18 @@ namespace TorreDor {
         public AddMovesFlyUISignal addMovesFlyUI { get; set; }
 
         public override void Execute() {
-            BoardPosition boardPosition = item.GetComponent (CId.BoardPosition);
+            BoardPosition boardPosition = item.GetComponent<BoardPosition> (CId.BoardPosition);
             int index = boardPosition.index;
             LayerId layerId = boardPosition.layerId;
 
             if ((options.spawnItem && item.HasComponent (CId.SpawnItem)) ||
                 item.HasComponent (CId.SpawnItemByChangeType)) {
-                ItemType itemType = item.GetComponent (CId.ItemType);
+                ItemType itemType = item.GetComponent<ItemType> (CId.ItemType);
                 if (itemType.id == ItemTypeId.Question || itemType.id == ItemTypeId.IceCream) {
                     item.EnsureComponent<Delay> (CId.ItemEventsBaseDelay).delay = 0.6f;
                 }
                 if (item.HasComponent (CId.SpawnSet)) {
-                    SpawnSet ss = item.GetComponent (CId.SpawnSet);
+                    SpawnSet ss = item.GetComponent<SpawnSet> (CId.SpawnSet);
                     string spawnSetName = ss.spawnSetName;
                     customSpawnItemSignal.Dispatch (index, item, spawnSetName);
                 } else if (item.HasComponent(CId.SpawnItemByType) || item.HasComponent(CId.SpawnItemByChangeType)) {
@@ -51,10 +51,10 @@ namespace TorreDor {
                     var spawnItem = "";
 
                     if (item.HasComponent(CId.SpawnItemByChangeType)) {
-                        SpawnItemByChangeType spawnItemByChangesType = item.GetComponent(CId.SpawnItemByChangeType);
+                        SpawnItemByChangeType spawnItemByChangesType = item.GetComponent<SpawnItemByChangeType>(CId.SpawnItemByChangeType);
                         spawnItem = spawnItemByChangesType.spawnItemIDs[spawnItemByChangesType.stepCount % spawnItemByChangesType.spawnItemIDs.Count];
                     } else {
-                        spawnItem = item.GetComponent(CId.SpawnItemByType).spawnItemID;
+                        spawnItem = item.GetComponent<SpawnItemByType>(CId.SpawnItemByType).spawnItemID;
                     }
 
                     if (spawnItem == "p") {
@@ -97,11 +97,11 @@ namespace TorreDor {
                 } else if (layerId == LayerId.Fields) {
                     itemFactory.InitNormalField (blankEntity, index);
                     HandleContainedItem (index);
-                    Delay delay = item.GetComponent (CId.ItemEventsBaseDelay);
+                    Delay delay = item.GetComponent<Delay> (CId.ItemEventsBaseDelay);
                     float delayDelete = delay != null ? delay.delay : 0;
 
                     blankEntity.RemoveComponent (CId.AddItemView);
-                    ItemType type = item.GetComponent (CId.ItemType);
+                    ItemType type = item.GetComponent<ItemType> (CId.ItemType);
                     if (type != null) {
                         if (type.id == ItemTypeId.BackgroundField || type.id == ItemTypeId.Creator)
                             delayDelete = 0f;
@@ -123,13 +123,13 @@ namespace TorreDor {
             }
             if (options.removeView && item.HasComponent(CId.ViewComponent)) {
                 item.PreventComponent(CId.AddItemView);
-                ViewComponent viewComponent = item.RemoveComponent(CId.ViewComponent);
+                ViewComponent viewComponent = item.RemoveComponent<ViewComponent>(CId.ViewComponent);
                 if (viewComponent.view != null) {
 
                     if (item.HasComponent(CId.AddMovesByHit))
                     {
                         AddMovesComponent component = item.EnsureComponent<AddMovesComponent>(CId.AddMoves);
-                        int boardIndex = item.GetComponent(CId.BoardPosition).index;
+                        int boardIndex = item.GetComponent<BoardPosition>(CId.BoardPosition).index;
                         Vector2 addMovesUIPos = board.GetScreenPos (boardIndex);
                         addMovesUIPos.y += 1.4f;
                         Vector3 spawnPos = UICamera.mainCamera.ScreenToWorldPoint( Camera.main.WorldToScreenPoint(addMovesUIPos) );
@@ -150,7 +150,7 @@ namespace TorreDor {
         private void HandleContainedItem(int index) {
             Entity item = board.GetItemAt (LayerId.Items, index);
             if (item.HasComponent (CId.ItemType)) {
-                if (item.GetComponent (CId.ItemType).id == ItemTypeId.Empty || item.GetComponent (CId.ItemType).id == ItemTypeId.Window) {
+                if (item.GetComponent<ItemType> (CId.ItemType).id == ItemTypeId.Empty || item.GetComponent<ItemType> (CId.ItemType).id == ItemTypeId.Window) {
                     itemFactory.InitEmptyItem (item, index, LayerId.Items);
                 }
             }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Entitas;
 using Alsanor.Utils;
-using AlviLio.Entitas.Extension;
 
 namespace TorreDor
 {

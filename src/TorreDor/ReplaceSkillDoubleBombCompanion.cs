@@ -1,6 +1,5 @@
 using UnityEngine;
 using Alsanor.Utils;
-using AlviLio.Entitas.Extension;
 using Entitas;
 using strange.extensions.command.impl;
 

@@ -1,5 +1,6 @@
 using strange.extensions.command.impl;
 using Alsanor.Signals;
+using Entitas;
 
 namespace TorreDor {
 	public class ResetHint : Command {

@@ -46,7 +46,7 @@ namespace TorreDor {
             itemEvents.events.Add (resetRotation);
 
             if (item.HasComponent (CId.ShootingDirection)) {
-                ShootingDirection sd = item.GetComponent (CId.ShootingDirection);
+                ShootingDirection sd = item.GetComponent<ShootingDirection> (CId.ShootingDirection);
                 sd.direction = 0;
             }
         }

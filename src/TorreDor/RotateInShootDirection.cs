@@ -4,7 +4,7 @@
  * event with exactly one direction, other than north or south, turns each child toward that
  * direction. OnEvent always returns 0.
  */
-using ItemEvents;
+using static TorreDor.ItemEvents;
 using UnityEngine;
 
 namespace TorreDor

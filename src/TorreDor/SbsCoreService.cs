@@ -1,8 +1,6 @@
 using UnityEngine;
 using Alsanor.Services.Identity;
-using Alsanor.Services.SBS;
-using Alsanor.Services.SBS.Credentials;
-using Alsanor.Services.SBS.Networking;
+using static Alsanor.Services.SBS;
 using ParrotOSCode;
 using AlsanorIOStore;
 using Alsanor.Lambda;

@@ -3,6 +3,7 @@ using Alsanor.Ecs;
 using strange.extensions.command.impl;
 using Alsanor.Data;
 using Alsanor.Signals;
+using Entitas;
 
 namespace TorreDor
 {

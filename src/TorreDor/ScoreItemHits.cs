@@ -4,6 +4,7 @@ using strange.extensions.command.impl;
 using Alsanor.Data;
 using Alsanor.Utils.Mathf;
 using System;
+using Entitas;
 
 namespace TorreDor
 {

@@ -9,7 +9,6 @@ using Alsanor.Services.Core;
 using Alsanor.Services.Core.Data;
 using Alsanor.Services.Core.Storage;
 using Alsanor.Services.KeyValueStore;
-using Alsanor.Services.SBS;
 using Alsanor.Lambda.Data;
 
 #endregion

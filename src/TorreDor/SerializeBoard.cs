@@ -19,7 +19,7 @@ namespace TorreDor {
                 for (var i = 0; i < board.count; i++) {
                     Entity entity = board.GetItemAt (layer, i);
                     if (entity.HasComponent (CId.Serialization)) {
-                        Serialization serialization = entity.GetComponent (CId.Serialization);
+                        Serialization serialization = entity.GetComponent<Serialization> (CId.Serialization);
                         var x = board.GetGridX (i);
                         var y = board.GetGridY (i);
 

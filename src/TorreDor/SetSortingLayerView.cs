@@ -2,7 +2,7 @@
  * Moves every SpriteRenderer under this object to the sorting layer named in a SwapActive or
  * SwapPassive event, and returns 0.
  */
-using ItemEvents;
+using static TorreDor.ItemEvents;
 using UnityEngine;
 
 namespace TorreDor

@@ -19,7 +19,7 @@ using Alsanor.Event;
 using Alsanor.Foundation.Json;
 using Alsanor.Lambda.Services;
 using Alsanor.UnityFramework;
-using static TrackChangeLan;
+using static TorreDor.TrackChangeLan;
 
 namespace TorreDor
 {

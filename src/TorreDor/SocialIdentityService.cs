@@ -14,8 +14,8 @@ using Alsanor.Services.Core.Data.Mapper;
 using Alsanor.Services.Core.Storage;
 using Alsanor.Services.Identity;
 using Alsanor.Services.KeyValueStore;
-using Alsanor.Services.SBS;
-using Alsanor.ThreadSafe.Unity3D;
+using Services = Alsanor.Services;
+using static Alsanor.ThreadSafe.Unity3D;
 using Alsanor.Utils;
 
 #endregion
@@ -108,7 +108,7 @@ namespace TorreDor
             _primaryIdentityProvider    = _googlePlayIdentityProvider;
             _facebookIdentityProvider   = new FacebookIdentityProvider();
 
-            Unity3D.Init();
+            Alsanor.ThreadSafe.Unity3D.Init();
 
             _identityService = new IdentityService(
                 Services.SBS.IdentityServiceIntegration,
@@ -331,7 +331,7 @@ namespace TorreDor
 
             MainThreadDispatcher.Dispatch(() =>
             {
-                string id = Social.localUser.id;
+                string id = UnityEngine.Social.localUser.id;
                 Log.InfoFormat("SOCIAL ID SERVICE: VALIDATION FINISHED WITH RESULT {0} AND ID >{1}<", result, id);
                 if (!string.IsNullOrEmpty(id))
                 {

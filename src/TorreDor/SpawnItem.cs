@@ -31,11 +31,11 @@ namespace TorreDor {
                 GameConfig.SpawingItem spawingItem = GetSpawningItem(currentSpawingSet);
                 if (spawingItem != null)
                 {
-                    Delay delayComponent = item.GetComponent( CId.ItemEventsBaseDelay );
+                    Delay delayComponent = item.GetComponent<Delay>( CId.ItemEventsBaseDelay );
 
                     if (spawingItem.type == "#" ) {
                         Entity gemEntity = repo.CreateEntity();
-                        itemFactory.InitNormalGem( gemEntity, index, item.GetComponent( CId.ItemColor ).id );
+                        itemFactory.InitNormalGem( gemEntity, index, item.GetComponent<ItemColor>( CId.ItemColor ).id );
                         AddDelay( gemEntity, delayComponent);
                         board.SetItemAt(LayerId.Items, gemEntity, index );
 
@@ -51,7 +51,7 @@ namespace TorreDor {
 
                     } else if(spawingItem.type == "J" ) {
                         Entity gemEntity = repo.CreateEntity();
-                        itemFactory.InitNormalGem( gemEntity, index, item.GetComponent( CId.ItemColor ).id );
+                        itemFactory.InitNormalGem( gemEntity, index, item.GetComponent<ItemColor>( CId.ItemColor ).id );
                         AddDelay( gemEntity, delayComponent);
                         board.SetItemAt(LayerId.Items, gemEntity, index );
 
@@ -78,13 +78,13 @@ namespace TorreDor {
 
                     } else if(spawingItem.type == "g" ) {
                         Entity cannonGemEntity = repo.CreateEntity();
-                        itemFactory.InitCannonGem( cannonGemEntity, index, item.GetComponent( CId.ItemColor ).id, 7 );
+                        itemFactory.InitCannonGem( cannonGemEntity, index, item.GetComponent<ItemColor>( CId.ItemColor ).id, 7 );
                         AddDelay( cannonGemEntity, delayComponent);
                         board.SetItemAt(LayerId.Items, cannonGemEntity, index );
                         cannonGemEntity.AddComponent<RegisterObjective>(CId.RegisterObjective).amount = 0;
                     }else if(spawingItem.type == "c") {
                         Entity climber = repo.CreateEntity();
-                        itemFactory.InitClimber( climber, index, item.GetComponent( CId.ItemColor ).id );
+                        itemFactory.InitClimber( climber, index, item.GetComponent<ItemColor>( CId.ItemColor ).id );
                         AddDelay( climber, delayComponent);
                         board.SetItemAt(LayerId.Items, climber, index );
                         climber.AddComponent<RegisterObjective>(CId.RegisterObjective).amount = 0;

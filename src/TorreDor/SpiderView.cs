@@ -3,7 +3,7 @@
  * view. OnEvent returns 1 for every event, which is the length of the walk.
  */
 using System.Collections;
-using ItemEvents;
+using static TorreDor.ItemEvents;
 using UnityEngine;
 
 namespace TorreDor

@@ -3,7 +3,7 @@
  * radius and angle around that point and starts StartAnimation, which waits and then sets
  * _isAnimating. Update then turns and shrinks the radius each frame until duration has passed.
  */
-using ItemEvents;
+using static TorreDor.ItemEvents;
 using System.Collections;
 using UnityEngine;
 using Alsanor.Utils;

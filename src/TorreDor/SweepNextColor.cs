@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using strange.extensions.command.impl;
+using Entitas;
 
 namespace TorreDor
 {

@@ -8,7 +8,6 @@
  */
 using System;
 using strange.extensions.command.impl;
-using Alsanor.Json;
 using UnityEngine;
 
 namespace TorreDor

@@ -3,7 +3,6 @@
  * and later frames wait until the config service leaves WaitingForServer. It then finishes, asking
  * for a UI update only when updatePending is set.
  */
-using Alsanor.Json;
 using UnityEngine;
 
 namespace TorreDor

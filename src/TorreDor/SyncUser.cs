@@ -2,7 +2,6 @@
  * Syncs user data by dispatching saveUser with false and marking the sync as triggered; ReadData
  * and the authenticated hook do nothing.
  */
-using Alsanor.Json;
 
 namespace TorreDor
 {

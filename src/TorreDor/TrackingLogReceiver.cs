@@ -1,7 +1,7 @@
 /*
  * Offers a static log entry point that takes a message and a severity and discards both.
  */
-using Dradeto.Alsanor.SDK.Logging;
+using Alsanor.Foundation.Tools;
 
 namespace TorreDor {
 	public class TrackingLogReceiver {

@@ -3,6 +3,7 @@
  * 0 and tween time 0.3, plus an UpdateOpacity flag.
  */
 using strange.extensions.command.impl;
+using Entitas;
 
 namespace TorreDor
 {

@@ -4,7 +4,7 @@
  * exact type.
  */
 using System.Collections;
-using ItemEvents;
+using static TorreDor.ItemEvents;
 using UnityEngine;
 
 namespace TorreDor

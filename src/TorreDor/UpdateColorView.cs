@@ -2,7 +2,7 @@
  * Swaps the sprite on spriteRenderer for the entry of sprites chosen by an UpdateColor event's
  * "color" index. An index outside the array leaves the sprite unchanged, and 0 is always returned.
  */
-using ItemEvents;
+using static TorreDor.ItemEvents;
 using UnityEngine;
 
 namespace TorreDor

@@ -10,7 +10,6 @@ using Suimono.Core;
 
 using CryptoHelper;
 using System.Text;
-using Tapjoy;
 using TorreDor.GMBuild;
 using Facebook.Unity;
 using Alsanor.UserInterface;
@@ -1737,14 +1736,14 @@ namespace TorreDor
                 return;
             }
             DateTime curDate = pitaya.serverDate.AddSeconds(UnityEngine.Time.realtimeSinceStartup - pitaya.gameTimeOfLastSynServer);
-            int curTime = ThreadSafe.Time.EpochTime(curDate.AddHours(-9));
+            int curTime = Alsanor.ThreadSafe.Time.EpochTime(curDate.AddHours(-9));
             // 计算与当前时间之差
             int offLineTime = 0;
             DateTime lastTime;
             if (DateTime.TryParse(user.currentLoginInTime, out lastTime))
             {
                 lastTime = lastTime.AddHours(-9);
-                offLineTime = curTime - ThreadSafe.Time.EpochTime(lastTime);
+                offLineTime = curTime - Alsanor.ThreadSafe.Time.EpochTime(lastTime);
                 Debug.Log("~~~~~~offLineTime = " + offLineTime);
             }
             else

@@ -32,6 +32,9 @@ namespace UnityEngine
 
         public static string activeScene { get; private set; } = "";
 
+        // Raised once a frame after Update, for stand-ins that keep a per-frame queue (Loom, Promises).
+        public static event Action onFrame;
+
         // Set by Application.Quit; the host stops its loop when it sees it.
         public static bool quitRequested { get; private set; }
 
@@ -74,6 +77,7 @@ namespace UnityEngine
                         mb.Call(mb.messages.Update);
                     }
                 }
+                onFrame?.Invoke();
                 RunInvokes();
                 Resume(Coroutine.Phase.Frame);
                 foreach (MonoBehaviour mb in behaviours.ToArray())

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Pitaya;
 using Pitaya.Services;
-using Alsanor.Hex6Core;
+using TorreDor;
 using strange.extensions.command.impl;
 using UnityEngine;
 

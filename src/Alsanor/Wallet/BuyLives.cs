@@ -1,6 +1,6 @@
 using Pitaya;
 using Pitaya.Services;
-using Alsanor.Hex6Core;
+using TorreDor;
 using strange.extensions.command.impl;
 using UnityEngine;
 

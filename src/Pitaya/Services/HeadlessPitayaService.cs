@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Alsanor.Lambda.Command;
-using Alsanor.Lambda.Storage;
-using Alsanor.Lambda.Storage.User;
 using TorreDor;
 using Alsanor.Foundation.Json;
 

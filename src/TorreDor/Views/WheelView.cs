@@ -8,7 +8,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ItemEvents;
+using static TorreDor.ItemEvents;
 
 namespace TorreDor.Views
 {

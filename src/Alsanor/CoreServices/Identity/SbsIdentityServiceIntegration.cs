@@ -18,6 +18,7 @@ using Alsanor.Services.Identity;
 
 namespace Alsanor.CoreServices.Identity
 {
+    using Identity = Alsanor.Services.Identity.Identity;
     public class SbsIdentityServiceIntegration : IStateProvider
     {
         /// <summary>

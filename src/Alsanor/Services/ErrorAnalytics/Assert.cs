@@ -1,4 +1,5 @@
 using System;
+using Log = TorreDor.Log;
 
 namespace Alsanor.Services.ErrorAnalytics
 {

@@ -14,7 +14,10 @@ namespace Alsanor.Services.Identity {
 		IdentityVerifiedFirstTime,
 		IdentityChanged,
 		IdentityChangedToNew,
-		IdentityChangedFromNone
+		IdentityChangedFromNone,
+		IdentityLoginFailed,
+		IdentityConflict,
+		NotAuthenticated
 	}
 
 	public delegate void IdentityResultHandler(Either<IdentityResult, IdentityConflict> result);

@@ -2,8 +2,6 @@
  * Holds a key-value store record that pairs two string identifiers with an SbsKeyValueStoreData
  * payload.
  */
-using UnityEngine.Scripting;
-using Alsanor.Services.Core.Network.Serializer;
 
 namespace Alsanor.Services.KeyValueStore
 {

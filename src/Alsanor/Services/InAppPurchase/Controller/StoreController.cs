@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Alsanor.Services.InAppPurchase.Stores;
-using UnityEngine.Purchasing;
 
 namespace Alsanor.Services.InAppPurchase.Controller
 {

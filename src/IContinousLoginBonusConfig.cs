@@ -1,0 +1,5 @@
+using TorreDor;
+
+public interface IContinousLoginBonusConfig : IUpdateable
+{
+}

@@ -1,0 +1,8 @@
+using Alsanor.Strange.Mediators;
+
+namespace TorreDor
+{
+    public interface ILevelUnlockView : IWireableView, IMediatableView
+    {
+    }
+}

@@ -1,0 +1,7 @@
+
+namespace TorreDor
+{
+    public interface IMoveTime
+    {
+    }
+}
