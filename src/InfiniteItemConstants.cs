@@ -1,4 +1,3 @@
-using Glow;
 using calmefen;
 using UnityEngine;
 

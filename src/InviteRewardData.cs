@@ -3,7 +3,6 @@ using calmefen;
 using calmefen.Base;
 using UnityEngine;
 using Facebook.Unity;
-using TorreDor.UI;
 using Alsanor.Foundation.Json;
 
 /// <summary>

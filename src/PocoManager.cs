@@ -6,7 +6,6 @@ using TorreDor;
 using UnityEngine;
 using System.Diagnostics;
 using GAF.Asset.Data;
-using Alsanor.Abtest;
 using Debug = UnityEngine.Debug;
 
 public class PocoManager : MonoBehaviour

@@ -1,12 +1,9 @@
-using Glow;
 using calmefen;
 using calmefen.Base;
-using calmefen.Gameplay.UI;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using TorreDor;
-using TorreDor.UI;
 using static TorreDor.ICommonViewUI;
 using Object = UnityEngine.Object;
 

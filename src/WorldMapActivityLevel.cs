@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Pitaya.Services;
 using UnityEngine;
 using TorreDor;
+using ResultData = Pitaya.Services.EcnomicLawData;
 
 public class WorldMapActivityLevel : WorldMapActivity
 {

@@ -3,7 +3,6 @@ using strange.extensions.command.impl;
 using Entitas;
 using Alsanor.Utils;
 using TorreDor;
-using TorreDor.Objectives;
 
 namespace TorreDor
 {

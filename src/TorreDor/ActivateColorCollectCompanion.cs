@@ -1,7 +1,6 @@
 using strange.extensions.command.impl;
 
 using TorreDor;
-using TorreDor.Objectives;
 using Alsanor.Utils;
 using System.Collections.Generic;
 using Entitas;

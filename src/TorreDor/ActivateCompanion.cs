@@ -3,7 +3,6 @@ using Entitas;
 using strange.extensions.command.impl;
 
 using TorreDor;
-using TorreDor.Objectives;
 using Alsanor.Utils.Math;
 
 namespace TorreDor

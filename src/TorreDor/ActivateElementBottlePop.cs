@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Entitas;
 using strange.extensions.command.impl;
 using UnityEngine;
-using Alsanor.Unity.Types;
 using Alsanor.Utils;
 
 namespace TorreDor

@@ -1,6 +1,5 @@
 using Entitas;
 using System.Collections.Generic;
-using TorreDor.Board;
 
 namespace TorreDor 
 {

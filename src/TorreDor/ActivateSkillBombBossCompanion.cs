@@ -4,7 +4,6 @@ using Entitas;
 using strange.extensions.command.impl;
 
 using Alsanor.Utils;
-using TorreDor.Objectives;
 
 namespace TorreDor
 {

@@ -43,10 +43,10 @@ namespace TorreDor
 				if (dColorId != color.id) {
 					continue;
 				}
-				hitAllLayers.Dispatch (i);
+				hitAllLayers.Dispatch (i, false);
 				neighborIndices.Add (i);
 			}
-			hitNeighbors.Dispatch (neighborIndices);
+			hitNeighbors.Dispatch (neighborIndices, false);
 
 			Entity skillBomb = entityCache.CreateEntity();
 			itemFactory.InitEmptyItem (skillBomb, 0, LayerId.Items);

@@ -32,10 +32,10 @@ namespace TorreDor
 				{
 					continue;
 				}
-				hitAllLayers.Dispatch(i);
+				hitAllLayers.Dispatch(i, false);
 				neighborIndices.Add(i);
 			}
-			hitNeighbors.Dispatch (neighborIndices);
+			hitNeighbors.Dispatch (neighborIndices, false);
 
 			ActivatedCompanion ();
 			EnterHandleItemsPhase();

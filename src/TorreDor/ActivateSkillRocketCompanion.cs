@@ -1,15 +1,10 @@
 namespace TorreDor
 {
-    using Board;
     using Entitas;
-    using Items;
-    using Objectives;
-    using Settings;
     using System;
     using System.Collections.Generic;
     using System.Linq;
     using UnityEngine;
-    using Utils;
 
     public class ActivateSkillRocketCompanion : ActivateCompanion
     {

@@ -1,5 +1,3 @@
-using TorreDor.Board;
-using TorreDor.Items;
 using Entitas;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using TorreDor.Items;
 using Entitas;
 
 namespace TorreDor {

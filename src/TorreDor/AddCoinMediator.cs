@@ -1,12 +1,7 @@
 using UnityEngine;
 using strange.extensions.mediation.impl;
-using Alsanor.UnityFramework;
-using TorreDor.Extensions;
 using Alsanor.Foundation;
-using Alsanor.Factory;
 using Alsanor.Utils;
-using Alsanor.Events;
-using Alsanor.Signal;
 using Facebook.MiniJSON;
 
 namespace TorreDor

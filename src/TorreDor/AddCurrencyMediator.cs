@@ -1,12 +1,7 @@
 using System;
 using UnityEngine;
 using strange.extensions.mediation.impl;
-using Alsanor.UnityFramework;
-using TorreDor.Extensions;
 using Alsanor.Foundation;
-using Alsanor.Factory;
-using Alsanor.Events;
-using Alsanor.Signal;
 using UnityEngine.Purchasing.Security;
 using Pitaya.Services;
 using Alsanor.Utils;

@@ -4,12 +4,9 @@ using System.Collections.Generic;
 using Facebook.Unity;
 using System.Linq;
 using UnityEngine;
-using Alsanor.Coroutines;
 using Alsanor.Foundation.Json;
 using Alsanor.ThreadSafe;
 using Pitaya.Services;
-using ResourcesPath;
-using TCGame.Framework;
 
 namespace TorreDor
 {

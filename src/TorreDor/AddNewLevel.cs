@@ -1,7 +1,6 @@
 using strange.extensions.command.impl;
 using UnityEngine;
 using UnityEngine.Networking;
-using Alsanor.Sessions;
 
 namespace TorreDor
 {

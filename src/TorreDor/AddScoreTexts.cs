@@ -1,7 +1,3 @@
-using Alsanor.Entitas;
-using Alsanor.Ecs;
-using Alsanor.Data;
-using Alsanor.Signals;
 using Entitas;
 
 namespace TorreDor

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
 using strange.extensions.command.impl;
 using UnityEngine;
-using Alsanor.Data;
-using Alsanor.Entitas;
-using Alsanor.Signals;
-using Alsanor.Ecs;
 using Alsanor.Utils;
 using Alsanor.Utils.Math;
 

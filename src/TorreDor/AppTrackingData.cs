@@ -4,7 +4,6 @@
  */
 using Alsanor.Foundation.Json;
 using Alsanor.Foundation.Json.Encoding.JsonFx;
-using Alsanor.Coroutines;
 
 using UnityEngine;
 

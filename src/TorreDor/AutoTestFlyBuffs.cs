@@ -6,9 +6,6 @@
 using Pitaya;
 using strange.extensions.command.impl;
 using UnityEngine;
-using TorreDor.GiantBomb;
-using TorreDor.MissionObjective;
-using TorreDor.Async;
 
 
 namespace TorreDor

@@ -4,12 +4,8 @@
  * helpers show how level state is prepared: objectives are requested through a signal, passive
  * skill data is cleared and given a bonus item, and a level item is built from a buff id.
  */
-using HavenEngine;
-using Mosframe;
 using strange.extensions.command.impl;
 using UnityEngine;
-using Alsanor.Coroutines;
-using TorreDor.Async;
 
 namespace TorreDor
 {

@@ -12,7 +12,6 @@ using System.Collections.Generic;
 
 using Alsanor.Foundation.Json;
 using Alsanor.Foundation.Json.Encoding.JsonFx;
-using Alsanor.Coroutines;
 
 using UnityEngine;
 

@@ -9,10 +9,8 @@ using Alsanor.Foundation.Json;
 
 namespace TorreDor
 {
-  using Collections;
   using Entitas;
   using Entitas.Unity;
-  using Lambda.Defines;
   using Object = UnityEngine.Object;
   using strange.extensions.dispatcher.eventdispatcher.api;
 

@@ -26,7 +26,7 @@ namespace TorreDor
 				num = item.GetComponent<ShootingDirection>(CId.ShootingDirection).direction;
 			}
 			Dictionary<int, int> dictionary = new Dictionary<int, int>();
-			CollectIndices(index, num, dictionary, indicesOnly: false);
+			CollectIndices(index, num, dictionary, startItemCanBlockForwardCollection: false);
 			AddBlockDirectionEffect(index, num);
 			AddBlockDirectionEffect(index, BoardNeighbors.OPPOSITE_OF(num));
 			List<int> list = new List<int>(dictionary.Keys);
@@ -37,7 +37,7 @@ namespace TorreDor
 			list.AddRange(list2);
 			list.AddRange(list3);
 			animationHelper.AddDelayedAnimation(index, list, settings.bulletAnimationDelay);
-			Shoot(index, list, checkTutorialPause: true);
+			Shoot(index, list, hitOriginalPosition: true);
 			ItemEvents itemEvents = item.EnsureComponent<ItemEvents>(CId.ItemEvents);
 			ItemEvents.Event @event = new ItemEvents.Event
 			{
@@ -118,7 +118,7 @@ namespace TorreDor
 			{
 				AddBlockDirectionEffect(num, direction);
 				AddBlockDirectionEffect(num, BoardNeighbors.OPPOSITE_OF(direction));
-				CollectIndices(num, direction, dictionary, indicesOnly: true);
+				CollectIndices(num, direction, dictionary, startItemCanBlockForwardCollection: true);
 			}
 			return dictionary;
 		}

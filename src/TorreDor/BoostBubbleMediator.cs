@@ -7,11 +7,7 @@ using Alsanor.Strange;
 
 namespace TorreDor
 {
-  using Collections;
-  using Collections.Generic;
   using Entitas;
-  using Lambda.Defines;
-  using Lambda.Services;
   using strange.extensions.dispatcher.eventdispatcher.api;
 
   public class BoostBubbleMediator : Mediator<IBoostBubbleView>

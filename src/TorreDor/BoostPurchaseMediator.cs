@@ -5,6 +5,7 @@
  * completion handler and then dispatches buyBoost. WireUp and TearDown must stay paired.
  */
 using Alsanor.Foundation.Json;
+using static TorreDor.UIFlow;
 
 namespace TorreDor
 {

@@ -27,7 +27,7 @@ namespace TorreDor
 				num = item.GetComponent<ShootingDirection>(CId.ShootingDirection).direction;
 			}
 			Dictionary<int, int> dictionary = new Dictionary<int, int>();
-			CollectIndices(index, num, dictionary, indicesOnly: false);
+			CollectIndices(index, num, dictionary, startItemCanBlockForwardCollection: false);
 			List<int> list = new List<int>(dictionary.Keys);
 			float num2 = 0f;
 			if (item.HasComponent(CId.ItemEventsBaseDelay))
@@ -42,7 +42,7 @@ namespace TorreDor
 			AddBlockDirectionEffect(index, num);
 			AddBlockDirectionEffect(index, BoardNeighbors.OPPOSITE_OF(num));
 			animationHelper.AddDelayedAnimation(index, list, settings.bulletAnimationDelay, num2);
-			Shoot(index, list, checkTutorialPause: true);
+			Shoot(index, list, hitOriginalPosition: true);
 			ItemEvents itemEvents = item.EnsureComponent<ItemEvents>(CId.ItemEvents);
 			ItemEvents.Event @event = new ItemEvents.Event
 			{

@@ -1,5 +1,4 @@
 using strange.extensions.command.impl;
-using MovementEffects;
 using System;
 using UnityEngine;
 using System.Collections.Generic;

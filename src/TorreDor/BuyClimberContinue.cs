@@ -3,8 +3,6 @@ using Pitaya;
 using Pitaya.Services;
 using strange.extensions.command.impl;
 using UnityEngine;
-using Alsanor.Services.Audio;
-using Alsanor.Hex6Core;
 
 namespace TorreDor
 {

@@ -28,7 +28,7 @@ namespace TorreDor
 			int index = item.GetComponent<BoardPosition>(CId.BoardPosition).index;
 			int direction = item.GetComponent<Rotating>(CId.Rotating).direction;
 			Dictionary<int, int> dictionary = new Dictionary<int, int>();
-			board.CollectInDirection(index, direction, dictionary, indicesOnly: false);
+			board.CollectInDirection(index, direction, dictionary, startItemCanBlock: false);
 			List<int> list = new List<int>(dictionary.Keys);
 			if (list.Contains(index))
 			{
@@ -40,7 +40,7 @@ namespace TorreDor
 				num = item.GetComponent<Delay>(CId.ItemEventsBaseDelay).delay;
 			}
 			animationHelper.AddDelayedAnimation(index, list, settings.bulletAnimationDelay, num);
-			Shoot(index, list, checkTutorialPause: false);
+			Shoot(index, list, hitOriginalPosition: false);
 			ItemEvents itemEvents = item.EnsureComponent<ItemEvents>(CId.ItemEvents);
 			ItemEvents.Event @event = itemEvents.GetEventByID(ItemEventId.Activated);
 			if (@event == null)

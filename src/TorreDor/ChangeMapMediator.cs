@@ -9,9 +9,7 @@
 using System;
 using Pitaya;
 using Pitaya.Services;
-using Pitaya.Models;
 using strange.extensions.mediation.impl;
-using Alsanor.UnityFramework;
 
 namespace TorreDor {
     public class ChangeMapMediator : ManagedMediator<IChangeMapView> {

@@ -10,7 +10,6 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using Alsanor.UnityFramework;
 
 namespace TorreDor {
     public class ChangeMapView : WireableView, IChangeMapView {

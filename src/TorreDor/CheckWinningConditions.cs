@@ -1,9 +1,6 @@
-using Alsanor.Entitas;
-using Alsanor.Ecs;
 using System.Collections.Generic;
 using strange.extensions.command.impl;
 using Alsanor.Utils;
-using Alsanor.Data;
 using System;
 
 namespace TorreDor

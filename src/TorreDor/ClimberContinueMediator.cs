@@ -10,7 +10,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using strange.extensions.mediation.impl;
-using Alsanor.UnityFramework;
 using Pitaya;
 
 namespace TorreDor {

@@ -8,7 +8,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using Pitaya.Models;
 using Pitaya;
 using System.Collections;
 

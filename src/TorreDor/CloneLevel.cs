@@ -1,6 +1,5 @@
 using strange.extensions.command.impl;
 using UnityEngine;
-using Alsanor.Sessions;
 
 namespace TorreDor
 {

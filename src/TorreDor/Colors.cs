@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using TorreDor.UI;
 using Alsanor.Utils;
 namespace TorreDor
 {

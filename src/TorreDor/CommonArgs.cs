@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Alsanor.Foundation.Json;
 using TorreDor;
-using UnityEngine.Events;
 
 namespace TorreDor {
     public class CommonArgs : ICommonArgs {

@@ -7,9 +7,7 @@
  */
 using strange.extensions.command.impl;
 using System.Collections.Generic;
-using Substance.Game;
 using UnityEngine;
-using Alsanor.Signals;
 using Alsanor.Utils.Math;
 
 namespace TorreDor {

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Alsanor.Foundation.Json;
-using Alsanor.Lambda.Merge;
-using Alsanor.Signals;
 using Alsanor.Strange.Mediators;
 
 namespace TorreDor

@@ -1,5 +1,3 @@
-using GameCenter;
-using I2.Loc;
 using calmefen;
 using calmefen.Base;
 using System;
@@ -10,9 +8,6 @@ using UnityEngine.Networking;
 using Alsanor.Foundation.Json;
 using Random = UnityEngine.Random;
 using Pitaya.Services;
-using GGMMService = GGMM.Services.PitayaService;
-using TorreDor.GGUnity;
-using MogoEngine.Mgr; 
 namespace TorreDor
 {
     public class ConfigService : MonoBehaviour, IConfigService, IAsyncService

@@ -1,6 +1,5 @@
 using Alsanor.Foundation.Json;
 using Alsanor.Utils;
-using TorreDor.UI;
 
 namespace TorreDor
 {

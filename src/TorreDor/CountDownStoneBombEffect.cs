@@ -2,8 +2,6 @@
  * Shows a stone bomb's remaining count. When a CountDown item event carries a "count_down" option,
  * that number is written into the attached TextMeshPro label.
  */
-using Mosframe;
-using TorreDor.Async;
 
 namespace TorreDor{
 	public class CountDownStoneBombEffect : ComponentEventReceiverBase {

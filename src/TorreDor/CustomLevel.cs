@@ -66,6 +66,8 @@ namespace TorreDor
 		void UpdateActivityConfig(IActivity activity);
 		
 		void UpdateLevelListScore(ILevelList levelList);
+		
+		void UpdateTest(JSONNode data);
 	}
 
 }

@@ -1,7 +1,6 @@
 using System;
 using strange.extensions.command.impl;
 
-using Alsanor.SignalsAndCallbacks;
 
 namespace TorreDor { 
 public class DelayedExecution : Command

@@ -10,7 +10,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 /* Begin using statement definitions */
-using Alsanor.Logging;
 
 /* End using statement definitions */
 

@@ -1,4 +1,3 @@
-using Hex4;
 using Spine;
 using Spine.Unity;
 using UnityEngine;

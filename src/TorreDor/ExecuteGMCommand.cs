@@ -2,7 +2,6 @@ using System;
 using strange.extensions.command.impl;
 
 using System.Collections.Generic;
-using Alsanor.core.command.impl;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Pitaya.Services;

@@ -12,10 +12,8 @@ using System.Collections;
 using System.Linq;
 using UnityEngine;
 using Object = UnityEngine.Object;
-using HighlightType = HighlightBlink.HighlightType;
 using Spine.Unity;
 using Spine;
-using Alsanor.Animations;
 
 namespace TorreDor
 {

@@ -6,12 +6,6 @@ using TorreDor;
 
 namespace TorreDor
 {
-	public interface IFacebookContainerView : IMediatableView
-	{
-		IMediatableView subView { get; }
-		bool FacebookStatusChanged (FacebookState state);
-	}
-
 	public interface IFacebookService
 	{
 		event Action onLogin;

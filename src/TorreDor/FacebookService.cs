@@ -14,7 +14,6 @@ using Facebook.Unity;
 using Pitaya.Services;
 using UnityEngine;
 using Alsanor.Foundation.Json;
-using Alsanor.Tracking.Triggers;
 using Alsanor.Utils;
 using Utilities = Facebook.Unity.Utilities;
 

@@ -1,4 +1,3 @@
-using nn.util;
 using calmefen;
 using System;
 using System.Collections;

@@ -3,7 +3,6 @@
  * reinjects them and sets up the round, phases, board, neighbor map, items, colors, connections,
  * boosts and game, in the listed order.
  */
-using Alsanor.Signals;
 
 namespace TorreDor {
 

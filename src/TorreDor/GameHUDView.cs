@@ -8,11 +8,8 @@
  */
 using System.Collections;
 using System.Collections.Generic;
-using Substance.Game;
 using UnityEngine;
 using strange.extensions.signal.impl;
-using Alsanor.UnityFramework;
-using Session = TorreDor.State.Session;
 
 namespace TorreDor {
     public class GameHUDView : WireableView, IGameHUDView {

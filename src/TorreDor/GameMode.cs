@@ -7,5 +7,7 @@ namespace TorreDor
     {
         Init = 0,
         Running = 1,
+        StartUp = 2,
+        quest = 3,
     }
 }

@@ -2,13 +2,9 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using strange.extensions.command.impl;
-using Alsanor.Components;
-using Alsanor.Hex6Core;
 using Pitaya;
 using Pitaya.Services;
 using Alsanor.Services;
-using CodeStage;
-using Alsanor.Services.ClockService;
 
 namespace TorreDor
 {

@@ -1,7 +1,6 @@
 using strange.extensions.command.impl;
 using Pitaya;
 using Pitaya.Services;
-using Alsanor.Hex6Core;
 using Alsanor.Wallet;
 
 namespace TorreDor

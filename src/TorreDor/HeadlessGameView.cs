@@ -3,7 +3,6 @@
  * and its Show and Hide do nothing.
  */
 using System.Collections.Generic;
-using TorreDor.Async;
 using Alsanor.Strange.Mediators;
 
 namespace TorreDor {

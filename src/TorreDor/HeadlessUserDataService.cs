@@ -3,7 +3,6 @@ namespace TorreDor
     using System;
     using System.Collections.Generic;
     using Alsanor.Foundation.Json;
-    using unity.Utils;
 
     public class HeadlessUserDataService : IUserDataService
     {

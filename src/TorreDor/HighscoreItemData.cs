@@ -4,8 +4,6 @@
  */
 using Alsanor.Foundation.Json;
 using Alsanor.Foundation.Json.Encoding.JsonFx;
-using Alsanor.Coroutines;
-using Alsanor.Facebook;
 
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Hex4;
 using UnityEngine;
 
 namespace TorreDor {

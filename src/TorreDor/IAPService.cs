@@ -9,7 +9,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography;
 using Pitaya.Services;
 using System.Collections;
-using Pitaya.Utility;
 using TapjoyUnity;
 
 namespace TorreDor

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 
 using Alsanor.Strange.Mediators;
-using Alsanor.Bellenor.IAP;
 
 namespace TorreDor {
      public interface IAddEnergyView : IWireableView, IMediatableView {

@@ -3,7 +3,6 @@
  * background, UI animation and gacha debug views.
  */
 using Alsanor.Strange.Mediators;
-using Alsanor.Strange.Views;
 
 namespace TorreDor {
     public interface IAppView : IContextView, IMediatableView {

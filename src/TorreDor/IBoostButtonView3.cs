@@ -1,4 +1,6 @@
-
+/*
+ * The third boost button's view; BoostButtonMediator drives it as an IBoostButtonView.
+ */
 namespace TorreDor
 {
     public interface IBoostButtonView3 : IBoostButtonView

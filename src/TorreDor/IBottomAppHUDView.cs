@@ -1,8 +1,6 @@
 using System;
 using GAF.Core;
-using gboxTools;
 using Alsanor.Strange.Mediators;
-using Alsanor.UnityFramework;
 using Alsanor.Utils.Math;
 
 namespace TorreDor

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Alsanor.Foundation.Json;
-using Alsanor.UnityFramework;
 
 namespace TorreDor
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TorreDor.Config;
 
 namespace TorreDor
 {

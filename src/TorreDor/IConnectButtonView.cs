@@ -2,7 +2,6 @@ using System;
 using Alsanor.Strange.Mediators;
 using UnityEngine;
 using Alsanor.Foundation.Json;
-using Alsanor.Android;
 
 namespace TorreDor
 {

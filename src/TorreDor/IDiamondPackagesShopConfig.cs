@@ -1,4 +1,3 @@
-using OptimizeBundle;
 using System.Collections.Generic;
 
 namespace TorreDor

@@ -1,6 +1,5 @@
 using System;
 using Alsanor.Foundation.Json;
-using Alsanor.UnityFramework;
 using Alsanor.Strange.Mediators;
 using UnityEngine;
 

@@ -1,3 +1,6 @@
+/*
+ * Contract for the level unlock screen.
+ */
 using Alsanor.Strange.Mediators;
 
 namespace TorreDor

@@ -1,4 +1,6 @@
-
+/*
+ * Contract for the service that follows the app's life cycle.
+ */
 namespace TorreDor
 {
     public interface ILifeCycleService

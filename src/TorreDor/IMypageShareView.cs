@@ -1,3 +1,6 @@
+/*
+ * Contract for the my page share screen.
+ */
 using Alsanor.Strange.Mediators;
 
 namespace TorreDor

@@ -1,4 +1,6 @@
-
+/*
+ * Contract for the local notification service.
+ */
 namespace TorreDor
 {
     public interface INotificationService

@@ -1,5 +1,4 @@
 using Alsanor.Strange.Mediators;
-using Alsanor.Strange.ExtensionHandler;
 using UnityEngine;
 
 namespace TorreDor

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Alsanor.Foundation.Json;
 using Entitas;
-using Alsanor.Services.Purchasing;
 
 namespace TorreDor
 {

@@ -4,7 +4,6 @@ using UnityEngine;
 using Alsanor.Foundation;
 using Alsanor.Foundation.Json;
 using Alsanor.Strange.Mediators;
-using Alsanor.Unibill;
 using Spine;
 
 namespace TorreDor

@@ -4,7 +4,6 @@ using Alsanor.Foundation;
 using System.Collections.Generic;
 using Alsanor.Strange.Mediators;
 using Alsanor.Foundation.Json;
-using Alsanor.Services.Inventories;
 
 namespace TorreDor
 {

@@ -1,4 +1,3 @@
-using Alsanor.Sbs;
 
 namespace TorreDor
 {

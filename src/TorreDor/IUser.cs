@@ -227,7 +227,7 @@ namespace TorreDor
         /// itemName and itemAmount are optional and default to an empty string and 0.
         /// HandleCurrency also defaults recharge to false.
         /// </summary>
-        EcnomicLawData HandleCoin (int price, int coin, int subCoin, string itemName = "", long itemAmount = 0);
+        EcnomicLawData HandleCoin (int price, int coin, int subCoin = 0, string itemName = "", long itemAmount = 0);
 
         EcnomicLawData HandleCurrency (int deltaCurrency, bool recharge = false, string itemName = "", long itemAmount = 0);
 

@@ -6,7 +6,6 @@
  */
 using System;
 using System.Collections.Generic;
-using Hex4.Treasure;
 
 namespace TorreDor
 {

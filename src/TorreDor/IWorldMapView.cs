@@ -8,7 +8,6 @@ using System;
 using Alsanor.Strange.Mediators;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Events;
 
 namespace TorreDor
 {

@@ -10,9 +10,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Pitaya.Services;
-using mygame.Scripts.Alsanor.Userflow.Views;
-using Alsanor.Foundation.MVC;
-using Alsanor.UnityFramework;
 
 namespace TorreDor {
 	public class IdentityConflictMediator: Alsanor.Strange.Mediators.Mediator<IIdentityConflictView> {

@@ -9,8 +9,6 @@
  * and move-end commands. SetNewCompanionColorSignal is dispatched last, once every field and
  * binding is in place.
  */
-using Substance.Game;
-using Alsanor.Coroutines;
 using Alsanor.Utils;
 using strange.extensions.command.impl;
 using System;

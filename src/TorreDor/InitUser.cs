@@ -3,7 +3,6 @@ using strange.extensions.command.impl;
 using Alsanor.Foundation.Json;
 using Alsanor.ThreadSafe;
 using Alsanor.Services;
-using TorreDor.Networking;
 using Pitaya.Services;
 
 namespace TorreDor {

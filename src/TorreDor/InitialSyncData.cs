@@ -8,15 +8,11 @@
  * dispatched, audio preferences are applied and the loading-map screen is requested.
  */
 using System;
-using UI;
 using strange.extensions.command.impl;
-using Alsanor.Socials;
 using calmefen;
 using Pitaya.Services;
-using Pitaya.Services.CloudStorage;
 using calmefen.Base;
 using EvleRix.Data;
-using EvleRix.UnityProxy;
 
 namespace TorreDor
 {

@@ -1,14 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
-using UnityEngine.EventSystems;
 using UnityEngine;
 using Alsanor.Utils.Math;
-using Alsanor.Coroutines;
-using Alsanor.Foundation.App;
 using Alsanor.Lambda;
-using UnityEngine.Events;
-using Alsanor.UserAccount;
-using DG.Tweening;
 using Alsanor.Foundation.Json;
 namespace TorreDor
 {

@@ -7,7 +7,6 @@
  */
 using System;
 using System.Collections.Generic;
-using Alsanor.Logging;
 using UnityEngine;
 
 namespace TorreDor {

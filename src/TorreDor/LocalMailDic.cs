@@ -6,7 +6,6 @@
 using System.Collections.Generic;
 using Alsanor.Foundation.Json;
 using Alsanor.Lambda;
-using Alsanor.Lambda.Storage;
 
 namespace TorreDor
 {

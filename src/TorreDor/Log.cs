@@ -3,8 +3,6 @@ using Alsanor.Foundation.Tools;
 
 namespace TorreDor
 {
-    public delegate void LogHandler(string message);
-
     public static class Log
     {
         public static SeverityId MinSeverity = SeverityId.Debug;

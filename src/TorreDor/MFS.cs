@@ -1,7 +1,6 @@
 using Alsanor.Foundation.Json;
 using TorreDor;
 using System.Collections.Generic;
-using Alsanor.Utils.Linq;
 
 namespace TorreDor {
     public class MFS : IMFS {

@@ -8,12 +8,6 @@ using System;
 using strange.extensions.signal.impl;
 using static TorreDor.UIFlow;
 using UnityEngine.Purchasing;
-using Alsanor.Foundation.Localization;
-using TorreDor.UI;
-using TorreDor.UI.View;
-using TorreDor.Audio;
-using TorreDor.MetaGame.Factory;
-using WootzJs;
 
 namespace TorreDor
 {

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Hex4;
 
 namespace TorreDor {
 	public class MergeGemsEffectView : EffectView {

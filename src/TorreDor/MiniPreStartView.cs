@@ -7,15 +7,12 @@
  * castCoin and castCurrency hold the pending spend as a negative running total, and onUpdateUI
  * tells listeners to read it again.
  */
-using Newtonsoft.Json.Linq;
 using calmefen;
-using Substance.Collections.Immutable;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using TorreDor.Profile.Domain;
 
 namespace TorreDor
 {

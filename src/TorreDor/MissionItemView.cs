@@ -1,4 +1,3 @@
-using Milkshake;
 using System.Collections;
 using UnityEngine;
 

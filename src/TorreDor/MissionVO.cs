@@ -7,7 +7,7 @@ namespace TorreDor {
 		public int done_times;
 		public bool replace;
 
-		public MissionVO(int type, int param, int done_times, bool replace = false) {
+		public MissionVO(int type, int param, int done_times = 1, bool replace = false) {
 			this.mission_type = type;
 			this.mission_param = param;
 			this.done_times = done_times;

@@ -2,7 +2,6 @@ using Pitaya.Services;
 using strange.extensions.injector;
 using UnityEngine;
 using Alsanor.Foundation.Json;
-using Alsanor.Hex6Core;
 using Alsanor.Wallet;
 using TrackCurrencyTransaction = TorreDor.TrackCurrencyTransaction;
 

@@ -1,4 +1,3 @@
-using UnityEngine.Assertions;
 using Entitas;
 using strange.extensions.injector.api;
 

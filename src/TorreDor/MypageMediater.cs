@@ -1,7 +1,6 @@
 using Pitaya;
 using Pitaya.Services;
 using calmefen;
-using calmefen.Lambda;
 using Spine.Unity;
 using strange.extensions.mediation.impl;
 using System;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using strange.extensions.mediation.impl;
 using calmefen;
-using calmefen.Lambda;
 using Pitaya;
 
 namespace TorreDor

@@ -1,13 +1,8 @@
-using Alsanor.DI;
 using Alsanor.Strange.Mediators;
 using UnityEngine;
-using TorreDor.MetaData;
 using System;
 using TorreDor;
 using System.Collections.Generic;
-using Alsanor.LifesDomain;
-using TorreDor.MetaData.Json;
-using Alsanor.Foundation.AssetDependency;
 
 namespace TorreDor
 {

@@ -1,4 +1,3 @@
-using GameCenter;
 using calmefen;
 using UnityEngine;
 using Alsanor.Lambda.Control.Monad;

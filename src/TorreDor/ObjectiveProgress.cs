@@ -5,7 +5,6 @@
  * true when that list holds "boss", and isComplete is true once collected reaches target, so a
  * target of 0 counts as complete from the start.
  */
-using TorreDor.ui.level;
 using System.Collections.Generic;
 
 namespace TorreDor

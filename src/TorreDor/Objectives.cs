@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using strange.extensions.injector.api;
 using Alsanor.Utils;
-using Alsanor.Signals;
 using UnityEngine;
 
 namespace TorreDor

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Entitas;
 using strange.extensions.command.impl;
-using TorreDor.Objectives;
 
 namespace TorreDor{
 	internal class PostSwapCompanion : Command {

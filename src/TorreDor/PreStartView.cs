@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.IO;
 using Spine.Unity;
 using UnityEngine;
-using Alsanor.UnityFramework;
 using Object = UnityEngine.Object;
 using calmefen;
 using calmefen.Base;

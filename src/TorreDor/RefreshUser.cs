@@ -2,7 +2,6 @@ using UnityEngine;
 using strange.extensions.command.impl;
 using Alsanor.Foundation.Json;
 using Alsanor.ThreadSafe;
-using Alsanor.Services.Lambda;
 
 namespace TorreDor {
     public class RefreshUser : Command

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Entitas;
 using UnityEngine;
 using Alsanor.Utils;
-using TorreDor.Board;
 
 namespace TorreDor
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Entitas;
-using TorreDor.Board;
 
 namespace TorreDor 
 {

@@ -1,7 +1,6 @@
 using Entitas;
 using System.Collections.Generic;
 using UnityEngine;
-using TorreDor.Board;
 using Alsanor.Utils;
 
 namespace TorreDor

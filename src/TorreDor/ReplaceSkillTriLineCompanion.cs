@@ -1,7 +1,5 @@
 using Entitas;
 using UnityEngine;
-using TorreDor.Board;
-using TorreDor.Items;
 using Alsanor.Utils;
 
 namespace TorreDor

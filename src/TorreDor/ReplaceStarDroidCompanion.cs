@@ -1,6 +1,4 @@
 using Entitas;
-using TorreDor.Board;
-using TorreDor.Items;
 
 namespace TorreDor 
 {

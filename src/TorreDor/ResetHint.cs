@@ -1,5 +1,4 @@
 using strange.extensions.command.impl;
-using Alsanor.Signals;
 using Entitas;
 
 namespace TorreDor {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using strange.extensions.injector.api;
 using System;
 using Alsanor.Utils;
-using TorreDor.Events;
 
 namespace TorreDor
 {

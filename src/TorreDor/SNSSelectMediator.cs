@@ -2,7 +2,6 @@ using GAF;
 using Alsanor.Foundation.Json;
 using UnityEngine;
 using Pitaya.Services;
-using Alsanor.Lambda.Storage;
 namespace TorreDor
 {
     public class SNSSelectMediator : ManagedMediator<ISNSSelectView>

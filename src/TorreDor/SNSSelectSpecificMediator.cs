@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Alsanor.Lambda.Storage;
 using System;
 using SWorker;
-using UI.Scripts.Context;
 
 namespace TorreDor
 {

@@ -3,9 +3,7 @@ namespace TorreDor
     using UnityEngine;
     using UnityEngine.UI;
     using System;
-    using Substance.Game;
     using GAF;
-    using Unity.Linq;
 
     public class SNSSelectView : WireableView, ISNSSelectView
     {

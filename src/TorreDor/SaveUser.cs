@@ -1,8 +1,6 @@
 using UnityEngine;
 using strange.extensions.command.impl;
 using Alsanor.Foundation.Json;
-using Alsanor.ArraySafe;
-using Alsanor.Services.Lambda;
 
 namespace TorreDor {
     public class SaveUser : Command

@@ -1,8 +1,6 @@
 using UnityEngine;
 using Alsanor.Services.Identity;
 using static Alsanor.Services.SBS;
-using ParrotOSCode;
-using AlsanorIOStore;
 using Alsanor.Lambda;
 using TorreDor;
 

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UI.Scripts.Views;
 
 namespace TorreDor
 {

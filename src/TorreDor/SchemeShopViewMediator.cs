@@ -1,5 +1,4 @@
 using UnityEngine;
-using Alsanor.Lambda.Storage;
 
 namespace TorreDor
 {

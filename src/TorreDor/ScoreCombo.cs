@@ -1,8 +1,4 @@
-using Alsanor.Entitas;
-using Alsanor.Ecs;
 using strange.extensions.command.impl;
-using Alsanor.Data;
-using Alsanor.Signals;
 using Entitas;
 
 namespace TorreDor

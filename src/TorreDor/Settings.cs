@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Alsanor.Foundation.Json;
 using Alsanor.Utils;
-using UnityEngine.Events;
 
 namespace TorreDor
 {

@@ -8,17 +8,11 @@
  * set keeps the value from earlier use. A language switch or a successful social login ends by
  * clamping the level index and restarting the level.
  */
-using Newtonsoft.Json.Linq;
 using Pitaya.Services;
-using Pitaya.Services.ZendeskTransport;
-using Substance.Game;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Alsanor.Event;
 using Alsanor.Foundation.Json;
-using Alsanor.Lambda.Services;
-using Alsanor.UnityFramework;
 using static TorreDor.TrackChangeLan;
 
 namespace TorreDor

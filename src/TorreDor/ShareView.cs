@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UI.Scripts.Views;
 using UnityEngine;
 
 namespace TorreDor

@@ -1,6 +1,5 @@
 using Alsanor.Foundation.Json;
 using TorreDor;
-using Alsanor.Utils.Linq;
 
 namespace TorreDor {
     public class Social : ISocial {

@@ -10,7 +10,6 @@ using UnityEngine.SocialPlatforms;
 using Alsanor.Foundation.Json;
 using Alsanor.Lambda.Control.Monad;
 using Alsanor.Lambda.Data;
-using Alsanor.Services.Core.Data.Mapper;
 using Alsanor.Services.Core.Storage;
 using Alsanor.Services.Identity;
 using Alsanor.Services.KeyValueStore;

@@ -1,5 +1,4 @@
 using strange.extensions.command.impl;
-using TorreDor.metagame;
 using calmefen.Base;
 using System.Collections.Generic;
 using calmefen;

@@ -5,7 +5,6 @@
  */
 using strange.extensions.context.api;
 using strange.extensions.context.impl;
-using Alsanor.Signals;
 
 namespace TorreDor {
 	class SyncSignalContext: Hex4Context {

@@ -1,9 +1,6 @@
 using Alsanor.Foundation.Json;
 using TorreDor;
 using UnityEngine;
-using Alsanor.Foundation.AppConsoleSystem;
-using Alsanor.Coroutines;
-using Alsanor.Foundation.Core;
 
 namespace TorreDor
 {

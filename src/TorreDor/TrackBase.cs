@@ -4,12 +4,10 @@ using System.Linq;
 using UnityEngine;
 
 using Alsanor.DeviceInfo;
-using Alsanor.Services.Referrer;
 using Alsanor.ThreadSafe;
 
 using strange.extensions.command.impl;
 
-using TorreDor.Networking;
 using Pitaya.Services;
 
 namespace TorreDor

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Pitaya.Services;
 using UnityEngine;
 using Alsanor.DeviceInfo;
-using Alsanor.Services.Referrer;
 using Alsanor.Foundation.Json;
 using TorreDor;
 

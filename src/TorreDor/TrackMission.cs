@@ -1,5 +1,4 @@
 using Alsanor.DeviceInfo;
-using Alsanor.Services.Referrer;
 using TorreDor;
 
 namespace TorreDor

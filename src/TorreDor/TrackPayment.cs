@@ -1,8 +1,6 @@
 using Pitaya.Services;
 using Alsanor.DeviceInfo;
-using Alsanor.Services.Referrer;
 using TorreDor;
-using TorreDor.Networking;
 
 namespace TorreDor
 {

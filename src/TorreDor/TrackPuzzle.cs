@@ -1,6 +1,5 @@
 using Pitaya.Services;
 using Alsanor.DeviceInfo;
-using Alsanor.Services.Referrer;
 
 namespace TorreDor
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Alsanor.Foundation.Json;
 using TorreDor;
 using UnityEngine;
-using Alsanor.Coroutines;
 
 namespace TorreDor
 {

@@ -1,8 +1,6 @@
 using strange.extensions.command.impl;
 using TorreDor;
 using Alsanor.Foundation.Json;
-using Alsanor.Foundation.Pitaya.Services.Serialization;
-using Alsanor.Signals;
 using UnityEngine;
 
 namespace TorreDor {

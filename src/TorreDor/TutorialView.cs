@@ -6,7 +6,6 @@ using UnityEngine;
 using Alsanor.Utils.Math;
 using Alsanor.Utils;
 using strange.extensions.pool.api;
-using Alsanor.UnityFramework;
 using Alsanor.Strange.Mediators;
 
 namespace TorreDor

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using MsgPack.Serialization;
-using Alsanor.UnityFramework.Json;
 using Alsanor.Utils;
 
 namespace TorreDor

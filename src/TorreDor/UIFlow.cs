@@ -28,7 +28,8 @@ namespace TorreDor
             Hidden,
             Visible,
             Background,
-            AnimatingOut
+            AnimatingOut,
+            VIEW_VISIBLE = Visible
         }
 
         public IDictionary<string, UIScreen> screens { get; private set; }

@@ -3,9 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using TorreDor;
-using TorreDor.Missions;
 using Alsanor.ThreadSafe;
-using Core;
 public interface IUIState
 {
     UIState.SNSShareState snsShareState

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Alsanor.Foundation.Json;
-using TorreDor.Missions;
 
 namespace TorreDor
 {

@@ -1,5 +1,3 @@
-using Alsanor.Entitas;
-using Alsanor.Ecs;
 using strange.extensions.command.impl;
 
 namespace TorreDor

@@ -1,5 +1,4 @@
 using strange.extensions.command.impl;
-using Alsanor.Signals;
 
 namespace TorreDor {
 	public class UpdatedRoundStats : Command {

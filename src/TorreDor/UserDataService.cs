@@ -6,8 +6,6 @@ using Facebook.MiniJSON;
 using Alsanor.Services.Core.Data;
 using Alsanor.Services.KeyValueStore;
 
-using Optional;
-using Alsanor.Services.Core.Boosts;
 using Alsanor.Foundation.Json;
 
 #endregion

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Assets.Scripts.Games.Puzzle;
 using AppsFlyerSDK;
 using EvleRix.Data;
 using calmefen;

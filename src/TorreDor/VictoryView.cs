@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Alsanor.Hex3;
 using Alsanor.NumberUtils;
 using System.Collections.Generic;
 using Object = UnityEngine.Object;

@@ -6,13 +6,9 @@ using Pitaya.Services;
 using UnityEngine;
 using Alsanor.Foundation.Json;
 using System.Collections.Generic;
-using Suimono.Core;
 
-using CryptoHelper;
 using System.Text;
-using TorreDor.GMBuild;
 using Facebook.Unity;
-using Alsanor.UserInterface;
 using Alsanor.ThreadSafe;
 
 namespace TorreDor
