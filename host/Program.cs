@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -47,6 +48,7 @@ namespace TorreDor.Host
                     "TorreDor.SbsCoreService", "TorreDor.ConfigService", "TorreDor.UserDataService", "TorreDor.CommandBucketService",
                     "TorreDor.LocalizationService", "TorreDor.FacebookService", "TorreDor.NotificationService",
                     "TorreDor.ImageCachingService", "TorreDor.AudioService", "TorreDor.AchievementsService", "Pitaya.Services.PitayaService"),
+                new SceneRoot("UI Root", null, "TorreDor.NGUIRootView"),
                 new SceneRoot("Main Camera", "MainCamera", "UnityEngine.Camera") } },
             { "EditorLoader", new[] { new SceneRoot("EditorLoader", null, "EditorLoader") } },
             { "HotUpdateTest", new[] { new SceneRoot("HotUpdateTest", null, "HotUpdateTest") } },
@@ -147,9 +149,42 @@ namespace TorreDor.Host
                     Debug.LogError("HOST : " + typeName + " is not in the build yet");
                     continue;
                 }
-                go.AddComponent(type);
+                Fill(go.AddComponent(type), go);
             }
             return go;
+        }
+
+        // The scene holds the objects a root's serialized fields point at: each empty field of a component or
+        // GameObject type gets a blank child object made for it (no art: nothing is drawn).
+        private static void Fill(Component component, GameObject root)
+        {
+            var flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            for (var type = component.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+            {
+                foreach (var field in type.GetFields(flags | BindingFlags.DeclaredOnly))
+                {
+                    var serialized = field.IsPublic || field.IsDefined(typeof(SerializeField), false);
+                    if (!serialized || field.IsInitOnly || field.GetValue(component) != null)
+                    {
+                        continue;
+                    }
+                    if (field.FieldType == typeof(GameObject))
+                    {
+                        field.SetValue(component, Child(root, field.Name));
+                    }
+                    else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract)
+                    {
+                        field.SetValue(component, Child(root, field.Name).AddComponent(field.FieldType));
+                    }
+                }
+            }
+        }
+
+        private static GameObject Child(GameObject root, string name)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(root.transform, false);
+            return child;
         }
     }
 }

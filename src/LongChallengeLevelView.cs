@@ -377,7 +377,7 @@ public class LongChallengeLevelView : MonoBehaviour
     }
     private void OpenPopupViewWithPopupConditions(TorreDor.LongChallengeConfig.LongChallengeInfo info)
     {
-        TorreDor.IUIState uiState = TorreDor.ModelInstance.Instance.uIState;
+        IUIState uiState = TorreDor.ModelInstance.Instance.uIState;
         TorreDor.ManagedViewEventSignal managedViewEvent = TorreDor.ModelInstance.Instance.managedViewEvent;
         var image = info.popupPictureFileName;
         if (!string.IsNullOrEmpty(image))

@@ -109,7 +109,7 @@ public class WorldMapActivityLevel : WorldMapActivity
 		if (newActivityConfigList.IsHasActivityId(ModelInstance.Instance.acitivtyConfigService.currentEventMapId))
 		{
 			RefreshActivityRewardProgress(newActivityConfigList);
-			ModelInstance.Instance.saveUser.Dispatch(force: false);
+			ModelInstance.Instance.saveUser.Dispatch(false);
 		}
 		else
 		{
@@ -574,9 +574,9 @@ public class WorldMapActivityLevel : WorldMapActivity
 		{
 			buyBoostsEnvironment.completeHandler = null;
 			boostPurchase.type = (BoostType)reward.type;
-			buyBoost.Dispatch(num, normalConsume: false);
+			buyBoost.Dispatch(num, false);
 		}
-		saveUser.Dispatch(force: false);
+		saveUser.Dispatch(false);
 		if (showConfirm)
 		{
 			commonConfirmContext.Reset();
@@ -651,7 +651,7 @@ public class WorldMapActivityLevel : WorldMapActivity
 				value.Add(text);
 			}
 		}
-		ModelInstance.Instance.saveUser.Dispatch(force: false);
+		ModelInstance.Instance.saveUser.Dispatch(false);
 	}
 
 	private List<string> GetHasBeenClearedPopupIDs(int activityType)

@@ -1,5 +1,4 @@
 using Alsanor.Strange.Mediators;
-using strange.extensions.command.api;
 using strange.extensions.command.impl;
 using strange.extensions.context.impl;
 using UnityEngine;
@@ -7,7 +6,8 @@ using Xunit;
 
 namespace TorreDor.Tests
 {
-    // The game's MediateView command, run through a StrangeIoC context bound as BindAppModels and BindAppCommands bind it.
+    // A view mediated through the game's MediateView command, in a Hex4Context started by its ContextView as AppView starts
+    // AppContext, with the mediation bindings that BindAppModels and BindAppCommands make.
     public class MediationTests
     {
         public interface ITestView : IMediatableView
@@ -34,20 +34,38 @@ namespace TorreDor.Tests
             }
         }
 
-        private class TestContext : CrossContext
+        public class BindMediation : Command
         {
-            public TestContext() : base(null)
+            public override void Execute()
+            {
+                injectionBinder.Bind<IMediatorMapping>().To<MediatorMapping>().ToSingleton();
+                injectionBinder.Bind<IMediatorCache>().To<MediatorCache>().ToSingleton();
+                commandBinder.Bind<MediateViewSignal>().To<MediateView>().Pooled().Weak();
+                injectionBinder.GetInstance<IMediatorMapping>().Register<ITestView, TestMediator>();
+            }
+        }
+
+        private class TestContext : Hex4Context
+        {
+            public TestContext(IContextView view) : base(view)
             {
             }
 
-            protected override void mapBindings()
+            protected override void BindAsyncInitCommands()
             {
-                injectionBinder.Bind<strange.framework.api.IInstanceProvider>().Bind<strange.extensions.injector.api.IInjectionBinder>().To(injectionBinder);
-                injectionBinder.Bind<ICommandBinder>().To<SignalCommandBinder>().ToSingleton();
-                injectionBinder.Bind<IMediatorMapping>().To<MediatorMapping>().ToSingleton();
-                injectionBinder.Bind<IMediatorCache>().To<MediatorCache>().ToSingleton();
-                injectionBinder.GetInstance<ICommandBinder>().Bind<MediateViewSignal>().To<MediateView>().Pooled().Weak();
-                injectionBinder.GetInstance<IMediatorMapping>().Register<ITestView, TestMediator>();
+                BindAsyncInitContextSignal().To<BindMediation>();
+            }
+
+            protected override void BindSyncInitCommands()
+            {
+            }
+        }
+
+        public class TestContextView : ContextView
+        {
+            public override IHex4Context GetContext()
+            {
+                return new TestContext(this);
             }
         }
 
@@ -55,7 +73,7 @@ namespace TorreDor.Tests
         public void MediateViewSignalRegistersTheMappedMediatorAndRemovesItWithTheView()
         {
             Context.firstContext = null;
-            var context = new TestContext();
+            var context = new GameObject("context").AddComponent<TestContextView>().context;
             var view = new GameObject("view").AddComponent<TestView>();
 
             context.injectionBinder.GetInstance<MediateViewSignal>().Dispatch(view);

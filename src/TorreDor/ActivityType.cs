@@ -80,6 +80,7 @@ namespace TorreDor
 		Companion = 1,
 		Boost1 = 2,
 		Boost2 = 3,
-		Boost3 = 4
+		Boost3 = 4,
+		middle = 5
 	}
 }

@@ -285,7 +285,7 @@ namespace TorreDor
 				p.realPriceAmount = (p.realPricePrefix == "JPY") ? p.priceJPYen : (float)System.Math.Round(productData.localizedPrice, 2);
 				var moreText = localizationService.GetText(("ui_anything_more"));
 				var isJP = Language.IsJapanese;
-				view.AddPackage(count++, isJP, moreText, p);
+				view.AddPackage(count++, isJP, moreText, p, null);
 			}
 
             var products = pricing.packages;

@@ -122,5 +122,7 @@ namespace TorreDor {
         Arrow,          //84,
 
         RemoveIcan,      //85,
+        BombRing,        //86,
+        Explosion,       //87,
     }
 }

@@ -88,7 +88,7 @@ namespace TorreDor {
         }
 
         private void OnGameEnded() {
-            view.SetCharacterPosition( CharacterPosition.off );
+            view.SetCharacterPosition( CharacterPosition.off, 0f, null );
             view.SetCharacterExpression( CharacterState.idle );
             _isVisible = false;
             view.DeleteAnimation ();

@@ -298,7 +298,7 @@ namespace TorreDor {
 
 			if(tutorial.hasSteps==false) {
 				AddPrechargeBoost();
-				showCharacterSignal.Dispatch(CharacterPosition.bottom);
+				showCharacterSignal.Dispatch(CharacterPosition.bottom, 0f, null);
 			}
 
 			_energyFull = false;
@@ -314,7 +314,7 @@ namespace TorreDor {
 		}
 
 		private void OnGameEnded(){
-			showCharacterSignal.Dispatch(CharacterPosition.off);
+			showCharacterSignal.Dispatch(CharacterPosition.off, 0f, null);
 			view.Hide ();
 			companion.Reset ();
 		}

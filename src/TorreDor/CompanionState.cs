@@ -10,5 +10,7 @@ namespace TorreDor
         Ready = 2,
         Activated = 3,
         Running = 4,
+        Waiting = 5,
+        FullyCharged = 6,
     }
 }

@@ -356,7 +356,7 @@ namespace TorreDor
             // event-style types return to the event world map; any other level type plays only the
             // button sound and dispatches nothing.
             LevelType.TypeID levelType = LevelType.GetLevelType(levelList.currentLevelIndex);
-            if (levelType == LevelType.TypeID.Blockers)
+            if (levelType == LevelType.TypeID.Normal)
             {
                 managedViewEvent.Dispatch(_screenId + '!' + "Quit");
             }

@@ -32,7 +32,7 @@ namespace TorreDor
             recycler.Execute();
             updateGameUI.Dispatch();
 
-            if (overlayText.type != HintMessageType.NONE) {
+            if (overlayText.type != HintMessageType.None) {
                 showHintMessage.Dispatch(overlayText.text, overlayText.type);
                 overlayText.Reset();
             }

@@ -8,5 +8,7 @@ namespace TorreDor
         LoggedOut = 0,
         LoggingIn = 1,
         LoggedIn = 2,
+        Loading = 3,
+        NotInit = 4,
     }
 }

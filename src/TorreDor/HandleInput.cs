@@ -87,7 +87,7 @@ namespace TorreDor
 		{
 			ItemEvents itemEvents = item.EnsureComponent<ItemEvents>(CId.ItemEvents);
 			ItemEvents.Event ev = new ItemEvents.Event(){ id = active ? ItemEventId.SwappingAdd : ItemEventId.SwappingRemove };
-			ev.options["target_layer"] = active ? LayerId.ItemsSwapping : LayerId.Items;
+			ev.options["target_layer"] = active ? LayerId.ItemsSwap : LayerId.Items;
 			itemEvents.events.Add(ev);
 		}
 

@@ -11,7 +11,7 @@ namespace TorreDor {
 		void 	Play(AudioId audioId, bool volumeCtr = true);
 		void	SetUserPreferences(bool musicEnabled, bool soundEnabled);
         IMusicStream GetMusicStream(MusicStreamId id);
-        void Crossfade(MusicStreamId from, MusicStreamId to, bool isEventReplace);
+        void Crossfade(MusicStreamId from, MusicStreamId to, bool isEventReplace = false);
 
 		void FadeIn(MusicStreamId id, float delay = 0.0f);
         bool FadeOut(MusicStreamId id);

@@ -3,7 +3,7 @@ using Alsanor.Utils.Math;
 
 namespace TorreDor
 {
-    public interface IComponentView
+    public interface IComponentView : IItemView
     {
         float HandleItemEvents(List<ItemEvents.Event> listOfEvents);
         void UpdatePosition(float x, float y);

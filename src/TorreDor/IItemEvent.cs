@@ -63,7 +63,13 @@ namespace TorreDor
         ElementBottleHit,
         ElementBottlePop,
         IceCream,
-        ReverseSkill
+        ReverseSkill,
+        SwapToItems,
+        SwapFromItems,
+        SwappingAdd,
+        SwappingRemove,
+        Created,
+        Deselected
     }
 
     /// <summary>

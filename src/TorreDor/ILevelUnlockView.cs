@@ -7,5 +7,6 @@ namespace TorreDor
 {
     public interface ILevelUnlockView : IWireableView, IMediatableView
     {
+        event System.Action onCancel;
     }
 }

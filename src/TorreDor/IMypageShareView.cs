@@ -7,5 +7,6 @@ namespace TorreDor
 {
     public interface IMypageShareView : IWireableView, IMediatableView
     {
+        event System.Action onCancel, onLine, onTwitter, onFacebook;
     }
 }

@@ -146,18 +146,18 @@ namespace TorreDor
         string lawB_ch { get; }
         string lawB_ch_test { get; }
 
-        int isImaginerFAQ { get; }
+        int isValmetiaFAQ { get; }
 
-        string imaginerFAQUrl_jp { get; }
-        string imaginerFAQUrl_jp_test { get; }
-        string imaginerFAQUrl_en { get; }
-        string imaginerFAQUrl_en_test { get; }
-        string imaginerFAQUrl_ch { get; }
-        string imaginerFAQUrl_ch_test { get; }
+        string valmetiaFAQUrl_jp { get; }
+        string valmetiaFAQUrl_jp_test { get; }
+        string valmetiaFAQUrl_en { get; }
+        string valmetiaFAQUrl_en_test { get; }
+        string valmetiaFAQUrl_ch { get; }
+        string valmetiaFAQUrl_ch_test { get; }
 
-        string imaginerFeedUrl_jp { get; }
-        string imaginerFeedUrl_en { get; }
-        string imaginerFeedUrl_ch { get; }
+        string valmetiaFeedUrl_jp { get; }
+        string valmetiaFeedUrl_en { get; }
+        string valmetiaFeedUrl_ch { get; }
 
         string officalAccout1 { get; }
         string officalAccout1_name { get; }

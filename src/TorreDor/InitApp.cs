@@ -49,7 +49,7 @@ namespace TorreDor
 
 		public override void Execute ()
 		{
-            trackFunnel.Dispatch((long)FunnelType.LoadingUIShow, TrackingFunnelId.start_loading_ui.ToString());
+            trackFunnel.Dispatch((int)FunnelType.LoadingUIShow, TrackingFunnelId.start_loading_ui.ToString());
 			Log.Info ("INIT APP ...");
 
             // Set before InitAppFrame attaches the per-frame handler that is given this same
@@ -74,7 +74,7 @@ namespace TorreDor
 			(view as IAppView)?.AppStarted ();
 
 			track.Dispatch (TrackingCallId.AppLogins);
-            trackFunnel.Dispatch((long)FunnelType.LoadingUIEnd, TrackingFunnelId.end_loading.ToString());
+            trackFunnel.Dispatch((int)FunnelType.LoadingUIEnd, TrackingFunnelId.end_loading.ToString());
 			Log.Info ("INIT APP DONE.");
 
 			//if enforceUpdate, show update page

@@ -26,9 +26,9 @@ namespace TorreDor
             Write(string.Format(format, args), SeverityId.Info);
         }
 
-        public static void Warning(object message)
+        public static void Warning(object message, string details = "")
         {
-            Write(message, SeverityId.Warning);
+            Write(string.IsNullOrEmpty(details) ? message : message + " " + details, SeverityId.Warning);
         }
 
         public static void Error(object message, string details = "")

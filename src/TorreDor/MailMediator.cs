@@ -312,7 +312,7 @@ namespace TorreDor
                                 view.RefrushMailNum(mailList.Count);
                             }
 							user.energy += allReceiveHeart;
-							saveUser.Dispatch();
+							saveUser.Dispatch(false);
 							AddReceiveEnergyAcount(allReceiveHeart);
 							allReceiveHeart = 0;
 							view.RepositionList();
@@ -343,7 +343,7 @@ namespace TorreDor
                 });
             }
 			OtherMailOnAll();
-            saveUser.Dispatch();
+            saveUser.Dispatch(false);
             audioService.Play(AudioId.MailRecive);
         }
 
@@ -643,7 +643,7 @@ namespace TorreDor
                
                 buyBoost.Dispatch(num, false);
             }
-            saveUser.Dispatch();
+            saveUser.Dispatch(false);
             if(!showConfirm)
             {
                 return;
@@ -814,7 +814,7 @@ namespace TorreDor
 							if(RemoveMailData(GetMail(mid)))
 							{
 								user.energy += 1;
-								saveUser.Dispatch();
+								saveUser.Dispatch(false);
 							}
 							AddReceiveEnergyAcount(1);
 						}

@@ -65,7 +65,7 @@ namespace TorreDor
             ICharacterInfo info = avatar_dic.GetCharacterByMiniID(miniID);
 
             int avatarID = info.id;
-            string itemId = info.getItemsID();
+            var itemId = info.getItemsID();
             IMP_RecipeWeight recipe = mp_recipe_dic.GetRecipeByAvatarID(avatarID, itemId);
             IAvatarAnimation animation = avatarAnimations.GetAnimationByID(recipe.aninamtion_id);
             view.AddAnimation(avatarID, itemId, animation);

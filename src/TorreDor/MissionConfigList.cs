@@ -162,7 +162,7 @@ namespace TorreDor
     public void UpdateFromServer(IActivity activity)
     {
 
-        if (activity.type == (int)ActivityType.DAILYMISSION)
+        if (activity.type == (int)ActivityType.CheckMissionConfigActivityOpen)
         {
             for (int i = 0; i < _serverCheckMissionActivitys.Count; i++)
             {
@@ -193,7 +193,7 @@ namespace TorreDor
                 }
             }
         }
-        else if (activity.type == (int)ActivityType.MissionUnitedStateActivity)
+        else if (activity.type == (int)ActivityType.UniteActivity)
         {
             if (!string.IsNullOrEmpty(activity.arg))
             {

@@ -184,7 +184,7 @@ namespace TorreDor
                 else if (missionConfig.goalType == 9)
                 {
                     int gachaPoolId = user.gachaData.currentGachaPoolID;
-                    IList<IGachaItem> gachaItems = gachaItemDic.GetGachaItemsByPoolID(gachaPoolId);
+                    List<IGachaItem> gachaItems = gachaItemDic.GetGachaItemsByPoolID(gachaPoolId);
                     if (!user.gachaData.HasNewItemOfPool(gachaItems))
                     {
                         missionDownSignal.Dispatch(new MissionVO(9, 0, missionConfig.goalPara1));

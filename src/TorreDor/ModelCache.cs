@@ -15,7 +15,7 @@ namespace TorreDor {
 	/// that are not knonw to the contexts (because they are created in another dll than game dll or engine dll).
 	/// </summary>
 	partial class ModelCache {
-		
+		Dictionary<Type, object> cache = new Dictionary<Type, object>();
 		public void Add(Type type, object obj) {
 			cache.Add(type, obj);
 		}

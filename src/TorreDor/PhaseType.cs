@@ -39,5 +39,7 @@ namespace TorreDor {
 		RenderSpiderViews = 30,
 		AutoMerge = 31,
 		ElementBottlePop = 32,
+		Running = 33,
+		LevelEditor = 34,
 	}
 }

@@ -434,7 +434,7 @@ namespace TorreDor {
 			_managedView.TriggerAnimation("Hide");
 			worldMapDragSignal.Dispatch();
 			Loom.QueueOnMainThread(()=>{
-				_managedView.currentView.gameObject.SetActive(false);
+				(_managedView.currentView as WireableView).gameObject.SetActive(false);
 			},0.5f);
 		}
 

@@ -5,5 +5,6 @@ namespace TorreDor {
 	public enum ProjectileType {
 		Hand = 0,
 		Rocket = 1,
+		Clamp = 2,
 	}
 }

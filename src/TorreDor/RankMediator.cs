@@ -518,7 +518,7 @@ namespace TorreDor
 		public void OnFacebookLogin()
 		{
 			if (settings.IsInWhiteList ()) {
-				if (facebookService.state == FacebookState.NotLoggedIn) {
+				if (facebookService.state == FacebookState.LoggedOut) {
 					this.commonConfirmContext.descLabel = localizationService.GetText ("fb_login_notice");
 					this.commonConfirmContext.icon = "common_icon_error";
 					this.commonConfirmContext.state = CommonState.ConfirmCancel_ManagedByMediator;

@@ -78,7 +78,7 @@ namespace TorreDor {
                     } else if (spawnItem == "r") {
                         itemFactory.InitRainbow(spawnGemEntity, index);
                     } else if (spawnItem == "H") {
-                        itemFactory.InitAddMoves(spawnGemEntity, index);
+                        itemFactory.InitAddMoves(spawnGemEntity, index, 1, false);
                     }
 
                     board.SetItemAt(LayerId.Items, spawnGemEntity, index);

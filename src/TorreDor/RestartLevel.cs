@@ -42,7 +42,7 @@ namespace TorreDor
             {
                 // Test levels fall through to Main and restart the same way.
                 case LevelType.TypeID.Test:
-                case LevelType.TypeID.Main:
+                case LevelType.TypeID.Normal:
                     managedViewEvent.Dispatch(screenId + "!RestartCleanup");
                     managedViewEvent.Dispatch("!Restart");
                     break;

@@ -178,7 +178,7 @@ namespace TorreDor
             //是否允许Facebook登陆
             if (settings.IsInWhiteList())
             {
-                if (facebook.state == FacebookState.NotLoggedIn)
+                if (facebook.state == FacebookState.LoggedOut)
                 {
                     commonConfirmContext.descLabel = localizationService.GetText("fb_login_notice");
                     commonConfirmContext.icon = "common_icon_error";

@@ -18,6 +18,8 @@ namespace TorreDor {
 		Game = 1,
 		Story = 2,
 		Chrismas_WorldMap = 3,
-		Chrismas_Game = 4
+		Chrismas_Game = 4,
+		Activity = 5,
+		Normal = 6
 	}
 }

@@ -45,7 +45,7 @@ namespace TorreDor
             {
                 ItemColor key_color = item.GetComponent<ItemColor>(CId.ItemColor);
 
-                IList<Entity> locks = board.FindItemsWithComponent(LayerId.Covers, CId.Lock);
+                IEnumerable<Entity> locks = board.FindItemsWithComponent(LayerId.Covers, CId.Lock);
                 foreach (Entity lockItem in locks)
                 {
                     ItemColor lock_color = lockItem.GetComponent<ItemColor>(CId.Lock_Color);

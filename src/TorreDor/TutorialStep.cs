@@ -93,11 +93,11 @@ namespace TorreDor
             if (companionCharge > 0.01f)
                 companionCharge += 0.01f;
 
-            companionPosition = data.HasKey(COMPANION_POSITION) ? EnumUtils.ParseEnum<CharacterPosition>(data.GetString(COMPANION_POSITION)) : CharacterPosition.mid;
+            companionPosition = data.HasKey(COMPANION_POSITION) ? EnumUtils.ParseEnum<CharacterPosition>(data.GetString(COMPANION_POSITION)) : CharacterPosition.middle;
 
             this.companionSwapColor = data.GetInt("companionSwapColor", -1);
 
-            this.characterState = data.HasKey("characterState") ? EnumUtils.ParseEnum<CharacterState>(data.GetString("characterState")) : CharacterState.normal;
+            this.characterState = data.HasKey("characterState") ? EnumUtils.ParseEnum<CharacterState>(data.GetString("characterState")) : CharacterState.idle;
 
             this.highlightButton = data.GetString("highlightButton");
             this.highlightPanel = data.GetString("highlightPanel");

@@ -1299,7 +1299,7 @@ namespace TorreDor
             for (int i = 0; i < boxCounts; ++i)
             {
                 // 添加基础关宝箱
-                view.AddTreasureAward("treasure_box_1", reward.icon, "X" + reward.num, true);
+                view.AddTreasureAward("treasure_box_1", reward.icon, "X" + reward.num, true, 0);
                 rewardHelper.AddRewardByID(box.rewardId, false);
             }
             

@@ -3,7 +3,7 @@
  * the current orientation and whose mediator wires itself to the screen. Refresh redraws the
  * screen from what the mediator set. LockUI guards the button handlers: it accepts one press and
  * then refuses presses until the given time has passed (or UnlockUI runs); a screen that is not
- * active refuses nothing and locks nothing. DelayInvoke runs a handler after the button animation.
+ * active takes no press and stays unlocked. DelayInvoke runs a handler after the button animation.
  * Remove is called by the container just before it despawns or destroys the screen, so it tells
  * the screen's own mediators to go and leaves the object to the container.
  */

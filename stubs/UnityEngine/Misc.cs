@@ -96,4 +96,21 @@ namespace UnityEngine
         public bool isDone { get { return true; } }
         public byte[] bytes { get { return new byte[0]; } }
     }
+
+    // Layers by name: the engine's built-in layers (this game defines no others).
+    public struct LayerMask
+    {
+        public static int NameToLayer(string layerName)
+        {
+            switch (layerName)
+            {
+                case "Default": return 0;
+                case "TransparentFX": return 1;
+                case "Ignore Raycast": return 2;
+                case "Water": return 4;
+                case "UI": return 5;
+                default: return -1;
+            }
+        }
+    }
 }

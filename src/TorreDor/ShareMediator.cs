@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace TorreDor
 {
-    public class ShareViewMediator : ManagedMediator<IShareView>
+    public class ShareMediator : ManagedMediator<IShareView>
     {
         [Inject]
         public IUser user { set; get; }

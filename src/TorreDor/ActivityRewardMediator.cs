@@ -1,0 +1,64 @@
+/*
+ * Mediates the activity reward screen: lists the missions of the activity open at the user's
+ * level and gives a finished mission's reward.
+ */
+namespace TorreDor
+{
+    public class ActivityRewardMediator : ManagedMediator<IActivityRewardView>
+    {
+        [Inject]
+        public IUser user { get; set; }
+
+        [Inject]
+        public INewActivityConfigList newActivityConfigList { get; set; }
+
+        [Inject]
+        public IRewardDic rewardDic { get; set; }
+
+        [Inject]
+        public IRewardHelper rewardHelper { get; set; }
+
+        [Inject]
+        public SaveUserSignal saveUser { get; set; }
+
+        protected override void WireUp()
+        {
+            view.onClose += OnClose;
+            view.onGetAward += OnGetAward;
+        }
+
+        protected override void TearDown()
+        {
+            view.onClose -= OnClose;
+            view.onGetAward -= OnGetAward;
+        }
+
+        public override void RefreshView()
+        {
+            int activityId = newActivityConfigList.GetActivityIdByLevelId(user.maxLevelIndex);
+            view.RefreshItems(newActivityConfigList.GetConfigListByActivityId(activityId), localizationService, rewardDic, user.activityRewardMissionData);
+        }
+
+        protected override void OnEsc()
+        {
+            base.OnEsc();
+            OnClose();
+        }
+
+        void OnClose()
+        {
+            audioService.Play(AudioId.NeutralButton);
+            view.DelayDestotyTrbGrid();
+            managedViewEvent.Dispatch(PopupActionEvent.Close);
+        }
+
+        void OnGetAward(NewActivityItemConfig config)
+        {
+            audioService.Play(AudioId.NeutralButton);
+            rewardHelper.AddRewardByID(config.rewardCount, true);
+            user.activityRewardMissionData.RemoveMissionData(config.id);
+            saveUser.Dispatch(false);
+            RefreshView();
+        }
+    }
+}

@@ -1,0 +1,83 @@
+using UnityEngine;
+using Pitaya.Services;
+
+namespace TorreDor
+{
+    public class PopupNoticeMediator : ManagedMediator<IPopupNoticeView>
+    {
+        [Inject] public INoticeList noticeList { get; set; }
+        [Inject] public IPitayaService pitaya { get; set; }
+        [Inject] public IUser user { get; set; }
+
+        protected override void WireUp()
+        {
+            view.onClose += OnClose;
+            view.onNoticeJump += OnNoticeJump;
+        }
+
+        protected override void TearDown()
+        {
+            view.onClose -= OnClose;
+            view.onNoticeJump -= OnNoticeJump;
+        }
+
+        protected override void OnShow()
+        {
+            view.SetNotShowTip(localizationService.GetText("notice_not_show_tip"));
+            view.SetNoticeList(noticeList, pitaya);
+            audioService.Play(AudioId.MenuAppearance, true);
+            base.OnShow();
+        }
+
+        protected override void OnEsc()
+        {
+            base.OnEsc();
+            view.OnEsc();
+        }
+
+        void OnNoticeJump(string target)
+        {
+            if (string.IsNullOrEmpty(target))
+            {
+                return;
+            }
+            if (target.StartsWith("http"))
+            {
+                Application.OpenURL(target);
+                return;
+            }
+            Close();
+            managedViewEvent.Dispatch("!" + target);
+        }
+
+        void OnClose()
+        {
+            Close();
+            // The popups queued behind the notice at login, in WorldMapMediator's order.
+            if (user.maxLevelIndex > 0 && user.hasCheckInDay)
+            {
+                managedViewEvent.Dispatch("!ShowPopupCheckIn");
+            }
+            else if (user.maxLevelIndex > 0 && user.isFirstContinousLogin)
+            {
+                managedViewEvent.Dispatch("!ShowContinousLoginBonus");
+            }
+            else if (user.shouldShowCallBack)
+            {
+                managedViewEvent.Dispatch("!ShowPopupCallBackOldPlayer");
+            }
+            else if (user.shouldShowNewBieActivity)
+            {
+                managedViewEvent.Dispatch("!ShowNewBieActivity");
+            }
+        }
+
+        void Close()
+        {
+            audioService.Play(AudioId.NeutralButton, true);
+            view.PlayHideAnim();
+            managedViewEvent.Dispatch(_screenId + "!Close");
+            view.DestoryTexture();
+        }
+    }
+}
