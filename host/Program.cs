@@ -57,7 +57,7 @@ namespace TorreDor.Host
 
         public static string RepoRoot()
         {
-            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            var dir = new DirectoryInfo(System.AppContext.BaseDirectory);
             while (dir != null && !File.Exists(Path.Combine(dir.FullName, "TorreDor.csproj")))
             {
                 dir = dir.Parent;

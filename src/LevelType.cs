@@ -25,6 +25,7 @@ public class LevelType
     public static readonly int EVENT_SPECIAL_BASE_LEVEL = 4000;
     public static readonly int TREASURE_BASE_LEVEL = 3000;
     public static readonly int EVENT_BASE_LEVEL = 2000;
+    public static readonly int DEFAULE_EVENT_MAP_ID = (int)TorreDor.ActivityType.DefaultEventMap;
 
 
     public static int EVENT_AREAR_START_LEVEL = 2075;

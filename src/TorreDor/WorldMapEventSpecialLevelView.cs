@@ -6,7 +6,9 @@ namespace TorreDor
     public enum EventSpecialLevelState
     {
         Lock,
-        Unlock
+        Unlock,
+        STARS,
+        HIDDEN
     }
     public class WorldMapEventSpecialLevelView : MonoBehaviour
     {

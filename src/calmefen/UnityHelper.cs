@@ -26,6 +26,11 @@ namespace calmefen
             child.transform.SetParent(parent != null ? parent.transform : null, false);
         }
 
+        public static void AttachGameObjectAsChild(this GameObject child, GameObject parent)
+        {
+            ChangeParentLocalPosition(child, parent);
+        }
+
         /// <summary>
         /// Destroys every child. Destroy takes effect at the end of the frame, so the children are
         /// first detached and childCount is 0 at once.
