@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using TapjoyUnity;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using SceneManager = UnityEngine.SceneManagement.SceneManager;
 using Pitaya.Services;
 
 namespace TorreDor
