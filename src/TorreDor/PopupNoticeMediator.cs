@@ -53,23 +53,7 @@ namespace TorreDor
         void OnClose()
         {
             Close();
-            // The popups queued behind the notice at login, in WorldMapMediator's order.
-            if (user.maxLevelIndex > 0 && user.hasCheckInDay)
-            {
-                managedViewEvent.Dispatch("!ShowPopupCheckIn");
-            }
-            else if (user.maxLevelIndex > 0 && user.isFirstContinousLogin)
-            {
-                managedViewEvent.Dispatch("!ShowContinousLoginBonus");
-            }
-            else if (user.shouldShowCallBack)
-            {
-                managedViewEvent.Dispatch("!ShowPopupCallBackOldPlayer");
-            }
-            else if (user.shouldShowNewBieActivity)
-            {
-                managedViewEvent.Dispatch("!ShowNewBieActivity");
-            }
+            WorldMapMediator.ShowNextLoginPopup(user, managedViewEvent);
         }
 
         void Close()

@@ -1699,30 +1699,36 @@ namespace TorreDor
         {
             if (!noticeList.pop_up || noticeList.unlock_level > user.maxLevelIndex)
             {
-                if (user.maxLevelIndex > 0 && user.hasCheckInDay)
-                {
-                    managedViewEvent.Dispatch("!ShowPopupCheckIn");
-                }
-                else if (user.maxLevelIndex > 0 && user.isFirstContinousLogin)
-                {
-                    managedViewEvent.Dispatch("!ShowContinousLoginBonus");
-                }
-                else if (user.shouldShowCallBack)
-                {
-                    // 调用老玩家召回提示弹窗
-                    managedViewEvent.Dispatch("!ShowPopupCallBackOldPlayer");
-                }
-                else if (user.shouldShowNewBieActivity)
-                {
-                    // 新手活动弹窗
-                    managedViewEvent.Dispatch("!ShowNewBieActivity");
-                }
+                ShowNextLoginPopup(user, managedViewEvent);
                 return;
             }
             noticeList.CheckByLevel(user.maxLevelIndex);
             noticeList.pop_up = false;
             noticeList.showNotice = null;
             managedViewEvent.Dispatch("!ShowPopupNotice");
+        }
+
+        // The popups that follow the notice at login, in their order.
+        public static void ShowNextLoginPopup(IUser user, ManagedViewEventSignal managedViewEvent)
+        {
+            if (user.maxLevelIndex > 0 && user.hasCheckInDay)
+            {
+                managedViewEvent.Dispatch("!ShowPopupCheckIn");
+            }
+            else if (user.maxLevelIndex > 0 && user.isFirstContinousLogin)
+            {
+                managedViewEvent.Dispatch("!ShowContinousLoginBonus");
+            }
+            else if (user.shouldShowCallBack)
+            {
+                // 调用老玩家召回提示弹窗
+                managedViewEvent.Dispatch("!ShowPopupCallBackOldPlayer");
+            }
+            else if (user.shouldShowNewBieActivity)
+            {
+                // 新手活动弹窗
+                managedViewEvent.Dispatch("!ShowNewBieActivity");
+            }
         }
 
         private void CheckCallBackOldPlayer()

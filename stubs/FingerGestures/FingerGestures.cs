@@ -154,17 +154,16 @@ public abstract class FingerInputReceiver : MonoBehaviour
     }
 }
 
-// Recognizes a drag once the finger has moved MoveTolerance pixels: Started, then InProgress on each move, then Ended
-// when the finger lifts.
-public class DragRecognizer : FingerInputReceiver
+// Keeps the gesture of each finger from the moment it goes down; the recognizers below decide what it becomes.
+public abstract class GestureRecognizer<T> : FingerInputReceiver where T : Gesture, new()
 {
     public float MoveTolerance = 5f;
 
-    readonly Dictionary<int, DragGesture> gestures = new Dictionary<int, DragGesture>();
+    protected readonly Dictionary<int, T> gestures = new Dictionary<int, T>();
 
     internal override void Down(int finger, Vector2 position, GameObject selection)
     {
-        gestures[finger] = new DragGesture
+        gestures[finger] = new T
         {
             Finger = finger,
             State = GestureRecognitionState.Ready,
@@ -174,7 +173,12 @@ public class DragRecognizer : FingerInputReceiver
             Selection = selection
         };
     }
+}
 
+// Recognizes a drag once the finger has moved MoveTolerance pixels: Started, then InProgress on each move, then Ended
+// when the finger lifts.
+public class DragRecognizer : GestureRecognizer<DragGesture>
+{
     internal override void Move(int finger, Vector2 position, GameObject selection)
     {
         DragGesture g;
@@ -226,25 +230,8 @@ public class DragRecognizer : FingerInputReceiver
 
 // Recognizes a tap: the finger lifts without having moved MoveTolerance pixels. Its selection is the object the
 // finger went down on.
-public class TapRecognizer : FingerInputReceiver
+public class TapRecognizer : GestureRecognizer<TapGesture>
 {
-    public float MoveTolerance = 5f;
-
-    readonly Dictionary<int, TapGesture> gestures = new Dictionary<int, TapGesture>();
-
-    internal override void Down(int finger, Vector2 position, GameObject selection)
-    {
-        gestures[finger] = new TapGesture
-        {
-            Finger = finger,
-            State = GestureRecognitionState.Ready,
-            StartPosition = position,
-            Position = position,
-            StartSelection = selection,
-            Selection = selection
-        };
-    }
-
     internal override void Move(int finger, Vector2 position, GameObject selection)
     {
         TapGesture g;
