@@ -73,7 +73,7 @@ namespace TorreDor
 
         private IMediatableView CreateNGUISubView(string viewId)
         {
-            IMediatableView nguiSubView = ViewUtilitites.GetUIRootView(UIScreenTypeId.NGUI).CreateSubView(viewId);
+            IMediatableView nguiSubView = ViewUtilitites.GetUIRootView(UIScreenTypeId.NGUI)?.CreateSubView(viewId);
             mediateView.Dispatch(nguiSubView);
             return nguiSubView;
         }

@@ -335,7 +335,7 @@ namespace TorreDor
         }
 #region Json文件映射类
 
-        private void UpdateConfigJson(string configId, JSONNode jsonNode)
+        public void UpdateConfigJson(string configId, JSONNode jsonNode)
         {
             switch (configId)
             {

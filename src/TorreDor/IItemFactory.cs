@@ -186,5 +186,7 @@ namespace TorreDor
         void InitElementBottle(Entity item, int index, bool initFromLevelData);
 
         void InitSpawnItemChangeType(Entity item, int index, ColorId colorId);
+
+        void InitSpawnChangeTypeBomb(Entity item, int index, string bombIds, ColorId colorId);
 	}
 }

@@ -7,7 +7,7 @@ using Alsanor.Foundation.Json;
 
 namespace TorreDor
 {
-    public interface IUserDataService
+    public interface IUserDataService : IKeyValueStore
     {
         JSONNode LoadFromDisk();
         void WriteToDisk(JSONNode data);

@@ -1286,6 +1286,16 @@ namespace TorreDor
 			AddItemView (view);
 		}
 
+		/// <summary>
+		/// A change-type item that, once it has changed, spawns the bombs of the comma-separated
+		/// bombIds (the same item ReplaceGiftBoxSpawnBomb builds in two steps).
+		/// </summary>
+		public void InitSpawnChangeTypeBomb (Entitas.Entity item, int index, string bombIds, ColorId colorId)
+		{
+			InitSpawnItemChangeType (item, index, colorId);
+			item.AddComponent<SpawnItemByChangeType> (CId.SpawnItemByChangeType).spawnItemIDs = new System.Collections.Generic.List<string> (bombIds.Split (','));
+		}
+
 		public void InitTravelQuestionBox (Entitas.Entity item, int index, ColorId colorId)
 		{
 			_item = item;

@@ -119,7 +119,7 @@ namespace TorreDor {
             RegisterObjective register = item.EnsureComponent<RegisterObjective>(CId.RegisterObjective);
             register.amount = Mathf.Max(1, register.amount);
             if (!item.HasComponent(CId.PreventScoring)) {
-                item.EnsureComponent(CId.ToBeScored);
+                item.EnsureComponent<ToBeScored>(CId.ToBeScored);
             }
             if (options.removeView && item.HasComponent(CId.ViewComponent)) {
                 item.PreventComponent(CId.AddItemView);

@@ -7,6 +7,7 @@ namespace TorreDor
     {
         private ITutorial _noTutorial;
         private readonly IDictionary<string, ITutorial> _tutorials = new Dictionary<string, ITutorial>();
+        private readonly List<ITutorial> _addedTutorials = new List<ITutorial>();
 
         public TutorialList()
         {
@@ -33,11 +34,26 @@ namespace TorreDor
 
         #region ITutorialList implementation
 
+        /// <summary>
+        /// A level without a tutorial of its own gets the first added tutorial that is not over yet.
+        /// </summary>
         public ITutorial GetTutorial(string levelName)
         {
             ITutorial ret = null;
             this._tutorials.TryGetValue(levelName, out ret);
+            if (ret == null)
+            {
+                ret = this._addedTutorials.Find(t => t.hasSteps && !t.IsTutorialEnd());
+            }
             return ret ?? this._noTutorial;
+        }
+
+        /// <summary>
+        /// Adds tutorials that are not in the config (e.g. made from the map); a config update keeps them.
+        /// </summary>
+        public void AddRange(IEnumerable<ITutorial> tutorials)
+        {
+            this._addedTutorials.AddRange(tutorials);
         }
 
         #endregion

@@ -957,7 +957,7 @@ namespace TorreDor
 			var VictoryTreasureLevelitem = NGUITools.AddChild(grid.gameObject, treasureBoxItem);
 			VictoryTreasureLevelitem.transform.localPosition = new Vector3(0,y,0);
 			VictoryTreasureLevelitem.SetActive(true);
-			VictoryTreasureLevelitem.GetComponent<VictoryTreasureLevelitem>().SetTreasure(treasureBox,treasureIcon,numLabel, isBase);
+			VictoryTreasureLevelitem.GetComponent<TorreDor.VictoryTreasureLevelitem>().SetTreasure(treasureBox,treasureIcon,numLabel, isBase);
 		}
 		public void ResetTreasureAwards()
 		{

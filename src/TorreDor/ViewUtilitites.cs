@@ -272,7 +272,7 @@ namespace TorreDor
                     GameObject child = MakeChild(component, path, field.Name);
                     Component part = child.GetComponent(type) ?? child.AddComponent(type);
                     field.SetValue(component, part);
-                    if (type.Namespace == typeof(ViewUtilitites).Namespace)
+                    if (type.Namespace == typeof(ViewUtilitites).Namespace || type.Namespace == null)
                     {
                         FillPlaceholders(part, path + "/" + field.Name, depth + 1, owners);
                     }

@@ -1,6 +1,6 @@
 /*
- * GameObject hierarchy helpers: moving an object under a new parent, and clearing a parent's
- * children (for grids that are rebuilt).
+ * GameObject hierarchy helpers: moving an object under a new parent, clearing a parent's
+ * children (for grids that are rebuilt), and restoring the shaders of a loaded object.
  */
 using UnityEngine;
 
@@ -29,6 +29,22 @@ namespace calmefen
         public static void AttachGameObjectAsChild(this GameObject child, GameObject parent)
         {
             ChangeParentLocalPosition(child, parent);
+        }
+
+        /// <summary>
+        /// Objects loaded from an asset bundle can lose their shaders; each renderer's material
+        /// (inactive children too) is given back the shader of the same name found here.
+        /// </summary>
+        public static void ResetShader(this GameObject obj)
+        {
+            foreach (Renderer renderer in obj.GetComponentsInChildren<Renderer>(true))
+            {
+                Material material = renderer.material;
+                if (material != null && material.shader != null)
+                {
+                    material.shader = Shader.Find(material.shader.name);
+                }
+            }
         }
 
         /// <summary>

@@ -47,7 +47,8 @@ public class UILabel : UIWidget
 
 public class UISprite : UIWidget
 {
-    public UIAtlas atlas;
+    // A sprite of a prefab or scene comes with its atlas.
+    public UIAtlas atlas = new UIAtlas();
     public string spriteName;
     public float fillAmount = 1f;
 
@@ -92,13 +93,20 @@ public class UISpriteData
     public int paddingBottom;
 }
 
-// A set of named sprites; there is no art, so it holds the sprites a host or test puts in spriteList.
+// A set of named sprites; there is no art, so it holds the sprites a host or test puts in spriteList, and any
+// other name the code asks for (a shipped atlas holds the sprites the code names) gets blank sprite data.
 public class UIAtlas : Object
 {
     public List<UISpriteData> spriteList = new List<UISpriteData>();
 
     public UISpriteData GetSprite(string name)
     {
-        return spriteList.Find(s => s.name == name);
+        UISpriteData sprite = spriteList.Find(s => s.name == name);
+        if (sprite == null && name != null)
+        {
+            sprite = new UISpriteData { name = name };
+            spriteList.Add(sprite);
+        }
+        return sprite;
     }
 }

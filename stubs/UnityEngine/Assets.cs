@@ -97,6 +97,12 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, Vector4> _globalVectors = new Dictionary<string, Vector4>();
 
+        // Nothing is compiled, so any name is found.
+        public static Shader Find(string name)
+        {
+            return new Shader { name = name };
+        }
+
         public static void SetGlobalVector(string name, Vector4 value)
         {
             _globalVectors[name] = value;
@@ -106,6 +112,7 @@ namespace UnityEngine
     public class Material : Object
     {
         public Color color = Color.white;
+        public Shader shader;
     }
 
     public class AudioClip : Object

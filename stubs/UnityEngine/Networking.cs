@@ -70,7 +70,8 @@ namespace UnityEngine.Networking
         public const string kHttpVerbGET = "GET";
         public const string kHttpVerbPOST = "POST";
 
-        static readonly HttpClient client = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
+        // The client requests go through; the host may give one of its own (e.g. one that answers from local files).
+        public static HttpClient client { get; set; } = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
 
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
         CancellationTokenSource cancel;

@@ -53,6 +53,10 @@ namespace UnityEngine
         // The folder that plays the part of the Resources folders (set by the host).
         public static string root { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 
+        // Called with the path and the blank placeholder made for a prefab, so the host can give it the parts the
+        // prefab would hold (set by the host).
+        public static Action<string, GameObject> placeholderMade;
+
         public static Object Load(string path)
         {
             return Load(path, typeof(Object));
@@ -98,7 +102,12 @@ namespace UnityEngine
             }
             if (type.IsAssignableFrom(typeof(GameObject)))
             {
-                return new GameObject(name, false);
+                var placeholder = new GameObject(name, false);
+                if (placeholderMade != null)
+                {
+                    placeholderMade(path, placeholder);
+                }
+                return placeholder;
             }
             if (typeof(Component).IsAssignableFrom(type))
             {
@@ -120,19 +129,42 @@ namespace UnityEngine
             }
         }
 
+        // Resources paths are not case-sensitive: each folder of the path is matched ignoring case.
+        static string FindDir(string path)
+        {
+            string dir = root;
+            foreach (string part in path.Split('/', '\\'))
+            {
+                if (part.Length == 0 || !Directory.Exists(dir))
+                {
+                    continue;
+                }
+                string next = Path.Combine(dir, part);
+                foreach (string d in Directory.GetDirectories(dir))
+                {
+                    if (string.Equals(Path.GetFileName(d), part, StringComparison.OrdinalIgnoreCase))
+                    {
+                        next = d;
+                    }
+                }
+                dir = next;
+            }
+            return dir;
+        }
+
         static string FindFile(string path)
         {
             string full = Path.Combine(root, path);
-            string dir = Path.GetDirectoryName(full);
+            string dir = FindDir(Path.GetDirectoryName(path) ?? "");
             if (!Directory.Exists(dir))
             {
                 return null;
             }
-            string[] files = Directory.GetFiles(dir, Path.GetFileName(full) + ".*");
+            string[] files = Directory.GetFiles(dir);
             Array.Sort(files, StringComparer.Ordinal);
             foreach (string f in files)
             {
-                if (Path.GetFileNameWithoutExtension(f) == Path.GetFileName(full) && !f.EndsWith(".meta", StringComparison.Ordinal))
+                if (string.Equals(Path.GetFileNameWithoutExtension(f), Path.GetFileName(full), StringComparison.OrdinalIgnoreCase) && !f.EndsWith(".meta", StringComparison.Ordinal))
                 {
                     return f;
                 }
@@ -161,7 +193,7 @@ namespace UnityEngine
             {
                 return result.ToArray();
             }
-            string dir = Path.Combine(root, path);
+            string dir = FindDir(path);
             if (Directory.Exists(dir))
             {
                 string[] files = Directory.GetFiles(dir, "*", SearchOption.AllDirectories);

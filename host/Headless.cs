@@ -1,0 +1,249 @@
+// The headless driver: what a headless run does around HeadlessAppView and HeadlessGameView. It starts the app
+// context, applies the loaded configs to the models, then plays a level: it creates the game view, ticks the
+// frames, sends StartGameSignal and plays the swaps the board offers until the round is won or lost.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Alsanor.Utils.Math;
+using strange.extensions.injector.api;
+using UnityEngine;
+
+namespace TorreDor.Host
+{
+    public class Headless
+    {
+        public const float FRAME = 1f / 30f;
+
+        public HeadlessAppView appView { get; private set; }
+        public HeadlessGameView gameView { get; private set; }
+
+        public ICrossContextInjectionBinder app
+        {
+            get { return appView.context.injectionBinder; }
+        }
+
+        public ICrossContextInjectionBinder game
+        {
+            get { return gameView.context.injectionBinder; }
+        }
+
+        // What a round came to.
+        public class Result
+        {
+            public int levelIndex;
+            public int levelNum;
+            public int maxMoves;
+            public int moves;
+            public int steps;
+            public PhaseType phase;
+            public RoundStats.Result? result;
+            public int stars;
+            public int score;
+
+            public bool won
+            {
+                get { return result == RoundStats.Result.Won; }
+            }
+
+            public bool lost
+            {
+                get { return phase == PhaseType.Losing || result == RoundStats.Result.Lost; }
+            }
+
+            public override string ToString()
+            {
+                return "level " + levelNum + " (index " + levelIndex + "): " + (won ? "WON" : lost ? "LOST" : "NOT ENDED")
+                    + " after " + moves + "/" + maxMoves + " moves, phase " + phase + ", stars " + stars + ", score " + score;
+            }
+        }
+
+        // Starts the headless app. The config service reads ../../configs/NAME.json from the working directory, so
+        // the working directory is set to host/bin first (or to the folder given).
+        public static Headless Start(string bin = null)
+        {
+            bin = bin ?? Path.Combine(Boot.RepoRoot(), "host", "bin");
+            Directory.CreateDirectory(bin);
+            Directory.SetCurrentDirectory(bin);
+
+            var headless = new Headless();
+            headless.appView = new HeadlessAppView();
+            headless.appView.Awake();
+            headless.ApplyConfigs();
+            headless.app.injector.Inject(ModelInstance.Instance);
+            return headless;
+        }
+
+        // The configs the headless service loaded, applied to the models by the app's own mapping (ConfigService).
+        private void ApplyConfigs()
+        {
+            var loaded = (HeadlessConfigService)app.GetInstance<IConfigService>();
+            var mapping = new GameObject("ConfigService").AddComponent<ConfigService>();
+            app.injector.Inject(mapping);
+            foreach (var config in loaded.configs)
+            {
+                mapping.UpdateConfigJson(config.Key, config.Value);
+            }
+            Console.WriteLine("HEADLESS : applied " + loaded.configs.Count + " configs, " + app.GetInstance<ILevelList>().levels.Count + " levels");
+        }
+
+        // Plays the level at index until the round ends or maxSteps frames have run, then removes the game.
+        public Result PlayLevel(int index, int maxSteps)
+        {
+            var levelList = app.GetInstance<ILevelList>();
+            levelList.currentLevelIndex = index;
+            RoundStats.Result? ended = null;
+            Action onEnded = () => ended = app.GetInstance<IRoundStats>().result;
+            var gameEnded = app.GetInstance<GameEndedSignal>();
+            gameEnded.AddListener(onEnded);
+
+            gameView = new HeadlessGameView();
+            gameView.Awake();
+            game.GetInstance<AddViewComponentSignal>().AddListener(GiveView);
+
+            var level = game.GetInstance<ILevel>();
+            var round = game.GetInstance<IRound>();
+            var phases = game.GetInstance<IGamePhases>();
+            var res = new Result { levelIndex = index, levelNum = level.levelNum, maxMoves = round.maxMoves };
+            Console.WriteLine("HEADLESS : level " + level.levelNum + " (index " + index + "), " + level.width + "x" + level.height
+                + ", " + round.maxMoves + " moves");
+
+            var bannerFrames = (int)(app.GetInstance<ISettings>().objectivesBannerVisibleDuration / FRAME);
+            var started = false;
+            var lastHurrah = false;
+            for (res.steps = 0; res.steps < maxSteps && ended == null && phases.currentType != PhaseType.Losing; res.steps++)
+            {
+                Tick();
+                if (!started)
+                {
+                    // The objectives banner shows while the initial board renders; the game starts when it hides.
+                    if (res.steps >= bannerFrames)
+                    {
+                        started = true;
+                        Console.WriteLine("HEADLESS : start game");
+                        app.GetInstance<StartGameSignal>().Dispatch();
+                    }
+                }
+                else if (phases.currentType == PhaseType.Winning && !lastHurrah)
+                {
+                    lastHurrah = true;
+                    Console.WriteLine("HEADLESS : won, last hurrah");
+                    app.GetInstance<StartLastHurrahSignal>().Dispatch();
+                }
+                else if (phases.currentType == PhaseType.ReceivingInput && !PlayMove(round.moves + 1))
+                {
+                    break;
+                }
+            }
+
+            res.phase = phases.currentType;
+            res.moves = round.moves;
+            res.result = ended;
+            var stats = app.GetInstance<IRoundStats>();
+            res.stars = ended == null ? 0 : stats.stars;
+            res.score = ended == RoundStats.Result.Won ? stats.score : game.GetInstance<IScore>().amount;
+            Console.WriteLine("HEADLESS : " + res);
+
+            gameEnded.RemoveListener(onEnded);
+            app.GetInstance<RemoveGameSignal>().Dispatch();
+            return res;
+        }
+
+        // One frame: the game's ticker and frame update (what the tick service raises), then the engine's frame
+        // (Loom, coroutines).
+        public void Tick()
+        {
+            app.GetInstance<ITimeTicker>().Update(FRAME);
+            app.GetInstance<IGameFrameUpdate>().OnGameFrameUpdate(FRAME);
+            Engine.Tick(FRAME);
+        }
+
+        // Finds the swap the board offers that matches the most items and plays it as the board view would: a tap
+        // on the origin, then a drag to the target.
+        public bool PlayMove(int number)
+        {
+            var moves = new List<PossibleMove>();
+            game.GetInstance<IFindPossibleMovesHelper>().Execute(moves, game.GetInstance<IBoard>().allIndices, false, true);
+            PossibleMove best = null;
+            var bestCount = -1;
+            foreach (var move in moves)
+            {
+                var count = 0;
+                foreach (var combo in move.resultingCombos)
+                {
+                    count += combo.items.Count;
+                }
+                if (move.isAlwaysSwappable)
+                {
+                    count = int.MaxValue;
+                }
+                if (count > bestCount)
+                {
+                    best = move;
+                    bestCount = count;
+                }
+            }
+            if (best == null)
+            {
+                Console.WriteLine("HEADLESS : no possible move");
+                return false;
+            }
+            Console.WriteLine("HEADLESS : move " + number + ": " + best.move.origin + " -> " + best.move.target);
+            game.GetInstance<HandleTapInputSignal>().Dispatch(best.move.origin);
+            game.GetInstance<ICurrentMove>().dragStarted = true;
+            game.GetInstance<HandleDragInputSignal>().Dispatch(new PairData(best.move.origin, best.move.target));
+            return true;
+        }
+
+        // Items get a view that draws nothing, as the board view's mediator would give them one.
+        private static void GiveView(ViewComponent component, string id)
+        {
+            component.view = new NoView();
+        }
+
+        // The `--headless` run: start, play the given level indices and print what happened. By default it plays
+        // the first level (index 0, won) and normal_5 (index 4: 80 gems of one colour in 3 moves, lost).
+        public static int Run(string[] args)
+        {
+            var headless = Start(Environment.GetEnvironmentVariable("HEADLESS_BIN"));
+            var indices = new List<int>();
+            foreach (var arg in args)
+            {
+                int index;
+                if (int.TryParse(arg, out index))
+                {
+                    indices.Add(index);
+                }
+            }
+            if (indices.Count == 0)
+            {
+                indices.Add(0);
+                indices.Add(4);
+            }
+            foreach (var index in indices)
+            {
+                headless.PlayLevel(index, 20000);
+            }
+            return 0;
+        }
+
+        private class NoView : IComponentView
+        {
+            public float HandleItemEvents(List<ItemEvents.Event> listOfEvents)
+            {
+                return 0f;
+            }
+
+            public void UpdatePosition(float x, float y)
+            {
+            }
+
+            public void UpdateLayer(int index, string spriteName, string layerName, int cullingLayer, Vector4<float> color = null)
+            {
+            }
+
+            public void Remove(float delay = 0f)
+            {
+            }
+        }
+    }
+}
