@@ -57,8 +57,9 @@ namespace TorreDor.Host
             }
         }
 
-        // Starts the headless app. The config service reads ../../configs/NAME.json from the working directory, so
-        // the working directory is set to host/bin first (or to the folder given).
+        // Starts the headless app (after Boot.Setup, which points Resources at the shipped data). The config service
+        // reads ../../configs/NAME.json from the working directory, so the working directory is set to host/bin
+        // first (or to the folder given).
         public static Headless Start(string bin = null)
         {
             bin = bin ?? Path.Combine(Boot.RepoRoot(), "host", "bin");
@@ -73,6 +74,12 @@ namespace TorreDor.Host
             return headless;
         }
 
+        // Ends the app context, so that a later Start makes a new one instead of joining this one.
+        public void Stop()
+        {
+            appView.context.OnRemove();
+        }
+
         // The configs the headless service loaded, applied to the models by the app's own mapping (ConfigService).
         private void ApplyConfigs()
         {
@@ -83,47 +90,54 @@ namespace TorreDor.Host
             {
                 mapping.UpdateConfigJson(config.Key, config.Value);
             }
+            UnityEngine.Object.Destroy(mapping.gameObject);
             Console.WriteLine("HEADLESS : applied " + loaded.configs.Count + " configs, " + app.GetInstance<ILevelList>().levels.Count + " levels");
         }
 
-        // Plays the level at index until the round ends or maxSteps frames have run, then removes the game.
-        public Result PlayLevel(int index, int maxSteps)
+        // Starts the round of the level at index as the game does: creates the game view, ticks the frames the
+        // objectives banner shows while the initial board renders, then sends StartGameSignal as the banner hides.
+        // Returns the frames ticked.
+        public int StartRound(int index)
         {
-            var levelList = app.GetInstance<ILevelList>();
-            levelList.currentLevelIndex = index;
-            RoundStats.Result? ended = null;
-            Action onEnded = () => ended = app.GetInstance<IRoundStats>().result;
-            var gameEnded = app.GetInstance<GameEndedSignal>();
-            gameEnded.AddListener(onEnded);
-
+            app.GetInstance<ILevelList>().currentLevelIndex = index;
             gameView = new HeadlessGameView();
             gameView.Awake();
             game.GetInstance<AddViewComponentSignal>().AddListener(GiveView);
 
             var level = game.GetInstance<ILevel>();
-            var round = game.GetInstance<IRound>();
-            var phases = game.GetInstance<IGamePhases>();
-            var res = new Result { levelIndex = index, levelNum = level.levelNum, maxMoves = round.maxMoves };
             Console.WriteLine("HEADLESS : level " + level.levelNum + " (index " + index + "), " + level.width + "x" + level.height
-                + ", " + round.maxMoves + " moves");
+                + ", " + game.GetInstance<IRound>().maxMoves + " moves");
 
-            var bannerFrames = (int)(app.GetInstance<ISettings>().objectivesBannerVisibleDuration / FRAME);
-            var started = false;
-            var lastHurrah = false;
-            for (res.steps = 0; res.steps < maxSteps && ended == null && phases.currentType != PhaseType.Losing; res.steps++)
+            var bannerFrames = (int)(app.GetInstance<ISettings>().objectivesBannerVisibleDuration / FRAME) + 1;
+            for (var step = 0; step < bannerFrames; step++)
             {
                 Tick();
-                if (!started)
-                {
-                    // The objectives banner shows while the initial board renders; the game starts when it hides.
-                    if (res.steps >= bannerFrames)
-                    {
-                        started = true;
-                        Console.WriteLine("HEADLESS : start game");
-                        app.GetInstance<StartGameSignal>().Dispatch();
-                    }
-                }
-                else if (phases.currentType == PhaseType.Winning && !lastHurrah)
+            }
+            Console.WriteLine("HEADLESS : start game");
+            app.GetInstance<StartGameSignal>().Dispatch();
+            return bannerFrames;
+        }
+
+        // Plays the level at index until the round ends or maxSteps frames have run, then removes the game.
+        public Result PlayLevel(int index, int maxSteps)
+        {
+            RoundStats.Result? ended = null;
+            Action onEnded = () => ended = app.GetInstance<IRoundStats>().result;
+            var gameEnded = app.GetInstance<GameEndedSignal>();
+            gameEnded.AddListener(onEnded);
+
+            var res = new Result { levelIndex = index };
+            res.steps = StartRound(index);
+            var round = game.GetInstance<IRound>();
+            var phases = game.GetInstance<IGamePhases>();
+            res.levelNum = game.GetInstance<ILevel>().levelNum;
+            res.maxMoves = round.maxMoves;
+
+            var lastHurrah = false;
+            for (; res.steps < maxSteps && ended == null && phases.currentType != PhaseType.Losing; res.steps++)
+            {
+                Tick();
+                if (phases.currentType == PhaseType.Winning && !lastHurrah)
                 {
                     lastHurrah = true;
                     Console.WriteLine("HEADLESS : won, last hurrah");
@@ -204,7 +218,7 @@ namespace TorreDor.Host
         // the first level (index 0, won) and normal_5 (index 4: 80 gems of one colour in 3 moves, lost).
         public static int Run(string[] args)
         {
-            var headless = Start(Environment.GetEnvironmentVariable("HEADLESS_BIN"));
+            var headless = Start();
             var indices = new List<int>();
             foreach (var arg in args)
             {
@@ -219,11 +233,13 @@ namespace TorreDor.Host
                 indices.Add(0);
                 indices.Add(4);
             }
+            var ended = true;
             foreach (var index in indices)
             {
-                headless.PlayLevel(index, 20000);
+                var result = headless.PlayLevel(index, 20000);
+                ended &= result.won || result.lost;
             }
-            return 0;
+            return ended ? 0 : 1;
         }
 
         private class NoView : IComponentView

@@ -107,16 +107,82 @@ namespace TorreDor.Host
             { "/objectiveIconPrefab$", (path, go) =>
                 {
                     SceneRoot.Add(go, "UISprite", path);
-                    SceneRoot.Add(go, "ObjectiveView", path);
+                    // The in-game HUD's icons also play their collect animation.
+                    SceneRoot.Add(go, path.EndsWith("/objectiveIconsContainer/objectiveIconPrefab") ? "TorreDor.ObjectiveViewStage" : "ObjectiveView", path);
                 } },
             { "/PreStartView/vedioAdCollider$", (path, go) => SceneRoot.Add(go, "UISprite", path) },
             { "/UIAnimationScreen/(.*/)?heartSprite$", (path, go) => SceneRoot.Add(go, "UnityEngine.Animation", path) },
             // The lucky bonus movies and the avatars' frame animations.
             { "^Prefabs/UI/NGUI/LuckyBonus/RundamBonus_", (path, go) => SceneRoot.Add(go, "GAF.Core.GAFMovieClip", path) },
-            { @"^Prefabs/Avatar/\d+$", (path, go) => SceneRoot.Add(go, "TorreDor.FrameAnimation", path) },
+            // An avatar's frame animation draws its layers on numbered sprites "0".."6", their shadows on "7".."13" and
+            // the body's shadow on "14".
+            { @"^Prefabs/Avatar/\d+$", (path, go) =>
+                {
+                    for (var i = 0; i < 15; i++)
+                    {
+                        var layer = SceneRoot.Child(go, i.ToString(), path);
+                        SceneRoot.Add(layer, "UISprite", path + "/" + i);
+                        SceneRoot.Add(layer, "UISpriteAnimation", path + "/" + i);
+                    }
+                    SceneRoot.Add(go, "TorreDor.FrameAnimation", path);
+                } },
             { "/StartDiceView/item_sprite_m$", (path, go) => SceneRoot.Add(go, "UnityEngine.Animation", path) },
+            // The board takes the finger's drags and taps (its touch colliders are what the finger lands on).
+            { "^Prefabs/Game/Board$", (path, go) =>
+                {
+                    go.AddComponent<DragRecognizer>();
+                    go.AddComponent<TapRecognizer>();
+                } },
+            // The won banner's "yeah" skeleton plays its animation once when it shows, then the banner goes on.
+            { "/WonBannerView/yeah_ske$", (path, go) =>
+                {
+                    var skeleton = (Spine.Unity.SkeletonAnimation)SceneRoot.Add(go, "Spine.Unity.SkeletonAnimation", path);
+                    skeleton.skeletonDataAsset = new Spine.Unity.SkeletonDataAsset();
+                    skeleton.skeletonDataAsset.durations["animation"] = 1.5f;
+                    go.AddComponent<SpineStartAnimation>().animationName = "animation";
+                } },
+            // The results screen: its panel fades in; the avatars' victory skeletons by avatar kind (id / 1000); the
+            // reward groups of one, two and three items.
+            { "^Prefabs/UI/NGUI/VictoryScreen/VictoryView$", (path, go) =>
+                {
+                    var view = (TorreDor.VictoryView)SceneRoot.Add(go, "TorreDor.VictoryView", path);
+                    SceneRoot.Add(view.panelNode, "TweenAlpha", path + "/panelNode");
+                    view.clearSumikkos = Array.ConvertAll(SceneRoot.Children(go, path, "clearSumikko", 5),
+                        sumikko => (Spine.Unity.SkeletonAnimation)SceneRoot.Add(sumikko, "Spine.Unity.SkeletonAnimation", path + "/" + sumikko.name));
+                    view.itemsOne = Items(go, path, "itemsOne", 1);
+                    view.itemsTwo = Items(go, path, "itemsTwo", 2);
+                    view.itemsThree = Items(go, path, "itemsThree", 3);
+                } },
+            { "^Prefabs/Game/GameContext/boardShine$", (path, go) => SceneRoot.Add(go, "UnityEngine.Animation", path) },
+            { "^Prefabs/Game/GameHUD/GameHUDView/(cascadeMessageLabel|hintMessageLabel)$", (path, go) => SceneRoot.Add(go, "UnityEngine.Animation", path) },
+            // The HUD's three score stars, and the three stars that fly when the level is won.
+            { "^Prefabs/Game/GameHUD/GameHUDView/scoreView$", (path, go) =>
+                {
+                    var view = (TorreDor.ScoreView)SceneRoot.Add(go, "TorreDor.ScoreView", path);
+                    view.starViews = Array.ConvertAll(SceneRoot.Children(go, path, "star", 3),
+                        star => (TorreDor.StarView)SceneRoot.Add(star, "TorreDor.StarView", path + "/" + star.name));
+                } },
+            { "^Prefabs/UI/NGUI/UIAnimationScreen$", (path, go) =>
+                {
+                    var view = (TorreDor.UIAnimationView)SceneRoot.Add(go, "TorreDor.UIAnimationView", path);
+                    view.flyStarAnimators = Array.ConvertAll(SceneRoot.Children(go, path, "flyStar", 3),
+                        star => (Animator)SceneRoot.Add(star, "UnityEngine.Animator", path + "/" + star.name));
+                } },
             { "/IntroView/buttons$", (path, go) => SceneRoot.Add(go, "UnityEngine.Animator", path) },
+            // The game screen holds the "Gems" spawn pool, whose prefabs include the layer a board item draws a sprite on.
+            { "^Prefabs/Game/GameContext$", (path, go) => go.AddComponent<GemsPool>() },
+            { "^Prefabs/Game/Gems/BoardItemLayer$", (path, go) => go.AddComponent<SpriteRenderer>() },
+            // A board item's layers go under its first child.
+            { "^Prefabs/Game/Items/[^/]+$", (path, go) => SceneRoot.Child(go, "layers", path) },
         };
+
+        // count item sprites in a group of their own (a reward group is shown and hidden as a whole).
+        private static UISprite[] Items(GameObject root, string path, string name, int count)
+        {
+            var group = SceneRoot.Child(root, name, path);
+            return Array.ConvertAll(SceneRoot.Children(group, path + "/" + name, "item", count),
+                item => (UISprite)SceneRoot.Add(item, "UISprite", path + "/" + name + "/" + item.name));
+        }
 
         public static string RepoRoot()
         {
@@ -138,6 +204,7 @@ namespace TorreDor.Host
             UnityEngine.Networking.UnityWebRequest.client = new System.Net.Http.HttpClient(new LocalContent(Path.Combine(RepoRoot(), "host", "content")));
             Resources.placeholderMade = (path, go) =>
             {
+                if (Environment.GetEnvironmentVariable("HOSTDBG") != null) Console.WriteLine("DBG placeholder " + path);
                 foreach (var prefab in prefabs)
                 {
                     if (Regex.IsMatch(path, prefab.Key))
@@ -194,7 +261,7 @@ namespace TorreDor.Host
     // With --play the host plays the player's part: once a screen's view has been up for a second it taps, once, the
     // button that leads on: start on the home screen, skip on the opening story, the current level on the map, start
     // on the level's start screen.
-    public class Player : MonoBehaviour
+    public partial class Player : MonoBehaviour
     {
         private static readonly KeyValuePair<string, Action<Component>>[] taps =
         {
@@ -203,13 +270,23 @@ namespace TorreDor.Host
             new KeyValuePair<string, Action<Component>>("TorreDor.WorldMapView_New",
                 view => ((TorreDor.WorldMapView_New)view).OnLevelClicked(TorreDor.ModelInstance.Instance.user.maxLevelIndex)),
             new KeyValuePair<string, Action<Component>>("TorreDor.PreStartView", view => ((TorreDor.PreStartView)view).OnStart()),
+            new KeyValuePair<string, Action<Component>>("TorreDor.VictoryView", view =>
+                {
+                    PrintResult();
+                    ((TorreDor.VictoryView)view).OnClose();
+                }),
         };
 
         private readonly Dictionary<string, float> shownAt = new Dictionary<string, float>();
         private readonly HashSet<string> tapped = new HashSet<string>();
 
+        private float receivingSince = -1f;
+        private float backOnMapAt = -1f;
+
         private void Update()
         {
+            PlayBoard();
+            BackOnMap();
             foreach (var tap in taps)
             {
                 var view = tapped.Contains(tap.Key) ? null : UnityEngine.Object.FindObjectOfType(SceneRoot.Find(tap.Key)) as Component;
@@ -228,6 +305,150 @@ namespace TorreDor.Host
                     tap.Value(view);
                 }
             }
+        }
+    }
+
+    // The "Gems" spawn pool the game screen holds: when the screen is made it gives the pool its prefabs.
+    public class GemsPool : MonoBehaviour
+    {
+        private void Awake()
+        {
+            var layer = (GameObject)Resources.Load("Prefabs/Game/Gems/BoardItemLayer", typeof(GameObject));
+            PathologicalGames.PoolManager.Pools["Gems"].prefabs["BoardItemLayer"] = layer.transform;
+        }
+    }
+
+    // The player's finger on the board: once the round has taken input for half a second, it plays the swap that
+    // matches the most items (as the headless driver chooses it): down on the origin's touch collider, a move onto the
+    // target's and up there, fed to FingerGestures as the touch screen would.
+    public partial class Player
+    {
+        private void PlayBoard()
+        {
+            var contextView = UnityEngine.Object.FindObjectOfType<TorreDor.GameContextView>();
+            var board = UnityEngine.Object.FindObjectOfType<TorreDor.BoardView>();
+            if (contextView == null || contextView.context == null || board == null || !board.acceptingInput)
+            {
+                receivingSince = -1f;
+                return;
+            }
+            var game = contextView.context.injectionBinder;
+            if (game.GetInstance<TorreDor.IGamePhases>().currentType != TorreDor.PhaseType.ReceivingInput)
+            {
+                receivingSince = -1f;
+                return;
+            }
+            if (receivingSince < 0f)
+            {
+                receivingSince = Time.time;
+            }
+            if (Time.time - receivingSince < 0.5f)
+            {
+                return;
+            }
+            receivingSince = -1f;
+            var move = BestMove(game);
+            if (move == null)
+            {
+                Console.WriteLine("HOST : no possible move");
+                return;
+            }
+            GameObject origin = null;
+            GameObject target = null;
+            foreach (var collider in UnityEngine.Object.FindObjectsOfType<TouchIndex>())
+            {
+                if (collider.index == move.origin)
+                {
+                    origin = collider.gameObject;
+                }
+                else if (collider.index == move.target)
+                {
+                    target = collider.gameObject;
+                }
+            }
+            if (origin == null || target == null)
+            {
+                Console.WriteLine("HOST : no touch collider for " + move.origin + " -> " + move.target);
+                return;
+            }
+            var round = game.GetInstance<TorreDor.IRound>();
+            Console.WriteLine("HOST : drag " + (round.moves + 1) + ": " + move.origin + " -> " + move.target);
+            var from = (Vector2)origin.transform.localPosition * 100f;
+            var to = (Vector2)target.transform.localPosition * 100f;
+            FingerGestures.FingerDown(0, from, origin);
+            FingerGestures.FingerMove(0, to, target);
+            FingerGestures.FingerUp(0, to, target);
+        }
+
+        // The level's result line, as the results screen shows it, and the stars the save now holds for it.
+        private static void PrintResult()
+        {
+            var app = UnityEngine.Object.FindObjectOfType<TorreDor.AppView>().context.injectionBinder;
+            var stats = app.GetInstance<TorreDor.IRoundStats>();
+            var index = app.GetInstance<TorreDor.ILevelList>().currentLevelIndex;
+            var user = TorreDor.ModelInstance.Instance.user;
+            Console.WriteLine("HOST : level " + (index + 1) + " (index " + index + "): " + stats.result.ToString().ToUpper()
+                + " after " + stats.moves + " moves, stars " + stats.stars + ", score " + stats.score
+                + "; saved stars " + user.GetStars(index) + ", next level index " + user.maxLevelIndex);
+        }
+
+        // Once the results screen has been left and the map has been up for three seconds (its star animations), the run ends.
+        private void BackOnMap()
+        {
+            var map = tapped.Contains("TorreDor.VictoryView") ? UnityEngine.Object.FindObjectOfType<TorreDor.WorldMapView_New>() : null;
+            if (map == null || !map.gameObject.activeInHierarchy || UnityEngine.Object.FindObjectOfType<TorreDor.VictoryView>() != null
+                && UnityEngine.Object.FindObjectOfType<TorreDor.VictoryView>().gameObject.activeInHierarchy)
+            {
+                backOnMapAt = -1f;
+                return;
+            }
+            if (backOnMapAt < 0f)
+            {
+                backOnMapAt = Time.time;
+            }
+            else if (Time.time - backOnMapAt > 3f)
+            {
+                Console.WriteLine("HOST : back on the map, the run ends");
+                Application.Quit();
+            }
+        }
+
+        // The swap the board offers that matches the most items (an always-swappable one first).
+        private static TorreDor.Move BestMove(strange.extensions.injector.api.ICrossContextInjectionBinder game)
+        {
+            var moves = new List<TorreDor.PossibleMove>();
+            game.GetInstance<TorreDor.IFindPossibleMovesHelper>().Execute(moves, game.GetInstance<TorreDor.IBoard>().allIndices, false, true);
+            TorreDor.Move best = null;
+            var bestCount = -1;
+            foreach (var move in moves)
+            {
+                var count = 0;
+                foreach (var combo in move.resultingCombos)
+                {
+                    count += combo.items.Count;
+                }
+                if (move.isAlwaysSwappable)
+                {
+                    count = int.MaxValue;
+                }
+                if (count > bestCount)
+                {
+                    best = move.move;
+                    bestCount = count;
+                }
+            }
+            return best;
+        }
+    }
+
+    // The animation a skeleton plays, once, each time its object is shown (as set on the skeleton in the prefab).
+    public class SpineStartAnimation : MonoBehaviour
+    {
+        public string animationName;
+
+        private void OnEnable()
+        {
+            GetComponent<Spine.Unity.SkeletonAnimation>().state.SetAnimation(0, animationName, false);
         }
     }
 

@@ -32,7 +32,7 @@ namespace TorreDor
         /// How many levels of object fields get placeholders: the view's fields, and the fields of
         /// the components made for them.
         /// </summary>
-        private const int PLACEHOLDER_DEPTH = 2;
+        private const int PLACEHOLDER_DEPTH = 3;
 
         /// <summary>
         /// Components that prefabs which are not views carry and that the code reads off the

@@ -8,7 +8,7 @@ using GAFInternal.Core;
 
 namespace TorreDor
 {
-	public class WorldMapView_New : WireableView, IWorldMapView
+	public class WorldMapView_New : WireableView, IWorldMapView, IBaseWorldMapView
 	{
 		public static bool NoEscape = false;
 

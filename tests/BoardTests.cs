@@ -1,0 +1,156 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Alsanor.Foundation.Json;
+using Alsanor.Utils;
+using Entitas;
+using strange.extensions.injector.api;
+using TorreDor.Host;
+using Xunit;
+
+namespace TorreDor.Tests
+{
+    // The headless game is one app per process (static engine state, the shared random numbers), so its tests run alone.
+    [CollectionDefinition("Headless game", DisableParallelization = true)]
+    public class HeadlessGameCollection
+    {
+    }
+
+    // The board rules through the game's own input signals, commands and phase systems, on a 5x5 level with fixed colours.
+    // The board is hex columns, odd columns half a cell higher: an even column x touches (x+1, y) and (x+1, y+1), an odd
+    // one (x+1, y-1) and (x+1, y). Connected gems of one colour dissolve from 4 (settings comboMinLength), 5 make a
+    // bullet (comboBulletLength) in the swapped cell (CreateSuperGemsSystem). The bottom row's even columns are not on the board.
+    [Collection("Headless game")]
+    public class BoardTests : IDisposable
+    {
+        private static readonly string[] COLORS = { "30330", "01023", "22123", "13230", "01323" };
+
+        private Headless headless;
+        private IBoard board;
+        private IRound round;
+        private Entity originItem;
+        private Entity targetItem;
+
+        [Fact]
+        public void SwapMakingFourInARowDissolvesThemAndRefillsTheBoard()
+        {
+            // (2,3) colour 2 and (3,3) colour 3 swap: column 3 rows 1-4 turn 2.
+            PlaySwap(2, 3, 3, 3);
+
+            Assert.Equal(1, round.moves);
+            Assert.True(game.GetInstance<IObjectives>().GetColorCount(ColorId.Color2) >= 4);
+            var combos = new List<Combo>();
+            game.GetInstance<IFindCombosHelper>().Execute(combos, board.allIndices, false);
+            Assert.Empty(combos);
+            foreach (var index in board.allIndices)
+            {
+                var offBoard = board.IsInvisible(index) || board.GetItemAt(LayerId.Fields, index).HasComponent(CId.Invisible);
+                Assert.True(offBoard || !board.GetItemAt(LayerId.Items, index).HasComponent(CId.Empty), "empty cell " + index);
+            }
+        }
+
+        [Fact]
+        public void SwapMakingNoComboIsReverted()
+        {
+            // (0,1) colour 0 and (1,1) colour 1 swap: no four connected.
+            PlaySwap(0, 1, 1, 1);
+
+            Assert.Equal(0, round.moves);
+            Assert.Same(originItem, board.GetItemAt(LayerId.Items, board.GetIndex(0, 1)));
+            Assert.Same(targetItem, board.GetItemAt(LayerId.Items, board.GetIndex(1, 1)));
+            Assert.Equal(ColorId.Color0, originItem.GetComponent<ItemColor>(CId.ItemColor).id);
+            Assert.Equal(ColorId.Color1, targetItem.GetComponent<ItemColor>(CId.ItemColor).id);
+        }
+
+        [Fact]
+        public void SwapMakingFiveConnectedCreatesABullet()
+        {
+            // (1,2) colour 2 and (2,2) colour 1 swap: (2,2) joins (2,3), (3,1), (3,2) and (3,4).
+            PlaySwap(1, 2, 2, 2);
+
+            Assert.Equal(1, round.moves);
+            Assert.Equal(1, app.GetInstance<IRoundStats>().bulletsCreated);
+            Assert.Single(board.FindItemsWithComponent(LayerId.Items, CId.ItemType),
+                item => item.GetComponent<ItemType>(CId.ItemType).id == ItemTypeId.Bullet);
+        }
+
+        // Starts the app, adds the test level to the level list as the config mapping adds level files, starts its round
+        // and plays a swap as the board view does (a tap on the origin, then a drag to the target), ticking until the
+        // board takes input again.
+        private void PlaySwap(int originX, int originY, int targetX, int targetY)
+        {
+            Boot.Setup(Path.Combine(Path.GetTempPath(), "torredor-board-tests"));
+            headless = Headless.Start();
+            var levels = app.GetInstance<ILevelList>();
+            levels.UpdateLevelUnit(JSON.Deserialize(LevelJson()));
+            var levelIndex = -1;
+            for (var i = 0; i < levels.levels.Count; i++)
+            {
+                levelIndex = levels.levels[i].name == "board_test" ? i : levelIndex;
+            }
+            SeededRandom.Init(5);
+            headless.StartRound(levelIndex);
+
+            board = game.GetInstance<IBoard>();
+            round = game.GetInstance<IRound>();
+            var phases = game.GetInstance<IGamePhases>();
+            Assert.Equal(PhaseType.ReceivingInput, phases.currentType);
+            var origin = board.GetIndex(originX, originY);
+            var target = board.GetIndex(targetX, targetY);
+            originItem = board.GetItemAt(LayerId.Items, origin);
+            targetItem = board.GetItemAt(LayerId.Items, target);
+
+            game.GetInstance<HandleTapInputSignal>().Dispatch(origin);
+            game.GetInstance<ICurrentMove>().dragStarted = true;
+            game.GetInstance<HandleDragInputSignal>().Dispatch(new PairData(origin, target));
+            Assert.NotEqual(PhaseType.ReceivingInput, phases.currentType);
+            for (var step = 0; step < 3000 && phases.currentType != PhaseType.ReceivingInput; step++)
+            {
+                headless.Tick();
+            }
+            Assert.Equal(PhaseType.ReceivingInput, phases.currentType);
+        }
+
+        // The level in the level file format: spawners on the top row, gems of the fixed colours everywhere else.
+        private static string LevelJson()
+        {
+            var none = Grid("-----");
+            var random = Grid("?????");
+            var zero = Grid("00000");
+            var layer = ",\"colors\":" + random + ",\"hitpoints\":" + zero + ",\"options\":" + random + "}";
+            return "{\"content\":{\"9999\":{\"n\":26,\"id\":\"T0027\",\"name\":\"board_test\",\"width\":5,\"height\":5,\"maxMoves\":20,"
+                + "\"energy\":1,\"colorWinningConditions\":[{\"colors\":[0],\"amount\":100}],\"starThresholds\":[1000,2000,3000],"
+                + "\"colorSpawningOrder\":[0,1,2,3],\"companionRequiredCharge\":10,\"blockEdges\":" + zero + ",\"layers\":{"
+                + "\"fields\":{\"types\":[\"AAAAA\",\"OOOOO\",\"OOOOO\",\"OOOOO\",\"OOOOO\"]" + layer
+                + ",\"items\":{\"types\":" + Grid("*****") + ",\"colors\":[\"" + string.Join("\",\"", COLORS) + "\"],\"hitpoints\":" + zero
+                + ",\"options\":" + random + "},\"covers\":{\"types\":" + none + layer + "}}}}";
+        }
+
+        private static string Grid(string row)
+        {
+            return "[\"" + string.Join("\",\"", new[] { row, row, row, row, row }) + "\"]";
+        }
+
+        private ICrossContextInjectionBinder app
+        {
+            get { return headless.app; }
+        }
+
+        private ICrossContextInjectionBinder game
+        {
+            get { return headless.game; }
+        }
+
+        public void Dispose()
+        {
+            if (headless != null)
+            {
+                if (headless.gameView != null)
+                {
+                    app.GetInstance<RemoveGameSignal>().Dispatch();
+                }
+                headless.Stop();
+            }
+        }
+    }
+}
