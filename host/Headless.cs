@@ -175,9 +175,26 @@ namespace TorreDor.Host
         // on the origin, then a drag to the target.
         public bool PlayMove(int number)
         {
+            var best = BestMove(game);
+            if (best == null)
+            {
+                Console.WriteLine("HEADLESS : no possible move");
+                return false;
+            }
+            Console.WriteLine("HEADLESS : move " + number + ": " + best.origin + " -> " + best.target);
+            game.GetInstance<HandleTapInputSignal>().Dispatch(best.origin);
+            game.GetInstance<ICurrentMove>().dragStarted = true;
+            game.GetInstance<HandleDragInputSignal>().Dispatch(new PairData(best.origin, best.target));
+            return true;
+        }
+
+        // The swap a player would pick: one that is always swappable (a special), else the one that matches the most
+        // items, from the game's own possible-moves helper; null when there is none.
+        public static Move BestMove(ICrossContextInjectionBinder game)
+        {
             var moves = new List<PossibleMove>();
             game.GetInstance<IFindPossibleMovesHelper>().Execute(moves, game.GetInstance<IBoard>().allIndices, false, true);
-            PossibleMove best = null;
+            Move best = null;
             var bestCount = -1;
             foreach (var move in moves)
             {
@@ -192,20 +209,11 @@ namespace TorreDor.Host
                 }
                 if (count > bestCount)
                 {
-                    best = move;
+                    best = move.move;
                     bestCount = count;
                 }
             }
-            if (best == null)
-            {
-                Console.WriteLine("HEADLESS : no possible move");
-                return false;
-            }
-            Console.WriteLine("HEADLESS : move " + number + ": " + best.move.origin + " -> " + best.move.target);
-            game.GetInstance<HandleTapInputSignal>().Dispatch(best.move.origin);
-            game.GetInstance<ICurrentMove>().dragStarted = true;
-            game.GetInstance<HandleDragInputSignal>().Dispatch(new PairData(best.move.origin, best.move.target));
-            return true;
+            return best;
         }
 
         // Items get a view that draws nothing, as the board view's mediator would give them one.

@@ -1,7 +1,8 @@
 // The host: it plays Unity's part and no more. It builds each scene's root objects (the scenes themselves are not
 // written: a scene here is the list of its root objects and the classes of their components), runs the frames and
 // prints the log. `dotnet run --project host [-- SCENE]` starts the app from the Splash scene (or the scene named);
-// `-- --headless` starts HeadlessAppView as a headless run does.
+// `-- --headless` starts HeadlessAppView as a headless run does; `-- --play` also plays the player's part (below): it
+// plays the current level to its results screen, prints the result and ends the run back on the map.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -46,7 +47,7 @@ namespace TorreDor.Host
                 player.AddComponent<Player>();
             }
             Boot.LoadScene(scene);
-            Boot.Run(play ? 1800 : 600);
+            Boot.Run(play ? 9000 : 600);
             return 0;
         }
     }
@@ -204,7 +205,6 @@ namespace TorreDor.Host
             UnityEngine.Networking.UnityWebRequest.client = new System.Net.Http.HttpClient(new LocalContent(Path.Combine(RepoRoot(), "host", "content")));
             Resources.placeholderMade = (path, go) =>
             {
-                if (Environment.GetEnvironmentVariable("HOSTDBG") != null) Console.WriteLine("DBG placeholder " + path);
                 foreach (var prefab in prefabs)
                 {
                     if (Regex.IsMatch(path, prefab.Key))
@@ -243,24 +243,12 @@ namespace TorreDor.Host
                 Engine.Tick(1f / 30f);
             }
         }
-
-        public static bool StartHeadless()
-        {
-            var type = SceneRoot.Find("TorreDor.HeadlessAppView");
-            if (type == null)
-            {
-                Debug.LogError("HOST : TorreDor.HeadlessAppView is not in the build yet");
-                return false;
-            }
-            var view = Activator.CreateInstance(type);
-            type.GetMethod("Awake").Invoke(view, null);
-            return true;
-        }
     }
 
     // With --play the host plays the player's part: once a screen's view has been up for a second it taps, once, the
     // button that leads on: start on the home screen, skip on the opening story, the current level on the map, start
-    // on the level's start screen.
+    // on the level's start screen, close on the results screen (printing the level's result first). On the board it
+    // drags the swaps (PlayBoard); back on the map after the results screen, the run ends.
     public partial class Player : MonoBehaviour
     {
         private static readonly KeyValuePair<string, Action<Component>>[] taps =
@@ -347,7 +335,7 @@ namespace TorreDor.Host
                 return;
             }
             receivingSince = -1f;
-            var move = BestMove(game);
+            var move = Headless.BestMove(game);
             if (move == null)
             {
                 Console.WriteLine("HOST : no possible move");
@@ -411,33 +399,6 @@ namespace TorreDor.Host
                 Console.WriteLine("HOST : back on the map, the run ends");
                 Application.Quit();
             }
-        }
-
-        // The swap the board offers that matches the most items (an always-swappable one first).
-        private static TorreDor.Move BestMove(strange.extensions.injector.api.ICrossContextInjectionBinder game)
-        {
-            var moves = new List<TorreDor.PossibleMove>();
-            game.GetInstance<TorreDor.IFindPossibleMovesHelper>().Execute(moves, game.GetInstance<TorreDor.IBoard>().allIndices, false, true);
-            TorreDor.Move best = null;
-            var bestCount = -1;
-            foreach (var move in moves)
-            {
-                var count = 0;
-                foreach (var combo in move.resultingCombos)
-                {
-                    count += combo.items.Count;
-                }
-                if (move.isAlwaysSwappable)
-                {
-                    count = int.MaxValue;
-                }
-                if (count > bestCount)
-                {
-                    best = move.move;
-                    bestCount = count;
-                }
-            }
-            return best;
         }
     }
 
