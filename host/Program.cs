@@ -229,6 +229,17 @@ namespace TorreDor.Host
                 return;
             }
             Console.WriteLine("HOST : scene " + name);
+            // The behaviour-tree test reads its tree under Application.dataPath (Unity's Assets folder, which holds
+            // Resources), not from the save.
+            if (name == "TestBehaviourTree")
+            {
+                Application.dataPath = RepoRoot();
+            }
+            // The level editor writes its levels into Resources/Configuration under Application.dataPath (here the save).
+            if (name == "EditorLoader")
+            {
+                Directory.CreateDirectory(Path.Combine(Application.dataPath, "Resources", "Configuration"));
+            }
             foreach (var root in roots)
             {
                 root.Build();

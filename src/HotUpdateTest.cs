@@ -42,6 +42,8 @@ public class HotUpdateTest : MonoBehaviour
 
 		if (GUILayout.Button("Check Update", GUILayout.Width(width), GUILayout.Height(height)))
 		{
+			this.AddEvent<InitialSyncDataArg>((sender, arg) => OnDownloadDataCallBack());
+			_updateServer.CheckUpdate(FileHelper.ContactPath(TorreDor.ServiceConsts.GetResourceURL(), FileDefine.HOT_UPDATE_FOLDER + "/" + UrlVersion));
 		}
 		if (GUILayout.Button("LoadScene", GUILayout.Width(width), GUILayout.Height(height)))
 		{

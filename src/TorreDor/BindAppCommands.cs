@@ -15,6 +15,9 @@ namespace TorreDor
 			commandBinder.Bind<CheckToRefillBoostsSignal>().To<CheckToRefillBoosts>().Pooled().Weak(); 
 			commandBinder.Bind<SyncUserSignal>().To<SyncUser>().Pooled().Weak();  
 			commandBinder.Bind<SyncConfigSignal>().To<SyncConfig>().Pooled().Weak();  
+			commandBinder.Bind<WriteLevelsToDiskSignal>().To<WriteLevelsToDisk>().Pooled().Weak();
+			commandBinder.Bind<GoBackToEditorSignal>().To<GoBackToEditor>().Pooled().Weak();
+			commandBinder.Bind<UpdateItemObjectiveSettingsSignal>().To<UpdateItemObjectiveSettings>().Pooled().Weak();
 			commandBinder.Bind<SaveUserSignal>().To<SaveUser>().Pooled().Weak();  
 			commandBinder.Bind<RefreshUserSignal>().To<RefreshUser>().Pooled().Weak(); 
 			commandBinder.Bind<RefreshFromConfigSignal>().To<RefreshFromConfig>().Pooled().Weak(); 

@@ -23,6 +23,10 @@ namespace TorreDor
 			mediatorMap.Register<IBoostPurchaseView,BoostPurchaseMediator>();
             mediatorMap.Register<IWonBannerView,WonBannerMediator>();
 			mediatorMap.Register<ISettingsView,SettingsMediator>();
+			mediatorMap.Register<IEditorHUDView,EditorHUDMediator>();
+			mediatorMap.Register<ILevelListView,LevelListMediator>();
+			mediatorMap.Register<ILevelSelectorView,LevelSelectorMediator>();
+			mediatorMap.Register<ILevelSettingsView,LevelSettingsMediator>();
             mediatorMap.Register<IPopupNoticeView,PopupNoticeMediator>();
             mediatorMap.Register<IPopupCheckInView,PopupCheckInMediator>();
             mediatorMap.Register<IContinousLoginBonusView, ContinousLoginBonusMediator>();

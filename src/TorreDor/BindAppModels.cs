@@ -154,6 +154,7 @@ namespace TorreDor
             Bind<IEventTimeConfigList, EventTimeConfigList>().CrossContext();
             Bind<ISuperReviveConfigList, SuperReviveConfigList>().CrossContext();
             Bind<IOnLineActivityConfigList, OnLineActivityConfigList>().CrossContext();
+            Bind<ILevelEditor, LevelEditor>().CrossContext();
         }
 
         /// <summary>

@@ -26,6 +26,8 @@ namespace TorreDor
 
 			BindSignal<UpdateMailSignal>();
 
+			BindSignal<SaveLevelSettingsSignal>();
+
 			BindSignal<RefreshClipSignal>();
 
 			BindSignal<UpdateEventShopCurrency>();

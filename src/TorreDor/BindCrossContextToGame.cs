@@ -26,6 +26,7 @@ namespace TorreDor
             this.BindCommand<ClearFinishedClimbersSignal, ClearFinishedClimbers>();
             this.BindCommand<StartLastHurrahSignal, LastHurrahHandleItemPlacing>();
             this.BindCommand<CalculateObjectiveHitpointsSignal, CalculateObjectiveHitpoints>();
+            this.BindCommand<ActivateEditorInputSignal, ActivateEditorInput>();
         }
 
         private void BindCommand<TSignal,TCommand>()

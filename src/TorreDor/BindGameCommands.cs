@@ -78,6 +78,8 @@ namespace TorreDor
 			Bind<InitBoardItemStackSignal>().To<InitBoardItemStack>().Pooled();
 			Bind<HandleTapInputSignal>().To<HandleTapInput>().Pooled();
 			Bind<HandleDragInputSignal>().To<HandleDragInput>().Pooled();
+			Bind<HandleEditorTapInputSignal>().To<HandleEditorTapInput>().Pooled();
+			Bind<HandleEditorDragInputSignal>().To<HandleEditorDragInput>().Pooled();
 
 			Bind<SetSelectionSignal>().To<SetSelection>().Pooled();
 

@@ -132,6 +132,7 @@ namespace TorreDor
 		}
 
 		void OnEdit () {
+			managedViewEvent.Dispatch ("!StartEditor");
 		}
     }
 }

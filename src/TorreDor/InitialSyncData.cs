@@ -88,6 +88,7 @@ namespace TorreDor
 		/// </summary>
 		void CallBackDownloadCompleted (object sender,calmefen.Base.BaseEventArg arg)
         {
+            this.RemoveAllEvent();
             try{
                 PitayaData.StartUp("DownloadComplete");
             }catch(System.Exception e) {

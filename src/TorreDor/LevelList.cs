@@ -39,7 +39,7 @@ namespace TorreDor
         //轮廓活动打开的关卡数据，根据长轮廓活动打开关卡，根据longchallenge活动类型取对应轮廓活动打开的关卡(这里会因为活动结束没有自动清空，导致关卡结束会停留在长轮廓关卡，要注意)
         public Dictionary<int, LongChallengeLevelView> longchallengeOpenedLevelIDs { get; set; }
 
-        public List<int> eventLevelOnline { get; set; }
+        public List<int> eventLevelOnline { get; set; } = new List<int>();
 
         /// <summary>
         /// Read-only wrapper over the sorted list, so edits must go through SetLevel, Delete or

@@ -43,7 +43,7 @@ namespace UnityEngine
             get { return inFrame; }
         }
 
-        // Runs one frame: scene loads, Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate,
+        // Runs one frame: scene loads, Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, OnGUI,
         // end-of-frame coroutines, then the destroy queue and scene loads asked for during the frame.
         public static void Tick(float deltaTime)
         {
@@ -85,6 +85,13 @@ namespace UnityEngine
                     if (Runs(mb))
                     {
                         mb.Call(mb.messages.LateUpdate);
+                    }
+                }
+                foreach (MonoBehaviour mb in behaviours.ToArray())
+                {
+                    if (Runs(mb))
+                    {
+                        mb.Call(mb.messages.OnGUI);
                     }
                 }
                 Resume(Coroutine.Phase.EndOfFrame);

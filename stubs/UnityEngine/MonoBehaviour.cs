@@ -281,7 +281,7 @@ namespace UnityEngine
         static readonly Type[] none = Type.EmptyTypes;
         static readonly Type[] flag = { typeof(bool) };
 
-        public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy;
+        public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy, OnGUI;
         public MethodInfo OnApplicationPause, OnApplicationFocus, OnApplicationQuit;
 
         public static LifeMessages For(Type type)
@@ -300,6 +300,7 @@ namespace UnityEngine
                         FixedUpdate = Find(type, "FixedUpdate", none),
                         OnDisable = Find(type, "OnDisable", none),
                         OnDestroy = Find(type, "OnDestroy", none),
+                        OnGUI = Find(type, "OnGUI", none),
                         OnApplicationPause = Find(type, "OnApplicationPause", flag),
                         OnApplicationFocus = Find(type, "OnApplicationFocus", flag),
                         OnApplicationQuit = Find(type, "OnApplicationQuit", none)
