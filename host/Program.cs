@@ -111,7 +111,7 @@ namespace TorreDor.Host
                     // The in-game HUD's icons also play their collect animation.
                     SceneRoot.Add(go, path.EndsWith("/objectiveIconsContainer/objectiveIconPrefab") ? "TorreDor.ObjectiveViewStage" : "ObjectiveView", path);
                 } },
-            { "/PreStartView/vedioAdCollider$", (path, go) => SceneRoot.Add(go, "UISprite", path) },
+            { "/(PreStartView|GetEnergyView)/vedioAdCollider$", (path, go) => SceneRoot.Add(go, "UISprite", path) },
             { "/UIAnimationScreen/(.*/)?heartSprite$", (path, go) => SceneRoot.Add(go, "UnityEngine.Animation", path) },
             // The lucky bonus movies and the avatars' frame animations.
             { "^Prefabs/UI/NGUI/LuckyBonus/RundamBonus_", (path, go) => SceneRoot.Add(go, "GAF.Core.GAFMovieClip", path) },
@@ -154,6 +154,10 @@ namespace TorreDor.Host
                     view.itemsTwo = Items(go, path, "itemsTwo", 2);
                     view.itemsThree = Items(go, path, "itemsThree", 3);
                 } },
+            // The defeat screen's avatars' losing skeletons, by avatar kind (id / 1000).
+            { "^Prefabs/UI/NGUI/DefeatScreen/DefeatView$", (path, go) =>
+                ((TorreDor.DefeatView)SceneRoot.Add(go, "TorreDor.DefeatView", path)).movieClips = Array.ConvertAll(SceneRoot.Children(go, path, "movieClip", 5),
+                    clip => (Spine.Unity.SkeletonAnimation)SceneRoot.Add(clip, "Spine.Unity.SkeletonAnimation", path + "/" + clip.name)) },
             { "^Prefabs/Game/GameContext/boardShine$", (path, go) => SceneRoot.Add(go, "UnityEngine.Animation", path) },
             { "^Prefabs/Game/GameHUD/GameHUDView/(cascadeMessageLabel|hintMessageLabel)$", (path, go) => SceneRoot.Add(go, "UnityEngine.Animation", path) },
             // The HUD's three score stars, and the three stars that fly when the level is won.

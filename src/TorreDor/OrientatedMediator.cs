@@ -2,9 +2,9 @@
  * Base of the mediators whose view is a screen inside an orientated container (OrientatedView,
  * ManagedView). The mediator is registered for the container; its view is the screen the container
  * holds for the current orientation. Each time the container makes a new screen (wireUp), the
- * mediator tears down its handlers on the old screen and wires them to the new one. A mediator
- * that is not managed by the UI flow makes its screen at once on register; a managed one
- * (IManageMediator) waits until the flow shows the screen. _screenId is the UI flow screen whose
+ * mediator tears down its handlers on the old screen and wires them to the new one. The screen is
+ * made at once on register, so a managed mediator can fill it before the flow shows it (ManagedView
+ * makes it anew when it is shown after a hide). _screenId is the UI flow screen whose
  * prefab is the container. The shared services the screens use are injected here.
  */
 using Alsanor.Strange.Mediators;
@@ -78,7 +78,7 @@ namespace TorreDor
             {
                 OnWireUp();
             }
-            else if (!(this is IManageMediator))
+            else
             {
                 _orientatedView.SetOrientation(CurrentOrientation());
             }

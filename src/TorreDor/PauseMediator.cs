@@ -23,7 +23,7 @@ namespace TorreDor
             view.onReplay -= OnReplay;
         }
 
-        protected override void OnShow()
+        public override void RefreshView()
         {
             view.pausedTitleText = localizationService.GetText("ui_paused_title");
             view.buttonQuitText = localizationService.GetText("button_quit");
@@ -33,7 +33,7 @@ namespace TorreDor
             string right = localizationService.GetText("ui_settings_right_option");
             view.InitSoundOption(user.hasSound, localizationService.GetText("ui_settings_sound_option"), left, right, OnSound);
             view.InitMusicOption(user.hasMusic, localizationService.GetText("ui_settings_music_option"), left, right, OnMusic);
-            base.OnShow();
+            view.Refresh();
         }
 
         protected override void OnEsc()

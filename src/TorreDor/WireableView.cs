@@ -34,6 +34,12 @@ namespace TorreDor
             set { _orientatedView = value; }
         }
 
+        // A screen made by its container is not mediated itself: its sub-views are mediated through the container.
+        public override void Mediate(Alsanor.Strange.Mediators.IMediatableView view)
+        {
+            if (_orientatedView != null) _orientatedView.Mediate(view); else base.Mediate(view);
+        }
+
         public virtual void Refresh()
         {
         }
