@@ -12,25 +12,10 @@ namespace TorreDor.Tests
     // with diamonds, buy energy with diamonds.
     public class EconomyJobTests
     {
-        private static IInjectionBinder StartApp(string save)
-        {
-            Engine.Reset();
-            Context.firstContext = null;
-            Boot.Setup(save);
-            Boot.LoadScene("Splash");
-            Boot.Run(600);
-            return UnityEngine.Object.FindObjectOfType<AppView>().context.injectionBinder;
-        }
-
-        private static string NewSave()
-        {
-            return Path.Combine(Path.GetTempPath(), "torredor-eco-" + Guid.NewGuid().ToString("N"));
-        }
-
         [Fact]
         public void BuyingDiamondsWithMoneyEndsInTheFailedPurchasePathAndCreditsNothing()
         {
-            var app = StartApp(NewSave());
+            var app = AppStart.StartApp(AppStart.NewSave());
             var user = app.GetInstance<IUser>();
             var before = user.currency;
             app.GetInstance<ManagedViewEventSignal>().Dispatch("!AddCurrency");
@@ -51,8 +36,8 @@ namespace TorreDor.Tests
         [Fact]
         public void BuyingCoinsWithDiamondsSpendsDiamondsAndSavesTheCoins()
         {
-            var save = NewSave();
-            var app = StartApp(save);
+            var save = AppStart.NewSave();
+            var app = AppStart.StartApp(save);
             var user = app.GetInstance<IUser>();
             user.HandleCurrency(1000, false, "test");
             app.GetInstance<ManagedViewEventSignal>().Dispatch("!AddCoin");
@@ -67,7 +52,7 @@ namespace TorreDor.Tests
 
             Assert.Equal(1000 - pack.price, user.currency);
             Assert.Equal(pack.amountGained + pack.subGained, user.coin);
-            var again = StartApp(save).GetInstance<IUser>();
+            var again = AppStart.StartApp(save).GetInstance<IUser>();
             Assert.Equal(1000 - pack.price, again.currency);
             Assert.Equal(pack.amountGained + pack.subGained, again.coin);
         }
@@ -75,8 +60,8 @@ namespace TorreDor.Tests
         [Fact]
         public void BuyingEnergyWithDiamondsAddsTheEnergyAndSaves()
         {
-            var save = NewSave();
-            var app = StartApp(save);
+            var save = AppStart.NewSave();
+            var app = AppStart.StartApp(save);
             var user = app.GetInstance<IUser>();
             var pack = app.GetInstance<IPricing>().energyPackages[1];
             user.HandleCurrency(1000, false, "test");
@@ -90,7 +75,7 @@ namespace TorreDor.Tests
 
             Assert.Equal(pack.amountGained, user.energy);
             Assert.Equal(1000 - pack.price, user.currency);
-            var again = StartApp(save).GetInstance<IUser>();
+            var again = AppStart.StartApp(save).GetInstance<IUser>();
             Assert.Equal(1000 - pack.price, again.currency);
             Assert.True(again.energy >= pack.amountGained);
         }

@@ -11,22 +11,6 @@ namespace TorreDor.Tests
     // The core play jobs from an app started as Unity starts it, driven through the views' own handlers.
     public class PlayJobTests
     {
-        private static IInjectionBinder StartApp(bool player, int frames)
-        {
-            Engine.Reset();
-            Context.firstContext = null;
-            Boot.Setup(Path.Combine(Path.GetTempPath(), "torredor-play-" + Guid.NewGuid().ToString("N")));
-            if (player)
-            {
-                var host = new GameObject("Player");
-                UnityEngine.Object.DontDestroyOnLoad(host);
-                host.AddComponent<Player>();
-            }
-            Boot.LoadScene("Splash");
-            Boot.Run(frames);
-            return UnityEngine.Object.FindObjectOfType<AppView>().context.injectionBinder;
-        }
-
         // Waits (up to 10 s) for the screen's view to be up, then, after its second of showing, taps it as the player does.
         private static void Tap<T>(Action<T> tap) where T : Component
         {
@@ -48,7 +32,7 @@ namespace TorreDor.Tests
         // From the title to the map, as a first start goes.
         private static IInjectionBinder StartOnTheMap()
         {
-            var app = StartApp(false, 600);
+            var app = AppStart.StartApp(AppStart.NewSave());
             Tap<IntroView>(view => view.StartGame());
             Tap<StoryManagerView>(view => view.OnEsc());
             return app;
@@ -108,7 +92,7 @@ namespace TorreDor.Tests
         [Fact]
         public void WinningLevelOneSavesStarsAndScoreAndReturnsToTheMap()
         {
-            var app = StartApp(true, 9000);
+            var app = AppStart.StartApp(AppStart.NewSave(), 9000, true);
 
             Assert.True(Engine.quitRequested);
             var user = app.GetInstance<IUser>();

@@ -13,25 +13,10 @@ namespace TorreDor.Tests
     // The retention and social jobs from an app started as Unity starts it: the inbox.
     public class SocialJobTests
     {
-        private static IInjectionBinder StartApp(string save)
-        {
-            Engine.Reset();
-            Context.firstContext = null;
-            Boot.Setup(save);
-            Boot.LoadScene("Splash");
-            Boot.Run(600);
-            return UnityEngine.Object.FindObjectOfType<AppView>().context.injectionBinder;
-        }
-
-        private static string NewSave()
-        {
-            return Path.Combine(Path.GetTempPath(), "torredor-social-" + Guid.NewGuid().ToString("N"));
-        }
-
         [Fact]
         public void AHeartAFriendSentIsClaimedInTheInbox()
         {
-            var app = StartApp(NewSave());
+            var app = AppStart.StartApp(AppStart.NewSave());
             var user = app.GetInstance<IUser>();
             var uid = PlayerPrefs.GetString("pitaya_user_id", "");
             Assert.NotEqual("", uid);

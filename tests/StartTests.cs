@@ -11,29 +11,19 @@ namespace TorreDor.Tests
     // the save the first one wrote.
     public class StartTests
     {
-        private static IInjectionBinder StartApp(string save)
-        {
-            Engine.Reset();
-            Context.firstContext = null;
-            Boot.Setup(save);
-            Boot.LoadScene("Splash");
-            Boot.Run(600);
-            return Object.FindObjectOfType<AppView>().context.injectionBinder;
-        }
-
         [Fact]
         public void AppStartsToTheMapAndTheNextStartLoadsItsSave()
         {
-            var save = Path.Combine(Path.GetTempPath(), "torredor-start-" + System.Guid.NewGuid().ToString("N"));
+            var save = AppStart.NewSave();
 
-            var first = StartApp(save);
+            var first = AppStart.StartApp(save);
             Assert.Contains(first.GetInstance<IUIFlow>().screenStackHistory, stack => stack.Contains("WorldMap"));
             var user = first.GetInstance<IUser>();
             Assert.True(user.isFirstVisit);
             user.isFirstVisit = false;
             first.GetInstance<SaveUserSignal>().Dispatch(false);
 
-            var second = StartApp(save);
+            var second = AppStart.StartApp(save);
             Assert.Contains(second.GetInstance<IUIFlow>().screenStackHistory, stack => stack.Contains("WorldMap"));
             Assert.False(second.GetInstance<IUser>().isFirstVisit);
         }

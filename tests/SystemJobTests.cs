@@ -13,26 +13,11 @@ namespace TorreDor.Tests
     // resume from background, life and energy refill, quit.
     public class SystemJobTests
     {
-        private static IInjectionBinder StartApp(string save)
-        {
-            Engine.Reset();
-            Context.firstContext = null;
-            Boot.Setup(save);
-            Boot.LoadScene("Splash");
-            Boot.Run(600);
-            return UnityEngine.Object.FindObjectOfType<AppView>().context.injectionBinder;
-        }
-
-        private static string NewSave()
-        {
-            return Path.Combine(Path.GetTempPath(), "torredor-sys-" + Guid.NewGuid().ToString("N"));
-        }
-
         [Fact]
         public void TapStartOnTheTitleOpensTheStoryAndSavesTheVisit()
         {
-            var save = NewSave();
-            var app = StartApp(save);
+            var save = AppStart.NewSave();
+            var app = AppStart.StartApp(save);
             Assert.Equal("Home", app.GetInstance<IUIFlow>().screenStack);
 
             UnityEngine.Object.FindObjectOfType<IntroView>().OnStart();
@@ -40,14 +25,14 @@ namespace TorreDor.Tests
 
             Assert.Equal("StoryManager", app.GetInstance<IUIFlow>().screenStack);
             Assert.False(app.GetInstance<IUser>().isFirstVisit);
-            Assert.False(StartApp(save).GetInstance<IUser>().isFirstVisit);
+            Assert.False(AppStart.StartApp(save).GetInstance<IUser>().isFirstVisit);
         }
 
         [Fact]
         public void SaveUserWritesTheDiskSaveAndTheServerBucket()
         {
-            var save = NewSave();
-            var app = StartApp(save);
+            var save = AppStart.NewSave();
+            var app = AppStart.StartApp(save);
             app.GetInstance<IUser>().userName = "saved-name";
 
             app.GetInstance<SaveUserSignal>().Dispatch(false);
@@ -56,13 +41,13 @@ namespace TorreDor.Tests
             var uid = PlayerPrefs.GetString("pitaya_user_id", "");
             var bucket = LocalPitayaServer.Shared.Handle("{\"api\":\"bucket/read\",\"uid\":\"" + uid + "\",\"args\":{\"bucket\":\"userData\"}}");
             Assert.Contains("\"userName\":\"saved-name\"", bucket);
-            Assert.Equal("saved-name", StartApp(save).GetInstance<IUser>().userName);
+            Assert.Equal("saved-name", AppStart.StartApp(save).GetInstance<IUser>().userName);
         }
 
         [Fact]
         public void ResumeFromBackgroundHoldsTheFlowUntilTheSyncsEnd()
         {
-            var app = StartApp(NewSave());
+            var app = AppStart.StartApp(AppStart.NewSave());
             var flow = app.GetInstance<IUIFlow>();
             var resumed = 0;
             app.GetInstance<ResumeGameSignal>().AddListener(() => resumed++);
@@ -80,8 +65,8 @@ namespace TorreDor.Tests
         [Fact]
         public void LostLivesAndSpentEnergyRefillOverTime()
         {
-            var save = NewSave();
-            var app = StartApp(save);
+            var save = AppStart.NewSave();
+            var app = AppStart.StartApp(save);
             var user = app.GetInstance<IUser>();
             var now = Alsanor.ThreadSafe.Time.EpochTime();
             // Three lives lost 2000 s ago (interval 900 s): two have come back by now.
@@ -99,13 +84,13 @@ namespace TorreDor.Tests
             Assert.True(user.nextLiveAt > now);
             Assert.Equal(6, user.energy);
             Assert.True(user.nextEnergyAt > now);
-            Assert.Equal(4, StartApp(save).GetInstance<IUser>().lives);
+            Assert.Equal(4, AppStart.StartApp(save).GetInstance<IUser>().lives);
         }
 
         [Fact]
         public void BackOnTheTitleAsksAndConfirmingQuits()
         {
-            var app = StartApp(NewSave());
+            var app = AppStart.StartApp(AppStart.NewSave());
             var confirm = app.GetInstance<ICommonConfirm>();
 
             Input.SetKey(KeyCode.Escape, true);
