@@ -64,9 +64,11 @@ namespace TorreDor.Host
                 // The services start (Start) before AppView's context runs its sync init, which reads their data.
                 new SceneRoot("Services", "Services", "TorreDor.TickService", "TorreDor.LifeCycleService", "TorreDor.TrackingService",
                     "TorreDor.SbsCoreService", "TorreDor.ConfigService", "TorreDor.UserDataService", "TorreDor.CommandBucketService",
-                    "TorreDor.LocalizationService", "TorreDor.FacebookService", "TorreDor.NotificationService",
-                    "TorreDor.ImageCachingService", "TorreDor.AudioService", "TorreDor.AchievementsService", "Pitaya.Services.PitayaService"),
+                    "TorreDor.LocalizationService", "TorreDor.FacebookService", "TorreDor.FacebookImageService", "TorreDor.FriendScoresService", "TorreDor.NotificationService",
+                    "TorreDor.ImageCachingService", "TorreDor.AudioService", "TorreDor.AchievementsService", "Pitaya.Services.PitayaService",
+                    "TorreDor.AdService"),
                 new SceneRoot("AppView", null, "TorreDor.AppView"),
+                new SceneRoot("GlobalSinglton", null, "TorreDor.GlobalSinglton"),
                 new SceneRoot("UI Root", null, "TorreDor.NGUIRootView"),
                 new SceneRoot("Main Camera", "MainCamera", "UnityEngine.Camera") } },
             { "EditorLoader", new[] { new SceneRoot("EditorLoader", null, "EditorLoader") } },
@@ -89,11 +91,30 @@ namespace TorreDor.Host
                     {
                         SceneRoot.Add(SceneRoot.Child(nodes, i.ToString(), path + "/nodes"), "UISprite", path + "/nodes/" + i);
                     }
+                    // Pages 1 and 2 hold the mini level node of mini character 1 and 2 (the two in minicharinfo).
+                    var page = int.Parse(Regex.Match(path, @"\d+$").Value);
+                    if (page <= 2)
+                    {
+                        ((TorreDor.WorldMapMiniLevelView)SceneRoot.Add(SceneRoot.Child(go, "miniLevel", path), "TorreDor.WorldMapMiniLevelView", path + "/miniLevel")).miniID = page;
+                    }
+                    // A page holds the corner of each corner unlock (unlock config) at one of its levels; the corner
+                    // opens when that level is reached.
+                    foreach (var level in TorreDor.ModelInstance.Instance.unlockConfigList.unlockCornerDic.Keys)
+                    {
+                        if (level >= map.startLevel && level < map.startLevel + WorldMapList.LEVEL_NUM_PER_MAP)
+                        {
+                            var corner = (TorreDor.WorldMapCorner)SceneRoot.Add(SceneRoot.Child(go, "corner" + level, path), "TorreDor.WorldMapCorner", path + "/corner" + level);
+                            corner.open_threshold = level;
+                            corner.isCallbackInvoke = true;
+                        }
+                    }
                 } },
             // The map list with its page count (the code keeps map pages 1-36 in Resources and 40 on in bundles).
             { "/mapList$", (path, go) => ((WorldMapList)SceneRoot.Add(go, "WorldMapList", path)).MAX_MAP_NUM = 40 },
             { "/mapList/levelNode$", (path, go) => SceneRoot.Add(go, "TorreDor.WorldMapLevelView_New", path) },
             { "/mapList/(picBubblePreb|heartBubblePreb)$", (path, go) => SceneRoot.Add(go, "WorldMapBubbleInfo", path) },
+            // A friend's head on the map, beside the level the friend has reached.
+            { "/friendPrefab$", (path, go) => SceneRoot.Add(go, "ScoreRankPlayer", path) },
             // The level start screen's three stars, reached and target.
             { "^Prefabs/UI/NGUI/PreStartScreen/PreStartView$", (path, go) =>
                 {
@@ -112,6 +133,23 @@ namespace TorreDor.Host
                     SceneRoot.Add(go, path.EndsWith("/objectiveIconsContainer/objectiveIconPrefab") ? "TorreDor.ObjectiveViewStage" : "ObjectiveView", path);
                 } },
             { "/(PreStartView|GetEnergyView)/vedioAdCollider$", (path, go) => SceneRoot.Add(go, "UISprite", path) },
+            // The top bar's buttons take clicks (the shop dialogs switch their colliders off while they are up).
+            { "/AppHUDView/(addCoinButton|addCurrencyButton|addEnergyButton|settingButton)$", (path, go) => SceneRoot.Add(go, "UnityEngine.BoxCollider", path) },
+            // A diamond package shop item: four reward slots (each an icon in a slot that is shown or hidden, and a count)
+            // and a buy button that takes clicks.
+            { "/DiamondPackagesShopView/itemModel$", (path, go) =>
+                {
+                    var item = (TorreDor.DiamondPackagesShopItemView)SceneRoot.Add(go, "TorreDor.DiamondPackagesShopItemView", path);
+                    foreach (var slot in SceneRoot.Children(go, path, "reward", 4))
+                    {
+                        item.rewardItems.Add(new TorreDor.DiamondPackagesShopItemView.RewardItem
+                        {
+                            icon = (UI2DSprite)SceneRoot.Add(SceneRoot.Child(slot, "icon", path + "/" + slot.name), "UI2DSprite", path + "/" + slot.name + "/icon"),
+                            rewardCount = (UILabel)SceneRoot.Add(SceneRoot.Child(slot, "count", path + "/" + slot.name), "UILabel", path + "/" + slot.name + "/count"),
+                        });
+                    }
+                } },
+            { "/DiamondPackagesShopView/itemModel/buttonClickBuy$", (path, go) => SceneRoot.Add(go, "UnityEngine.BoxCollider", path) },
             { "/UIAnimationScreen/(.*/)?heartSprite$", (path, go) => SceneRoot.Add(go, "UnityEngine.Animation", path) },
             // The lucky bonus movies and the avatars' frame animations.
             { "^Prefabs/UI/NGUI/LuckyBonus/RundamBonus_", (path, go) => SceneRoot.Add(go, "GAF.Core.GAFMovieClip", path) },
@@ -142,12 +180,13 @@ namespace TorreDor.Host
                     skeleton.skeletonDataAsset.durations["animation"] = 1.5f;
                     go.AddComponent<SpineStartAnimation>().animationName = "animation";
                 } },
-            // The results screen: its panel fades in; the avatars' victory skeletons by avatar kind (id / 1000); the
-            // reward groups of one, two and three items.
+            // The results screen: its panel fades in and the next corner's progress slides in; the avatars' victory
+            // skeletons by avatar kind (id / 1000); the reward groups of one, two and three items.
             { "^Prefabs/UI/NGUI/VictoryScreen/VictoryView$", (path, go) =>
                 {
                     var view = (TorreDor.VictoryView)SceneRoot.Add(go, "TorreDor.VictoryView", path);
                     SceneRoot.Add(view.panelNode, "TweenAlpha", path + "/panelNode");
+                    SceneRoot.Add(view.nextCornerNode, "TweenPosition", path + "/nextCornerNode");
                     view.clearSumikkos = Array.ConvertAll(SceneRoot.Children(go, path, "clearSumikko", 5),
                         sumikko => (Spine.Unity.SkeletonAnimation)SceneRoot.Add(sumikko, "Spine.Unity.SkeletonAnimation", path + "/" + sumikko.name));
                     view.itemsOne = Items(go, path, "itemsOne", 1);
@@ -159,6 +198,14 @@ namespace TorreDor.Host
                 ((TorreDor.DefeatView)SceneRoot.Add(go, "TorreDor.DefeatView", path)).movieClips = Array.ConvertAll(SceneRoot.Children(go, path, "movieClip", 5),
                     clip => (Spine.Unity.SkeletonAnimation)SceneRoot.Add(clip, "Spine.Unity.SkeletonAnimation", path + "/" + clip.name)) },
             { "^Prefabs/Game/GameContext/boardShine$", (path, go) => SceneRoot.Add(go, "UnityEngine.Animation", path) },
+            // The continue screens' character (out of moves, climber at the top): a skeleton.
+            { "^Prefabs/UI/Spine_Prefab/continue$", (path, go) => SceneRoot.Add(go, "Spine.Unity.SkeletonAnimation", path) },
+            // A mini character's rescue animation on the mini level screen: a skeleton.
+            { @"^Prefabs/Avatar/Mini/\d+_rescue$", (path, go) => SceneRoot.Add(go, "Spine.Unity.SkeletonAnimation", path) },
+            // The mini results screen: its panel fades in; its avatar's victory skeleton (clear_ + avatar kind).
+            { "^Prefabs/UI/NGUI/MiniVictoryScreen/MiniVictoryView$", (path, go) =>
+                SceneRoot.Add(((TorreDor.MiniVictoryView)SceneRoot.Add(go, "TorreDor.MiniVictoryView", path)).panelNode, "TweenAlpha", path + "/panelNode") },
+            { @"^Prefabs/UI/NGUI/VictoryScreen/clear_\d+$", (path, go) => SceneRoot.Add(go, "Spine.Unity.SkeletonAnimation", path) },
             { "^Prefabs/Game/GameHUD/GameHUDView/(cascadeMessageLabel|hintMessageLabel)$", (path, go) => SceneRoot.Add(go, "UnityEngine.Animation", path) },
             // The HUD's three score stars, and the three stars that fly when the level is won.
             { "^Prefabs/Game/GameHUD/GameHUDView/scoreView$", (path, go) =>
@@ -174,11 +221,42 @@ namespace TorreDor.Host
                         star => (Animator)SceneRoot.Add(star, "UnityEngine.Animator", path + "/" + star.name));
                 } },
             { "/IntroView/buttons$", (path, go) => SceneRoot.Add(go, "UnityEngine.Animator", path) },
+            // The network overlay's panels are shown through their animators.
+            { "/NetScoutScreen/(waitNode|errorNode|kickoutNode|maintainNode)$", (path, go) => SceneRoot.Add(go, "UnityEngine.Animator", path) },
             // The game screen holds the "Gems" spawn pool, whose prefabs include the layer a board item draws a sprite on.
             { "^Prefabs/Game/GameContext$", (path, go) => go.AddComponent<GemsPool>() },
             { "^Prefabs/Game/Gems/BoardItemLayer$", (path, go) => go.AddComponent<SpriteRenderer>() },
             // A board item's layers go under its first child.
             { "^Prefabs/Game/Items/[^/]+$", (path, go) => SceneRoot.Child(go, "layers", path) },
+            // The banner picker's item model: one banner choice, copied for each banner the player owns.
+            { "/BannerSettingView/ItemModel$", (path, go) => SceneRoot.Add(go, "BannerSettingItem", path) },
+            // The event shop holds its item tips, and its item model (one item, copied for each item on sale).
+            { "/EventShopScreen/EventShopView$", (path, go) => SceneRoot.Add(go, "EventShopItemTips", path) },
+            { "/EventShopView/EventShopItemViewPrefab$", (path, go) => SceneRoot.Add(go, "TorreDor.EventShopItemView", path) },
+            // The mission screen (its view on the prefab itself): the list's scroll view (a panel) sits in two nodes of
+            // the screen, as the view scales the list's clip by its fourth ancestor. The row and tab models are copied
+            // for each mission and each tab; a row's progress sits in a bar of its own (shown and hidden), its claim
+            // button is a sprite that takes clicks.
+            { "^Prefabs/UI/NGUI/MissionScreen$", (path, go) =>
+                {
+                    var view = (TorreDor.MissionView)SceneRoot.Add(go, "TorreDor.MissionView", path);
+                    var list = SceneRoot.Child(SceneRoot.Child(go, "panel", path), "list", path + "/panel");
+                    view.scrollView.transform.SetParent(list.transform, false);
+                    SceneRoot.Add(view.scrollView.gameObject, "UIPanel", path + "/scrollView");
+                } },
+            { "/MissionScreen/missionPrefab$", (path, go) =>
+                {
+                    var row = (TorreDor.MissionItemView)SceneRoot.Add(go, "TorreDor.MissionItemView", path);
+                    row.progress.transform.SetParent(SceneRoot.Child(go, "progressBar", path).transform, false);
+                } },
+            { "/MissionScreen/missionPrefab/getBt$", (path, go) =>
+                {
+                    SceneRoot.Add(go, "UISprite", path);
+                    SceneRoot.Add(go, "UnityEngine.BoxCollider", path);
+                } },
+            { "/MissionScreen/tabPrefab$", (path, go) => SceneRoot.Add(go, "TorreDor.PayCheckTab", path) },
+            // The claim-all screen's reward row model, copied for each reward given.
+            { "/MissionAwardScreen/rewardPrefab$", (path, go) => SceneRoot.Add(go, "TorreDor.MissionRewardItem", path) },
         };
 
         // count item sprites in a group of their own (a reward group is shown and hidden as a whole).
@@ -278,6 +356,8 @@ namespace TorreDor.Host
                     PrintResult();
                     ((TorreDor.VictoryView)view).OnClose();
                 }),
+            // A win that opens a new companion shows it before the map.
+            new KeyValuePair<string, Action<Component>>("TorreDor.AvatarUnlockView", view => ((TorreDor.AvatarUnlockView)view).OnCancel()),
         };
 
         private readonly Dictionary<string, float> shownAt = new Dictionary<string, float>();

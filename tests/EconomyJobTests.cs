@@ -8,53 +8,153 @@ using Xunit;
 
 namespace TorreDor.Tests
 {
-    // The economy jobs from an app started as Unity starts it (on the home screen): buy diamonds with real money, buy coins
-    // with diamonds, buy energy with diamonds.
+    // The economy jobs from an app started as Unity starts it (on the home screen, or on the map with its top bar): buy
+    // diamonds with real money, the limited diamond-package shop, buy coins with diamonds, buy energy with diamonds.
     public class EconomyJobTests
     {
+        // Start on the title, then on to the map as a player who has seen the opening story.
+        private static IInjectionBinder StartOnMap(string save)
+        {
+            var app = AppStart.StartApp(save);
+            app.GetInstance<IUser>().storyPlayedData.Add("1");
+            UnityEngine.Object.FindObjectOfType<IntroView>().OnStart();
+            Boot.Run(60);
+            return app;
+        }
+
+        private static AddCurrencyView OpenDiamondShop(IInjectionBinder app)
+        {
+            UnityEngine.Object.FindObjectOfType<AppHUDView>().OnAddCurrency();
+            Boot.Run(30);
+            Assert.EndsWith("|AddCurrency", app.GetInstance<IUIFlow>().screenStack);
+            return UnityEngine.Object.FindObjectOfType<AddCurrencyView>();
+        }
+
         [Fact]
         public void BuyingDiamondsWithMoneyEndsInTheFailedPurchasePathAndCreditsNothing()
         {
-            var app = AppStart.StartApp(AppStart.NewSave());
+            var app = StartOnMap(AppStart.NewSave());
             var user = app.GetInstance<IUser>();
             var before = user.currency;
-            app.GetInstance<ManagedViewEventSignal>().Dispatch("!AddCurrency");
-            Boot.Run(30);
-            Assert.Equal("Home|AddCurrency", app.GetInstance<IUIFlow>().screenStack);
-            UnityEngine.Purchasing.UnityPurchasing.testPurchasesPay = false;
-            var failed = 0;
-            IAPService.Instance.OnPurchaseFaildCallback += () => failed++;
+            var view = OpenDiamondShop(app);
 
-            // No class implements IAddCurrencyView, so the test does what a package's buy button does.
-            IAPService.Instance.PurchaseProduct(app.GetInstance<IPricing>().packages[0].productIdentifier);
+            // The first row is the first-purchase discount package; the billing stand-in never pays.
+            view.OnBuy(0);
             Boot.Run(30);
 
-            Assert.Equal(1, failed);
+            Assert.EndsWith("|AddCurrency|Common", app.GetInstance<IUIFlow>().screenStack);
+            Assert.Equal(app.GetInstance<ILocalizationService>().GetText("Purchase_Faild"), app.GetInstance<ICommonConfirm>().descLabel);
             Assert.Equal(before, user.currency);
+            Assert.Equal(0, user.firstCurrencyDiscountIndex);
+        }
+
+        [Fact]
+        public void APaidPurchaseWhoseReceiptTheBackendRefusesCreditsNothingAndShowsTheHelpNotice()
+        {
+            var app = StartOnMap(AppStart.NewSave());
+            var user = app.GetInstance<IUser>();
+            var before = user.currency;
+            var view = OpenDiamondShop(app);
+
+            UnityEngine.Purchasing.UnityPurchasing.testPurchasesPay = true;
+            try
+            {
+                view.OnBuy(1);
+                Boot.Run(30);
+            }
+            finally
+            {
+                UnityEngine.Purchasing.UnityPurchasing.testPurchasesPay = false;
+            }
+
+            // The backend stand-in answers 405 (invalid receipt): the transaction is closed, nothing is credited.
+            Assert.EndsWith("|AddCurrency|Common", app.GetInstance<IUIFlow>().screenStack);
+            Assert.Equal(app.GetInstance<ILocalizationService>().GetText("Purchase_FAQ"), app.GetInstance<ICommonConfirm>().descLabel);
+            Assert.Equal(before, user.currency);
+        }
+
+        [Fact]
+        public void ABagBoughtInTheDiamondPackageShopGivesItsRewardsForItsDiscountPriceAndSaves()
+        {
+            var save = AppStart.NewSave();
+            var app = StartOnMap(save);
+            var user = app.GetInstance<IUser>();
+            user.HandleCurrency(100 - user.currency, false, "test");
+            var energy = user.energy;
+            // The time-limited shop's bags come with the activity's config: one bag of reward 1 (one energy), bought once.
+            app.GetInstance<IDiamondPackagesShopConfig>().Update(Alsanor.Foundation.Json.JSON.Deserialize(
+                "{\"content\":[{\"bag_id\":7,\"item_limitednum\":1,\"price_diamond\":50,\"price_discount\":30,\"item1_reward_id\":1}]}"));
+            MissionVO mission = null;
+            app.GetInstance<PayCheckMissionDoneSignal>().AddListener(vo => mission = vo);
+            app.GetInstance<ManagedViewEventSignal>().Dispatch("!ShowDiamondPackagesShop");
+            Boot.Run(30);
+            var item = UnityEngine.Object.FindObjectOfType<DiamondPackagesShopView>().itemList[0];
+
+            item.OnClickBuy();
+            Boot.Run(30);
+            UnityEngine.Object.FindObjectOfType<CommonView>().OnConfirmClick();
+            Boot.Run(30);
+
+            Assert.Equal(70, user.currency);
+            Assert.Equal(energy + 1, user.energy);
+            Assert.Equal(MissionType.COST_DIAMOND, mission.mission_type);
+            Assert.Equal(30, mission.done_times);
+            Assert.Equal("0", item.remainLimitBuyCount.text);
+            var again = AppStart.StartApp(save).GetInstance<IUser>();
+            Assert.Equal(70, again.currency);
+            Assert.Equal(1, again.diamondPackagesBuyIDs[7]);
         }
 
         [Fact]
         public void BuyingCoinsWithDiamondsSpendsDiamondsAndSavesTheCoins()
         {
             var save = AppStart.NewSave();
-            var app = AppStart.StartApp(save);
+            var app = StartOnMap(save);
             var user = app.GetInstance<IUser>();
-            user.HandleCurrency(1000, false, "test");
-            app.GetInstance<ManagedViewEventSignal>().Dispatch("!AddCoin");
-            Boot.Run(30);
-            Assert.Equal("Home|AddCoin", app.GetInstance<IUIFlow>().screenStack);
+            user.HandleCurrency(1000 - user.currency, false, "test");
             var pack = app.GetInstance<IPricing>().coinPackages[0];
+            var coins = user.coin;
+            var hud = UnityEngine.Object.FindObjectOfType<AppHUDView>();
+            hud.OnAddCoin();
+            Boot.Run(30);
+            Assert.EndsWith("|AddCoin", app.GetInstance<IUIFlow>().screenStack);
+            // While the shop is up the top bar's add buttons are off.
+            Assert.False(hud.addCurrencyButton.activeSelf);
 
-            // No class implements IAddCoinView, so the test does what the first package's button and its confirm do.
-            app.GetInstance<ICoin>().currentPackage = pack;
-            app.GetInstance<BuyCoinSignal>().Dispatch(true);
-            Boot.Run(5);
+            var view = UnityEngine.Object.FindObjectOfType<AddCoinView>();
+            view.OnBuyCoin(0);
+            Boot.Run(30);
+            UnityEngine.Object.FindObjectOfType<CommonView>().OnConfirmClick();
+            Boot.Run(30);
+            view.OnClose();
+            Boot.Run(30);
 
             Assert.Equal(1000 - pack.price, user.currency);
-            Assert.Equal(pack.amountGained + pack.subGained, user.coin);
+            Assert.Equal(coins + pack.amountGained + pack.subGained, user.coin);
+            Assert.True(hud.addCurrencyButton.activeSelf);
             var again = AppStart.StartApp(save).GetInstance<IUser>();
             Assert.Equal(1000 - pack.price, again.currency);
-            Assert.Equal(pack.amountGained + pack.subGained, again.coin);
+            Assert.Equal(coins + pack.amountGained + pack.subGained, again.coin);
+        }
+
+        [Fact]
+        public void AShopShownAgainAfterItWasClosedGetsANewScreenThatWorks()
+        {
+            var app = StartOnMap(AppStart.NewSave());
+            var hud = UnityEngine.Object.FindObjectOfType<AppHUDView>();
+            hud.OnAddCoin();
+            Boot.Run(30);
+            UnityEngine.Object.FindObjectOfType<AddCoinView>().OnClose();
+            Boot.Run(30);
+
+            hud.OnAddCoin();
+            Boot.Run(30);
+            UnityEngine.Object.FindObjectOfType<AddCoinView>().OnBuyCoin(0);
+            Boot.Run(30);
+
+            // The new screen's button reached the mediator: the package is chosen and a dialog (confirm, or top up) is up.
+            Assert.EndsWith("|AddCoin|Common", app.GetInstance<IUIFlow>().screenStack);
+            Assert.Same(app.GetInstance<IPricing>().coinPackages[0], app.GetInstance<ICoin>().currentPackage);
         }
 
         [Fact]

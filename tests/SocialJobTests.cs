@@ -10,7 +10,7 @@ using Xunit;
 
 namespace TorreDor.Tests
 {
-    // The retention and social jobs from an app started as Unity starts it: the inbox.
+    // The retention and social jobs from an app started as Unity starts it: the inbox, the daily check-in, settings.
     public class SocialJobTests
     {
         [Fact]
@@ -43,6 +43,190 @@ namespace TorreDor.Tests
 
             Assert.Equal(energy + 1, user.energy);
             Assert.DoesNotContain("\"heart\"", server.Handle("{\"api\":\"mail/list\",\"uid\":\"" + uid + "\"}"));
+        }
+
+        [Fact]
+        public void TheDailyCheckInOnOpeningTheMapGivesTheDaysRewardAndIsKeptOnTheBackend()
+        {
+            var server = LocalPitayaServer.Shared;
+            var activity = Activity(9, "");
+            server.activities.Add(activity);
+            try
+            {
+                var save = AppStart.NewSave();
+                var app = AppStart.StartApp(save);
+                var user = app.GetInstance<IUser>();
+                var energy = user.energy;
+                GoToTheMap(app);
+
+                // The map asks the backend for the days checked in; today is not among them, so the check-in popup
+                // opens and checks in.
+                Assert.EndsWith("|PopupCheckIn", app.GetInstance<IUIFlow>().screenStack);
+                Assert.Equal(1, user.checkInCount);
+                Assert.Equal(energy + 1, user.energy);
+                Assert.Contains(DateTime.Now.AddHours(-3).ToString("yyyyMMdd"), server.Handle("{\"api\":\"checkin/get\",\"uid\":\"" + PlayerPrefs.GetString("pitaya_user_id", "") + "\"}"));
+                // Closing it goes on to the first login of the day's bonus.
+                UnityEngine.Object.FindObjectOfType<PopupCheckInView>().OnClose();
+                Boot.Run(30);
+                Assert.EndsWith("|ContinousLoginBonus", app.GetInstance<IUIFlow>().screenStack);
+
+                var again = AppStart.StartApp(save).GetInstance<IUser>();
+                Assert.Equal(1, again.checkInCount);
+                Assert.Equal(energy + 1, again.energy);
+            }
+            finally
+            {
+                server.activities.Remove(activity);
+            }
+        }
+
+        [Fact]
+        public void TheEventLoginOnOpeningTheMapLeavesItsMailOncePerDay()
+        {
+            var server = LocalPitayaServer.Shared;
+            var activity = Activity(20, "20,welcome");
+            server.activities.Add(activity);
+            try
+            {
+                var save = AppStart.NewSave();
+                var app = AppStart.StartApp(save);
+                var mails = app.GetInstance<IUser>().localMail.Count;
+                GoToTheMap(app);
+                Assert.Equal(mails + 1, app.GetInstance<IUser>().localMail.Count);
+                Assert.StartsWith("welcome&", app.GetInstance<IUser>().localMail.Last());
+
+                app = AppStart.StartApp(save);
+                GoToTheMap(app);
+                Assert.Equal(mails + 1, app.GetInstance<IUser>().localMail.Count);
+            }
+            finally
+            {
+                server.activities.Remove(activity);
+            }
+        }
+
+        // An activity on the backend, open from two days ago to two days on.
+        private static System.Text.Json.Nodes.JsonNode Activity(int id, string data)
+        {
+            return System.Text.Json.Nodes.JsonNode.Parse("{\"activity_id\":" + id + ",\"minver\":\"1.0.0\",\"usable\":1,\"data\":\"" + data + "\",\"start_time\":\""
+                + DateTime.Now.AddDays(-2).ToString("yyyy/MM/dd HH:mm") + "\",\"over_time\":\"" + DateTime.Now.AddDays(2).ToString("yyyy/MM/dd HH:mm") + "\"}");
+        }
+
+        [Fact]
+        public void ANoticeTheyChooseNotToSeeAgainDoesNotPopUpAtTheNextStart()
+        {
+            var server = LocalPitayaServer.Shared;
+            var notice = System.Text.Json.Nodes.JsonNode.Parse("{\"id\":7,\"order\":1,\"platform\":1,\"title\":\"Maintenance\",\"content\":\"Tonight\",\"pop_up\":1,\"start_time\":\""
+                + DateTime.Now.AddDays(-2).ToString("yyyy/MM/dd HH:mm") + "\",\"over_time\":\"" + DateTime.Now.AddDays(2).ToString("yyyy/MM/dd HH:mm") + "\"}");
+            server.notices.Add(notice);
+            try
+            {
+                var save = AppStart.NewSave();
+                var app = AppStart.StartApp(save);
+                GoToTheMap(app);
+                Assert.EndsWith("|PopupNotice", app.GetInstance<IUIFlow>().screenStack);
+                var view = UnityEngine.Object.FindObjectOfType<PopupNoticeView>();
+                Assert.Equal("Maintenance", view.titleLabel.text);
+                view.notShowToggle.value = true;
+                view.OnClose();
+                Boot.Run(30);
+                // The login popups go on: the first login of the day's bonus.
+                Assert.EndsWith("|ContinousLoginBonus", app.GetInstance<IUIFlow>().screenStack);
+
+                app = AppStart.StartApp(save);
+                GoToTheMap(app);
+                Assert.Equal("WorldMap|BottomAppHUD|AppHUD", app.GetInstance<IUIFlow>().screenStack);
+            }
+            finally
+            {
+                server.notices.Remove(notice);
+            }
+        }
+
+        // Start on the title as a player who has seen the story and played level 1: to the map and its HUD.
+        private static void GoToTheMap(IInjectionBinder app)
+        {
+            var user = app.GetInstance<IUser>();
+            user.storyPlayedData.Add("1");
+            user.levelScores.Add(1000);
+            user.levelStars.Add(1);
+            UnityEngine.Object.FindObjectOfType<IntroView>().OnStart();
+            Boot.Run(120);
+        }
+
+        // The HUD's settings button.
+        private static SettingsView OpenSettings(IInjectionBinder app)
+        {
+            app.GetInstance<ManagedViewEventSignal>().Dispatch("!ShowSettings");
+            Boot.Run(30);
+            Assert.EndsWith("|Settings", app.GetInstance<IUIFlow>().screenStack);
+            return UnityEngine.Object.FindObjectOfType<SettingsView>();
+        }
+
+        [Fact]
+        public void SoundAndMusicSwitchedOffInSettingsStayOffAfterARestart()
+        {
+            var save = AppStart.NewSave();
+            var view = OpenSettings(AppStart.StartApp(save));
+            view.OnSound();
+            view.OnMusic();
+
+            var again = AppStart.StartApp(save);
+            Assert.False(again.GetInstance<IUser>().hasSound);
+            Assert.False(again.GetInstance<IUser>().hasMusic);
+            var audio = UnityEngine.Object.FindObjectOfType<AudioService>();
+            Assert.False(audio.soundEnabled);
+            Assert.False(audio.musicEnabled);
+        }
+
+        [Fact]
+        public void ANameEditedInSettingsIsSavedWhenTheyClose()
+        {
+            var save = AppStart.NewSave();
+            var app = AppStart.StartApp(save);
+            var view = OpenSettings(app);
+            view.name = "Mika";
+            view.OnClose();
+            Boot.Run(30);
+            Assert.DoesNotContain("Settings", app.GetInstance<IUIFlow>().screenStack);
+
+            Assert.Equal("Mika", AppStart.StartApp(save).GetInstance<IUser>().userName);
+        }
+
+        [Fact]
+        public void AHeadChosenFromSettingsIsSaved()
+        {
+            var save = AppStart.NewSave();
+            var app = AppStart.StartApp(save);
+            OpenSettings(app).OnSelectHead();
+            Boot.Run(30);
+            Assert.EndsWith("|Settings|SelectHead", app.GetInstance<IUIFlow>().screenStack);
+            var head = UnityEngine.Object.FindObjectsOfType<SelectHeadItem>().Last(i => i.head != null && i.head.id != app.GetInstance<IUser>().head);
+            head.OnClick();
+            UnityEngine.Object.FindObjectOfType<SelectHeadView>().OnConfirm();
+            Boot.Run(30);
+
+            Assert.EndsWith("|Settings", app.GetInstance<IUIFlow>().screenStack);
+            Assert.Equal(head.head.id, AppStart.StartApp(save).GetInstance<IUser>().head);
+        }
+
+        [Fact]
+        public void AConfirmedLanguageSwitchReloadsTheTextsAndRestartsAtTheLevel()
+        {
+            var save = AppStart.NewSave();
+            var app = AppStart.StartApp(save);
+            Assert.Equal("Quit", app.GetInstance<ILocalizationService>().GetText("button_quit"));
+            GoToTheMap(app);
+            OpenSettings(app).OnSetLanguage("jp");
+            Boot.Run(30);
+            UnityEngine.Object.FindObjectOfType<CommonView>().OnConfirmClick();
+            Boot.Run(120);
+
+            Assert.Equal("\u3084\u3081\u308b", app.GetInstance<ILocalizationService>().GetText("button_quit"));
+            Assert.Equal("WorldMap|BottomAppHUD|AppHUD|PreStart", app.GetInstance<IUIFlow>().screenStack);
+            Assert.Equal(1, app.GetInstance<ILevelList>().currentLevelIndex);
+            AppStart.StartApp(save);
+            Assert.Equal("jp", LocalFontContainer.Instance.language);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.Json.Nodes;
 using PitayaServer;
 using strange.extensions.context.impl;
 using strange.extensions.injector.api;
@@ -10,7 +11,7 @@ using Xunit;
 namespace TorreDor.Tests
 {
     // The system jobs from an app started as Unity starts it (on the home screen): title start, save and cloud sync,
-    // resume from background, life and energy refill, quit.
+    // resume from background, life and energy refill, quit, an invite link, Google Play sign-in, Facebook, GM commands.
     public class SystemJobTests
     {
         [Fact]
@@ -102,6 +103,181 @@ namespace TorreDor.Tests
             // No class implements ICommonView (the "Common" screen's view), so the test does what its confirm button does.
             confirm.callback();
             Assert.True(Engine.quitRequested);
+        }
+
+        // A player made on the backend, as another device's app makes one.
+        private static string NewPlayer()
+        {
+            return (string)JsonNode.Parse(LocalPitayaServer.Shared.Handle("{\"api\":\"user/login\",\"uid\":\"\"}"))["content"]["user_id"];
+        }
+
+        private static string Call(string api, string uid, string args = "{}")
+        {
+            return LocalPitayaServer.Shared.Handle("{\"api\":\"" + api + "\",\"uid\":\"" + uid + "\",\"args\":" + args + "}");
+        }
+
+        [Fact]
+        public void AnInviteLinkMakesTheInviterAFriendAndGivesTheInviteMails()
+        {
+            var inviter = NewPlayer();
+            var code = (string)JsonNode.Parse(Call("invite/code", inviter))["code"];
+            var save = AppStart.NewSave();
+
+            var user = StartFromLink(save, "https://link.example/torredor?icode=" + code + "&x=1");
+
+            Assert.True(user.IsSetFlag(UserFlag.Invited));
+            Assert.Contains(user.localMail, m => m.StartsWith("be_invite_success&", StringComparison.Ordinal));
+            Assert.Contains(user.localMail, m => m.StartsWith("fb_friend_point&", StringComparison.Ordinal));
+            Assert.Contains("\"" + PlayerPrefs.GetString("pitaya_user_id", "") + "\"", Call("friend/list", inviter));
+            Assert.True(AppStart.StartApp(save).GetInstance<IUser>().IsSetFlag(UserFlag.Invited));
+        }
+
+        [Fact]
+        public void AnInviteLinkOfAnUnknownCodeGivesNothingAndOneAfterAnAcceptedInviteGivesNoMails()
+        {
+            var save = AppStart.NewSave();
+            var user = StartFromLink(save, "https://link.example/torredor?icode=000000");
+            Assert.False(user.IsSetFlag(UserFlag.Invited));
+            // An invite this player accepted before (on an earlier install) is known to the backend only.
+            var first = NewPlayer();
+            Call("friend/addByCode", PlayerPrefs.GetString("pitaya_user_id", ""), "{\"code\":\"" + (string)JsonNode.Parse(Call("invite/code", first))["code"] + "\"}");
+            var code = (string)JsonNode.Parse(Call("invite/code", NewPlayer()))["code"];
+
+            user = StartFromLink(save, "https://link.example/torredor?icode=" + code);
+
+            Assert.True(user.IsSetFlag(UserFlag.Invited));
+            Assert.DoesNotContain(user.localMail, m => m.StartsWith("be_invite_success&", StringComparison.Ordinal));
+        }
+
+        // Starts the app as when it is opened through a link; the title screen asks for the link a second after it shows.
+        private static IUser StartFromLink(string save, string url)
+        {
+            Environment.SetEnvironmentVariable("TORREDOR_APP_LINK", url);
+            try
+            {
+                return AppStart.StartApp(save).GetInstance<IUser>();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TORREDOR_APP_LINK", null);
+            }
+        }
+
+        [Fact]
+        public void SigningInWithAnIdOfAnotherAccountAndChoosingItSwitchesToThatAccount()
+        {
+            var other = NewPlayer();
+            var socialId = "gp-" + Guid.NewGuid().ToString("N");
+            Call("bucket/write", other, "{\"bucket\":\"userData\",\"data\":{\"userName\":\"the-other-account\",\"saveVer\":1000}}");
+            Call("social/put", other, "{\"social_id\":\"" + socialId + "\"}");
+            var save = AppStart.NewSave();
+            var user = AppStart.StartApp(save).GetInstance<IUser>();
+
+            SignInOnTheTitle(socialId);
+
+            var conflict = UnityEngine.Object.FindObjectOfType<IdentityConflictView>();
+            Assert.True(conflict.conflictNode.activeSelf);
+            conflict.OnChooseNewId();
+            Boot.Run(5);
+            UnityEngine.Object.FindObjectOfType<CommonView>().OnConfirmClick();
+            Boot.Run(30);
+
+            Assert.Equal(other, PlayerPrefs.GetString("pitaya_user_id", ""));
+            Assert.Equal("the-other-account", user.userName);
+            Assert.False(conflict.conflictNode.activeSelf);
+            Assert.Equal("the-other-account", AppStart.StartApp(save).GetInstance<IUser>().userName);
+        }
+
+        [Fact]
+        public void SigningInWithANewIdBindsItToThisAccount()
+        {
+            var socialId = "gp-" + Guid.NewGuid().ToString("N");
+            var save = AppStart.NewSave();
+            AppStart.StartApp(save);
+            var intro = UnityEngine.Object.FindObjectOfType<IntroView>();
+
+            SignInOnTheTitle(socialId);
+
+            var uid = PlayerPrefs.GetString("pitaya_user_id", "");
+            Assert.Contains("\"" + uid + "\"", Call("social/get", uid, "{\"social_id\":\"" + socialId + "\"}"));
+            Assert.False(intro.GPLoginBtn.gameObject.activeSelf);
+            Assert.True(AppStart.StartApp(save).GetInstance<Pitaya.Services.IPitayaService>().IsLoggedIn());
+        }
+
+        // The title's Google Play button asks first; confirming signs in the player whose id is socialId.
+        private static void SignInOnTheTitle(string socialId)
+        {
+            Environment.SetEnvironmentVariable("TORREDOR_PLAYER_ID", socialId);
+            try
+            {
+                UnityEngine.Object.FindObjectOfType<IntroView>().OnGPGCLogin();
+                Boot.Run(5);
+                UnityEngine.Object.FindObjectOfType<CommonView>().OnConfirmClick();
+                Boot.Run(30);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TORREDOR_PLAYER_ID", null);
+            }
+        }
+
+        [Fact]
+        public void ConnectingFacebookGivesItsMailAndShowsFacebookFriendsOnTheMap()
+        {
+            var friend = NewPlayer();
+            var friendFb = "fb-" + Guid.NewGuid().ToString("N");
+            Call("fb/bind", friend, "{\"fb_id\":\"" + friendFb + "\"}");
+            var app = AppStart.StartApp(AppStart.NewSave());
+            var user = app.GetInstance<IUser>();
+            user.storyPlayedData.Add("1");
+            user.levelScores.Add(1000);
+            user.levelStars.Add(1);
+            UnityEngine.Object.FindObjectOfType<IntroView>().OnStart();
+            Boot.Run(60);
+            Environment.SetEnvironmentVariable("TORREDOR_FACEBOOK_FRIENDS", friendFb);
+            try
+            {
+                // The map's friends button opens the ranking, whose Facebook button asks first; confirming logs in.
+                UnityEngine.Object.FindObjectOfType<BottomAppHUDView>().OnFriend();
+                Boot.Run(30);
+                UnityEngine.Object.FindObjectOfType<RankView>().OnFacebook();
+                Boot.Run(30);
+                UnityEngine.Object.FindObjectOfType<CommonView>().OnConfirmClick();
+                Boot.Run(30);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TORREDOR_FACEBOOK_FRIENDS", null);
+                // The SDK's session outlives an app start; the next test's app starts logged out.
+                Facebook.Unity.FB.LogOut();
+            }
+
+            Assert.True(user.hasLoginFacebook);
+            Assert.Contains(user.localMail, m => m.StartsWith("facebook_login&", StringComparison.Ordinal));
+            Assert.Contains(user.allFriends, f => f.uid == friend && f.fb_id == friendFb);
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<ScoreRankPlayer>(), head => head.GetComponentInParent<WorldMapPath_New>() != null);
+        }
+
+        [Fact]
+        public void GmCommandsTheOperatorWritesAreRunOnTheMap()
+        {
+            var save = AppStart.NewSave();
+            var app = AppStart.StartApp(save);
+            var user = app.GetInstance<IUser>();
+            var uid = PlayerPrefs.GetString("pitaya_user_id", "");
+            // The operator puts two commands into the player's Command bucket on the backend.
+            var commands = "{\"data\":[{\"id\":\"c1\",\"name\":\"SetCoin\",\"args\":[\"777\"],\"success\":false},"
+                + "{\"id\":\"c2\",\"name\":\"AddCurrency\",\"args\":[\"5\"],\"success\":false}]}";
+            Call("bucket/write", uid, "{\"bucket\":\"Command\",\"data\":" + commands + "}");
+            user.storyPlayedData.Add("1");
+
+            UnityEngine.Object.FindObjectOfType<IntroView>().OnStart();
+            Boot.Run(60);
+
+            Assert.Equal(777, user.coin);
+            Assert.Contains(user.localMail, m => m.StartsWith("AddCurrency&", StringComparison.Ordinal) && m.EndsWith("&5", StringComparison.Ordinal));
+            Assert.DoesNotContain("\"success\":false", Call("bucket/read", uid, "{\"bucket\":\"Command\"}"));
+            Assert.Equal(777, AppStart.StartApp(save).GetInstance<IUser>().coin);
         }
     }
 }

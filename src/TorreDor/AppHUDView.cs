@@ -35,6 +35,15 @@ namespace TorreDor
 
         public GameObject settingButton;
 
+        /// <summary>
+        /// The add buttons and the bar's panel: the shop dialogs switch the add buttons and the setting button off while
+        /// they are up and raise the panel over theirs (UIState.addSprite, which the bar joins when it is made).
+        /// </summary>
+        public GameObject addCoinButton;
+        public GameObject addCurrencyButton;
+        public GameObject addEnergyButton;
+        public UIPanel panel;
+
         private string _coinText = "";
         private string _currencyText = "";
         private string _nextLiveAtText = "";
@@ -64,6 +73,17 @@ namespace TorreDor
         public string energy
         {
             set { _energy = value; }
+        }
+
+        protected override void Start()
+        {
+            base.Start();
+            UIState.ShopAddSprite addSprite = ModelInstance.Instance.uIState.addSprite;
+            addSprite.coin = addCoinButton;
+            addSprite.currency = addCurrencyButton;
+            addSprite.energy = addEnergyButton;
+            addSprite.settings = settingButton;
+            addSprite.appHudPanel = panel;
         }
 
         public override void Refresh()

@@ -1,6 +1,6 @@
 /*
- * Mediates the event shop: lists the current event's items, shows the event currency, and buys
- * an item with event currency through the reward helper.
+ * Mediates the event shop: lists the current event's items (preparing, open or sold out), shows
+ * the event currency, and buys an item with event currency through the reward helper.
  */
 namespace TorreDor
 {
@@ -41,10 +41,39 @@ namespace TorreDor
             view.currencyNum = user.eventShopData.GetEventCurrency(eventId).ToString();
             view.tips = localizationService.GetText(activity.eventShopTipsKey);
             var items = eventShopList.GetItemsByEventID(eventId, activity.eventShopEventnum);
+            foreach (var item in items)
+            {
+                RefreshItem(item);
+            }
             view.RefreshItems(items);
             if (items != null && items.Count > 0)
             {
                 view.RefreshCurrencyIcons(items[0].currencyIcon);
+            }
+        }
+
+        /// <summary>
+        /// An item is preparing until its open date, sold out once bought as often as it may be
+        /// (a repeat count of 0 has no limit), else open; the bought count is kept under the
+        /// item's reward id, as the reward helper records it.
+        /// </summary>
+        void RefreshItem(IEventShopItem item)
+        {
+            item.name = localizationService.GetText(item.nameKey);
+            item.desc = localizationService.GetText(item.descKkey);
+            item.times = user.eventShopData.GetShopItemNum(item.eventID, item.rewardID);
+            item.showLeftTimes = (item.buyTimes - item.times).ToString();
+            if (item.openDate > System.DateTime.Now)
+            {
+                item.shopItemState = (int)EventShopItem.Shop_Item_State.Preparing;
+            }
+            else if (item.buyTimes > 0 && item.times >= item.buyTimes)
+            {
+                item.shopItemState = (int)EventShopItem.Shop_Item_State.SoldOut;
+            }
+            else
+            {
+                item.shopItemState = (int)EventShopItem.Shop_Item_State.Open;
             }
         }
 

@@ -65,6 +65,9 @@ namespace TorreDor
 		protected virtual void OnStateChanged() 
 		{
 			var oldViewState = _viewState;
+			// After a hide the container holds no screen: it is made anew (and wired) before OnShow fills it.
+			if (uiFlow.GetViewState(_screenId) != ViewState.Hidden && _orientatedView != null && _orientatedView.currentView == null)
+				_orientatedView.SetOrientation (UnityEngine.Screen.orientation);
 			switch (uiFlow.GetViewState(_screenId)) 
 			{
 			    case ViewState.Visible:

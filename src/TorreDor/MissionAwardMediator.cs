@@ -57,6 +57,7 @@ public class MissionAwardMediator : Mediator<IMissionAwardView>
             view.onEnableMap += OnEnableMap;
 
             base.OnRegister();
+            Show();
         }
 
         public override void OnRemove()

@@ -34,12 +34,18 @@ namespace TorreDor
 
 		public override void OnRegister()
         {
-
+            serverCommunicationSignal.AddListener(ServerCommunication);
+            serverCommunicationErrorSignal.AddListener(ServerCommunicationError);
+            view.onRetry += OnRetry;
+            view.onRestart += OnRestart;
         }
 
         public override void OnRemove()
         {
-           
+            serverCommunicationSignal.RemoveListener(ServerCommunication);
+            serverCommunicationErrorSignal.RemoveListener(ServerCommunicationError);
+            view.onRetry -= OnRetry;
+            view.onRestart -= OnRestart;
         }
             
 

@@ -3,8 +3,8 @@
  * ManagedView). The mediator is registered for the container; its view is the screen the container
  * holds for the current orientation. Each time the container makes a new screen (wireUp), the
  * mediator tears down its handlers on the old screen and wires them to the new one. The screen is
- * made at once on register, so a managed mediator can fill it before the flow shows it (ManagedView
- * makes it anew when it is shown after a hide). _screenId is the UI flow screen whose
+ * made at once on register, so a managed mediator can fill it before the flow shows it (ManagedMediator
+ * has it made anew before it is shown after a hide). _screenId is the UI flow screen whose
  * prefab is the container. The shared services the screens use are injected here.
  */
 using Alsanor.Strange.Mediators;

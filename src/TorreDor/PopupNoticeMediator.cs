@@ -60,8 +60,9 @@ namespace TorreDor
         {
             audioService.Play(AudioId.NeutralButton, true);
             view.PlayHideAnim();
-            managedViewEvent.Dispatch(_screenId + "!Close");
+            // The texture goes before the close, which takes the screen (and the view) away when it hides at once.
             view.DestoryTexture();
+            managedViewEvent.Dispatch(_screenId + "!Close");
         }
     }
 }

@@ -418,7 +418,7 @@ namespace TorreDor
                 view.isFacebookLogin = false;
 
             }
-            view.SetCurrency(user.currencyFree,user.currencyBuy,user.coinFree,user.coinBuy);
+            view.SetCurrency(user.currencyFree,user.currencyBuy,user.coinBuy,user.coinFree);
             noticeList.CheckByLevel(user.maxLevelIndex);
             string serviceId = "";
             bool isMerged = false;

@@ -5,7 +5,8 @@
  * into "View" ("NetScoutScreen" is a NetScoutView), or else the class that implements the
  * I...View interface of that name (the one the mediators are registered for). A screen class (a
  * WireableView) is not put on the prefab itself: the prefab is a ManagedView container whose
- * portrait screen is a prefab with the screen on it, as the orientated mediators expect.
+ * portrait screen is a prefab with the screen on it, as the orientated mediators expect (a screen
+ * that a plain mediator serves goes on the prefab itself).
  *
  * No art ships, so a prefab loads as a blank placeholder. The first time a placeholder is loaded it
  * gets the view component, and the view's object fields get blank placeholder objects in their
@@ -123,7 +124,7 @@ namespace TorreDor
             {
                 return prefab;
             }
-            if (typeof(WireableView).IsAssignableFrom(viewType))
+            if (typeof(WireableView).IsAssignableFrom(viewType) && !HasPlainMediator(viewType))
             {
                 var screenPrefab = calmefen.ResourcesEx.LoadResourcesOrLocal(prefabId + "/" + viewType.Name, typeof(GameObject)) as GameObject;
                 var screen = screenPrefab.GetComponent(viewType) ?? screenPrefab.AddComponent(viewType);
@@ -226,6 +227,23 @@ namespace TorreDor
                 }
             }
             return null;
+        }
+
+        /// <summary>
+        /// True when a mediator that is not an orientated one (a plain Mediator of one of the view's interfaces, as the
+        /// inbox's) serves the view class: such a screen is mediated itself, so it goes on the prefab with no container.
+        /// </summary>
+        private static bool HasPlainMediator(Type viewType)
+        {
+            foreach (Type type in typeof(ViewUtilitites).Assembly.GetTypes())
+            {
+                if (!type.IsAbstract && !typeof(IOrientatedMediator).IsAssignableFrom(type) && Array.Exists(type.GetInterfaces(), contract =>
+                    contract.IsGenericType && contract.GetGenericTypeDefinition() == typeof(IMediator<>) && contract.GetGenericArguments()[0].IsAssignableFrom(viewType)))
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         private static bool IsViewComponent(Type type)

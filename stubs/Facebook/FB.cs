@@ -1,6 +1,8 @@
 // Stands in for the Facebook SDK for Unity (Facebook.Unity): a local stand-in with no network. Init succeeds; nobody
 // is logged in until LogInWithReadPermissions, which logs in the local player whose id is TORREDOR_FACEBOOK_ID
-// ("local-facebook-player" if unset). Graph calls answer at once with empty data, app requests with a local request id.
+// ("local-facebook-player" if unset). Graph calls answer at once with empty data (the player's friends who play are the
+// ids listed in TORREDOR_FACEBOOK_FRIENDS), app requests with a local request id. The app was opened through the link in
+// TORREDOR_APP_LINK and installed through the deferred link in TORREDOR_DEFERRED_APP_LINK, if set.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -148,7 +150,12 @@ namespace Facebook.Unity
                 {
                     data["id"] = AccessToken.CurrentAccessToken.UserId;
                     data["first_name"] = AccessToken.CurrentAccessToken.UserId;
-                    data["friends"] = new Dictionary<string, object> { { "data", new List<object>() } };
+                    var friends = new List<object>();
+                    foreach (string friend in (Environment.GetEnvironmentVariable("TORREDOR_FACEBOOK_FRIENDS") ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        friends.Add(new Dictionary<string, object> { { "id", friend }, { "first_name", friend } });
+                    }
+                    data["friends"] = new Dictionary<string, object> { { "data", friends } };
                 }
                 else if (path.StartsWith("/me/", StringComparison.Ordinal))
                 {
@@ -190,21 +197,25 @@ namespace Facebook.Unity
             }
         }
 
-        // The app was not opened through a link.
         public static void GetAppLink(FacebookDelegate<IAppLinkResult> callback)
         {
+            AppLink("TORREDOR_APP_LINK", callback);
+        }
+
+        static void AppLink(string setting, FacebookDelegate<IAppLinkResult> callback)
+        {
+            string url = Environment.GetEnvironmentVariable(setting) ?? "";
             if (callback != null)
             {
-                callback(new Result { RawResult = "{}", ResultDictionary = new Dictionary<string, object>(), Url = "", TargetUrl = "" });
+                callback(new Result { RawResult = "{}", ResultDictionary = new Dictionary<string, object>(), Url = url, TargetUrl = "" });
             }
         }
 
         public static class Mobile
         {
-            // There is no deferred link either.
             public static void FetchDeferredAppLinkData(FacebookDelegate<IAppLinkResult> callback)
             {
-                GetAppLink(callback);
+                AppLink("TORREDOR_DEFERRED_APP_LINK", callback);
             }
         }
     }

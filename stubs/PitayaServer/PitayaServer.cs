@@ -62,6 +62,11 @@ namespace PitayaServer
         public List<JsonObject> logs = new List<JsonObject>();
 
         /// <summary>
+        /// While set, the server is down for maintenance: every request is answered 10001.
+        /// </summary>
+        public bool maintenance;
+
+        /// <summary>
         /// Serves the same requests over HTTP POST at prefix (e.g. "http://127.0.0.1:8391/").
         /// </summary>
         public HttpListener Listen(string prefix)
@@ -110,6 +115,8 @@ namespace PitayaServer
             JsonObject args = request["args"] as JsonObject ?? new JsonObject();
             lock (_lock)
             {
+                if (maintenance)
+                    return Answer(10001, null).ToJsonString();
                 return Dispatch(api, uid, args).ToJsonString();
             }
         }
@@ -159,7 +166,7 @@ namespace PitayaServer
                     me.economy.Add(args);
                     return Answer(200, null);
                 case "rank/list":
-                    return RankList(Int(args, "page"));
+                    return RankList(me, args);
                 case "friend/list":
                     return FriendList(me, Int(args, "type"));
                 case "friend/fbsync":
@@ -218,10 +225,8 @@ namespace PitayaServer
                 case "mail/count":
                     return Answer(200, me.mails.Count);
                 case "checkin/get":
-                    // The days so far; today is then recorded, so a second fetch on the same day finds it.
-                    JsonArray days = new JsonArray(me.checkIns.Select(d => (JsonNode)d).ToArray());
-                    RecordDay(me.checkIns, args);
-                    return Answer(200, days);
+                    // The days checked in so far; checkin/do records today.
+                    return Answer(200, new JsonArray(me.checkIns.Select(d => (JsonNode)d).ToArray()));
                 case "checkin/do":
                     RecordDay(me.checkIns, args);
                     return Answer(200, new JsonArray(me.checkIns.Select(d => (JsonNode)d).ToArray()));
@@ -259,12 +264,23 @@ namespace PitayaServer
             return Answer(200, content);
         }
 
-        JsonObject RankList(int page)
+        // The ranking of the player and the friends (pages from 1); the request brings the player's own name, avatar,
+        // stars and banner, and the player's row is marked is_local.
+        JsonObject RankList(Player me, JsonObject args)
         {
             const int pageSize = 20;
+            me.name = Str(args, "name");
+            me.avatar = Str(args, "avatar");
+            me.totalStars = Int(args, "stars");
+            me.banner = Str(args, "banner");
             var list = new JsonArray();
-            foreach (Player p in _players.Values.OrderByDescending(p => p.totalStars).ThenBy(p => p.uid).Skip(Math.Max(0, page) * pageSize).Take(pageSize))
-                list.Add(Info(p));
+            var circle = me.friends.Select(f => _players[f]).Concat(new[] { me });
+            foreach (Player p in circle.OrderByDescending(p => p.totalStars).ThenBy(p => p.uid).Skip(Math.Max(0, Int(args, "page") - 1) * pageSize).Take(pageSize))
+            {
+                JsonObject info = Info(p);
+                info["is_local"] = p == me;
+                list.Add(info);
+            }
             return Answer(200, list);
         }
 

@@ -25,6 +25,7 @@ namespace Pitaya.Services
             public Task<string> answer;
             public RestfulCallback done;
             public bool netScout;
+            public Action retry;
         }
 
         class HttpTransport : PitayaServer.IPitayaTransport
@@ -120,14 +121,21 @@ namespace Pitaya.Services
                     continue;
                 _pending.RemoveAt(i--);
                 isOnCommunication = _pending.Count > 0;
-                if (p.netScout && serverCommunicationSignal != null)
-                    serverCommunicationSignal.Dispatch(false);
                 string json = p.answer.IsFaulted ? null : p.answer.Result;
+                JSONNode node;
+                int status = json == null ? 0 : Status(json, out node);
+                // The overlay (NetScoutMediator) counts a request it follows from its start (false) to its success
+                // (true); a lost answer shows the error with a retry of the request instead. Kicked out (1001) and
+                // maintenance (10001) answers to any request show their own screens.
+                if ((status == 1001 || status == 10001) && serverCommunicationErrorSignal != null)
+                    serverCommunicationErrorSignal.Dispatch(null, status.ToString());
+                else if (p.netScout && json == null && serverCommunicationErrorSignal != null)
+                    serverCommunicationErrorSignal.Dispatch(p.retry, "network_error");
+                else if (p.netScout && serverCommunicationSignal != null)
+                    serverCommunicationSignal.Dispatch(true);
                 if (json == null)
                 {
                     Debug.LogWarning("PitayaService: no answer from the server");
-                    if (p.netScout && serverCommunicationErrorSignal != null)
-                        serverCommunicationErrorSignal.Dispatch(null, "network_error");
                     json = "{\"status\":0}";
                 }
                 if (p.done != null)
@@ -150,9 +158,9 @@ namespace Pitaya.Services
                 ? Task.FromResult(target.Handle(text))
                 : Task.Run(() => target.Handle(text));
             if (netScout && serverCommunicationSignal != null)
-                serverCommunicationSignal.Dispatch(true);
+                serverCommunicationSignal.Dispatch(false);
             isOnCommunication = true;
-            _pending.Add(new Pending { answer = answer, done = done, netScout = netScout });
+            _pending.Add(new Pending { answer = answer, done = done, netScout = netScout, retry = () => Request(api, args, done, netScout) });
         }
 
         private static Dictionary<string, object> Args(params object[] pairs)
@@ -379,7 +387,7 @@ namespace Pitaya.Services
             {
                 JSONNode node;
                 if (Status(json, out node) == 200)
-                    jsonNoticeConfig = node.GetNode("content");
+                    jsonNoticeConfig = node;
                 if (callback != null)
                     callback(json);
             });
@@ -440,6 +448,9 @@ namespace Pitaya.Services
                     PlayerPrefs.Save();
                 }
                 getServerDate(null);
+                // The activities and notices that the configs (ConfigService) and the map read from here.
+                SyncActivityConfig();
+                getNoticeList(null);
             });
         }
 

@@ -1,0 +1,127 @@
+using System;
+using TorreDor.Host;
+using UnityEngine;
+using Xunit;
+
+namespace TorreDor.Tests
+{
+    // Missions, the puzzle book and the map's rate-us invite, from an app started as Unity starts it.
+    public class MissionJobTests
+    {
+        [Fact]
+        public void ADailyMissionDoneByAWinIsClaimedFromTheMissionScreenAndSaved()
+        {
+            // The host's player wins level 1: the results screen reports the win as mission progress (goal 1).
+            var save = AppStart.NewSave();
+            AppStart.StartApp(save, 9000, true);
+            var app = AppStart.StartApp(save);
+            UnityEngine.Object.FindObjectOfType<IntroView>().OnStart();
+            Boot.Run(60);
+            var user = app.GetInstance<IUser>();
+            var mission = app.GetInstance<IMissionConfigList>().DailyMissionConfigs[0];
+            Assert.Equal(1, user.missionData.GetMissionState(mission.id));
+            var energy = user.energy;
+
+            UnityEngine.Object.FindObjectOfType<BottomAppHUDView>().OnMission();
+            Boot.Run(60);
+            Assert.EndsWith("|Mission", app.GetInstance<IUIFlow>().screenStack);
+            var view = Array.Find(UnityEngine.Object.FindObjectsOfType<MissionView>(), screen => screen.name == "MissionScreen");
+            view.OnMission();
+            Boot.Run(30);
+            view.dailyGrid.GetComponentInChildren<MissionItemView>().OnGetAward();
+            Boot.Run(60);
+
+            Assert.Equal(2, user.missionData.GetMissionState(mission.id));
+            Assert.Equal(energy + 1, user.energy);
+            Assert.Equal(2, AppStart.StartApp(save).GetInstance<IUser>().missionData.GetMissionState(mission.id));
+        }
+
+        [Fact]
+        public void WinningTheLevelOfAPuzzleMissionUnlocksItsPictureInTheBook()
+        {
+            var save = AppStart.NewSave();
+            var app = AppStart.StartApp(save, 9000, true);
+            var user = app.GetInstance<IUser>();
+            Assert.Equal(1, user.maxLevelIndex);
+            Assert.True(user.IsGetPuzzlePic(101));
+
+            app.GetInstance<ManagedViewEventSignal>().Dispatch("!ShowPuzzle");
+            Boot.Run(30);
+
+            Assert.Contains("Puzzle", app.GetInstance<IUIFlow>().screenStack);
+            Assert.True(AppStart.StartApp(save).GetInstance<IUser>().IsGetPuzzlePic(101));
+        }
+
+        [Fact]
+        public void WinningTheSetLevelBringsTheRateUsInviteWhoseSurveyMailTheInboxPays()
+        {
+            // Levels before the set one cleared as setup; the host's player wins the set level.
+            var save = AppStart.NewSave();
+            var app = AppStart.StartApp(save);
+            var user = app.GetInstance<IUser>();
+            var settings = app.GetInstance<ISettings>();
+            var flow = app.GetInstance<IUIFlow>();
+            user.storyPlayedData.Add("1");
+            user.GMSetMaxLevel((settings.showRateUsAfterLevel - 1).ToString());
+            var player = new GameObject("Player");
+            UnityEngine.Object.DontDestroyOnLoad(player);
+            player.AddComponent<Player>();
+            // Back on the map the player's part is over (it would end the run).
+            for (var i = 0; i < 900 && !(user.maxLevelIndex == settings.showRateUsAfterLevel && flow.screenStack.StartsWith("WorldMap")); i++)
+            {
+                Boot.Run(10);
+            }
+            UnityEngine.Object.Destroy(player);
+            Boot.Run(180);
+            Assert.EndsWith("|Common", flow.screenStack);
+            Assert.Equal(7, app.GetInstance<ICommonConfirm>().state);
+
+            var opened = "";
+            Application.LogCallback log = (message, stack, type) => opened += message.StartsWith("Application.OpenURL: ") ? message : "";
+            Application.logMessageReceived += log;
+            UnityEngine.Object.FindObjectOfType<CommonView>().OnConfirmClick();
+            Application.logMessageReceived -= log;
+            Boot.Run(30);
+            Assert.Equal("Application.OpenURL: " + settings.rateUsURL, opened);
+            Assert.NotEqual("", settings.rateUsURL);
+
+            // The survey mail is claimed in the inbox.
+            var energy = user.energy;
+            var inbox = UnityEngine.Object.FindObjectOfType<MailView>();
+            inbox.OnMail();
+            Boot.Run(120);
+            inbox.OnReceiveAward(Array.Find(UnityEngine.Object.FindObjectsOfType<MailItem>(), item => item.mailData != null && item.mailData.mid.StartsWith("survey_award&")));
+            Boot.Run(30);
+            Assert.Equal(energy + 1, user.energy);
+            Assert.DoesNotContain(user.localMail, mail => mail.StartsWith("survey_award&"));
+        }
+
+        [Fact]
+        public void FinishingTheDaysMissionFinishesItsAllDoneMissionAndClaimAllPaysBoth()
+        {
+            var app = AppStart.StartApp(AppStart.NewSave());
+            var user = app.GetInstance<IUser>();
+            var missions = app.GetInstance<IMissionConfigList>();
+            user.storyPlayedData.Add("1");
+            UnityEngine.Object.FindObjectOfType<IntroView>().OnStart();
+            Boot.Run(120);
+            // Level 1 won, as the results screen reports it.
+            app.GetInstance<MissionDoneSignal>().Dispatch(new MissionVO(1, 1, 1, false));
+            Assert.Equal(1, user.missionData.GetMissionState(missions.missionAllDoneId));
+            var energy = user.energy;
+
+            UnityEngine.Object.FindObjectOfType<BottomAppHUDView>().OnMission();
+            Boot.Run(60);
+            var view = Array.Find(UnityEngine.Object.FindObjectsOfType<MissionView>(), screen => screen.name == "MissionScreen");
+            view.OnMission();
+            Boot.Run(30);
+            view.GetAllAward();
+            Boot.Run(30);
+            Assert.EndsWith("|MissionAward", app.GetInstance<IUIFlow>().screenStack);
+            UnityEngine.Object.FindObjectOfType<MissionAwardView>().GetAllAward();
+
+            Assert.Equal(energy + 2, user.energy);
+            Assert.All(missions.DailyMissionConfigs, mission => Assert.Equal(2, user.missionData.GetMissionState(mission.id)));
+        }
+    }
+}
