@@ -58,6 +58,9 @@ namespace TorreDor.Host
         public static readonly Dictionary<string, SceneRoot[]> scenes = new Dictionary<string, SceneRoot[]>
         {
             { "Splash", new[] { new SceneRoot("Splash", null, "SplashLoading") } },
+            // No class of the scene the code loads to restart (after GM level commands or a hot update) ships: it starts the
+            // app over, as the splash scene does.
+            { "Restart", new[] { new SceneRoot("Splash", null, "SplashLoading") } },
             { "Loading", new[] { new SceneRoot("Loading", null, "LoadingHandler"),
                 new SceneRoot("LoadingView", null, "TorreDor.LoadingView", "LoadingProgress"), new SceneRoot("IAPService", null, "TorreDor.IAPService") } },
             { "Main", new[] {

@@ -267,7 +267,8 @@ namespace TorreDor.Tests
             var uid = PlayerPrefs.GetString("pitaya_user_id", "");
             // The operator puts two commands into the player's Command bucket on the backend.
             var commands = "{\"data\":[{\"id\":\"c1\",\"name\":\"SetCoin\",\"args\":[\"777\"],\"success\":false},"
-                + "{\"id\":\"c2\",\"name\":\"AddCurrency\",\"args\":[\"5\"],\"success\":false}]}";
+                + "{\"id\":\"c2\",\"name\":\"AddCurrency\",\"args\":[\"5\"],\"success\":false},"
+                + "{\"id\":\"c3\",\"name\":\"SetMaxLevel\",\"args\":[\"5\"],\"success\":false}]}";
             Call("bucket/write", uid, "{\"bucket\":\"Command\",\"data\":" + commands + "}");
             user.storyPlayedData.Add("1");
 
@@ -277,7 +278,12 @@ namespace TorreDor.Tests
             Assert.Equal(777, user.coin);
             Assert.Contains(user.localMail, m => m.StartsWith("AddCurrency&", StringComparison.Ordinal) && m.EndsWith("&5", StringComparison.Ordinal));
             Assert.DoesNotContain("\"success\":false", Call("bucket/read", uid, "{\"bucket\":\"Command\"}"));
-            Assert.Equal(777, AppStart.StartApp(save).GetInstance<IUser>().coin);
+            // The level command restarts the app, which comes back at that level.
+            Boot.Run(600);
+            var restarted = UnityEngine.Object.FindObjectOfType<AppView>().context.injectionBinder.GetInstance<IUser>();
+            Assert.NotSame(user, restarted);
+            Assert.Equal(5, restarted.maxLevelIndex);
+            Assert.Equal(777, restarted.coin);
         }
     }
 }
