@@ -1,0 +1,139 @@
+using System;
+using strange.extensions.injector.api;
+using TorreDor.Host;
+using UnityEngine;
+using Xunit;
+
+namespace TorreDor.Tests
+{
+    // The refill jobs from an app started as Unity starts it, on the map with its top bar: the energy shop (diamonds or a
+    // video), the lives shop, and the reward for time kept online.
+    public class EnergyJobTests
+    {
+        private static IInjectionBinder StartOnMap(string save)
+        {
+            var app = AppStart.StartApp(save);
+            app.GetInstance<IUser>().storyPlayedData.Add("1");
+            UnityEngine.Object.FindObjectOfType<IntroView>().OnStart();
+            Boot.Run(60);
+            return app;
+        }
+
+        private static T Find<T>() where T : UnityEngine.Object
+        {
+            return UnityEngine.Object.FindObjectOfType<T>();
+        }
+
+        [Fact]
+        public void TheTopBarsEnergyShopSellsAPackageForDiamondsAfterTheConfirmAndSaves()
+        {
+            var save = AppStart.NewSave();
+            var app = StartOnMap(save);
+            var user = app.GetInstance<IUser>();
+            var pack = app.GetInstance<IPricing>().energyPackages[2];
+            user.HandleCurrency(1000 - user.currency, false, "test");
+            user.energy = 0;
+            Find<AppHUDView>().OnAddEnergy();
+            Boot.Run(30);
+            Assert.EndsWith("|AddEnergy", app.GetInstance<IUIFlow>().screenStack);
+
+            Find<AddEnergyView>().OnBuyEnergy(2);
+            Boot.Run(30);
+            Find<CommonView>().OnConfirmClick();
+            Boot.Run(30);
+
+            Assert.Equal(pack.amountGained, user.energy);
+            Assert.Equal(1000 - pack.price, user.currency);
+            var again = AppStart.StartApp(save).GetInstance<IUser>();
+            Assert.Equal(1000 - pack.price, again.currency);
+            Assert.True(again.energy >= pack.amountGained);
+        }
+
+        [Fact]
+        public void TheEnergyShopsVideoGivesItsEnergyForNoDiamondsAndCountsTheView()
+        {
+            var save = AppStart.NewSave();
+            var app = StartOnMap(save);
+            var user = app.GetInstance<IUser>();
+            var reward = app.GetInstance<IRewardDic>().GetItemByID(app.GetInstance<IAdConfigDic>().GetAdConfig(AdType.AddEnergyType).rewardID);
+            var currency = user.currency;
+            user.energy = 0;
+            var finished = 0;
+            AdService.Instance.onFinishVedio += () => finished++;
+            Find<AppHUDView>().OnAddEnergy();
+            Boot.Run(30);
+            var view = Find<AddEnergyView>();
+
+            view.OnPlayAd();
+            Boot.Run(30);
+            Find<CommonView>().OnConfirmClick();
+            Boot.Run(30);
+
+            Assert.Equal(1, finished);
+            Assert.Equal(reward.num, user.energy);
+            Assert.Equal(currency, user.currency);
+            // The next view waits for the ad's interval.
+            Assert.False(view.vedioAdCollider.enabled);
+            Assert.Equal(1, AppStart.StartApp(save).GetInstance<IUser>().lastVedioAdTimes_2);
+        }
+
+        [Fact]
+        public void TheLivesScreenRefillsTheLivesForTheRefillPriceAndSaves()
+        {
+            var save = AppStart.NewSave();
+            var app = StartOnMap(save);
+            var user = app.GetInstance<IUser>();
+            var price = app.GetInstance<IPricing>().refillLivesPrice;
+            user.HandleCurrency(100 - user.currency, false, "test");
+            user.lives = 0;
+            // The event the level start's life-mode path (StartGameLifeSystem) sends when the player is out of lives.
+            app.GetInstance<ManagedViewEventSignal>().Dispatch("!AddLives");
+            Boot.Run(30);
+            Assert.EndsWith("|AddLives", app.GetInstance<IUIFlow>().screenStack);
+
+            Find<AddLivesView>().OnBuyLives();
+            Boot.Run(30);
+
+            Assert.Equal(app.GetInstance<ISettings>().maxLives, user.lives);
+            Assert.Equal(100 - price, user.currency);
+            Assert.DoesNotContain("AddLives", app.GetInstance<IUIFlow>().screenStack);
+            Assert.Equal(100 - price, AppStart.StartApp(save).GetInstance<IUser>().currency);
+        }
+
+        [Fact]
+        public void AMinuteOnlineWithTheKeepOnlineActivityGivesTheDaysRewardAndSaves()
+        {
+            var server = PitayaServer.LocalPitayaServer.Shared;
+            // The backend runs the keep-online activity (82) from two days ago to two days on.
+            var activity = System.Text.Json.Nodes.JsonNode.Parse("{\"activity_id\":82,\"minver\":\"1.0.0\",\"usable\":1,\"data\":\"\",\"start_time\":\""
+                + DateTime.Now.AddDays(-2).ToString("yyyy/MM/dd HH:mm") + "\",\"over_time\":\"" + DateTime.Now.AddDays(2).ToString("yyyy/MM/dd HH:mm") + "\"}");
+            server.activities.Add(activity);
+            try
+            {
+                var save = AppStart.NewSave();
+                var app = StartOnMap(save);
+                var user = app.GetInstance<IUser>();
+                var currency = user.currency;
+                var hud = Find<BottomAppHUDView>();
+
+                // The day's reward (keeponline_config: reward 2, one diamond) is ready after a minute online.
+                Boot.Run(60 * 30);
+                hud.OnGetKeepOnlineReward();
+                Boot.Run(30);
+
+                Assert.Equal(currency + 1, user.currency);
+                Assert.Equal(0, user.keepOnlineData.currentId);
+                Assert.EndsWith("|Common", app.GetInstance<IUIFlow>().screenStack);
+                Assert.Equal(app.GetInstance<ILocalizationService>().GetText("keep_online_done"), hud.keepOnlineLabel.text);
+                var again = AppStart.StartApp(save).GetInstance<IUser>();
+                Assert.Equal(currency + 1, again.currency);
+                Assert.NotEqual(0, again.keepOnlineData.hasGotId);
+                Assert.Equal(user.keepOnlineData.hasGotId, again.keepOnlineData.hasGotId);
+            }
+            finally
+            {
+                server.activities.Remove(activity);
+            }
+        }
+    }
+}
