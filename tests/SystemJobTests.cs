@@ -42,7 +42,14 @@ namespace TorreDor.Tests
             var uid = PlayerPrefs.GetString("pitaya_user_id", "");
             var bucket = LocalPitayaServer.Shared.Handle("{\"api\":\"bucket/read\",\"uid\":\"" + uid + "\",\"args\":{\"bucket\":\"userData\"}}");
             Assert.Contains("\"userName\":\"saved-name\"", bucket);
-            Assert.Equal("saved-name", AppStart.StartApp(save).GetInstance<IUser>().userName);
+
+            // A later save to disk alone is newer than the server's copy: the next start keeps it.
+            app.GetInstance<IUser>().HandleCoin(0, 0, 55);
+            app.GetInstance<SaveUserSignal>().Dispatch(true);
+            Boot.Run(1);
+            var again = AppStart.StartApp(save).GetInstance<IUser>();
+            Assert.Equal("saved-name", again.userName);
+            Assert.Equal(55, again.coin);
         }
 
         [Fact]

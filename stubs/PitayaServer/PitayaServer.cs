@@ -240,7 +240,8 @@ namespace PitayaServer
                 case "bucket/read":
                     JsonNode stored;
                     me.buckets.TryGetValue(Bucket(args), out stored);
-                    return stored == null ? Answer(404, null) : Answer(200, stored.DeepClone());
+                    // A bucket never written reads as no content.
+                    return Answer(200, stored == null ? null : stored.DeepClone());
                 case "social/put":
                     return PutSocial(me, Str(args, "social_id"));
                 case "social/get":

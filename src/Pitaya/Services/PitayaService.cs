@@ -469,14 +469,19 @@ namespace Pitaya.Services
 
         public void ReadFromBucket()
         {
+            // A player not logged in yet has no account, so the server holds no copy to merge with.
+            if (string.IsNullOrEmpty(_uid) && _user != null)
+            {
+                _user.UpdateNetwork(JSON.Factory.CreateObjectAsNode());
+                return;
+            }
             Request("bucket/read", Args("bucket", "userData"), json =>
             {
                 JSONNode node;
                 if (Status(json, out node) != 200 || _user == null)
                     return;
-                JSONNode data = node.GetNode("content");
-                if (data == null)
-                    return;
+                // No copy on the server yet: the local profile is merged with an empty one (and is then marked merged).
+                JSONNode data = node.GetNode("content") ?? JSON.Factory.CreateObjectAsNode();
                 _user.UpdateNetwork(data);
                 if (_saveUser != null)
                     _saveUser.Dispatch(true);

@@ -1,0 +1,201 @@
+using System;
+using strange.extensions.injector.api;
+using TorreDor.Host;
+using UnityEngine;
+using Xunit;
+
+namespace TorreDor.Tests
+{
+    // The jobs around a round: continuing after running out of moves, mini levels, event maps and event levels; from an
+    // app started as Unity starts it, driven through the views' own handlers.
+    public class EventLevelJobTests
+    {
+        // Waits (up to 10 s) for the screen's view to be up, then, after its second of showing, taps it as the player does.
+        private static void Tap<T>(Action<T> tap) where T : Component
+        {
+            for (var i = 0; i < 300; i++)
+            {
+                var view = UnityEngine.Object.FindObjectOfType<T>();
+                if (view != null && view.gameObject.activeInHierarchy)
+                {
+                    Boot.Run(30);
+                    tap(view);
+                    Boot.Run(30);
+                    return;
+                }
+                Boot.Run(1);
+            }
+            throw new Exception(typeof(T).Name + " never showed");
+        }
+
+        // From the title to the map, as a first start goes, for a player arranged as the test needs.
+        private static IInjectionBinder StartOnTheMap(string save, Action<IUser> arrange)
+        {
+            var app = AppStart.StartApp(save);
+            arrange(app.GetInstance<IUser>());
+            Tap<IntroView>(view => view.StartGame());
+            // A player with no level won first sees the opening story.
+            for (var i = 0; i < 300 && (UnityEngine.Object.FindObjectOfType<WorldMapView_New>() == null || !UnityEngine.Object.FindObjectOfType<WorldMapView_New>().gameObject.activeInHierarchy); i++)
+            {
+                var story = UnityEngine.Object.FindObjectOfType<StoryManagerView>();
+                if (story != null && story.gameObject.activeInHierarchy)
+                {
+                    Tap<StoryManagerView>(view => view.OnEsc());
+                }
+                Boot.Run(1);
+            }
+            return app;
+        }
+
+        // Waits for the board to take input and returns the game's binder.
+        private static IInjectionBinder WaitForBoard()
+        {
+            for (var i = 0; i < 600 && (UnityEngine.Object.FindObjectOfType<BoardView>() == null || !UnityEngine.Object.FindObjectOfType<BoardView>().acceptingInput); i++)
+            {
+                Boot.Run(1);
+            }
+            return UnityEngine.Object.FindObjectOfType<GameContextView>().context.injectionBinder;
+        }
+
+        // Plays the round's last move (one move left; 80 gems of one colour to collect on level 5) and so loses it.
+        private static void PlayUntilLost(IInjectionBinder game)
+        {
+            game.GetInstance<IRound>().moves = game.GetInstance<IRound>().maxMoves - 1;
+            PlayUntil(game, () => game.GetInstance<IGamePhases>().currentType == PhaseType.Losing);
+        }
+
+        // Plays the board's best swaps until done (or 60 s have passed).
+        private static void PlayUntil(IInjectionBinder game, Func<bool> done)
+        {
+            var phases = game.GetInstance<IGamePhases>();
+            for (var i = 0; i < 1800 && !done(); i++)
+            {
+                if (phases.currentType == PhaseType.ReceivingInput)
+                {
+                    var move = Headless.BestMove((ICrossContextInjectionBinder)game);
+                    game.GetInstance<HandleTapInputSignal>().Dispatch(move.origin);
+                    game.GetInstance<ICurrentMove>().dragStarted = true;
+                    game.GetInstance<HandleDragInputSignal>().Dispatch(new PairData(move.origin, move.target));
+                }
+                Boot.Run(1);
+            }
+        }
+
+        // Level 5 (80 gems of one colour in 3 moves) started from the map by a player who won levels 1-4 and revived before
+        // (so extra moves are paid for), with the diamonds given; its round lost out of moves.
+        private static IInjectionBinder LoseLevelFive(int diamonds, out IInjectionBinder app)
+        {
+            app = StartOnTheMap(AppStart.NewSave(), player =>
+            {
+                for (var i = 0; i < 4; i++)
+                {
+                    player.SetStars(i, 3);
+                    player.SetScore(i, 5000);
+                }
+                player.HandleCurrency(diamonds, false, "test");
+                player.reviveTimes = 1;
+            });
+            Tap<WorldMapView_New>(view => view.OnLevelClicked(4));
+            Tap<PreStartView>(view => view.OnStart());
+            var game = WaitForBoard();
+            PlayUntilLost(game);
+            return game;
+        }
+
+        [Fact]
+        public void OutOfMovesBuysExtraMovesWithDiamondsAndTheRoundGoesOn()
+        {
+            IInjectionBinder app;
+            var game = LoseLevelFive(1000, out app);
+            var round = game.GetInstance<IRound>();
+            var maxMoves = round.maxMoves;
+            var package = app.GetInstance<IBoostsConfig>().GetPackage(0);
+
+            Tap<ExtraMovesView>(view => view.OnBuyMoves());
+            Boot.Run(150);
+
+            Assert.Equal(1000 - package.price, app.GetInstance<IUser>().currency);
+            Assert.Equal(maxMoves + package.moves, round.maxMoves);
+            Assert.Equal(PhaseType.ReceivingInput, game.GetInstance<IGamePhases>().currentType);
+            Assert.Equal("Game|GameHUD", app.GetInstance<IUIFlow>().screenStack);
+        }
+
+        [Fact]
+        public void ARevivalTicketBuysNothingWhenThereIsNoneAndGivingUpLosesTheRound()
+        {
+            IInjectionBinder app;
+            var game = LoseLevelFive(1000, out app);
+            var maxMoves = game.GetInstance<IRound>().maxMoves;
+
+            Tap<ExtraMovesView>(view => view.OnBuyMovesTicket());
+            Assert.Equal("Game|GameHUD|ExtraMoves", app.GetInstance<IUIFlow>().screenStack);
+            Assert.Equal(maxMoves, game.GetInstance<IRound>().maxMoves);
+            Assert.Equal(1000, app.GetInstance<IUser>().currency);
+
+            Tap<ExtraMovesView>(view => view.OnContinue());
+            Assert.Contains("Defeat", app.GetInstance<IUIFlow>().screenStack);
+            Assert.Equal(RoundStats.Result.Lost, app.GetInstance<IRoundStats>().result);
+        }
+
+        [Fact]
+        public void WinningTheLastMiniLevelFromItsMapNodeCollectsTheMiniCharacter()
+        {
+            var app = StartOnTheMap(AppStart.NewSave(), player =>
+            {
+                // Level 1 won (mini character 1 opens after level 1), two of its three mini levels won.
+                player.SetStars(0, 3);
+                player.SetScore(0, 5000);
+                player.miniLevelData.AddMiniLevelScore(1, 3000);
+                player.miniLevelData.AddMiniLevelScore(1, 3000);
+            });
+            var user = app.GetInstance<IUser>();
+
+            Tap<WorldMapMiniLevelView>(view => view.OnMiniLevelClick());
+            Tap<MiniLevelView>(view => view.OnStartMiniGame());
+            Assert.Contains("MiniStart", app.GetInstance<IUIFlow>().screenStack);
+            Tap<MiniPreStartView>(view => view.OnStart());
+            PlayUntil(WaitForBoard(), () => app.GetInstance<IUIFlow>().screenStack.Contains("MiniVictory"));
+            Tap<MiniVictoryView>(view => view.OnMiniQuit());
+
+            Assert.Contains("MiniResult", app.GetInstance<IUIFlow>().screenStack);
+            Assert.Equal(3, user.miniLevelData.GetLevelScoresByID(1).Count);
+        }
+
+        [Fact]
+        public void TheEventButtonLeadsIntoTheRunningEventMapAndStartsItsFirstLevel()
+        {
+            // The backend runs the default event map (map data 400 in activity_config).
+            var activities = PitayaServer.LocalPitayaServer.Shared.activities;
+            activities.Clear();
+            activities.Add(System.Text.Json.Nodes.JsonNode.Parse("{\"activity_id\":400,\"start_time\":\"2020/01/01 00:00\",\"over_time\":\"2099/01/01 00:00\",\"minver\":\"1.0.0\",\"usable\":1,\"data\":\"400,1\"}"));
+            try
+            {
+                // Levels 1-10 won (the event entry opens after level 10).
+                var app = StartOnTheMap(AppStart.NewSave(), player =>
+                {
+                    for (var i = 0; i < 10; i++)
+                    {
+                        player.SetStars(i, 3);
+                        player.SetScore(i, 5000);
+                    }
+                });
+                Tap<BottomAppHUDView>(view => view.OnEventIn());
+                Assert.EndsWith("EventMapSelect", app.GetInstance<IUIFlow>().screenStack);
+                Tap<EventMapSelectView>(view => view.OnEventIn(ActivityType.DefaultEventMap));
+                Boot.Run(300);
+
+                Assert.True(app.GetInstance<ILevelList>().isInEventMap);
+                Assert.Contains("EventWorldMap", app.GetInstance<IUIFlow>().screenStack);
+                Tap<EventWorldMapView>(view => view.OnLevelClicked(0));
+                Tap<PreStartView>(view => view.OnStart());
+                var game = WaitForBoard();
+                Assert.Equal(LevelType.EVENT_AREAR_START_LEVEL + 1, game.GetInstance<ILevel>().levelNum);
+                Assert.Equal(PhaseType.ReceivingInput, game.GetInstance<IGamePhases>().currentType);
+            }
+            finally
+            {
+                activities.Clear();
+            }
+        }
+    }
+}
