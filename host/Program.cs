@@ -138,6 +138,9 @@ namespace TorreDor.Host
             { "/(PreStartView|GetEnergyView)/vedioAdCollider$", (path, go) => SceneRoot.Add(go, "UISprite", path) },
             // The top bar's buttons take clicks (the shop dialogs switch their colliders off while they are up).
             { "/AppHUDView/(addCoinButton|addCurrencyButton|addEnergyButton|settingButton)$", (path, go) => SceneRoot.Add(go, "UnityEngine.BoxCollider", path) },
+            // The top bar is kept in the scene's "UIPrefab" pool: hidden (in a level) it is despawned, not destroyed, so the
+            // add buttons the shops switch stay.
+            { "^Prefabs/UI/NGUI/AppHUDScreen/AppHUDView$", (path, go) => PathologicalGames.PoolManager.Pools["UIPrefab"].prefabs[go.name] = go.transform },
             // A diamond package shop item: four reward slots (each an icon in a slot that is shown or hidden, and a count)
             // and a buy button that takes clicks.
             { "/DiamondPackagesShopView/itemModel$", (path, go) =>

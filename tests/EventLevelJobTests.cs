@@ -124,13 +124,19 @@ namespace TorreDor.Tests
         public void ARevivalTicketBuysNothingWhenThereIsNoneAndGivingUpLosesTheRound()
         {
             IInjectionBinder app;
-            var game = LoseLevelFive(1000, out app);
+            var game = LoseLevelFive(0, out app);
             var maxMoves = game.GetInstance<IRound>().maxMoves;
 
             Tap<ExtraMovesView>(view => view.OnBuyMovesTicket());
             Assert.Equal("Game|GameHUD|ExtraMoves", app.GetInstance<IUIFlow>().screenStack);
             Assert.Equal(maxMoves, game.GetInstance<IRound>().maxMoves);
-            Assert.Equal(1000, app.GetInstance<IUser>().currency);
+
+            // Too few diamonds for the moves: the diamond shop opens over the round, and closing it goes back.
+            Tap<ExtraMovesView>(view => view.OnBuyMoves());
+            Assert.Equal("Game|GameHUD|ExtraMoves|AddCurrency", app.GetInstance<IUIFlow>().screenStack);
+            Tap<AddCurrencyView>(view => view.OnClose());
+            Assert.Equal("Game|GameHUD|ExtraMoves", app.GetInstance<IUIFlow>().screenStack);
+            Assert.Equal(maxMoves, game.GetInstance<IRound>().maxMoves);
 
             Tap<ExtraMovesView>(view => view.OnContinue());
             Assert.Contains("Defeat", app.GetInstance<IUIFlow>().screenStack);
