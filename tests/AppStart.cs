@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Text.Json.Nodes;
+using PitayaServer;
 using strange.extensions.context.impl;
 using strange.extensions.injector.api;
 using TorreDor.Host;
@@ -33,6 +35,63 @@ namespace TorreDor.Tests
         public static string NewSave()
         {
             return Path.Combine(Path.GetTempPath(), "torredor-" + Guid.NewGuid().ToString("N"));
+        }
+
+        // Start on the title, then on to the map as a player who has seen the opening story.
+        public static IInjectionBinder StartOnMap(string save)
+        {
+            var app = StartApp(save);
+            app.GetInstance<IUser>().storyPlayedData.Add("1");
+            UnityEngine.Object.FindObjectOfType<IntroView>().OnStart();
+            Boot.Run(60);
+            return app;
+        }
+
+        // Waits (up to 10 s) for the screen's view to be up, then, after its second of showing, taps it as the player does.
+        public static void Tap<T>(Action<T> tap) where T : Component
+        {
+            for (var i = 0; i < 300; i++)
+            {
+                var view = UnityEngine.Object.FindObjectOfType<T>();
+                if (view != null && view.gameObject.activeInHierarchy)
+                {
+                    Boot.Run(30);
+                    tap(view);
+                    Boot.Run(30);
+                    return;
+                }
+                Boot.Run(1);
+            }
+            throw new Exception(typeof(T).Name + " never showed");
+        }
+
+        // Waits for the board to take input and returns the game's binder.
+        public static IInjectionBinder WaitForBoard()
+        {
+            for (var i = 0; i < 600 && (UnityEngine.Object.FindObjectOfType<BoardView>() == null || !UnityEngine.Object.FindObjectOfType<BoardView>().acceptingInput); i++)
+            {
+                Boot.Run(1);
+            }
+            return UnityEngine.Object.FindObjectOfType<GameContextView>().context.injectionBinder;
+        }
+
+        // An activity the backend runs from two days ago to two days on.
+        public static JsonNode Activity(int id, string data)
+        {
+            return JsonNode.Parse("{\"activity_id\":" + id + ",\"minver\":\"1.0.0\",\"usable\":1,\"data\":\"" + data + "\",\"start_time\":\""
+                + DateTime.Now.AddDays(-2).ToString("yyyy/MM/dd HH:mm") + "\",\"over_time\":\"" + DateTime.Now.AddDays(2).ToString("yyyy/MM/dd HH:mm") + "\"}");
+        }
+
+        // A player made on the backend, as another device's app makes one.
+        public static string NewPlayer()
+        {
+            return (string)JsonNode.Parse(LocalPitayaServer.Shared.Handle("{\"api\":\"user/login\",\"uid\":\"\"}"))["content"]["user_id"];
+        }
+
+        // A request to the backend as the player uid, with its arguments (a JSON object).
+        public static string Call(string api, string uid, string args = "{}")
+        {
+            return LocalPitayaServer.Shared.Handle("{\"api\":\"" + api + "\",\"uid\":\"" + uid + "\",\"args\":" + args + "}");
         }
     }
 }

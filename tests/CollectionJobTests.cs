@@ -11,13 +11,6 @@ namespace TorreDor.Tests
     // avatars and the My Page room.
     public class CollectionJobTests
     {
-        // An activity the backend runs from two days ago to two days on.
-        private static System.Text.Json.Nodes.JsonNode Activity(int id, string data)
-        {
-            return System.Text.Json.Nodes.JsonNode.Parse("{\"activity_id\":" + id + ",\"minver\":\"1.0.0\",\"usable\":1,\"data\":\"" + data + "\",\"start_time\":\""
-                + DateTime.Now.AddDays(-2).ToString("yyyy/MM/dd HH:mm") + "\",\"over_time\":\"" + DateTime.Now.AddDays(2).ToString("yyyy/MM/dd HH:mm") + "\"}");
-        }
-
         private static T Open<T>(IInjectionBinder app, string ev) where T : Component
         {
             app.GetInstance<ManagedViewEventSignal>().Dispatch(ev);
@@ -85,7 +78,7 @@ namespace TorreDor.Tests
         {
             var server = PitayaServer.LocalPitayaServer.Shared;
             // The backend runs the send-heart gacha (activity 120) for event 5.
-            var activity = Activity(120, "5,10");
+            var activity = AppStart.Activity(120, "5,10");
             server.activities.Add(activity);
             try
             {
@@ -122,7 +115,7 @@ namespace TorreDor.Tests
         {
             var server = PitayaServer.LocalPitayaServer.Shared;
             // The backend runs an event shop (activity 500) for event 7.
-            var activity = Activity(500, "7,0");
+            var activity = AppStart.Activity(500, "7,0");
             server.activities.Add(activity);
             try
             {

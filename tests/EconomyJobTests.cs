@@ -12,16 +12,6 @@ namespace TorreDor.Tests
     // diamonds with real money, the limited diamond-package shop, buy coins with diamonds, buy energy with diamonds.
     public class EconomyJobTests
     {
-        // Start on the title, then on to the map as a player who has seen the opening story.
-        private static IInjectionBinder StartOnMap(string save)
-        {
-            var app = AppStart.StartApp(save);
-            app.GetInstance<IUser>().storyPlayedData.Add("1");
-            UnityEngine.Object.FindObjectOfType<IntroView>().OnStart();
-            Boot.Run(60);
-            return app;
-        }
-
         private static AddCurrencyView OpenDiamondShop(IInjectionBinder app)
         {
             UnityEngine.Object.FindObjectOfType<AppHUDView>().OnAddCurrency();
@@ -33,7 +23,7 @@ namespace TorreDor.Tests
         [Fact]
         public void BuyingDiamondsWithMoneyEndsInTheFailedPurchasePathAndCreditsNothing()
         {
-            var app = StartOnMap(AppStart.NewSave());
+            var app = AppStart.StartOnMap(AppStart.NewSave());
             var user = app.GetInstance<IUser>();
             var before = user.currency;
             var view = OpenDiamondShop(app);
@@ -51,7 +41,7 @@ namespace TorreDor.Tests
         [Fact]
         public void APaidPurchaseWhoseReceiptTheBackendRefusesCreditsNothingAndShowsTheHelpNotice()
         {
-            var app = StartOnMap(AppStart.NewSave());
+            var app = AppStart.StartOnMap(AppStart.NewSave());
             var user = app.GetInstance<IUser>();
             var before = user.currency;
             var view = OpenDiamondShop(app);
@@ -77,7 +67,7 @@ namespace TorreDor.Tests
         public void ABagBoughtInTheDiamondPackageShopGivesItsRewardsForItsDiscountPriceAndSaves()
         {
             var save = AppStart.NewSave();
-            var app = StartOnMap(save);
+            var app = AppStart.StartOnMap(save);
             var user = app.GetInstance<IUser>();
             user.HandleCurrency(100 - user.currency, false, "test");
             var energy = user.energy;
@@ -109,7 +99,7 @@ namespace TorreDor.Tests
         public void BuyingCoinsWithDiamondsSpendsDiamondsAndSavesTheCoins()
         {
             var save = AppStart.NewSave();
-            var app = StartOnMap(save);
+            var app = AppStart.StartOnMap(save);
             var user = app.GetInstance<IUser>();
             user.HandleCurrency(1000 - user.currency, false, "test");
             var pack = app.GetInstance<IPricing>().coinPackages[0];
@@ -140,7 +130,7 @@ namespace TorreDor.Tests
         [Fact]
         public void AShopShownAgainAfterItWasClosedGetsANewScreenThatWorks()
         {
-            var app = StartOnMap(AppStart.NewSave());
+            var app = AppStart.StartOnMap(AppStart.NewSave());
             var hud = UnityEngine.Object.FindObjectOfType<AppHUDView>();
             hud.OnAddCoin();
             Boot.Run(30);

@@ -10,15 +10,6 @@ namespace TorreDor.Tests
     // video), the lives shop, and the reward for time kept online.
     public class EnergyJobTests
     {
-        private static IInjectionBinder StartOnMap(string save)
-        {
-            var app = AppStart.StartApp(save);
-            app.GetInstance<IUser>().storyPlayedData.Add("1");
-            UnityEngine.Object.FindObjectOfType<IntroView>().OnStart();
-            Boot.Run(60);
-            return app;
-        }
-
         private static T Find<T>() where T : UnityEngine.Object
         {
             return UnityEngine.Object.FindObjectOfType<T>();
@@ -28,7 +19,7 @@ namespace TorreDor.Tests
         public void TheTopBarsEnergyShopSellsAPackageForDiamondsAfterTheConfirmAndSaves()
         {
             var save = AppStart.NewSave();
-            var app = StartOnMap(save);
+            var app = AppStart.StartOnMap(save);
             var user = app.GetInstance<IUser>();
             var pack = app.GetInstance<IPricing>().energyPackages[2];
             user.HandleCurrency(1000 - user.currency, false, "test");
@@ -53,7 +44,7 @@ namespace TorreDor.Tests
         public void TheEnergyShopsVideoGivesItsEnergyForNoDiamondsAndCountsTheView()
         {
             var save = AppStart.NewSave();
-            var app = StartOnMap(save);
+            var app = AppStart.StartOnMap(save);
             var user = app.GetInstance<IUser>();
             var reward = app.GetInstance<IRewardDic>().GetItemByID(app.GetInstance<IAdConfigDic>().GetAdConfig(AdType.AddEnergyType).rewardID);
             var currency = user.currency;
@@ -81,7 +72,7 @@ namespace TorreDor.Tests
         public void TheLivesScreenRefillsTheLivesForTheRefillPriceAndSaves()
         {
             var save = AppStart.NewSave();
-            var app = StartOnMap(save);
+            var app = AppStart.StartOnMap(save);
             var user = app.GetInstance<IUser>();
             var price = app.GetInstance<IPricing>().refillLivesPrice;
             user.HandleCurrency(100 - user.currency, false, "test");
@@ -111,7 +102,7 @@ namespace TorreDor.Tests
             try
             {
                 var save = AppStart.NewSave();
-                var app = StartOnMap(save);
+                var app = AppStart.StartOnMap(save);
                 var user = app.GetInstance<IUser>();
                 var currency = user.currency;
                 var hud = Find<BottomAppHUDView>();

@@ -10,51 +10,23 @@ namespace TorreDor.Tests
     // app started as Unity starts it, driven through the views' own handlers.
     public class EventLevelJobTests
     {
-        // Waits (up to 10 s) for the screen's view to be up, then, after its second of showing, taps it as the player does.
-        private static void Tap<T>(Action<T> tap) where T : Component
-        {
-            for (var i = 0; i < 300; i++)
-            {
-                var view = UnityEngine.Object.FindObjectOfType<T>();
-                if (view != null && view.gameObject.activeInHierarchy)
-                {
-                    Boot.Run(30);
-                    tap(view);
-                    Boot.Run(30);
-                    return;
-                }
-                Boot.Run(1);
-            }
-            throw new Exception(typeof(T).Name + " never showed");
-        }
-
         // From the title to the map, as a first start goes, for a player arranged as the test needs.
         private static IInjectionBinder StartOnTheMap(string save, Action<IUser> arrange)
         {
             var app = AppStart.StartApp(save);
             arrange(app.GetInstance<IUser>());
-            Tap<IntroView>(view => view.StartGame());
+            AppStart.Tap<IntroView>(view => view.StartGame());
             // A player with no level won first sees the opening story.
             for (var i = 0; i < 300 && (UnityEngine.Object.FindObjectOfType<WorldMapView_New>() == null || !UnityEngine.Object.FindObjectOfType<WorldMapView_New>().gameObject.activeInHierarchy); i++)
             {
                 var story = UnityEngine.Object.FindObjectOfType<StoryManagerView>();
                 if (story != null && story.gameObject.activeInHierarchy)
                 {
-                    Tap<StoryManagerView>(view => view.OnEsc());
+                    AppStart.Tap<StoryManagerView>(view => view.OnEsc());
                 }
                 Boot.Run(1);
             }
             return app;
-        }
-
-        // Waits for the board to take input and returns the game's binder.
-        private static IInjectionBinder WaitForBoard()
-        {
-            for (var i = 0; i < 600 && (UnityEngine.Object.FindObjectOfType<BoardView>() == null || !UnityEngine.Object.FindObjectOfType<BoardView>().acceptingInput); i++)
-            {
-                Boot.Run(1);
-            }
-            return UnityEngine.Object.FindObjectOfType<GameContextView>().context.injectionBinder;
         }
 
         // Plays the round's last move (one move left; 80 gems of one colour to collect on level 5) and so loses it.
@@ -95,9 +67,9 @@ namespace TorreDor.Tests
                 player.HandleCurrency(diamonds, false, "test");
                 player.reviveTimes = 1;
             });
-            Tap<WorldMapView_New>(view => view.OnLevelClicked(4));
-            Tap<PreStartView>(view => view.OnStart());
-            var game = WaitForBoard();
+            AppStart.Tap<WorldMapView_New>(view => view.OnLevelClicked(4));
+            AppStart.Tap<PreStartView>(view => view.OnStart());
+            var game = AppStart.WaitForBoard();
             PlayUntilLost(game);
             return game;
         }
@@ -111,7 +83,7 @@ namespace TorreDor.Tests
             var maxMoves = round.maxMoves;
             var package = app.GetInstance<IBoostsConfig>().GetPackage(0);
 
-            Tap<ExtraMovesView>(view => view.OnBuyMoves());
+            AppStart.Tap<ExtraMovesView>(view => view.OnBuyMoves());
             Boot.Run(150);
 
             Assert.Equal(1000 - package.price, app.GetInstance<IUser>().currency);
@@ -127,18 +99,18 @@ namespace TorreDor.Tests
             var game = LoseLevelFive(0, out app);
             var maxMoves = game.GetInstance<IRound>().maxMoves;
 
-            Tap<ExtraMovesView>(view => view.OnBuyMovesTicket());
+            AppStart.Tap<ExtraMovesView>(view => view.OnBuyMovesTicket());
             Assert.Equal("Game|GameHUD|ExtraMoves", app.GetInstance<IUIFlow>().screenStack);
             Assert.Equal(maxMoves, game.GetInstance<IRound>().maxMoves);
 
             // Too few diamonds for the moves: the diamond shop opens over the round, and closing it goes back.
-            Tap<ExtraMovesView>(view => view.OnBuyMoves());
+            AppStart.Tap<ExtraMovesView>(view => view.OnBuyMoves());
             Assert.Equal("Game|GameHUD|ExtraMoves|AddCurrency", app.GetInstance<IUIFlow>().screenStack);
-            Tap<AddCurrencyView>(view => view.OnClose());
+            AppStart.Tap<AddCurrencyView>(view => view.OnClose());
             Assert.Equal("Game|GameHUD|ExtraMoves", app.GetInstance<IUIFlow>().screenStack);
             Assert.Equal(maxMoves, game.GetInstance<IRound>().maxMoves);
 
-            Tap<ExtraMovesView>(view => view.OnContinue());
+            AppStart.Tap<ExtraMovesView>(view => view.OnContinue());
             Assert.Contains("Defeat", app.GetInstance<IUIFlow>().screenStack);
             Assert.Equal(RoundStats.Result.Lost, app.GetInstance<IRoundStats>().result);
         }
@@ -156,12 +128,12 @@ namespace TorreDor.Tests
             });
             var user = app.GetInstance<IUser>();
 
-            Tap<WorldMapMiniLevelView>(view => view.OnMiniLevelClick());
-            Tap<MiniLevelView>(view => view.OnStartMiniGame());
+            AppStart.Tap<WorldMapMiniLevelView>(view => view.OnMiniLevelClick());
+            AppStart.Tap<MiniLevelView>(view => view.OnStartMiniGame());
             Assert.Contains("MiniStart", app.GetInstance<IUIFlow>().screenStack);
-            Tap<MiniPreStartView>(view => view.OnStart());
-            PlayUntil(WaitForBoard(), () => app.GetInstance<IUIFlow>().screenStack.Contains("MiniVictory"));
-            Tap<MiniVictoryView>(view => view.OnMiniQuit());
+            AppStart.Tap<MiniPreStartView>(view => view.OnStart());
+            PlayUntil(AppStart.WaitForBoard(), () => app.GetInstance<IUIFlow>().screenStack.Contains("MiniVictory"));
+            AppStart.Tap<MiniVictoryView>(view => view.OnMiniQuit());
 
             Assert.Contains("MiniResult", app.GetInstance<IUIFlow>().screenStack);
             Assert.Equal(3, user.miniLevelData.GetLevelScoresByID(1).Count);
@@ -185,16 +157,16 @@ namespace TorreDor.Tests
                         player.SetScore(i, 5000);
                     }
                 });
-                Tap<BottomAppHUDView>(view => view.OnEventIn());
+                AppStart.Tap<BottomAppHUDView>(view => view.OnEventIn());
                 Assert.EndsWith("EventMapSelect", app.GetInstance<IUIFlow>().screenStack);
-                Tap<EventMapSelectView>(view => view.OnEventIn(ActivityType.DefaultEventMap));
+                AppStart.Tap<EventMapSelectView>(view => view.OnEventIn(ActivityType.DefaultEventMap));
                 Boot.Run(300);
 
                 Assert.True(app.GetInstance<ILevelList>().isInEventMap);
                 Assert.Contains("EventWorldMap", app.GetInstance<IUIFlow>().screenStack);
-                Tap<EventWorldMapView>(view => view.OnLevelClicked(0));
-                Tap<PreStartView>(view => view.OnStart());
-                var game = WaitForBoard();
+                AppStart.Tap<EventWorldMapView>(view => view.OnLevelClicked(0));
+                AppStart.Tap<PreStartView>(view => view.OnStart());
+                var game = AppStart.WaitForBoard();
                 Assert.Equal(LevelType.EVENT_AREAR_START_LEVEL + 1, game.GetInstance<ILevel>().levelNum);
                 Assert.Equal(PhaseType.ReceivingInput, game.GetInstance<IGamePhases>().currentType);
             }

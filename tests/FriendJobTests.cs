@@ -26,8 +26,8 @@ namespace TorreDor.Tests
             app = AppStart.StartApp(save);
             user = app.GetInstance<IUser>();
             uid = PlayerPrefs.GetString("pitaya_user_id", "");
-            friend = NewPlayer();
-            Call("friend/addById", friend, "\"fid\":\"" + uid + "\"");
+            friend = AppStart.NewPlayer();
+            AppStart.Call("friend/addById", friend, "{\"fid\":\"" + uid + "\"}");
             // A player who has seen the opening story and has a name (the ranking first asks an unnamed player for one).
             user.storyPlayedData.Add("1");
             user.userName = "Player";
@@ -35,18 +35,7 @@ namespace TorreDor.Tests
             Boot.Run(120);
         }
 
-        private static string NewPlayer()
-        {
-            return (string)JsonNode.Parse(server.Handle("{\"api\":\"user/login\",\"uid\":\"\"}"))["content"]["user_id"];
-        }
-
-        private static string Call(string api, string who, string args = "")
-        {
-            return server.Handle("{\"api\":\"" + api + "\",\"uid\":\"" + who + "\",\"args\":{" + args + "}}");
-        }
-
-        // The user as the save file on disk holds it (its third line is the user's data). A restart is not used: on start a
-        // save that has never been merged with the backend's copy yields to that copy (UserDataMergeHandler, is_merger).
+        // The user as the save file on disk holds it (its third line is the user's data).
         private static User Saved(string save)
         {
             var saved = new User();
@@ -81,7 +70,7 @@ namespace TorreDor.Tests
             Boot.Run(30);
 
             Assert.DoesNotContain("MFS", app.GetInstance<IUIFlow>().screenStack);
-            Assert.Contains("\"type\":\"ask_heart\",\"sender\":\"" + uid + "\"", Call("mail/list", friend));
+            Assert.Contains("\"type\":\"ask_heart\",\"sender\":\"" + uid + "\"", AppStart.Call("mail/list", friend));
         }
 
         [Fact]
@@ -105,7 +94,7 @@ namespace TorreDor.Tests
             banners.OnClickComfirm();
             Boot.Run(30);
 
-            Assert.Contains("\"type\":\"heart\",\"sender\":\"" + uid + "\"", Call("mail/list", friend));
+            Assert.Contains("\"type\":\"heart\",\"sender\":\"" + uid + "\"", AppStart.Call("mail/list", friend));
             Assert.Equal(app.GetInstance<ISettings>().sendHeartFriendPoint, user.friendPoint);
             Assert.EndsWith("|Rank", app.GetInstance<IUIFlow>().screenStack);
             var saved = Saved(save);
@@ -141,7 +130,7 @@ namespace TorreDor.Tests
                 Application.logMessageReceived -= log;
             }
 
-            var code = (string)JsonNode.Parse(Call("invite/code", uid))["code"];
+            var code = (string)JsonNode.Parse(AppStart.Call("invite/code", uid))["code"];
             Assert.Single(posts, p => p.StartsWith("SocialWorker: share to LINE") && p.Contains(code));
             Assert.Equal(1, user.localMail.Count(m => m.StartsWith("puzzle_share_3&")));
             var saved = Saved(save);
@@ -182,24 +171,24 @@ namespace TorreDor.Tests
             Boot.Run(30);
             Find<ConfirmDeleteFriendView>().OnCloseClick();
             Boot.Run(30);
-            Assert.Contains(friend, Call("friend/list", uid));
+            Assert.Contains(friend, AppStart.Call("friend/list", uid));
             row.OnDeleteFriend();
             Boot.Run(30);
             Find<ConfirmDeleteFriendView>().OnConfirmClick();
             Boot.Run(30);
 
             Assert.EndsWith("|Rank", app.GetInstance<IUIFlow>().screenStack);
-            Assert.DoesNotContain(friend, Call("friend/list", uid));
-            Assert.DoesNotContain(uid, Call("friend/list", friend));
+            Assert.DoesNotContain(friend, AppStart.Call("friend/list", uid));
+            Assert.DoesNotContain(uid, AppStart.Call("friend/list", friend));
         }
 
         [Fact]
         public void AnInviteCodeOfTheirOwnIsRefusedAndAFoundPlayersCodeMakesThemFriends()
         {
             StartOnMap(AppStart.NewSave());
-            var inviter = NewPlayer();
-            var code = (string)JsonNode.Parse(Call("invite/code", inviter))["code"];
-            var own = (string)JsonNode.Parse(Call("invite/code", uid))["code"];
+            var inviter = AppStart.NewPlayer();
+            var code = (string)JsonNode.Parse(AppStart.Call("invite/code", inviter))["code"];
+            var own = (string)JsonNode.Parse(AppStart.Call("invite/code", uid))["code"];
             Show("!ShowRank", 60);
             Find<RankView>().OnInputCode();
             Boot.Run(30);
@@ -220,7 +209,7 @@ namespace TorreDor.Tests
             Boot.Run(30);
 
             Assert.True(user.IsSetFlag(UserFlag.Invited));
-            Assert.Contains(inviter, Call("friend/list", uid));
+            Assert.Contains(inviter, AppStart.Call("friend/list", uid));
             Assert.Contains(user.localMail, m => m.StartsWith("be_invite_success&"));
         }
 

@@ -49,7 +49,7 @@ namespace TorreDor.Tests
         public void TheDailyCheckInOnOpeningTheMapGivesTheDaysRewardAndIsKeptOnTheBackend()
         {
             var server = LocalPitayaServer.Shared;
-            var activity = Activity(9, "");
+            var activity = AppStart.Activity(9, "");
             server.activities.Add(activity);
             try
             {
@@ -84,7 +84,7 @@ namespace TorreDor.Tests
         public void TheEventLoginOnOpeningTheMapLeavesItsMailOncePerDay()
         {
             var server = LocalPitayaServer.Shared;
-            var activity = Activity(20, "20,welcome");
+            var activity = AppStart.Activity(20, "20,welcome");
             server.activities.Add(activity);
             try
             {
@@ -103,13 +103,6 @@ namespace TorreDor.Tests
             {
                 server.activities.Remove(activity);
             }
-        }
-
-        // An activity on the backend, open from two days ago to two days on.
-        private static System.Text.Json.Nodes.JsonNode Activity(int id, string data)
-        {
-            return System.Text.Json.Nodes.JsonNode.Parse("{\"activity_id\":" + id + ",\"minver\":\"1.0.0\",\"usable\":1,\"data\":\"" + data + "\",\"start_time\":\""
-                + DateTime.Now.AddDays(-2).ToString("yyyy/MM/dd HH:mm") + "\",\"over_time\":\"" + DateTime.Now.AddDays(2).ToString("yyyy/MM/dd HH:mm") + "\"}");
         }
 
         [Fact]

@@ -112,22 +112,11 @@ namespace TorreDor.Tests
             Assert.True(Engine.quitRequested);
         }
 
-        // A player made on the backend, as another device's app makes one.
-        private static string NewPlayer()
-        {
-            return (string)JsonNode.Parse(LocalPitayaServer.Shared.Handle("{\"api\":\"user/login\",\"uid\":\"\"}"))["content"]["user_id"];
-        }
-
-        private static string Call(string api, string uid, string args = "{}")
-        {
-            return LocalPitayaServer.Shared.Handle("{\"api\":\"" + api + "\",\"uid\":\"" + uid + "\",\"args\":" + args + "}");
-        }
-
         [Fact]
         public void AnInviteLinkMakesTheInviterAFriendAndGivesTheInviteMails()
         {
-            var inviter = NewPlayer();
-            var code = (string)JsonNode.Parse(Call("invite/code", inviter))["code"];
+            var inviter = AppStart.NewPlayer();
+            var code = (string)JsonNode.Parse(AppStart.Call("invite/code", inviter))["code"];
             var save = AppStart.NewSave();
 
             var user = StartFromLink(save, "https://link.example/torredor?icode=" + code + "&x=1");
@@ -135,7 +124,7 @@ namespace TorreDor.Tests
             Assert.True(user.IsSetFlag(UserFlag.Invited));
             Assert.Contains(user.localMail, m => m.StartsWith("be_invite_success&", StringComparison.Ordinal));
             Assert.Contains(user.localMail, m => m.StartsWith("fb_friend_point&", StringComparison.Ordinal));
-            Assert.Contains("\"" + PlayerPrefs.GetString("pitaya_user_id", "") + "\"", Call("friend/list", inviter));
+            Assert.Contains("\"" + PlayerPrefs.GetString("pitaya_user_id", "") + "\"", AppStart.Call("friend/list", inviter));
             Assert.True(AppStart.StartApp(save).GetInstance<IUser>().IsSetFlag(UserFlag.Invited));
         }
 
@@ -146,9 +135,9 @@ namespace TorreDor.Tests
             var user = StartFromLink(save, "https://link.example/torredor?icode=000000");
             Assert.False(user.IsSetFlag(UserFlag.Invited));
             // An invite this player accepted before (on an earlier install) is known to the backend only.
-            var first = NewPlayer();
-            Call("friend/addByCode", PlayerPrefs.GetString("pitaya_user_id", ""), "{\"code\":\"" + (string)JsonNode.Parse(Call("invite/code", first))["code"] + "\"}");
-            var code = (string)JsonNode.Parse(Call("invite/code", NewPlayer()))["code"];
+            var first = AppStart.NewPlayer();
+            AppStart.Call("friend/addByCode", PlayerPrefs.GetString("pitaya_user_id", ""), "{\"code\":\"" + (string)JsonNode.Parse(AppStart.Call("invite/code", first))["code"] + "\"}");
+            var code = (string)JsonNode.Parse(AppStart.Call("invite/code", AppStart.NewPlayer()))["code"];
 
             user = StartFromLink(save, "https://link.example/torredor?icode=" + code);
 
@@ -173,10 +162,10 @@ namespace TorreDor.Tests
         [Fact]
         public void SigningInWithAnIdOfAnotherAccountAndChoosingItSwitchesToThatAccount()
         {
-            var other = NewPlayer();
+            var other = AppStart.NewPlayer();
             var socialId = "gp-" + Guid.NewGuid().ToString("N");
-            Call("bucket/write", other, "{\"bucket\":\"userData\",\"data\":{\"userName\":\"the-other-account\",\"saveVer\":1000}}");
-            Call("social/put", other, "{\"social_id\":\"" + socialId + "\"}");
+            AppStart.Call("bucket/write", other, "{\"bucket\":\"userData\",\"data\":{\"userName\":\"the-other-account\",\"saveVer\":1000}}");
+            AppStart.Call("social/put", other, "{\"social_id\":\"" + socialId + "\"}");
             var save = AppStart.NewSave();
             var user = AppStart.StartApp(save).GetInstance<IUser>();
 
@@ -206,7 +195,7 @@ namespace TorreDor.Tests
             SignInOnTheTitle(socialId);
 
             var uid = PlayerPrefs.GetString("pitaya_user_id", "");
-            Assert.Contains("\"" + uid + "\"", Call("social/get", uid, "{\"social_id\":\"" + socialId + "\"}"));
+            Assert.Contains("\"" + uid + "\"", AppStart.Call("social/get", uid, "{\"social_id\":\"" + socialId + "\"}"));
             Assert.False(intro.GPLoginBtn.gameObject.activeSelf);
             Assert.True(AppStart.StartApp(save).GetInstance<Pitaya.Services.IPitayaService>().IsLoggedIn());
         }
@@ -231,9 +220,9 @@ namespace TorreDor.Tests
         [Fact]
         public void ConnectingFacebookGivesItsMailAndShowsFacebookFriendsOnTheMap()
         {
-            var friend = NewPlayer();
+            var friend = AppStart.NewPlayer();
             var friendFb = "fb-" + Guid.NewGuid().ToString("N");
-            Call("fb/bind", friend, "{\"fb_id\":\"" + friendFb + "\"}");
+            AppStart.Call("fb/bind", friend, "{\"fb_id\":\"" + friendFb + "\"}");
             var app = AppStart.StartApp(AppStart.NewSave());
             var user = app.GetInstance<IUser>();
             user.storyPlayedData.Add("1");
@@ -276,7 +265,7 @@ namespace TorreDor.Tests
             var commands = "{\"data\":[{\"id\":\"c1\",\"name\":\"SetCoin\",\"args\":[\"777\"],\"success\":false},"
                 + "{\"id\":\"c2\",\"name\":\"AddCurrency\",\"args\":[\"5\"],\"success\":false},"
                 + "{\"id\":\"c3\",\"name\":\"SetMaxLevel\",\"args\":[\"5\"],\"success\":false}]}";
-            Call("bucket/write", uid, "{\"bucket\":\"Command\",\"data\":" + commands + "}");
+            AppStart.Call("bucket/write", uid, "{\"bucket\":\"Command\",\"data\":" + commands + "}");
             user.storyPlayedData.Add("1");
 
             UnityEngine.Object.FindObjectOfType<IntroView>().OnStart();
@@ -284,7 +273,7 @@ namespace TorreDor.Tests
 
             Assert.Equal(777, user.coin);
             Assert.Contains(user.localMail, m => m.StartsWith("AddCurrency&", StringComparison.Ordinal) && m.EndsWith("&5", StringComparison.Ordinal));
-            Assert.DoesNotContain("\"success\":false", Call("bucket/read", uid, "{\"bucket\":\"Command\"}"));
+            Assert.DoesNotContain("\"success\":false", AppStart.Call("bucket/read", uid, "{\"bucket\":\"Command\"}"));
             // The level command restarts the app, which comes back at that level.
             Boot.Run(600);
             var restarted = UnityEngine.Object.FindObjectOfType<AppView>().context.injectionBinder.GetInstance<IUser>();
