@@ -30,6 +30,8 @@ namespace TorreDor.Tests
         private IRound round;
         private Entity originItem;
         private Entity targetItem;
+        private ItemTypeId sideType;
+        private string[] types = { "*****", "*****", "*****", "*****", "*****" };
 
         [Fact]
         public void SwapMakingFourInARowDissolvesThemAndRefillsTheBoard()
@@ -74,6 +76,18 @@ namespace TorreDor.Tests
                 item => item.GetComponent<ItemType>(CId.ItemType).id == ItemTypeId.Bullet);
         }
 
+        [Fact]
+        public void AComboBesideAnObstacleHitsItAndItGoes()
+        {
+            // A viral item (one hitpoint, hit by its neighbours) at (4,2), beside (3,2) and (3,3) of the dissolving column.
+            types[2] = "****V";
+            PlaySwap(2, 3, 3, 3);
+
+            Assert.Equal(ItemTypeId.Viral, sideType);
+            Assert.DoesNotContain(board.FindItemsWithComponent(LayerId.Items, CId.ItemType),
+                item => item.GetComponent<ItemType>(CId.ItemType).id == ItemTypeId.Viral);
+        }
+
         // Starts the app, adds the test level to the level list as the config mapping adds level files, starts its round
         // and plays a swap as the board view does (a tap on the origin, then a drag to the target), ticking until the
         // board takes input again.
@@ -99,6 +113,7 @@ namespace TorreDor.Tests
             var target = board.GetIndex(targetX, targetY);
             originItem = board.GetItemAt(LayerId.Items, origin);
             targetItem = board.GetItemAt(LayerId.Items, target);
+            sideType = board.GetItemAt(LayerId.Items, board.GetIndex(4, 2)).GetComponent<ItemType>(CId.ItemType).id;
 
             game.GetInstance<HandleTapInputSignal>().Dispatch(origin);
             game.GetInstance<ICurrentMove>().dragStarted = true;
@@ -112,7 +127,7 @@ namespace TorreDor.Tests
         }
 
         // The level in the level file format: spawners on the top row, gems of the fixed colours everywhere else.
-        private static string LevelJson()
+        private string LevelJson()
         {
             var none = Grid("-----");
             var random = Grid("?????");
@@ -122,7 +137,7 @@ namespace TorreDor.Tests
                 + "\"energy\":1,\"colorWinningConditions\":[{\"colors\":[0],\"amount\":100}],\"starThresholds\":[1000,2000,3000],"
                 + "\"colorSpawningOrder\":[0,1,2,3],\"companionRequiredCharge\":10,\"blockEdges\":" + zero + ",\"layers\":{"
                 + "\"fields\":{\"types\":[\"AAAAA\",\"OOOOO\",\"OOOOO\",\"OOOOO\",\"OOOOO\"]" + layer
-                + ",\"items\":{\"types\":" + Grid("*****") + ",\"colors\":[\"" + string.Join("\",\"", COLORS) + "\"],\"hitpoints\":" + zero
+                + ",\"items\":{\"types\":[\"" + string.Join("\",\"", types) + "\"]" + ",\"colors\":[\"" + string.Join("\",\"", COLORS) + "\"],\"hitpoints\":" + zero
                 + ",\"options\":" + random + "},\"covers\":{\"types\":" + none + layer + "}}}}";
         }
 

@@ -11,43 +11,21 @@ namespace TorreDor.Tests
     // The core play jobs from an app started as Unity starts it, driven through the views' own handlers.
     public class PlayJobTests
     {
-        // Waits (up to 10 s) for the screen's view to be up, then, after its second of showing, taps it as the player does.
-        private static void Tap<T>(Action<T> tap) where T : Component
-        {
-            for (var i = 0; i < 300; i++)
-            {
-                var view = UnityEngine.Object.FindObjectOfType<T>();
-                if (view != null && view.gameObject.activeInHierarchy)
-                {
-                    Boot.Run(30);
-                    tap(view);
-                    Boot.Run(30);
-                    return;
-                }
-                Boot.Run(1);
-            }
-            throw new Exception(typeof(T).Name + " never showed");
-        }
-
         // From the title to the map, as a first start goes.
         private static IInjectionBinder StartOnTheMap()
         {
             var app = AppStart.StartApp(AppStart.NewSave());
-            Tap<IntroView>(view => view.StartGame());
-            Tap<StoryManagerView>(view => view.OnEsc());
+            AppStart.Tap<IntroView>(view => view.StartGame());
+            AppStart.Tap<StoryManagerView>(view => view.OnEsc());
             return app;
         }
 
         // Level 1 picked on the map and started: up to the board taking input.
         private static IInjectionBinder StartLevelOne(IInjectionBinder app)
         {
-            Tap<WorldMapView_New>(view => view.OnLevelClicked(0));
-            Tap<PreStartView>(view => view.OnStart());
-            for (var i = 0; i < 600 && (UnityEngine.Object.FindObjectOfType<BoardView>() == null || !UnityEngine.Object.FindObjectOfType<BoardView>().acceptingInput); i++)
-            {
-                Boot.Run(1);
-            }
-            return UnityEngine.Object.FindObjectOfType<GameContextView>().context.injectionBinder;
+            AppStart.Tap<WorldMapView_New>(view => view.OnLevelClicked(0));
+            AppStart.Tap<PreStartView>(view => view.OnStart());
+            return AppStart.WaitForBoard();
         }
 
         [Fact]
@@ -55,7 +33,7 @@ namespace TorreDor.Tests
         {
             var app = StartOnTheMap();
 
-            Tap<WorldMapView_New>(view => view.OnLevelClicked(0));
+            AppStart.Tap<WorldMapView_New>(view => view.OnLevelClicked(0));
 
             Assert.Equal(0, app.GetInstance<ILevelList>().currentLevelIndex);
             Assert.Contains("PreStart", app.GetInstance<IUIFlow>().screenStack);
@@ -79,13 +57,13 @@ namespace TorreDor.Tests
             var app = StartOnTheMap();
             var game = StartLevelOne(app);
 
-            Tap<GameHUDView>(view => view.OnPause());
+            AppStart.Tap<GameHUDView>(view => view.OnPause());
             Assert.Equal(PhaseType.Pausing, game.GetInstance<IGamePhases>().currentType);
             Assert.Contains("Pause", app.GetInstance<IUIFlow>().screenStack);
 
-            Tap<PauseView>(view => view.OnQuit());
-            Tap<SurrenderView>(view => view.OnClose());
-            Tap<DefeatView>(view => view.OnClose());
+            AppStart.Tap<PauseView>(view => view.OnQuit());
+            AppStart.Tap<SurrenderView>(view => view.OnClose());
+            AppStart.Tap<DefeatView>(view => view.OnClose());
             Assert.Contains("WorldMap", app.GetInstance<IUIFlow>().screenStack);
         }
 
@@ -100,6 +78,70 @@ namespace TorreDor.Tests
             Assert.True(user.GetScore(0) > 0);
             Assert.Equal(1, user.maxLevelIndex);
             Assert.Contains("WorldMap", app.GetInstance<IUIFlow>().screenStack);
+        }
+
+        [Fact]
+        public void FriendPointsUnlockTheGatedLevelAndTheUnlockIsSaved()
+        {
+            var app = StartOnTheMap();
+            var user = app.GetInstance<IUser>();
+            for (var i = 0; i < 9; i++)
+            {
+                user.SetScore(i, 5000);
+                user.SetStars(i, 3);
+            }
+            user.friendPoint = 40;
+
+            // Level 10 is locked (level_lock: 30 friend points or 300 coins).
+            AppStart.Tap<WorldMapView_New>(view => view.OnLevelLockClicked(10));
+            Assert.Contains("LevelUnlock", app.GetInstance<IUIFlow>().screenStack);
+            AppStart.Tap<LevelUnlockView>(view => view.UnlockWithFriendPoint());
+            AppStart.Tap<LevelUnlockView>(view => view.ConfirmUnlockWithFriendPoint());
+            Boot.Run(120);
+
+            Assert.Equal(10, user.max_lock_level);
+            Assert.Equal(10, user.friendPoint);
+            Assert.Contains("PreStart", app.GetInstance<IUIFlow>().screenStack);
+            Assert.Equal(10, app.GetInstance<IUserDataService>().LoadFromDisk().GetInt("max_lock_level", 0));
+        }
+
+        [Fact]
+        public void TheChargedCompanionsSkillActsOnTheBoard()
+        {
+            var app = StartOnTheMap();
+            // A fixed board, on which the companion is charged before the level is won.
+            Alsanor.Utils.SeededRandom.Init(3);
+            var game = StartLevelOne(app);
+            var companion = game.GetInstance<ICompanion>();
+            var phases = game.GetInstance<IGamePhases>();
+            // Gems the player's swaps dissolve charge it (level 1: 10).
+            for (var move = 0; move < 3 && companion.state != CompanionState.Ready; move++)
+            {
+                Move best = null;
+                for (var i = 0; i < 600 && (phases.currentType != PhaseType.ReceivingInput || (best = Headless.BestMove((ICrossContextInjectionBinder)game)) == null); i++)
+                {
+                    Boot.Run(1);
+                }
+                game.GetInstance<HandleTapInputSignal>().Dispatch(best.origin);
+                game.GetInstance<ICurrentMove>().dragStarted = true;
+                game.GetInstance<HandleDragInputSignal>().Dispatch(new PairData(best.origin, best.target));
+            }
+            for (var i = 0; i < 600 && phases.currentType != PhaseType.ReceivingInput; i++)
+            {
+                Boot.Run(1);
+            }
+            Assert.Equal(CompanionState.Ready, companion.state);
+
+            AppStart.Tap<CompanionView>(view => view.OnActivate());
+            Assert.Equal(CompanionState.Activated, companion.state);
+            AppStart.Tap<CompanionView>(view => view.OnActivateSkill());
+            for (var i = 0; i < 600 && phases.currentType != PhaseType.ReceivingInput; i++)
+            {
+                Boot.Run(1);
+            }
+
+            Assert.Equal(1, app.GetInstance<IRoundStats>().companionUsed);
+            Assert.Equal(CompanionState.None, companion.state);
         }
     }
 }

@@ -5,7 +5,8 @@
  * after that, since Round injects the level. It takes the level's move limit (plus the moves of
  * the passive skills), the combo lengths from the settings, the level's colour spawning order
  * with an equal share for each colour (the board's adaptive spawning refines this later) and
- * starts in StartUp mode, which the first InitInput turns into Running.
+ * starts in StartUp mode, which the first InitInput turns into Running; the companion waits, and the
+ * same InitInput sets it charging.
  */
 using System.Collections.Generic;
 using strange.extensions.command.impl;
@@ -53,6 +54,7 @@ namespace TorreDor
             round.colorSpawnPercentages = GetEqualPercentages(round.colorOrder);
 
             round.gameMode = GameMode.StartUp;
+            injectionBinder.GetInstance<ICompanion>().state = CompanionState.Waiting;
 
             passiveSkillData.InitRound(round);
         }
