@@ -231,6 +231,14 @@ namespace TorreDor.Host
             { "/NetScoutScreen/(waitNode|errorNode|kickoutNode|maintainNode)$", (path, go) => SceneRoot.Add(go, "UnityEngine.Animator", path) },
             // The game screen holds the "Gems" spawn pool, whose prefabs include the layer a board item draws a sprite on.
             { "^Prefabs/Game/GameContext$", (path, go) => go.AddComponent<GemsPool>() },
+            // The boosts bar's buttons are named by their stage item's place, "1".."4" (the bar reads the name on a tap).
+            { "^Prefabs/Game/GameContext/thisBoostsView$", (path, go) =>
+                {
+                    for (var i = 1; i <= 4; i++)
+                    {
+                        SceneRoot.Child(go, i.ToString(), path);
+                    }
+                } },
             { "^Prefabs/Game/Gems/BoardItemLayer$", (path, go) => go.AddComponent<SpriteRenderer>() },
             // A board item's layers go under its first child.
             { "^Prefabs/Game/Items/[^/]+$", (path, go) => SceneRoot.Child(go, "layers", path) },

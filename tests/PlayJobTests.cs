@@ -143,5 +143,74 @@ namespace TorreDor.Tests
             Assert.Equal(1, app.GetInstance<IRoundStats>().companionUsed);
             Assert.Equal(CompanionState.None, companion.state);
         }
+
+        // Level 1 (its stage item: the TileClear boost, skill 101 at 30 diamonds) from the map, to its boosts bar's first button tapped.
+        private static IInjectionBinder TapTheFirstBoost(IInjectionBinder app)
+        {
+            var game = StartLevelOne(app);
+            AppStart.Tap<BoostsView>(view => view.TriggerBoost(view.transform.Find("1").gameObject));
+            return game;
+        }
+
+        [Fact]
+        public void ABoostNotOwnedIsBoughtWithDiamondsOnTheBoardAndSaved()
+        {
+            var save = AppStart.NewSave();
+            var app = AppStart.StartOnMap(save);
+            var user = app.GetInstance<IUser>();
+            user.HandleCurrency(100 - user.currency, false, "test");
+
+            var game = TapTheFirstBoost(app);
+            Assert.Contains("BoostPurchase", app.GetInstance<IUIFlow>().screenStack);
+            AppStart.Tap<BoostPurchaseView>(view => view.OnPurchase());
+
+            Assert.Equal(70, user.currency);
+            Assert.Equal(1, user.boosts[BoostType.TileClear].amount);
+            Assert.Equal("Game|GameHUD", app.GetInstance<IUIFlow>().screenStack);
+            // On the board again, the bought boost is taken up at once (its bubble shown, the board awaiting its tile).
+            Assert.Equal(BoostType.TileClear, game.GetInstance<IBoost>().type);
+            Assert.Equal(PhaseType.ActivatingBoost, game.GetInstance<IGamePhases>().currentType);
+            var again = AppStart.StartApp(save).GetInstance<IUser>();
+            Assert.Equal(70, again.currency);
+            Assert.Equal(1, again.boosts[BoostType.TileClear].amount);
+        }
+
+        [Fact]
+        public void ABoostDearerThanTheDiamondsHeldSendsToTheDiamondShopAndBuysNothing()
+        {
+            var app = AppStart.StartOnMap(AppStart.NewSave());
+            var user = app.GetInstance<IUser>();
+            user.HandleCurrency(10 - user.currency, false, "test");
+
+            TapTheFirstBoost(app);
+            AppStart.Tap<BoostPurchaseView>(view => view.OnPurchase());
+
+            Assert.EndsWith("|AddCurrency", app.GetInstance<IUIFlow>().screenStack);
+            Assert.Equal(10, user.currency);
+            Assert.Equal(0, user.boosts[BoostType.TileClear].amount);
+        }
+
+        [Fact]
+        public void AnOwnedBoostTappedOnATileClearsItAndIsUsedUp()
+        {
+            var app = AppStart.StartOnMap(AppStart.NewSave());
+            var user = app.GetInstance<IUser>();
+            user.boosts[BoostType.TileClear].amount = 1;
+            var game = TapTheFirstBoost(app);
+            var board = game.GetInstance<IBoard>();
+            var phases = game.GetInstance<IGamePhases>();
+            var item = board.GetItemAt(LayerId.Items, 30).creationIndex;
+            Assert.Equal(PhaseType.ActivatingBoost, phases.currentType);
+
+            game.GetInstance<HandleTapInputSignal>().Dispatch(30);
+            for (var i = 0; i < 600 && phases.currentType != PhaseType.ReceivingInput; i++)
+            {
+                Boot.Run(1);
+            }
+
+            Assert.NotEqual(item, board.GetItemAt(LayerId.Items, 30).creationIndex);
+            Assert.Equal(0, user.boosts[BoostType.TileClear].amount);
+            Assert.Equal(1, app.GetInstance<IRoundStats>().boostsUsed[BoostType.TileClear]);
+        }
     }
 }

@@ -25,6 +25,8 @@ namespace TorreDor
             _board = view.CreateSubView("Prefabs/Game/Board");
             mediateView.Dispatch(_board);
             mediateView.Dispatch(view.tutorialView);
+            mediateView.Dispatch(view.boostsView);
+            mediateView.Dispatch(view.boostBubbleView);
             _companionView = CreateNGUISubView( "Prefabs/UI/NGUI/Companion" );
             _tutorialView = CreateNGUISubView("Prefabs/UI/NGUI/TutorialUIScreen");
             _companionCharacterView= CreateNGUISubView("Prefabs/UI/NGUI/CharacterScreen");

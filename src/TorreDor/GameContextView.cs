@@ -11,6 +11,9 @@ namespace TorreDor
 		public TutorialView thisTutorialView;
 		public BackgroundView gameBackgroundView;
 		public GameObject boardShine;
+		// The in-level boosts bar and the boost's info bubble, parts of the game screen.
+		public BoostsView thisBoostsView;
+		public BoostBubbleView thisBoostBubbleView;
 		private bool isInitContext= false;
 
 	    public DebugConnectorView debugger;
@@ -31,6 +34,16 @@ namespace TorreDor
 		public Alsanor.Strange.Mediators.IMediatableView backgroundView
 		{
 			get{ return this.gameBackgroundView; }
+		}
+
+		public Alsanor.Strange.Mediators.IMediatableView boostsView
+		{
+			get{ return this.thisBoostsView; }
+		}
+
+		public Alsanor.Strange.Mediators.IMediatableView boostBubbleView
+		{
+			get{ return this.thisBoostBubbleView; }
 		}
 
 		public GameObject BoardShine

@@ -8,6 +8,8 @@ namespace TorreDor
 		ITutorialView tutorialView { get; }
 		IDebugConnectorView debugView { get; }
 		IMediatableView backgroundView { get; }
+		IMediatableView boostsView { get; }
+		IMediatableView boostBubbleView { get; }
 		Vector2 position { set; }
 
 		void OnGameStarted(bool editorActive);
