@@ -252,12 +252,9 @@ namespace UnityEngine
             return list.ToArray();
         }
 
+        // As in Unity, the object asked is always searched, active or not; its children only when active (or includeInactive).
         void Collect(Type type, bool includeInactive, List<Component> list, bool firstOnly)
         {
-            if (!includeInactive && !activeInHierarchy)
-            {
-                return;
-            }
             foreach (Component c in components)
             {
                 if (type.IsInstanceOfType(c) && !c.destroyed)
@@ -271,6 +268,10 @@ namespace UnityEngine
             }
             foreach (Transform child in transformValue.children)
             {
+                if (!includeInactive && !child.gameObject.activeInHierarchy)
+                {
+                    continue;
+                }
                 child.gameObject.Collect(type, includeInactive, list, firstOnly);
                 if (firstOnly && list.Count > 0)
                 {
