@@ -10,7 +10,9 @@ using UnityEngine;
 namespace TorreDor.Tests
 {
     // Starts the app as Unity does (Splash, Loading, Main and the AppContext chains) on a save folder, after resetting the
-    // engine, the contexts and the process-wide state (broken-save flag, hot-update file index) a previous start left;
+    // engine, the contexts and the process-wide state (broken-save flag, hot-update file index, a hot-update check the
+    // engine reset cut off and the old app's event listeners, which would hold up or answer the next start's check) a
+    // previous start left;
     // with the host's --play player when asked.
     internal static class AppStart
     {
@@ -20,6 +22,8 @@ namespace TorreDor.Tests
             Context.firstContext = null;
             Pitaya.Services.PitayaUtils.DataError = false;
             calmefen.HotUpdateDataCache.unload();
+            typeof(calmefen.HotUpdateImportInstance).GetField("_www", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            ((System.Collections.IDictionary)typeof(EventManagerExtensionsClass).GetField("_listeners", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
             Boot.Setup(save);
             if (player)
             {

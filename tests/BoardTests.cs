@@ -23,7 +23,10 @@ namespace TorreDor.Tests
     [Collection("Headless game")]
     public class BoardTests : IDisposable
     {
-        private static readonly string[] COLORS = { "30330", "01023", "22123", "13230", "01323" };
+        private string[] colors = { "30330", "01023", "22123", "13230", "01323" };
+        private string extra = "";
+        private int position = 26;
+        private bool tapTarget;
 
         private Headless headless;
         private IBoard board;
@@ -88,9 +91,87 @@ namespace TorreDor.Tests
                 item => item.GetComponent<ItemType>(CId.ItemType).id == ItemTypeId.Viral);
         }
 
+        [Fact]
+        public void AComboBesideTheBossHitsIt()
+        {
+            // The boss (pivot "$" at (1,2), parts "%" south-west, south and south-east) beside the dissolving column 3: the
+            // combo's four gems take four of its twenty hitpoints (the Boss goal) in one hit.
+            types[2] = "%$%**";
+            types[3] = "*%***";
+            extra = "\"typeWinningConditions\":{\"Boss\":20},\"bossName\":\"Boss\",";
+            PlaySwap(2, 3, 3, 3);
+
+            var objectives = game.GetInstance<IObjectives>();
+            Assert.Equal(4, objectives.GetTypeCount(ItemTypeId.Boss));
+            Assert.Equal(1, objectives.GetTypeCount(ItemTypeId.BossHit));
+        }
+
+        [Fact]
+        public void AfterAMoveAClimberClimbsUpACell()
+        {
+            // A climber at (1,2) takes the place of the gem above it once the move is over.
+            types[2] = "*c***";
+            PlaySwap(2, 3, 3, 3);
+
+            var climber = board.GetItemAt(LayerId.Items, board.GetIndex(1, 1));
+            Assert.Equal(ItemTypeId.Climber, climber.GetComponent<ItemType>(CId.ItemType).id);
+            Assert.Empty(game.GetInstance<IClimber>().climbersReachedTop);
+        }
+
+        [Fact]
+        public void TwoSpecialsSwappedTogetherBothGoOff()
+        {
+            // A bomb at (1,1) swapped with a bullet at (2,1) by a tap on each: no combo, yet both are always swappable.
+            types[1] = "*bs**";
+            tapTarget = true;
+            PlaySwap(1, 1, 2, 1);
+
+            Assert.Equal(1, round.moves);
+            var objectives = game.GetInstance<IObjectives>();
+            Assert.Equal(1, objectives.GetTypeCount(ItemTypeId.Bomb));
+            Assert.Equal(1, objectives.GetTypeCount(ItemTypeId.Bullet));
+            Assert.DoesNotContain(board.FindItemsWithComponent(LayerId.Items, CId.ItemType),
+                item => item.GetComponent<ItemType>(CId.ItemType).id == ItemTypeId.Bomb || item.GetComponent<ItemType>(CId.ItemType).id == ItemTypeId.Bullet);
+        }
+
+        [Fact]
+        public void AClimberAtTheTopIsClearedForDiamondsOnItsContinueScreenAndTheRoundGoesOn()
+        {
+            // The climber at (1,1) (of a colour that never spawns, so no cascade takes it) has the spawner row above it,
+            // whose cells hold the empty items refills leave there: after a move it has reached the top. The level stands
+            // as level 1 of the map, played by a player with 100 diamonds who revived before (so the continue is paid for).
+            types[0] = "ooooo";
+            types[1] = "*c***";
+            colors[1] = "05023";
+            position = 0;
+            var app = AppStart.StartOnMap(AppStart.NewSave());
+            var user = app.GetInstance<IUser>();
+            user.HandleCurrency(100, false, "test");
+            user.reviveTimes = 1;
+            var diamonds = user.currency;
+            var levels = app.GetInstance<ILevelList>();
+            levels.Delete(0);
+            levels.UpdateLevelUnit(JSON.Deserialize(LevelJson()));
+            AppStart.Tap<WorldMapView_New>(view => view.OnLevelClicked(0));
+            AppStart.Tap<PreStartView>(view => view.OnStart());
+            var game = AppStart.WaitForBoard();
+            board = game.GetInstance<IBoard>();
+            game.GetInstance<HandleTapInputSignal>().Dispatch(board.GetIndex(2, 3));
+            game.GetInstance<ICurrentMove>().dragStarted = true;
+            game.GetInstance<HandleDragInputSignal>().Dispatch(new PairData(board.GetIndex(2, 3), board.GetIndex(3, 3)));
+
+            AppStart.Tap<ClimberContinueView>(view => view.OnBuyContinue());
+            Boot.Run(90);
+
+            Assert.Equal(diamonds - app.GetInstance<IBoostsConfig>().climberContinuePrice, user.currency);
+            Assert.Empty(game.GetInstance<IClimber>().climbersReachedTop);
+            Assert.Equal(PhaseType.ReceivingInput, game.GetInstance<IGamePhases>().currentType);
+            Assert.Equal("Game|GameHUD", app.GetInstance<IUIFlow>().screenStack);
+        }
+
         // Starts the app, adds the test level to the level list as the config mapping adds level files, starts its round
-        // and plays a swap as the board view does (a tap on the origin, then a drag to the target), ticking until the
-        // board takes input again.
+        // and plays a swap as the board view does (a tap on the origin, then a drag to the target or a tap on it), ticking
+        // until the board takes input again.
         private void PlaySwap(int originX, int originY, int targetX, int targetY)
         {
             Boot.Setup(Path.Combine(Path.GetTempPath(), "torredor-board-tests"));
@@ -116,8 +197,15 @@ namespace TorreDor.Tests
             sideType = board.GetItemAt(LayerId.Items, board.GetIndex(4, 2)).GetComponent<ItemType>(CId.ItemType).id;
 
             game.GetInstance<HandleTapInputSignal>().Dispatch(origin);
-            game.GetInstance<ICurrentMove>().dragStarted = true;
-            game.GetInstance<HandleDragInputSignal>().Dispatch(new PairData(origin, target));
+            if (tapTarget)
+            {
+                game.GetInstance<HandleTapInputSignal>().Dispatch(target);
+            }
+            else
+            {
+                game.GetInstance<ICurrentMove>().dragStarted = true;
+                game.GetInstance<HandleDragInputSignal>().Dispatch(new PairData(origin, target));
+            }
             Assert.NotEqual(PhaseType.ReceivingInput, phases.currentType);
             for (var step = 0; step < 3000 && phases.currentType != PhaseType.ReceivingInput; step++)
             {
@@ -133,11 +221,11 @@ namespace TorreDor.Tests
             var random = Grid("?????");
             var zero = Grid("00000");
             var layer = ",\"colors\":" + random + ",\"hitpoints\":" + zero + ",\"options\":" + random + "}";
-            return "{\"content\":{\"9999\":{\"n\":26,\"id\":\"T0027\",\"name\":\"board_test\",\"width\":5,\"height\":5,\"maxMoves\":20,"
+            return "{\"content\":{\"9999\":{\"n\":" + position + ",\"id\":\"T0027\",\"name\":\"board_test\",\"width\":5,\"height\":5,\"maxMoves\":20,"
                 + "\"energy\":1,\"colorWinningConditions\":[{\"colors\":[0],\"amount\":100}],\"starThresholds\":[1000,2000,3000],"
-                + "\"colorSpawningOrder\":[0,1,2,3],\"companionRequiredCharge\":10,\"blockEdges\":" + zero + ",\"layers\":{"
+                + "\"colorSpawningOrder\":[0,1,2,3]," + extra + "\"companionRequiredCharge\":10,\"blockEdges\":" + zero + ",\"layers\":{"
                 + "\"fields\":{\"types\":[\"AAAAA\",\"OOOOO\",\"OOOOO\",\"OOOOO\",\"OOOOO\"]" + layer
-                + ",\"items\":{\"types\":[\"" + string.Join("\",\"", types) + "\"]" + ",\"colors\":[\"" + string.Join("\",\"", COLORS) + "\"],\"hitpoints\":" + zero
+                + ",\"items\":{\"types\":[\"" + string.Join("\",\"", types) + "\"]" + ",\"colors\":[\"" + string.Join("\",\"", colors) + "\"],\"hitpoints\":" + zero
                 + ",\"options\":" + random + "},\"covers\":{\"types\":" + none + layer + "}}}}";
         }
 

@@ -140,6 +140,124 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void AWinInTheSerialVictoryRangeCountsTheStreakAndMailsItsBoxReward()
+        {
+            // The backend runs the serial-victory activity with batch 1 (levels 1-20; its first step's box holds 100 coins).
+            var activities = PitayaServer.LocalPitayaServer.Shared.activities;
+            activities.Clear();
+            activities.Add(AppStart.Activity((int)ActivityType.SerialVectory, "1"));
+            try
+            {
+                var save = AppStart.NewSave();
+                var app = StartOnTheMap(save, player => { });
+                AppStart.Tap<WorldMapView_New>(view => view.OnLevelClicked(0));
+                AppStart.Tap<PreStartView>(view => view.OnStart());
+                PlayUntil(AppStart.WaitForBoard(), () => app.GetInstance<IUIFlow>().screenStack.Contains("Victory"));
+                Boot.Run(120);
+
+                var user = app.GetInstance<IUser>();
+                Assert.Equal(1, user.serialVectoryCount);
+                Assert.Single(user.localMail, mail => mail.StartsWith("AddCoin&") && mail.EndsWith("&100"));
+                Assert.Equal(1, AppStart.StartApp(save).GetInstance<IUser>().serialVectoryCount);
+            }
+            finally
+            {
+                activities.Clear();
+            }
+        }
+
+        [Fact]
+        public void TheEventMapsSpecialLevelIsPlayedFromItsPopupAndItsStarsAndScoreAreSaved()
+        {
+            var activities = PitayaServer.LocalPitayaServer.Shared.activities;
+            activities.Clear();
+            activities.Add(AppStart.Activity(400, "400,1"));
+            try
+            {
+                // Levels 1-10 and the event map's first level won: its special level (4001, for the penguin) opens.
+                var save = AppStart.NewSave();
+                var app = StartOnTheMap(save, player =>
+                {
+                    for (var i = 0; i < 10; i++)
+                    {
+                        player.SetStars(i, 3);
+                        player.SetScore(i, 5000);
+                    }
+                    player.SetStars(LevelType.EVENT_AREAR_START_LEVEL, 3);
+                });
+                AppStart.Tap<BottomAppHUDView>(view => view.OnEventIn());
+                AppStart.Tap<EventMapSelectView>(view => view.OnEventIn(ActivityType.DefaultEventMap));
+                AppStart.Tap<EventWorldMapView>(view => view.OnSpecialLevelClicked(4000, LevelType.EVENT_AREAR_START_LEVEL));
+                Assert.EndsWith("EventSpecialLevel", app.GetInstance<IUIFlow>().screenStack);
+                AppStart.Tap<EventSpecialLevelView>(view => view.OnStart());
+                AppStart.Tap<PreStartView>(view => view.OnStart());
+                var game = AppStart.WaitForBoard();
+                Assert.Equal(4001, game.GetInstance<ILevel>().levelNum);
+                PlayUntil(game, () => app.GetInstance<IUIFlow>().screenStack.Contains("Victory"));
+                AppStart.Tap<VictoryView>(view => view.OnClose());
+                Boot.Run(120);
+
+                // Back on the event map, the won special level now opens its victory popup.
+                AppStart.Tap<EventWorldMapView>(view => view.OnSpecialLevelClicked(4000, LevelType.EVENT_AREAR_START_LEVEL));
+                Assert.Contains("EventWorldMap", app.GetInstance<IUIFlow>().screenStack);
+                Assert.EndsWith("EventSpecialVictory", app.GetInstance<IUIFlow>().screenStack);
+                var user = app.GetInstance<IUser>();
+                Assert.InRange(user.GetStars(4000), 1, 3);
+                Assert.True(user.GetScore(4000) > 0);
+                var saved = AppStart.StartApp(save).GetInstance<IUser>();
+                Assert.Equal(user.GetStars(4000), saved.GetStars(4000));
+            }
+            finally
+            {
+                activities.Clear();
+            }
+        }
+
+        [Fact]
+        public void AWonSerialLevelIsMarkedClearedForTodayAndTheSerialScreenMovesOnToTheNext()
+        {
+            var activities = PitayaServer.LocalPitayaServer.Shared.activities;
+            activities.Clear();
+            activities.Add(AppStart.Activity(400, "400,1"));
+            try
+            {
+                // Levels 1-10 and the event map's first level won: its serial node (levels 5001 and 5002) opens.
+                var save = AppStart.NewSave();
+                var app = StartOnTheMap(save, player =>
+                {
+                    for (var i = 0; i < 10; i++)
+                    {
+                        player.SetStars(i, 3);
+                        player.SetScore(i, 5000);
+                    }
+                    player.SetStars(LevelType.EVENT_AREAR_START_LEVEL, 3);
+                });
+                AppStart.Tap<BottomAppHUDView>(view => view.OnEventIn());
+                AppStart.Tap<EventMapSelectView>(view => view.OnEventIn(ActivityType.DefaultEventMap));
+                AppStart.Tap<EventWorldMapView>(view => view.OnSerialLevelClicked(new System.Collections.Generic.List<int> { 5000, 5001 }, LevelType.EVENT_AREAR_START_LEVEL));
+                Assert.EndsWith("SerialLevel", app.GetInstance<IUIFlow>().screenStack);
+                AppStart.Tap<SerialLevelView>(view => view.OnStartClick());
+                AppStart.Tap<PreStartView>(view => view.OnStart());
+                var game = AppStart.WaitForBoard();
+                Assert.Equal(5001, game.GetInstance<ILevel>().levelNum);
+                PlayUntil(game, () => app.GetInstance<IUIFlow>().screenStack.Contains("Victory"));
+                AppStart.Tap<VictoryView>(view => view.OnClose());
+                Boot.Run(120);
+
+                var user = app.GetInstance<IUser>();
+                Assert.True(user.IsSerialLevelClear(5000));
+                Assert.EndsWith("SerialLevel", app.GetInstance<IUIFlow>().screenStack);
+                Assert.Equal(5001, app.GetInstance<ILevelList>().currentLevelIndex);
+                // After a restart the serial node and screen still go on from the second level.
+                Assert.Equal(5001, AppStart.StartApp(save).GetInstance<IUIState>().serialLevel.GetSerialLevelState(new System.Collections.Generic.List<int> { 5000, 5001 }));
+            }
+            finally
+            {
+                activities.Clear();
+            }
+        }
+
+        [Fact]
         public void TheEventButtonLeadsIntoTheRunningEventMapAndStartsItsFirstLevel()
         {
             // The backend runs the default event map (map data 400 in activity_config).

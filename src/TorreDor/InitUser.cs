@@ -60,6 +60,7 @@ namespace TorreDor {
                 try
                 {
                     user.UpdateLocal(savedData);
+                    ModelInstance.Instance.uIState.serialLevel.Init();
 
                     if (settings.useEnergySystem)
                     {
