@@ -166,6 +166,23 @@ namespace TorreDor.Tests
             }
         }
 
+        // Levels 1-10 and the event map's first level won, then on to the running event map from the HUD.
+        private static IInjectionBinder OnTheEventMap(string save)
+        {
+            var app = StartOnTheMap(save, player =>
+            {
+                for (var i = 0; i < 10; i++)
+                {
+                    player.SetStars(i, 3);
+                    player.SetScore(i, 5000);
+                }
+                player.SetStars(LevelType.EVENT_AREAR_START_LEVEL, 3);
+            });
+            AppStart.Tap<BottomAppHUDView>(view => view.OnEventIn());
+            AppStart.Tap<EventMapSelectView>(view => view.OnEventIn(ActivityType.DefaultEventMap));
+            return app;
+        }
+
         [Fact]
         public void TheEventMapsSpecialLevelIsPlayedFromItsPopupAndItsStarsAndScoreAreSaved()
         {
@@ -176,17 +193,7 @@ namespace TorreDor.Tests
             {
                 // Levels 1-10 and the event map's first level won: its special level (4001, for the penguin) opens.
                 var save = AppStart.NewSave();
-                var app = StartOnTheMap(save, player =>
-                {
-                    for (var i = 0; i < 10; i++)
-                    {
-                        player.SetStars(i, 3);
-                        player.SetScore(i, 5000);
-                    }
-                    player.SetStars(LevelType.EVENT_AREAR_START_LEVEL, 3);
-                });
-                AppStart.Tap<BottomAppHUDView>(view => view.OnEventIn());
-                AppStart.Tap<EventMapSelectView>(view => view.OnEventIn(ActivityType.DefaultEventMap));
+                var app = OnTheEventMap(save);
                 AppStart.Tap<EventWorldMapView>(view => view.OnSpecialLevelClicked(4000, LevelType.EVENT_AREAR_START_LEVEL));
                 Assert.EndsWith("EventSpecialLevel", app.GetInstance<IUIFlow>().screenStack);
                 AppStart.Tap<EventSpecialLevelView>(view => view.OnStart());
@@ -223,17 +230,7 @@ namespace TorreDor.Tests
             {
                 // Levels 1-10 and the event map's first level won: its serial node (levels 5001 and 5002) opens.
                 var save = AppStart.NewSave();
-                var app = StartOnTheMap(save, player =>
-                {
-                    for (var i = 0; i < 10; i++)
-                    {
-                        player.SetStars(i, 3);
-                        player.SetScore(i, 5000);
-                    }
-                    player.SetStars(LevelType.EVENT_AREAR_START_LEVEL, 3);
-                });
-                AppStart.Tap<BottomAppHUDView>(view => view.OnEventIn());
-                AppStart.Tap<EventMapSelectView>(view => view.OnEventIn(ActivityType.DefaultEventMap));
+                var app = OnTheEventMap(save);
                 AppStart.Tap<EventWorldMapView>(view => view.OnSerialLevelClicked(new System.Collections.Generic.List<int> { 5000, 5001 }, LevelType.EVENT_AREAR_START_LEVEL));
                 Assert.EndsWith("SerialLevel", app.GetInstance<IUIFlow>().screenStack);
                 AppStart.Tap<SerialLevelView>(view => view.OnStartClick());
