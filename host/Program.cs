@@ -112,6 +112,26 @@ namespace TorreDor.Host
                         }
                     }
                 } },
+            // An event map (by its map id): one page "Map1" with its path's nodes "1".."12" (the event's levels) and its long
+            // challenge: a door, a tip panel and a progress node for each of the challenge's three levels.
+            { @"^Prefabs/UI/NGUI/EventWorldMap/\d+$", (path, go) =>
+                {
+                    var page = SceneRoot.Child(go, "Map1", path);
+                    var nodes = SceneRoot.Child(page, "nodes", path + "/Map1");
+                    SceneRoot.Add(nodes, "WorldMapPathNodes", path + "/Map1/nodes");
+                    for (var i = 1; i <= LevelType.EVENT_LEVEL_COUNT; i++)
+                    {
+                        SceneRoot.Add(SceneRoot.Child(nodes, i.ToString(), path + "/Map1/nodes"), "UISprite", path + "/Map1/nodes/" + i);
+                    }
+                    var challenge = (LongChallengeLevelView)SceneRoot.Add(SceneRoot.Child(page, "longChallenge", path + "/Map1"), "LongChallengeLevelView", path + "/Map1/longChallenge");
+                    foreach (var node in SceneRoot.Children(challenge.PanelLevels, path + "/Map1/longChallenge/PanelLevels", "node", 3))
+                    {
+                        SceneRoot.Add(node, "LongChallengeLevelNode", path + "/Map1/longChallenge/PanelLevels/" + node.name);
+                    }
+                } },
+            { "/EventWorldMapView/levelNode$", (path, go) => SceneRoot.Add(go, "TorreDor.WorldMapLevelView_New", path) },
+            // The tip over a map's locked door: stars reached and needed.
+            { "^Prefabs/UI/NGUI/WorldMap/(Tip|TipLongChallenge)$", (path, go) => SceneRoot.Add(go, "MiniStarTip", path) },
             // The map list with its page count (the code keeps map pages 1-36 in Resources and 40 on in bundles).
             { "/mapList$", (path, go) => ((WorldMapList)SceneRoot.Add(go, "WorldMapList", path)).MAX_MAP_NUM = 40 },
             { "/mapList/levelNode$", (path, go) => SceneRoot.Add(go, "TorreDor.WorldMapLevelView_New", path) },
@@ -230,7 +250,13 @@ namespace TorreDor.Host
             // The network overlay's panels are shown through their animators.
             { "/NetScoutScreen/(waitNode|errorNode|kickoutNode|maintainNode)$", (path, go) => SceneRoot.Add(go, "UnityEngine.Animator", path) },
             // The game screen holds the "Gems" spawn pool, whose prefabs include the layer a board item draws a sprite on.
-            { "^Prefabs/Game/GameContext$", (path, go) => go.AddComponent<GemsPool>() },
+            // Its container view comes first (the screen's view): it hides the game when the screen leaves the stack and
+            // shows it, its context started again, when it comes back.
+            { "^Prefabs/Game/GameContext$", (path, go) =>
+                {
+                    go.AddComponent<GemsPool>();
+                    SceneRoot.Add(go, "TorreDor.GameContainerView", path);
+                } },
             // The boosts bar's buttons are named by their stage item's place, "1".."4" (the bar reads the name on a tap).
             { "^Prefabs/Game/GameContext/thisBoostsView$", (path, go) =>
                 {

@@ -255,6 +255,116 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void TheLongChallengesDoorOpensOnTheEventMapsStarsAndItsLevelsArePlayedInTurn()
+        {
+            var activities = PitayaServer.LocalPitayaServer.Shared.activities;
+            activities.Clear();
+            activities.Add(AppStart.Activity(400, "400,1"));
+            try
+            {
+                // The event map's first level won with three stars, the stars the long challenge's door asks for.
+                var save = AppStart.NewSave();
+                var app = OnTheEventMap(save);
+                AppStart.Tap<LongChallengeLevelView>(view => view.OnClickDoorCallBack());
+                var user = app.GetInstance<IUser>();
+                Assert.Equal(6000, user.dicLongChallengeLevelProgress["400_1"]);
+                AppStart.Tap<LongChallengeLevelView>(view => view.OnClickLevelNode());
+                AppStart.Tap<PreStartView>(view => view.OnStart());
+                var game = AppStart.WaitForBoard();
+                Assert.Equal(6001, game.GetInstance<ILevel>().levelNum);
+                PlayUntil(game, () => app.GetInstance<IUIFlow>().screenStack.Contains("Victory"));
+                AppStart.Tap<VictoryView>(view => view.OnClose());
+                Boot.Run(120);
+
+                // Back on the event map the challenge goes on at its second level; the won level is saved.
+                Assert.Contains("EventWorldMap", app.GetInstance<IUIFlow>().screenStack);
+                Assert.Equal(6001, user.dicLongChallengeLevelProgress["400_1"]);
+                Assert.InRange(AppStart.StartApp(save).GetInstance<IUser>().GetStars(6000), 1, 3);
+            }
+            finally
+            {
+                activities.Clear();
+            }
+        }
+
+        [Fact]
+        public void TheLongChallengesLastLevelPlayedAgainAndWonMailsItsRewardAndShowsItsPicture()
+        {
+            var activities = PitayaServer.LocalPitayaServer.Shared.activities;
+            activities.Clear();
+            activities.Add(AppStart.Activity(400, "400,1"));
+            try
+            {
+                // The door opened before and the challenge's first two levels won.
+                var app = StartOnTheMap(AppStart.NewSave(), player =>
+                {
+                    for (var i = 0; i < 10; i++)
+                    {
+                        player.SetStars(i, 3);
+                    }
+                    player.dicLongChallengeLevelProgress["400_1"] = 6000;
+                    player.SetStars(6000, 3);
+                    player.SetStars(6001, 3);
+                });
+                AppStart.Tap<BottomAppHUDView>(view => view.OnEventIn());
+                AppStart.Tap<EventMapSelectView>(view => view.OnEventIn(ActivityType.DefaultEventMap));
+                AppStart.Tap<LongChallengeLevelView>(view => view.OnClickLevelNode());
+                AppStart.Tap<PreStartView>(view => view.OnStart());
+                // Played again from the pause screen: its start screen comes back over the event map.
+                AppStart.WaitForBoard();
+                AppStart.Tap<GameHUDView>(view => view.OnPause());
+                AppStart.Tap<PauseView>(view => view.OnReplay());
+                Assert.Equal("EventWorldMap|BottomAppHUD|AppHUD|PreStart", app.GetInstance<IUIFlow>().screenStack);
+                AppStart.Tap<PreStartView>(view => view.OnStart());
+                var game = AppStart.WaitForBoard();
+                Assert.Equal(6003, game.GetInstance<ILevel>().levelNum);
+                PlayUntil(game, () => app.GetInstance<IUIFlow>().screenStack.Contains("Victory"));
+                AppStart.Tap<VictoryView>(view => view.OnClose());
+                Boot.Run(120);
+
+                Assert.EndsWith("PopupComplete", app.GetInstance<IUIFlow>().screenStack);
+                var user = app.GetInstance<IUser>();
+                Assert.Single(user.localMail, mail => mail.StartsWith("longchallenge_400_1"));
+                Assert.Contains("400_1", user.mapLongChallengeLevelPopopIDs[400]);
+            }
+            finally
+            {
+                activities.Clear();
+            }
+        }
+
+        [Fact]
+        public void TheLongChallengesDoorStaysShutWithTooFewStarsAndShowsTheStarsStillNeeded()
+        {
+            var activities = PitayaServer.LocalPitayaServer.Shared.activities;
+            activities.Clear();
+            activities.Add(AppStart.Activity(400, "400,1"));
+            try
+            {
+                // No event level won yet.
+                var app = StartOnTheMap(AppStart.NewSave(), player =>
+                {
+                    for (var i = 0; i < 10; i++)
+                    {
+                        player.SetStars(i, 3);
+                    }
+                });
+                AppStart.Tap<BottomAppHUDView>(view => view.OnEventIn());
+                AppStart.Tap<EventMapSelectView>(view => view.OnEventIn(ActivityType.DefaultEventMap));
+                AppStart.Tap<LongChallengeLevelView>(view => view.OnClickDoorCallBack());
+                Assert.Empty(app.GetInstance<IUser>().dicLongChallengeLevelProgress);
+                Assert.NotNull(UnityEngine.Object.FindObjectOfType<MiniStarTip>());
+                // Its levels cannot be started.
+                AppStart.Tap<LongChallengeLevelView>(view => view.OnClickLevelNode());
+                Assert.DoesNotContain("PreStart", app.GetInstance<IUIFlow>().screenStack);
+            }
+            finally
+            {
+                activities.Clear();
+            }
+        }
+
+        [Fact]
         public void TheEventButtonLeadsIntoTheRunningEventMapAndStartsItsFirstLevel()
         {
             // The backend runs the default event map (map data 400 in activity_config).

@@ -13,7 +13,8 @@
  * place (an object for a GameObject field, an object with the component for a component field; the
  * game's own components made so get the same for their fields), and its lists, arrays and strings
  * are empty rather than null, as a prefab made in the editor would have them. A prefab that
- * already has a view is used as it is.
+ * already has its view (or its screen's container) is used as it is; one that holds another view
+ * first (the game screen's container) gets its own beside it.
  */
 using System;
 using System.Collections.Generic;
@@ -115,12 +116,8 @@ namespace TorreDor
             {
                 throw new ArgumentException("No prefab " + prefabId);
             }
-            if (prefab.GetComponent(typeof(IMediatableView)) != null)
-            {
-                return prefab;
-            }
             Type viewType = FindViewType(prefabId);
-            if (viewType == null)
+            if (viewType == null || prefab.GetComponent(viewType) != null || prefab.GetComponent(typeof(ManagedView)) != null)
             {
                 return prefab;
             }
