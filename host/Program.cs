@@ -112,8 +112,9 @@ namespace TorreDor.Host
                         }
                     }
                 } },
-            // An event map (by its map id): one page "Map1" with its path's nodes "1".."12" (the event's levels) and its long
-            // challenge: a door, a tip panel and a progress node for each of the challenge's three levels.
+            // An event map (by its map id): one page "Map1" with its path's nodes "1".."12" (the event's levels), its long
+            // challenge (a door, a tip panel and a progress node for each of the challenge's three levels) and its treasure
+            // level (level index 3000, played once a day after the event's first level is won).
             { @"^Prefabs/UI/NGUI/EventWorldMap/\d+$", (path, go) =>
                 {
                     var page = SceneRoot.Child(go, "Map1", path);
@@ -128,6 +129,9 @@ namespace TorreDor.Host
                     {
                         SceneRoot.Add(node, "LongChallengeLevelNode", path + "/Map1/longChallenge/PanelLevels/" + node.name);
                     }
+                    var treasure = (WorldMapRewardLevel)SceneRoot.Add(SceneRoot.Child(page, "rewardLevel", path + "/Map1"), "WorldMapRewardLevel", path + "/Map1/rewardLevel");
+                    treasure.levelId = treasure.LevelIDCountDown = LevelType.TREASURE_BASE_LEVEL;
+                    treasure.UnlockLevelId = LevelType.EVENT_AREAR_START_LEVEL + 1;
                 } },
             { "/EventWorldMapView/levelNode$", (path, go) => SceneRoot.Add(go, "TorreDor.WorldMapLevelView_New", path) },
             // The tip over a map's locked door: stars reached and needed.
@@ -219,6 +223,8 @@ namespace TorreDor.Host
                     view.itemsTwo = Items(go, path, "itemsTwo", 2);
                     view.itemsThree = Items(go, path, "itemsThree", 3);
                 } },
+            // The results screen's treasure box row, copied for each box a treasure level gives.
+            { "/VictoryView/treasureBoxItem$", (path, go) => SceneRoot.Add(go, "TorreDor.VictoryTreasureLevelitem", path) },
             // The defeat screen's avatars' losing skeletons, by avatar kind (id / 1000).
             { "^Prefabs/UI/NGUI/DefeatScreen/DefeatView$", (path, go) =>
                 ((TorreDor.DefeatView)SceneRoot.Add(go, "TorreDor.DefeatView", path)).movieClips = Array.ConvertAll(SceneRoot.Children(go, path, "movieClip", 5),

@@ -93,7 +93,7 @@ public class WorldMapRewardLevel : MonoBehaviour
                 confirmDialog.callback = null;
                 confirmDialog.titleLabel = "";
                 confirmDialog.icon = CommonViewIcon.WaitNewLevel;
-                ModelInstance.Instance.managedViewEvent.Dispatch(ViewEvent.ShowCommonView);
+                ModelInstance.Instance.managedViewEvent.Dispatch("!" + ViewEvent.ShowCommonView);
                 return;
             }
             else
@@ -106,7 +106,7 @@ public class WorldMapRewardLevel : MonoBehaviour
                 levelListService.currentLevelIndex = levelId;
 
                 currentLevelIndexChanged.Dispatch();
-                viewEvent.Dispatch(ViewEvent.StartLevel);
+                viewEvent.Dispatch("!" + ViewEvent.StartLevel);
             }
         }
         else
@@ -115,7 +115,7 @@ public class WorldMapRewardLevel : MonoBehaviour
             confirmDialog.descLabel = ModelInstance.Instance.localizationService.GetText("award_daily_sesc");
             confirmDialog.state = ICommonViewUI.CloseState.Ok;
             confirmDialog.callback = null;
-            ModelInstance.Instance.managedViewEvent.Dispatch(ViewEvent.ShowCommonView);
+            ModelInstance.Instance.managedViewEvent.Dispatch("!" + ViewEvent.ShowCommonView);
         }
     }
 

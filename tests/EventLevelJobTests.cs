@@ -365,6 +365,40 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void TheEventMapsTreasureLevelGivesItsBoxRewardAndIsPlayedOnceADay()
+        {
+            var activities = PitayaServer.LocalPitayaServer.Shared.activities;
+            activities.Clear();
+            activities.Add(AppStart.Activity(400, "400,1"));
+            try
+            {
+                // The event map's first level won: its treasure level opens.
+                var app = OnTheEventMap(AppStart.NewSave());
+                var user = app.GetInstance<IUser>();
+                var coins = user.coin;
+                AppStart.Tap<WorldMapRewardLevel>(view => view.onClickLevel());
+                AppStart.Tap<PreStartView>(view => view.OnStart());
+                var game = AppStart.WaitForBoard();
+                Assert.Equal(LevelType.TREASURE_BASE_LEVEL + 1, game.GetInstance<ILevel>().levelNum);
+                PlayUntil(game, () => app.GetInstance<IUIFlow>().screenStack.Contains("Victory"));
+                Assert.Equal(1, user.GetTreasureBoxRewards(4)[1]);
+                AppStart.Tap<VictoryView>(view => view.OnClose());
+                Boot.Run(120);
+                Assert.True(user.coin > coins);
+                Assert.Equal(1, user.listRewardLevelPlayed[LevelType.TREASURE_BASE_LEVEL]);
+
+                // Played today: a second tap only says so.
+                AppStart.Tap<WorldMapRewardLevel>(view => view.onClickLevel());
+                Assert.EndsWith("Common", app.GetInstance<IUIFlow>().screenStack);
+                Assert.DoesNotContain("PreStart", app.GetInstance<IUIFlow>().screenStack);
+            }
+            finally
+            {
+                activities.Clear();
+            }
+        }
+
+        [Fact]
         public void TheEventButtonLeadsIntoTheRunningEventMapAndStartsItsFirstLevel()
         {
             // The backend runs the default event map (map data 400 in activity_config).
