@@ -12,8 +12,11 @@ namespace TorreDor.Tests
     // played through it to a win and to a loss.
     public class HeadlessTests
     {
+        // The engine reset first, so no object an app started by an earlier test left runs in this app's frames (the
+        // models' shared instance points at this app's models).
         private static Headless Start()
         {
+            UnityEngine.Engine.Reset();
             Context.firstContext = null;
             Boot.Setup(Path.Combine(Path.GetTempPath(), "torredor-headless-" + System.Guid.NewGuid().ToString("N")));
             return Headless.Start();
