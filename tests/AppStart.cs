@@ -86,6 +86,20 @@ namespace TorreDor.Tests
                 + DateTime.Now.AddDays(-2).ToString("yyyy/MM/dd HH:mm") + "\",\"over_time\":\"" + DateTime.Now.AddDays(2).ToString("yyyy/MM/dd HH:mm") + "\"}");
         }
 
+        // Runs test while the backend runs the activity, and ends the activity after it.
+        public static void WhileTheBackendRuns(JsonNode activity, Action test)
+        {
+            LocalPitayaServer.Shared.activities.Add(activity);
+            try
+            {
+                test();
+            }
+            finally
+            {
+                LocalPitayaServer.Shared.activities.Remove(activity);
+            }
+        }
+
         // A player made on the backend, as another device's app makes one.
         public static string NewPlayer()
         {

@@ -76,11 +76,8 @@ namespace TorreDor.Tests
         [Fact]
         public void TheSendHeartGachaSpendsAvatarHeartsOnAnItemOfTheEventsPool()
         {
-            var server = PitayaServer.LocalPitayaServer.Shared;
             // The backend runs the send-heart gacha (activity 120) for event 5.
-            var activity = AppStart.Activity(120, "5,10");
-            server.activities.Add(activity);
-            try
+            AppStart.WhileTheBackendRuns(AppStart.Activity(120, "5,10"), () =>
             {
                 var save = AppStart.NewSave();
                 var app = AppStart.StartApp(save);
@@ -103,21 +100,14 @@ namespace TorreDor.Tests
                 var again = AppStart.StartApp(save).GetInstance<IUser>();
                 Assert.Equal(1, again.avatarHeart);
                 Assert.Equal(new[] { 300101 }, again.gachaData.GetAllItems());
-            }
-            finally
-            {
-                server.activities.Remove(activity);
-            }
+            });
         }
 
         [Fact]
         public void BuyingInTheEventShopSpendsTheEventCurrencyGivesTheRewardAndSaves()
         {
-            var server = PitayaServer.LocalPitayaServer.Shared;
             // The backend runs an event shop (activity 500) for event 7.
-            var activity = AppStart.Activity(500, "7,0");
-            server.activities.Add(activity);
-            try
+            AppStart.WhileTheBackendRuns(AppStart.Activity(500, "7,0"), () =>
             {
                 var save = AppStart.NewSave();
                 var app = AppStart.StartApp(save);
@@ -142,11 +132,7 @@ namespace TorreDor.Tests
                 var again = AppStart.StartApp(save).GetInstance<IUser>();
                 Assert.Equal(2, again.eventShopData.GetEventCurrency(7));
                 Assert.Equal(1, again.eventShopData.GetShopItemNum(7, 1));
-            }
-            finally
-            {
-                server.activities.Remove(activity);
-            }
+            });
         }
 
         [Fact]

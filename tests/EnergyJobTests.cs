@@ -94,12 +94,8 @@ namespace TorreDor.Tests
         [Fact]
         public void AMinuteOnlineWithTheKeepOnlineActivityGivesTheDaysRewardAndSaves()
         {
-            var server = PitayaServer.LocalPitayaServer.Shared;
             // The backend runs the keep-online activity (82) from two days ago to two days on.
-            var activity = System.Text.Json.Nodes.JsonNode.Parse("{\"activity_id\":82,\"minver\":\"1.0.0\",\"usable\":1,\"data\":\"\",\"start_time\":\""
-                + DateTime.Now.AddDays(-2).ToString("yyyy/MM/dd HH:mm") + "\",\"over_time\":\"" + DateTime.Now.AddDays(2).ToString("yyyy/MM/dd HH:mm") + "\"}");
-            server.activities.Add(activity);
-            try
+            AppStart.WhileTheBackendRuns(AppStart.Activity(82, ""), () =>
             {
                 var save = AppStart.NewSave();
                 var app = AppStart.StartOnMap(save);
@@ -120,11 +116,7 @@ namespace TorreDor.Tests
                 Assert.Equal(currency + 1, again.currency);
                 Assert.NotEqual(0, again.keepOnlineData.hasGotId);
                 Assert.Equal(user.keepOnlineData.hasGotId, again.keepOnlineData.hasGotId);
-            }
-            finally
-            {
-                server.activities.Remove(activity);
-            }
+            });
         }
     }
 }

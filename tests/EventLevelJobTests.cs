@@ -143,10 +143,7 @@ namespace TorreDor.Tests
         public void AWinInTheSerialVictoryRangeCountsTheStreakAndMailsItsBoxReward()
         {
             // The backend runs the serial-victory activity with batch 1 (levels 1-20; its first step's box holds 100 coins).
-            var activities = PitayaServer.LocalPitayaServer.Shared.activities;
-            activities.Clear();
-            activities.Add(AppStart.Activity((int)ActivityType.SerialVectory, "1"));
-            try
+            AppStart.WhileTheBackendRuns(AppStart.Activity((int)ActivityType.SerialVectory, "1"), () =>
             {
                 var save = AppStart.NewSave();
                 var app = StartOnTheMap(save, player => { });
@@ -159,15 +156,12 @@ namespace TorreDor.Tests
                 Assert.Equal(1, user.serialVectoryCount);
                 Assert.Single(user.localMail, mail => mail.StartsWith("AddCoin&") && mail.EndsWith("&100"));
                 Assert.Equal(1, AppStart.StartApp(save).GetInstance<IUser>().serialVectoryCount);
-            }
-            finally
-            {
-                activities.Clear();
-            }
+            });
         }
 
-        // Levels 1-10 and the event map's first level won, then on to the running event map from the HUD.
-        private static IInjectionBinder OnTheEventMap(string save)
+        // Levels 1-10 won and the event map's first level with eventStars (none when 0), the player arranged further as
+        // the test needs; then on to the running event map from the HUD.
+        private static IInjectionBinder OnTheEventMap(string save, int eventStars = 3, Action<IUser> arrange = null)
         {
             var app = StartOnTheMap(save, player =>
             {
@@ -176,7 +170,14 @@ namespace TorreDor.Tests
                     player.SetStars(i, 3);
                     player.SetScore(i, 5000);
                 }
-                player.SetStars(LevelType.EVENT_AREAR_START_LEVEL, 3);
+                if (eventStars > 0)
+                {
+                    player.SetStars(LevelType.EVENT_AREAR_START_LEVEL, eventStars);
+                }
+                if (arrange != null)
+                {
+                    arrange(player);
+                }
             });
             AppStart.Tap<BottomAppHUDView>(view => view.OnEventIn());
             AppStart.Tap<EventMapSelectView>(view => view.OnEventIn(ActivityType.DefaultEventMap));
@@ -186,10 +187,7 @@ namespace TorreDor.Tests
         [Fact]
         public void TheEventMapsSpecialLevelIsPlayedFromItsPopupAndItsStarsAndScoreAreSaved()
         {
-            var activities = PitayaServer.LocalPitayaServer.Shared.activities;
-            activities.Clear();
-            activities.Add(AppStart.Activity(400, "400,1"));
-            try
+            AppStart.WhileTheBackendRuns(AppStart.Activity(400, "400,1"), () =>
             {
                 // Levels 1-10 and the event map's first level won: its special level (4001, for the penguin) opens.
                 var save = AppStart.NewSave();
@@ -213,20 +211,13 @@ namespace TorreDor.Tests
                 Assert.True(user.GetScore(4000) > 0);
                 var saved = AppStart.StartApp(save).GetInstance<IUser>();
                 Assert.Equal(user.GetStars(4000), saved.GetStars(4000));
-            }
-            finally
-            {
-                activities.Clear();
-            }
+            });
         }
 
         [Fact]
         public void AWonSerialLevelIsMarkedClearedForTodayAndTheSerialScreenMovesOnToTheNext()
         {
-            var activities = PitayaServer.LocalPitayaServer.Shared.activities;
-            activities.Clear();
-            activities.Add(AppStart.Activity(400, "400,1"));
-            try
+            AppStart.WhileTheBackendRuns(AppStart.Activity(400, "400,1"), () =>
             {
                 // Levels 1-10 and the event map's first level won: its serial node (levels 5001 and 5002) opens.
                 var save = AppStart.NewSave();
@@ -247,20 +238,13 @@ namespace TorreDor.Tests
                 Assert.Equal(5001, app.GetInstance<ILevelList>().currentLevelIndex);
                 // After a restart the serial node and screen still go on from the second level.
                 Assert.Equal(5001, AppStart.StartApp(save).GetInstance<IUIState>().serialLevel.GetSerialLevelState(new System.Collections.Generic.List<int> { 5000, 5001 }));
-            }
-            finally
-            {
-                activities.Clear();
-            }
+            });
         }
 
         [Fact]
         public void TheLongChallengesDoorOpensOnTheEventMapsStarsAndItsLevelsArePlayedInTurn()
         {
-            var activities = PitayaServer.LocalPitayaServer.Shared.activities;
-            activities.Clear();
-            activities.Add(AppStart.Activity(400, "400,1"));
-            try
+            AppStart.WhileTheBackendRuns(AppStart.Activity(400, "400,1"), () =>
             {
                 // The event map's first level won with three stars, the stars the long challenge's door asks for.
                 var save = AppStart.NewSave();
@@ -280,34 +264,21 @@ namespace TorreDor.Tests
                 Assert.Contains("EventWorldMap", app.GetInstance<IUIFlow>().screenStack);
                 Assert.Equal(6001, user.dicLongChallengeLevelProgress["400_1"]);
                 Assert.InRange(AppStart.StartApp(save).GetInstance<IUser>().GetStars(6000), 1, 3);
-            }
-            finally
-            {
-                activities.Clear();
-            }
+            });
         }
 
         [Fact]
         public void TheLongChallengesLastLevelPlayedAgainAndWonMailsItsRewardAndShowsItsPicture()
         {
-            var activities = PitayaServer.LocalPitayaServer.Shared.activities;
-            activities.Clear();
-            activities.Add(AppStart.Activity(400, "400,1"));
-            try
+            AppStart.WhileTheBackendRuns(AppStart.Activity(400, "400,1"), () =>
             {
                 // The door opened before and the challenge's first two levels won.
-                var app = StartOnTheMap(AppStart.NewSave(), player =>
+                var app = OnTheEventMap(AppStart.NewSave(), 3, player =>
                 {
-                    for (var i = 0; i < 10; i++)
-                    {
-                        player.SetStars(i, 3);
-                    }
                     player.dicLongChallengeLevelProgress["400_1"] = 6000;
                     player.SetStars(6000, 3);
                     player.SetStars(6001, 3);
                 });
-                AppStart.Tap<BottomAppHUDView>(view => view.OnEventIn());
-                AppStart.Tap<EventMapSelectView>(view => view.OnEventIn(ActivityType.DefaultEventMap));
                 AppStart.Tap<LongChallengeLevelView>(view => view.OnClickLevelNode());
                 AppStart.Tap<PreStartView>(view => view.OnStart());
                 // Played again from the pause screen: its start screen comes back over the event map.
@@ -326,51 +297,29 @@ namespace TorreDor.Tests
                 var user = app.GetInstance<IUser>();
                 Assert.Single(user.localMail, mail => mail.StartsWith("longchallenge_400_1"));
                 Assert.Contains("400_1", user.mapLongChallengeLevelPopopIDs[400]);
-            }
-            finally
-            {
-                activities.Clear();
-            }
+            });
         }
 
         [Fact]
         public void TheLongChallengesDoorStaysShutWithTooFewStarsAndShowsTheStarsStillNeeded()
         {
-            var activities = PitayaServer.LocalPitayaServer.Shared.activities;
-            activities.Clear();
-            activities.Add(AppStart.Activity(400, "400,1"));
-            try
+            AppStart.WhileTheBackendRuns(AppStart.Activity(400, "400,1"), () =>
             {
                 // No event level won yet.
-                var app = StartOnTheMap(AppStart.NewSave(), player =>
-                {
-                    for (var i = 0; i < 10; i++)
-                    {
-                        player.SetStars(i, 3);
-                    }
-                });
-                AppStart.Tap<BottomAppHUDView>(view => view.OnEventIn());
-                AppStart.Tap<EventMapSelectView>(view => view.OnEventIn(ActivityType.DefaultEventMap));
+                var app = OnTheEventMap(AppStart.NewSave(), 0);
                 AppStart.Tap<LongChallengeLevelView>(view => view.OnClickDoorCallBack());
                 Assert.Empty(app.GetInstance<IUser>().dicLongChallengeLevelProgress);
                 Assert.NotNull(UnityEngine.Object.FindObjectOfType<MiniStarTip>());
                 // Its levels cannot be started.
                 AppStart.Tap<LongChallengeLevelView>(view => view.OnClickLevelNode());
                 Assert.DoesNotContain("PreStart", app.GetInstance<IUIFlow>().screenStack);
-            }
-            finally
-            {
-                activities.Clear();
-            }
+            });
         }
 
         [Fact]
         public void TheEventMapsTreasureLevelGivesItsBoxRewardAndIsPlayedOnceADay()
         {
-            var activities = PitayaServer.LocalPitayaServer.Shared.activities;
-            activities.Clear();
-            activities.Add(AppStart.Activity(400, "400,1"));
-            try
+            AppStart.WhileTheBackendRuns(AppStart.Activity(400, "400,1"), () =>
             {
                 // The event map's first level won: its treasure level opens.
                 var app = OnTheEventMap(AppStart.NewSave());
@@ -391,21 +340,14 @@ namespace TorreDor.Tests
                 AppStart.Tap<WorldMapRewardLevel>(view => view.onClickLevel());
                 Assert.EndsWith("Common", app.GetInstance<IUIFlow>().screenStack);
                 Assert.DoesNotContain("PreStart", app.GetInstance<IUIFlow>().screenStack);
-            }
-            finally
-            {
-                activities.Clear();
-            }
+            });
         }
 
         [Fact]
         public void TheEventButtonLeadsIntoTheRunningEventMapAndStartsItsFirstLevel()
         {
             // The backend runs the default event map (map data 400 in activity_config).
-            var activities = PitayaServer.LocalPitayaServer.Shared.activities;
-            activities.Clear();
-            activities.Add(System.Text.Json.Nodes.JsonNode.Parse("{\"activity_id\":400,\"start_time\":\"2020/01/01 00:00\",\"over_time\":\"2099/01/01 00:00\",\"minver\":\"1.0.0\",\"usable\":1,\"data\":\"400,1\"}"));
-            try
+            AppStart.WhileTheBackendRuns(AppStart.Activity(400, "400,1"), () =>
             {
                 // Levels 1-10 won (the event entry opens after level 10).
                 var app = StartOnTheMap(AppStart.NewSave(), player =>
@@ -428,11 +370,7 @@ namespace TorreDor.Tests
                 var game = AppStart.WaitForBoard();
                 Assert.Equal(LevelType.EVENT_AREAR_START_LEVEL + 1, game.GetInstance<ILevel>().levelNum);
                 Assert.Equal(PhaseType.ReceivingInput, game.GetInstance<IGamePhases>().currentType);
-            }
-            finally
-            {
-                activities.Clear();
-            }
+            });
         }
     }
 }

@@ -49,9 +49,7 @@ namespace TorreDor.Tests
         public void TheDailyCheckInOnOpeningTheMapGivesTheDaysRewardAndIsKeptOnTheBackend()
         {
             var server = LocalPitayaServer.Shared;
-            var activity = AppStart.Activity(9, "");
-            server.activities.Add(activity);
-            try
+            AppStart.WhileTheBackendRuns(AppStart.Activity(9, ""), () =>
             {
                 var save = AppStart.NewSave();
                 var app = AppStart.StartApp(save);
@@ -73,20 +71,13 @@ namespace TorreDor.Tests
                 var again = AppStart.StartApp(save).GetInstance<IUser>();
                 Assert.Equal(1, again.checkInCount);
                 Assert.Equal(energy + 1, again.energy);
-            }
-            finally
-            {
-                server.activities.Remove(activity);
-            }
+            });
         }
 
         [Fact]
         public void TheEventLoginOnOpeningTheMapLeavesItsMailOncePerDay()
         {
-            var server = LocalPitayaServer.Shared;
-            var activity = AppStart.Activity(20, "20,welcome");
-            server.activities.Add(activity);
-            try
+            AppStart.WhileTheBackendRuns(AppStart.Activity(20, "20,welcome"), () =>
             {
                 var save = AppStart.NewSave();
                 var app = AppStart.StartApp(save);
@@ -98,11 +89,7 @@ namespace TorreDor.Tests
                 app = AppStart.StartApp(save);
                 GoToTheMap(app);
                 Assert.Equal(mails + 1, app.GetInstance<IUser>().localMail.Count);
-            }
-            finally
-            {
-                server.activities.Remove(activity);
-            }
+            });
         }
 
         [Fact]
