@@ -272,6 +272,8 @@ namespace TorreDor.Host
                     }
                 } },
             { "^Prefabs/Game/Gems/BoardItemLayer$", (path, go) => go.AddComponent<SpriteRenderer>() },
+            // A board cell's touch collider knows its cell.
+            { "^Prefabs/Game/TouchCollider$", (path, go) => go.AddComponent<TouchIndex>() },
             // A board item's layers go under its first child.
             { "^Prefabs/Game/Items/[^/]+$", (path, go) => SceneRoot.Child(go, "layers", path) },
             // The banner picker's item model: one banner choice, copied for each banner the player owns.
@@ -331,16 +333,7 @@ namespace TorreDor.Host
             Application.dataPath = saveFolder;
             Engine.sceneLoader = BuildScene;
             UnityEngine.Networking.UnityWebRequest.client = new System.Net.Http.HttpClient(new LocalContent(Path.Combine(RepoRoot(), "host", "content")));
-            Resources.placeholderMade = (path, go) =>
-            {
-                foreach (var prefab in prefabs)
-                {
-                    if (Regex.IsMatch(path, prefab.Key))
-                    {
-                        prefab.Value(path, go);
-                    }
-                }
-            };
+            Resources.placeholderMade = Views.PlaceholderMade;
         }
 
         public static void LoadScene(string name)
@@ -629,6 +622,11 @@ namespace TorreDor.Host
             return component;
         }
 
+        private static readonly Type[] references =
+        {
+            typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Alsanor.Strange.Mediators.MediatableView), typeof(TorreDor.WireableView),
+        };
+
         // The scene (or prefab) holds the objects a root's serialized fields point at: each empty field of a component
         // or GameObject type gets a blank child object made for it (no art: nothing is drawn); the components made so
         // are filled the same way, a few levels deep. Arrays, lists and strings are empty rather than null, as Unity
@@ -661,9 +659,10 @@ namespace TorreDor.Host
                     {
                         field.SetValue(component, Child(root, field.Name, path));
                     }
-                    // In a prefab, a field of a view type points at a view elsewhere, not at a part of the prefab.
+                    // In a prefab, a field of a general view type or of a screen points at a view elsewhere, not at a
+                    // part of the prefab.
                     else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract
-                        && (path == null || !typeof(Alsanor.Strange.Mediators.IMediatableView).IsAssignableFrom(field.FieldType)))
+                        && (path == null || Array.IndexOf(references, field.FieldType) < 0 && !typeof(TorreDor.OrientatedView).IsAssignableFrom(field.FieldType)))
                     {
                         var child = Child(root, field.Name, path);
                         var made = child.GetComponent(field.FieldType) ?? child.AddComponent(field.FieldType);

@@ -352,7 +352,7 @@ namespace TorreDor
         {
             audioService.Play(AudioId.NeutralButton);
             
-            // Blockers levels quit to "Quit" and Mini levels to "MiniQuit", and the four
+            // Normal levels quit to "Quit" and Mini levels to "MiniQuit", and the four
             // event-style types return to the event world map; any other level type plays only the
             // button sound and dispatches nothing.
             LevelType.TypeID levelType = LevelType.GetLevelType(levelList.currentLevelIndex);

@@ -40,7 +40,7 @@ namespace TorreDor
             // reads it again only for its log message.
             switch (LevelType.GetLevelType(levelList.currentLevelIndex))
             {
-                // Test levels fall through to Main and restart the same way.
+                // Test levels fall through to Normal and restart the same way.
                 case LevelType.TypeID.Test:
                 case LevelType.TypeID.Normal:
                     managedViewEvent.Dispatch(screenId + "!RestartCleanup");

@@ -34,17 +34,10 @@ namespace TorreDor
 
         #region ITutorialList implementation
 
-        /// <summary>
-        /// A level without a tutorial of its own gets the first added tutorial that is not over yet.
-        /// </summary>
         public ITutorial GetTutorial(string levelName)
         {
             ITutorial ret = null;
             this._tutorials.TryGetValue(levelName, out ret);
-            if (ret == null)
-            {
-                ret = this._addedTutorials.Find(t => t.hasSteps && !t.IsTutorialEnd());
-            }
             return ret ?? this._noTutorial;
         }
 
