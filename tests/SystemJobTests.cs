@@ -113,6 +113,25 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void BackOnTheTitleAsksAgainAfterTheConfirmWasAnsweredNo()
+        {
+            var flow = AppStart.StartApp(AppStart.NewSave()).GetInstance<IUIFlow>();
+
+            // The hidden confirm's mediator no longer takes the back key that opens it again.
+            for (var i = 0; i < 2; i++)
+            {
+                Input.SetKey(KeyCode.Escape, true);
+                Boot.Run(1);
+                Input.SetKey(KeyCode.Escape, false);
+                Boot.Run(5);
+                Assert.Equal("Home|Common", flow.screenStack);
+                AppStart.Tap<CommonView>(view => view.OnCloseClick());
+                Assert.Equal("Home", flow.screenStack);
+            }
+            Assert.False(Engine.quitRequested);
+        }
+
+        [Fact]
         public void AnInviteLinkMakesTheInviterAFriendAndGivesTheInviteMails()
         {
             var inviter = AppStart.NewPlayer();

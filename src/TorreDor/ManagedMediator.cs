@@ -68,6 +68,11 @@ namespace TorreDor
 			// After a hide the container holds no screen: it is made anew (and wired) before OnShow fills it.
 			if (uiFlow.GetViewState(_screenId) != ViewState.Hidden && _orientatedView != null && _orientatedView.currentView == null)
 				_orientatedView.SetOrientation (UnityEngine.Screen.orientation);
+			// A hidden screen takes no back key (as a removed mediator takes none, see OnRemove); it takes it again when shown.
+			if (uiFlow.GetViewState(_screenId) == ViewState.Hidden)
+				escSignal.RemoveListener (OnEsc);
+			else
+				escSignal.AddListener (OnEsc);
 			switch (uiFlow.GetViewState(_screenId)) 
 			{
 			    case ViewState.Visible:

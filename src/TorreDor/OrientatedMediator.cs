@@ -138,8 +138,9 @@ namespace TorreDor
         }
 
         /// <summary>
-        /// The container's screen is gone: the handlers come off it and the mediator has no view
-        /// until the next screen is made.
+        /// The container's screen is gone: the handlers come off it. It stays the mediator's view
+        /// until the next screen is made, so a callback still due (a hide animation's end, a late
+        /// answer) reaches that screen, not a null view.
         /// </summary>
         protected virtual void CleanUp()
         {
@@ -147,10 +148,6 @@ namespace TorreDor
             {
                 TearDown();
                 _isWired = false;
-            }
-            if (_orientatedView != null)
-            {
-                view = default(T);
             }
         }
 
