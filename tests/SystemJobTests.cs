@@ -99,7 +99,6 @@ namespace TorreDor.Tests
         public void BackOnTheTitleAsksAndConfirmingQuits()
         {
             var app = AppStart.StartApp(AppStart.NewSave());
-            var confirm = app.GetInstance<ICommonConfirm>();
 
             Input.SetKey(KeyCode.Escape, true);
             Boot.Run(1);
@@ -107,8 +106,7 @@ namespace TorreDor.Tests
             Boot.Run(5);
             Assert.Equal("Home|Common", app.GetInstance<IUIFlow>().screenStack);
 
-            // No class implements ICommonView (the "Common" screen's view), so the test does what its confirm button does.
-            confirm.callback();
+            AppStart.Tap<CommonView>(view => view.OnConfirmClick());
             Assert.True(Engine.quitRequested);
         }
 
