@@ -555,7 +555,8 @@ namespace TorreDor.Host
     }
 
     // The run stays off the network: requests to the game's content server are answered from a local folder (a
-    // missing file is a 404); any other request fails as with no connection.
+    // missing file is a 404), those to the analytics servers by their stand-in (stubs/AnalyticsServer); any other
+    // request fails as with no connection.
     public class LocalContent : System.Net.Http.HttpMessageHandler
     {
         private readonly string folder;
@@ -567,6 +568,11 @@ namespace TorreDor.Host
 
         protected override System.Threading.Tasks.Task<System.Net.Http.HttpResponseMessage> SendAsync(System.Net.Http.HttpRequestMessage request, System.Threading.CancellationToken token)
         {
+            if (AnalyticsServer.LocalAnalyticsServer.Shared.Serves(request.RequestUri))
+            {
+                var answer = AnalyticsServer.LocalAnalyticsServer.Shared.Handle(request.RequestUri, request.Content == null ? null : request.Content.ReadAsStringAsync().Result);
+                return System.Threading.Tasks.Task.FromResult(new System.Net.Http.HttpResponseMessage(System.Net.HttpStatusCode.OK) { Content = new System.Net.Http.StringContent(answer) });
+            }
             var server = TorreDor.ServiceConsts.GetResourceURL().TrimEnd('/') + "/";
             var url = request.RequestUri.ToString();
             if (!url.StartsWith(server, StringComparison.OrdinalIgnoreCase))

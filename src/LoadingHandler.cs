@@ -1,6 +1,6 @@
 /*
  * Drives startup once the loading scene is up. Awake clears reloaded resources, caps the frame
- * rate, and sets up tracking, SBS and error analytics before anything else runs. Start flags safe
+ * rate, and sets up tracking, SBS, error analytics and PitayaData before anything else runs. Start flags safe
  * mode and tells the splash logo to fade out. When the intro animation pauses, the loading view is
  * shown and the Main scene loads additively. CleanUp unhooks the pause handler, clears the static
  * instance and destroys this object.
@@ -35,6 +35,7 @@ public class LoadingHandler : MonoBehaviour
 
 		SetupTracking();
 		SetupSbs();
+		SetupPitayaData();
 
 		Promises.MainThreadDispatcher.Init();
 		introAnimationController_spine.onPause += OnAnimationPause;
@@ -61,6 +62,13 @@ public class LoadingHandler : MonoBehaviour
 		TorreDor.ServiceConsts.CurrentSbsId = sbsId;
 		Alsanor.Services.SBS.Init(sbsId, true, "1.1.3");
 		Alsanor.Services.ErrorAnalytics.ErrorAnalytics.Init(sbsId, 50, false);
+	}
+
+	void SetupPitayaData()
+	{
+		// Placeholder key and secret; the build environment is the channel, and every build but Production reports to
+		// the development server.
+		EvleRix.Data.PitayaData.Init("PITAYA_DATA_APP_KEY", "PITAYA_DATA_APP_SECRET", TorreDor.BuildEnvironmentService.type.ToString(), Application.platform.ToString(), TorreDor.BuildEnvironmentService.type != TorreDor.BuildEnvironmentTypeId.Production);
 	}
 
 	void Start()

@@ -11,8 +11,8 @@ namespace TorreDor.Tests
 {
     // Starts the app as Unity does (Splash, Loading, Main and the AppContext chains) on a save folder, after resetting the
     // engine, the contexts and the process-wide state (broken-save flag, hot-update file index, a hot-update check the
-    // engine reset cut off and the old app's event listeners, which would hold up or answer the next start's check) a
-    // previous start left;
+    // engine reset cut off and the old app's event listeners, which would hold up or answer the next start's check, and
+    // the analytics request pool, whose agents answer the old app's analytics) a previous start left;
     // with the host's --play player when asked.
     internal static class AppStart
     {
@@ -23,6 +23,7 @@ namespace TorreDor.Tests
             Pitaya.Services.PitayaUtils.DataError = false;
             calmefen.HotUpdateDataCache.unload();
             typeof(calmefen.HotUpdateImportInstance).GetField("_www", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            typeof(EvleRix.Data.UnityWebRequestComponent).GetField("m_Instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             ((System.Collections.IDictionary)typeof(EventManagerExtensionsClass).GetField("_listeners", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
             Boot.Setup(save);
             if (player)

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using AnalyticsServer;
 using strange.extensions.injector.api;
 using TorreDor.Host;
 using UnityEngine;
@@ -6,8 +8,8 @@ using Xunit;
 
 namespace TorreDor.Tests
 {
-    // The jobs around a round: continuing after running out of moves, mini levels, event maps and event levels; from an
-    // app started as Unity starts it, driven through the views' own handlers.
+    // The jobs around a round: continuing after running out of moves, mini levels, event maps and event levels, and what
+    // rounds report to analytics; from an app started as Unity starts it, driven through the views' own handlers.
     public class EventLevelJobTests
     {
         // From the title to the map, as a first start goes, for a player arranged as the test needs.
@@ -113,6 +115,59 @@ namespace TorreDor.Tests
             AppStart.Tap<ExtraMovesView>(view => view.OnContinue());
             Assert.Contains("Defeat", app.GetInstance<IUIFlow>().screenStack);
             Assert.Equal(RoundStats.Result.Lost, app.GetInstance<IRoundStats>().result);
+        }
+
+        // A start by a player who won levels 1-5, level 5 lost out of moves, then level 6 won: the analytics servers'
+        // stand-in holds the tracking events and the start-up, login, mission and level events of that run, and the log
+        // has no analytics failure.
+        [Fact]
+        public void TheStartALossAndAWinReachTheAnalyticsServers()
+        {
+            var logged = new System.Collections.Generic.List<string>();
+            Application.LogCallback record = (text, trace, type) => logged.Add(text);
+            Application.logMessageReceived += record;
+            var sent = LocalAnalyticsServer.Shared.LogEvents().Length;
+            var tracked = LocalAnalyticsServer.Shared.TrackingEvents().Length;
+            try
+            {
+                var app = StartOnTheMap(AppStart.NewSave(), player =>
+                {
+                    for (var i = 0; i < 5; i++)
+                    {
+                        player.SetStars(i, 3);
+                        player.SetScore(i, 5000);
+                    }
+                });
+                AppStart.Tap<WorldMapView_New>(view => view.OnLevelClicked(4));
+                AppStart.Tap<PreStartView>(view => view.OnStart());
+                PlayUntilLost(AppStart.WaitForBoard());
+                AppStart.Tap<ExtraMovesView>(view => view.OnContinue());
+                AppStart.Tap<DefeatView>(view => view.OnClose());
+                AppStart.Tap<WorldMapView_New>(view => view.OnLevelClicked(5));
+                AppStart.Tap<PreStartView>(view => view.OnStart());
+                PlayUntil(AppStart.WaitForBoard(), () => app.GetInstance<IUIFlow>().screenStack.Contains("Victory"));
+                // The events go out every 10 s.
+                Boot.Run(600);
+            }
+            finally
+            {
+                Application.logMessageReceived -= record;
+            }
+
+            var uid = PlayerPrefs.GetString("pitaya_user_id", "");
+            var events = LocalAnalyticsServer.Shared.LogEvents().Skip(sent).ToArray();
+            var tracking = LocalAnalyticsServer.Shared.TrackingEvents().Skip(tracked).ToArray();
+            Assert.Contains(events, e => (string)e["tag"] == "startup" && (string)e["log"]["key"] == "PreLoadJson");
+            Assert.Contains(events, e => (string)e["tag"] == "startup" && (string)e["log"]["key"] == "LoadJsonComplete");
+            Assert.Contains(events, e => (string)e["tag"] == "login" && (string)e["log"]["account"] == uid && (int)e["log"]["level1"] == 5);
+            Assert.Equal(new[] { "4 begin ", "5 fail OutOfMoves", "5 begin ", "6 success " }, events
+                .Where(e => (string)e["tag"] == "mission" && (string)e["log"]["account"] == uid)
+                .Select(e => (string)e["log"]["missionid"] + " " + (string)e["log"]["operate"] + " " + (string)e["log"]["reason"]));
+            Assert.Contains(events, e => (string)e["tag"] == "level" && (string)e["log"]["account"] == uid && (int)e["log"]["level"] == 6);
+            Assert.Contains(tracking, e => (string)e["event"] == "session_start");
+            Assert.Equal(new[] { "5 outcome 0", "6 outcome 1" }, tracking.Where(e => (string)e["event"] == "eor")
+                .Select(e => (int)e["data"]["rlvl"] + " outcome " + (int)e["data"]["outcome"]));
+            Assert.DoesNotContain(logged, line => line.Contains("PitayaData") || line.Contains("Pitaya.Mission error"));
         }
 
         [Fact]

@@ -160,7 +160,8 @@ namespace UnityEngine.Networking
         {
             try
             {
-                using (var request = new HttpRequestMessage(new HttpMethod(method), url))
+                // As in Unity, an address with no scheme is taken as http.
+                using (var request = new HttpRequestMessage(new HttpMethod(method), url.Contains("://") ? url : "http://" + url))
                 {
                     if (uploadHandler != null && uploadHandler.data != null)
                     {

@@ -1,6 +1,6 @@
 /*
- * The analytics entry point. Init sets the collector address and starts session tracking; Track writes
- * each event, with the parameters of every added provider, to the log (nothing is sent over the network).
+ * The analytics entry point. Init sets the collector address and starts session tracking; Track posts
+ * each event, with the parameters of every added provider, to that address and, when asked, writes it to the log.
  * A session starts after Init and after the app resumes: onSessionStart fills the event data and, once it
  * returns true, "session_start" is tracked (it is asked again each frame until then). Pausing or quitting
  * ends the session: onSessionEnd fills the data and "session_end" is tracked.
@@ -9,7 +9,9 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Alsanor.Tracking.Parameters;
+using Alsanor.Foundation.Json;
 using UnityEngine;
+using UnityEngine.Networking;
 
 namespace Alsanor.Tracking
 {
@@ -30,7 +32,7 @@ namespace Alsanor.Tracking
         public static string facebookUserId;
 
         /// <summary>
-        /// The address events would be sent to.
+        /// The address events are sent to.
         /// </summary>
         public static string url { get; private set; }
 
@@ -78,6 +80,7 @@ namespace Alsanor.Tracking
             {
                 parameters["fbid"] = facebookUserId;
             }
+            Send(eventName, parameters);
             if (!logEvents)
             {
                 return;
@@ -90,6 +93,20 @@ namespace Alsanor.Tracking
                 first = false;
             }
             Debug.Log(line.Append(" }").ToString());
+        }
+
+        /// <summary>
+        /// Posts {"event": name, "data": parameters} as JSON to url; the answer is not waited for.
+        /// </summary>
+        private static void Send(string eventName, Dictionary<string, object> parameters)
+        {
+            Dictionary<string, object> body = new Dictionary<string, object>();
+            body["event"] = eventName;
+            body["data"] = parameters;
+            UnityWebRequest request = new UnityWebRequest(url, UnityWebRequest.kHttpVerbPOST);
+            request.uploadHandler = new UploadHandlerRaw(Encoding.UTF8.GetBytes(JSON.Serialize(body)));
+            request.SetRequestHeader("Content-Type", "application/json");
+            request.SendWebRequest();
         }
 
         private sealed class CompositeParameterProvider : IParameterProvider
