@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using AnalyticsServer;
 using strange.extensions.injector.api;
@@ -123,7 +124,7 @@ namespace TorreDor.Tests
         [Fact]
         public void TheStartALossAndAWinReachTheAnalyticsServers()
         {
-            var logged = new System.Collections.Generic.List<string>();
+            var logged = new List<string>();
             Application.LogCallback record = (text, trace, type) => logged.Add(text);
             Application.logMessageReceived += record;
             var sent = LocalAnalyticsServer.Shared.LogEvents().Length;
