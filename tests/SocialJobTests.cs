@@ -123,6 +123,28 @@ namespace TorreDor.Tests
             }
         }
 
+        [Fact]
+        public void ClosingTheLoginBonusGoesOnToTheNewbiePopup()
+        {
+            // The backend runs the newcomers' activity (its reward: id 1); the player has just played up to the
+            // hot-update level.
+            AppStart.WhileTheBackendRuns(AppStart.Activity(121, "1"), () =>
+            {
+                var app = AppStart.StartApp(AppStart.NewSave());
+                var user = app.GetInstance<IUser>();
+                user.levelScores.AddRange(Enumerable.Repeat(1000, app.GetInstance<ISettings>().hotUpdateLevel - 1));
+                user.levelStars.AddRange(Enumerable.Repeat(1, app.GetInstance<ISettings>().hotUpdateLevel - 1));
+                GoToTheMap(app);
+                Assert.EndsWith("|ContinousLoginBonus", app.GetInstance<IUIFlow>().screenStack);
+
+                UnityEngine.Object.FindObjectOfType<ContinousLoginBonusView>().OnClose();
+                Boot.Run(30);
+
+                Assert.EndsWith("|NewBieActivity", app.GetInstance<IUIFlow>().screenStack);
+                Assert.DoesNotContain("ContinousLoginBonus", app.GetInstance<IUIFlow>().screenStack);
+            });
+        }
+
         // Start on the title as a player who has seen the story and played level 1: to the map and its HUD.
         private static void GoToTheMap(IInjectionBinder app)
         {

@@ -35,6 +35,14 @@ namespace TorreDor
             audioService.Play(AudioId.NeutralButton);
             user.isFirstContinousLogin = false;
             managedViewEvent.Dispatch(PopupActionEvent.Close);
+            if (user.shouldShowCallBack)
+            {
+                managedViewEvent.Dispatch("!ShowPopupCallBackOldPlayer");
+            }
+            else if (user.shouldShowNewBieActivity)
+            {
+                managedViewEvent.Dispatch("!ShowNewBieActivity");
+            }
         }
     }
 }
