@@ -183,11 +183,12 @@ namespace TorreDor.Tests
         }
 
         [Fact]
-        public void AnInviteCodeOfTheirOwnIsRefusedAndAFoundPlayersCodeMakesThemFriends()
+        public void AnInviteCodeOfTheirOwnIsRefusedAndAPlayerFoundBySearchIsAddedAfterAnInvite()
         {
             StartOnMap(AppStart.NewSave());
             var inviter = AppStart.NewPlayer();
             var code = (string)JsonNode.Parse(AppStart.Call("invite/code", inviter))["code"];
+            var found = AppStart.NewPlayer();
             var own = (string)JsonNode.Parse(AppStart.Call("invite/code", uid))["code"];
             Show("!ShowRank", 60);
             Find<RankView>().OnInputCode();
@@ -199,18 +200,26 @@ namespace TorreDor.Tests
             Assert.Equal(app.GetInstance<ILocalizationService>().GetText("invite_tips_wrong_self_code"), app.GetInstance<ICommonConfirm>().descLabel);
             Assert.False(user.IsSetFlag(UserFlag.Invited));
 
+            input.codeInput.value = code;
+            input.OnInviteCode();
+            Boot.Run(30);
+            Assert.True(user.IsSetFlag(UserFlag.Invited));
+            Assert.Contains(inviter, AppStart.Call("friend/list", uid));
+            var mails = user.localMail.Count;
+
+            // Search finds a player by code and adds that player (not an invite: the player was invited already).
             Show("!ShowSearch");
             var search = Find<SearchView>();
-            search.codeInput.value = code;
+            search.codeInput.value = (string)JsonNode.Parse(AppStart.Call("invite/code", found))["code"];
             search.OnSearch();
             Boot.Run(30);
-            Assert.Equal(inviter, search.data.uid);
+            Assert.Equal(found, search.data.uid);
             search.OnAddFriend();
             Boot.Run(30);
 
-            Assert.True(user.IsSetFlag(UserFlag.Invited));
-            Assert.Contains(inviter, AppStart.Call("friend/list", uid));
-            Assert.Contains(user.localMail, m => m.StartsWith("be_invite_success&"));
+            Assert.Contains(found, AppStart.Call("friend/list", uid));
+            Assert.True(search.addedMark.activeSelf);
+            Assert.Equal(mails, user.localMail.Count);
         }
 
         [Fact]

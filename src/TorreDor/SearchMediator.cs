@@ -89,7 +89,7 @@ namespace TorreDor
         {
             if (!string.IsNullOrEmpty(code))
             {
-                pitaya.addFriendByCode(code, AddFriendCallback);
+                pitaya.addFriendById(view.data.uid, AddFriendCallback);
             }
         }
 
@@ -100,10 +100,6 @@ namespace TorreDor
                 int status = JSON.Deserialize(json).GetInt("status", 0);
                 if (status == 200 || status == 205)
                 {
-                    user.AddLocalMail("fb_friend_point", -1);
-                    user.AddLocalMail("be_invite_success", -1);
-                    user.SetFlag(UserFlag.Invited);
-                    saveUser.Dispatch(true);
                     view.RefreshFriends(view.data, imageCache, user, true);
                     ShowTip("invite_tips_invite_success");
                 }
