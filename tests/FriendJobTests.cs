@@ -103,6 +103,28 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void TwentyTwoFriendsAreListedOnTheRankingsTwoPages()
+        {
+            StartOnMap(AppStart.NewSave());
+            var friends = new System.Collections.Generic.List<string> { friend };
+            for (var i = 0; i < 21; i++)
+            {
+                friends.Add(AppStart.NewPlayer());
+                AppStart.Call("friend/addById", friends[i + 1], "{\"fid\":\"" + uid + "\"}");
+            }
+            Show("!ShowRank", 60);
+            Func<string[]> rows = () => Find<RankView>().grid.GetComponentsInChildren<RankItemView>().Where(r => r.data != null).Select(r => r.data.uid).ToArray();
+            var first = rows();
+
+            Find<RankView>().OnNextPage();
+            Boot.Run(30);
+
+            Assert.Equal(20, first.Length);
+            Assert.Equal(3, rows().Length);
+            Assert.Equal(friends.Concat(new[] { uid }).OrderBy(f => f), first.Concat(rows()).OrderBy(f => f));
+        }
+
+        [Fact]
         public void AScreenshotSharedToLineGivesThePageRewardOnceAndAnInviteIsPostedWithTheCode()
         {
             var save = AppStart.NewSave();

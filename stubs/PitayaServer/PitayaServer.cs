@@ -265,18 +265,17 @@ namespace PitayaServer
             return Answer(200, content);
         }
 
-        // The ranking of the player and the friends (pages from 1); the request brings the player's own name, avatar,
-        // stars and banner, and the player's row is marked is_local.
+        // The ranking of the player and all the friends (the client pages the list itself); the request brings the
+        // player's own name, avatar, stars and banner, and the player's row is marked is_local.
         JsonObject RankList(Player me, JsonObject args)
         {
-            const int pageSize = 20;
             me.name = Str(args, "name");
             me.avatar = Str(args, "avatar");
             me.totalStars = Int(args, "stars");
             me.banner = Str(args, "banner");
             var list = new JsonArray();
             var circle = me.friends.Select(f => _players[f]).Concat(new[] { me });
-            foreach (Player p in circle.OrderByDescending(p => p.totalStars).ThenBy(p => p.uid).Skip(Math.Max(0, Int(args, "page") - 1) * pageSize).Take(pageSize))
+            foreach (Player p in circle.OrderByDescending(p => p.totalStars).ThenBy(p => p.uid))
             {
                 JsonObject info = Info(p);
                 info["is_local"] = p == me;
