@@ -196,6 +196,26 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void AnEmptyNameIsRefusedWithTheNoticeAndNotSaved()
+        {
+            var save = AppStart.NewSave();
+            var app = AppStart.StartApp(save);
+            var view = OpenSettings(app);
+            view.name = "Mika";
+            view.OnClose();
+            Boot.Run(30);
+            view = OpenSettings(app);
+            view.name = "";
+            view.OnClose();
+            Boot.Run(30);
+
+            Assert.EndsWith("|Settings|Common", app.GetInstance<IUIFlow>().screenStack);
+            Assert.Equal(app.GetInstance<ILocalizationService>().GetText("bad_words_warning"), app.GetInstance<ICommonConfirm>().descLabel);
+            Assert.Equal("Mika", app.GetInstance<IUser>().userName);
+            Assert.Equal("Mika", AppStart.StartApp(save).GetInstance<IUser>().userName);
+        }
+
+        [Fact]
         public void AHeadChosenFromSettingsIsSaved()
         {
             var save = AppStart.NewSave();

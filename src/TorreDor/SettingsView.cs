@@ -1,7 +1,7 @@
 /*
  * The settings screen: the player's name (an input the player edits; the mediator takes it on close
- * or before the head choice), head, ids and invite code, the paid and free diamonds and coins, the
- * sound and music switches, the Facebook and Google Play sign-in parts, and the language choice.
+ * or before the head choice; an empty one is refused through onIllegalName), head, ids and invite
+ * code, the paid and free diamonds and coins, the sound and music switches, the Facebook and Google Play sign-in parts, and the language choice.
  * The mediator sets the values and calls Refresh; the switches call back the handlers given with
  * InitSoundOption and InitMusicOption with their new state. The buttons raise the events.
  */
@@ -178,10 +178,22 @@ namespace TorreDor
 
         public void OnClose()
         {
-            if (LockUI() && onClose != null)
+            if (LockUI() && IsLegalName() && onClose != null)
             {
                 onClose();
             }
+        }
+
+        /// <summary>
+        /// An empty name is not taken: onIllegalName is raised instead.
+        /// </summary>
+        private bool IsLegalName()
+        {
+            if (!string.IsNullOrWhiteSpace(name))
+                return true;
+            if (onIllegalName != null)
+                onIllegalName();
+            return false;
         }
 
         public void OnSound()
@@ -202,7 +214,7 @@ namespace TorreDor
 
         public void OnSelectHead()
         {
-            if (LockUI() && onSelectHead != null)
+            if (LockUI() && IsLegalName() && onSelectHead != null)
                 onSelectHead();
         }
 
