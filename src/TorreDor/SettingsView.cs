@@ -1,7 +1,8 @@
 /*
  * The settings screen: the player's name (an input the player edits; the mediator takes it on close
  * or before the head choice; an empty one is refused through onIllegalName), head, ids and invite
- * code, the paid and free diamonds and coins, the sound and music switches, the Facebook and Google Play sign-in parts, and the language choice.
+ * code, the paid and free diamonds and coins, the sound and music switches, the Facebook and
+ * Google Play sign-in parts, and the language choice.
  * The mediator sets the values and calls Refresh; the switches call back the handlers given with
  * InitSoundOption and InitMusicOption with their new state. The buttons raise the events.
  */
