@@ -216,6 +216,42 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void AchievementsOpenAfterOneGooglePlaySignInAndShowTheLevelReached()
+        {
+            // The sign-in outlives an app start; this test's app starts signed out.
+            GooglePlayGames.PlayGamesPlatform.Instance.SignOut();
+            var shown = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (message, stack, type) => { if (message.StartsWith("Social.ShowAchievementsUI")) shown.Add(message); };
+            Environment.SetEnvironmentVariable("TORREDOR_PLAYER_ID", "gp-" + Guid.NewGuid().ToString("N"));
+            Application.logMessageReceived += log;
+            try
+            {
+                // The first tap signs in; the app starts again at level 1's start screen, which unlocks its achievement.
+                var app = AppStart.StartOnMap(AppStart.NewSave());
+                OpenSettings(app).OnAchivements();
+                Boot.Run(30);
+                Assert.Empty(shown);
+                Assert.EndsWith("|PreStart|Common", app.GetInstance<IUIFlow>().screenStack);
+                UnityEngine.Object.FindObjectOfType<CommonView>().OnConfirmClick();
+                app.GetInstance<ManagedViewEventSignal>().Dispatch("PreStart!Close");
+                Boot.Run(30);
+
+                var settings = OpenSettings(app);
+                settings.OnAchivements();
+                Boot.Run(30);
+                settings.OnAchivements();
+                Boot.Run(30);
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+                Environment.SetEnvironmentVariable("TORREDOR_PLAYER_ID", null);
+            }
+
+            Assert.Equal(Enumerable.Repeat("Social.ShowAchievementsUI: ACHIEVEMENT_ID_LEVEL_1", 2), shown);
+        }
+
+        [Fact]
         public void AHeadChosenFromSettingsIsSaved()
         {
             var save = AppStart.NewSave();

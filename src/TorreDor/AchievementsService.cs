@@ -1,6 +1,6 @@
 /*
- * The achievements component on the Services object. There is no platform to report to: unlocked
- * ids are kept and written to the log, and the achievements screen goes through Social.
+ * The achievements component on the Services object. Unlocks are reported through Social, whose
+ * achievements screen shows them; an id is kept (and written to the log) once its report succeeds.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -15,9 +15,13 @@ namespace TorreDor
 
         public void Unlock(string id)
         {
-            if (string.IsNullOrEmpty(id) || !_unlocked.Add(id))
+            if (string.IsNullOrEmpty(id) || _unlocked.Contains(id))
                 return;
-            Debug.Log("Achievement unlocked: " + id);
+            UnityEngine.Social.ReportProgress(id, 100.0, success =>
+            {
+                if (success && _unlocked.Add(id))
+                    Debug.Log("Achievement unlocked: " + id);
+            });
         }
 
         public bool IsUnlocked(string id)

@@ -1,6 +1,6 @@
 // Stands in for the Google Play Games plugin (GooglePlayGames, GooglePlayGames.BasicApi and the types the copied
 // BasicApi contracts name): sign-in signs in the local player of UnityEngine.Social (its id comes from
-// TORREDOR_PLAYER_ID); there is no web client id, so no id token.
+// TORREDOR_PLAYER_ID), whose sign-in state is the platform's; there is no web client id, so no id token.
 using System;
 using GooglePlayGames.BasicApi;
 using UnityEngine;
@@ -10,8 +10,6 @@ namespace GooglePlayGames
     public class PlayGamesPlatform
     {
         static PlayGamesPlatform instance;
-
-        bool signedIn;
 
         PlayGamesPlatform(PlayGamesClientConfiguration configuration)
         {
@@ -39,7 +37,6 @@ namespace GooglePlayGames
         {
             Social.localUser.Authenticate(success =>
             {
-                signedIn = success;
                 if (DebugLogEnabled)
                 {
                     Debug.Log("PlayGamesPlatform: signed in " + success + " as " + Social.localUser.id);
@@ -53,12 +50,12 @@ namespace GooglePlayGames
 
         public bool IsAuthenticated()
         {
-            return signedIn && Social.localUser.authenticated;
+            return Social.localUser.authenticated;
         }
 
         public void SignOut()
         {
-            signedIn = false;
+            ((UnityEngine.SocialPlatforms.LocalUser)Social.localUser).authenticated = false;
         }
 
         public string GetIdToken()
