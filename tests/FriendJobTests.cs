@@ -180,6 +180,21 @@ namespace TorreDor.Tests
             Assert.Single(saved.localMail, m => m.StartsWith(config.mid + "&"));
         }
 
+        [Fact]
+        public void TheHudOfferWallOpensAndClosesAndTheMusicComesBack()
+        {
+            StartOnMap(AppStart.NewSave());
+            var finished = 0;
+            AdService.Instance.onFinishOfferWall += () => finished++;
+
+            Find<BottomAppHUDView>().OnShowOfferWall();
+            Boot.Run(30);
+
+            Assert.Equal(1, finished);
+            Assert.DoesNotContain("Common", app.GetInstance<IUIFlow>().screenStack);
+            Assert.Equal(user.hasMusic, Find<AudioService>().musicEnabled);
+        }
+
         // Faults the jobs rest on.
 
         [Fact]

@@ -1,8 +1,10 @@
 /*
  * The ads component (AdService.Instance). There is no ad network: a video ad is always ready and
- * finishes at once through onFinishVedio; the offer wall is never ready.
+ * finishes at once through onFinishVedio; the offer wall is Tapjoy's "offerwall" placement, asked
+ * for at start and again after each close, which raises onFinishOfferWall.
  */
 using System;
+using TapjoyUnity;
 using UnityEngine;
 
 namespace TorreDor
@@ -15,13 +17,19 @@ namespace TorreDor
 
         public event Action onFinishOfferWall;
 
+        private TJPlacement offerWall;
+
         void Awake()
         {
             Instance = this;
+            TJPlacement.OnContentDismiss += OnOfferWallDismiss;
+            offerWall = TJPlacement.CreatePlacement("offerwall");
+            offerWall.RequestContent();
         }
 
         void OnDestroy()
         {
+            TJPlacement.OnContentDismiss -= OnOfferWallDismiss;
             if (Instance == this)
                 Instance = null;
         }
@@ -43,13 +51,19 @@ namespace TorreDor
 
         public bool IsOfferWallReady()
         {
-            return false;
+            return offerWall.IsContentReady();
         }
 
         public void ShowOfferWall()
         {
+            offerWall.ShowContent();
+        }
+
+        void OnOfferWallDismiss(TJPlacement placement)
+        {
             if (onFinishOfferWall != null)
                 onFinishOfferWall();
+            offerWall.RequestContent();
         }
     }
 }
