@@ -246,6 +246,10 @@ namespace TorreDor.Host
                     view.starViews = Array.ConvertAll(SceneRoot.Children(go, path, "star", 3),
                         star => (TorreDor.StarView)SceneRoot.Add(star, "TorreDor.StarView", path + "/" + star.name));
                 } },
+            // The invite screen's invite-count reward slots.
+            { "^Prefabs/UI/NGUI/ShareScreen/ShareView$", (path, go) =>
+                ((TorreDor.ShareView)SceneRoot.Add(go, "TorreDor.ShareView", path)).numAwards = Array.ConvertAll(SceneRoot.Children(go, path, "numAward", 3),
+                    slot => (TorreDor.ShareAwardView)SceneRoot.Add(slot, "TorreDor.ShareAwardView", path + "/" + slot.name)) },
             { "^Prefabs/UI/NGUI/UIAnimationScreen$", (path, go) =>
                 {
                     var view = (TorreDor.UIAnimationView)SceneRoot.Add(go, "TorreDor.UIAnimationView", path);

@@ -161,6 +161,36 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void AnInviteCountRewardOnTheInviteScreenIsPaidOnce()
+        {
+            var save = AppStart.NewSave();
+            StartOnMap(save);
+            // One friend invited (the reward for one invite: reward 2, one diamond); a second for the next reward.
+            var settings = app.GetInstance<ISettings>();
+            settings.inviteGift.AddRange(new[] { 1, 2 });
+            settings.inviteGiftReward.AddRange(new[] { 2, 2 });
+            var code = (string)JsonNode.Parse(AppStart.Call("invite/code", uid))["code"];
+            AppStart.Call("friend/addByCode", AppStart.NewPlayer(), "{\"code\":\"" + code + "\"}");
+            var diamonds = user.currency;
+            Show("!ShowRank", 60);
+            Find<RankView>().OnInvite();
+            Boot.Run(30);
+            var slots = Find<ShareView>().numAwards;
+            Assert.True(slots[0].getButton.activeSelf);
+            Assert.False(slots[1].getButton.activeSelf);
+
+            slots[0].OnClick();
+            Boot.Run(30);
+            slots[0].OnClick();
+            Boot.Run(30);
+
+            Assert.Equal(diamonds + 1, user.currency);
+            Assert.False(slots[0].getButton.activeSelf);
+            Assert.True(slots[0].finishMark.activeSelf);
+            Assert.Equal(1, Saved(save).inviteReward.friendNumReward[0]);
+        }
+
+        [Fact]
         public void TheHudVideoAdPlaysGivesItsMailAndCountsTheViewInTheSave()
         {
             var save = AppStart.NewSave();

@@ -122,6 +122,9 @@ namespace TorreDor
         string inviteUrlJP { get; set; }
         string inviteUrlEN { get; set; }
         List<int> inviteGift { get; set; }
+        List<int> inviteGiftReward { get; set; }
+        List<int> inviteLevelGift { get; set; }
+        List<int> inviteLevelGiftReward { get; set; }
         List<int> excludePreBuffID { get; set; }
         List<int> preItemUnlock { get; set; }
         List<int> evaluateLevel { get; set; }

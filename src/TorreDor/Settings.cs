@@ -130,6 +130,9 @@ namespace TorreDor
         public int sendHeartFriendPoint { get; set; }
         public List<int> forceToNextLevel { get; set; }
         public List<int> inviteGift { get; set; }
+        public List<int> inviteGiftReward { get; set; }
+        public List<int> inviteLevelGift { get; set; }
+        public List<int> inviteLevelGiftReward { get; set; }
         public List<int> excludePreBuffID { get; set; }
         public List<int> preItemUnlock { get; set; }
         public List<int> evaluateLevel { get; set; }
@@ -361,6 +364,9 @@ namespace TorreDor
             inviteUrlJP = "";
             inviteUrlEN = "";
             inviteGift = new List<int>();
+            inviteGiftReward = new List<int>();
+            inviteLevelGift = new List<int>();
+            inviteLevelGiftReward = new List<int>();
             excludePreBuffID = new List<int>();
             preItemUnlock = new List<int>();
             evaluateLevel = new List<int>();
@@ -597,6 +603,42 @@ namespace TorreDor
                     if (!String.IsNullOrEmpty(s))
                     {
                         inviteGift.Add(int.Parse(s));
+                    }
+                }
+            }
+
+            string strInviteGiftReward = data.GetString("inviteGiftReward");
+            if (!String.IsNullOrEmpty(strInviteGiftReward))
+            {
+                foreach (string s in strInviteGiftReward.Split(','))
+                {
+                    if (!String.IsNullOrEmpty(s))
+                    {
+                        inviteGiftReward.Add(int.Parse(s));
+                    }
+                }
+            }
+
+            string strInviteLevelGift = data.GetString("inviteLevelGift");
+            if (!String.IsNullOrEmpty(strInviteLevelGift))
+            {
+                foreach (string s in strInviteLevelGift.Split(','))
+                {
+                    if (!String.IsNullOrEmpty(s))
+                    {
+                        inviteLevelGift.Add(int.Parse(s));
+                    }
+                }
+            }
+
+            string strInviteLevelGiftReward = data.GetString("inviteLevelGiftReward");
+            if (!String.IsNullOrEmpty(strInviteLevelGiftReward))
+            {
+                foreach (string s in strInviteLevelGiftReward.Split(','))
+                {
+                    if (!String.IsNullOrEmpty(s))
+                    {
+                        inviteLevelGiftReward.Add(int.Parse(s));
                     }
                 }
             }

@@ -1,7 +1,8 @@
 /*
  * One invite reward on the share screen. Set shows the reward (icon and count), what it takes (the
  * award's num) and whether it is done, to be taken or not yet reached; index is its place in the
- * list, by which a press on its button asks the ShareView above it for the reward.
+ * list, by which a press on its button asks the ShareView above it for the reward (an invite-count
+ * reward when it is one of the view's numAwards, else a friend-level reward).
  */
 using UnityEngine;
 
@@ -34,7 +35,11 @@ namespace TorreDor
         public void OnClick()
         {
             ShareView shareView = GetComponentInParent<ShareView>();
-            if (shareView != null)
+            if (shareView != null && System.Array.IndexOf(shareView.numAwards, this) >= 0)
+            {
+                shareView.OnClidkNumAward(this);
+            }
+            else if (shareView != null)
             {
                 shareView.OnClickLevelAward(this);
             }

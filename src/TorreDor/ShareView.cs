@@ -59,6 +59,8 @@ namespace TorreDor
 
         public ShareAwardView[] levelAwards;
 
+        public ShareAwardView[] numAwards;
+
         private List<ShareAward> _friendNumAward = new List<ShareAward>();
 
         private List<ShareAward> _friendLevelAward = new List<ShareAward>();
@@ -78,6 +80,14 @@ namespace TorreDor
                 {
                     levelAwards[i].Set(friendLevelAward[i], i);
                     friendLevelAward[i].isDirty = false;
+                }
+            }
+            for (int i = 0; i < friendNumAward.Count; ++i)
+            {
+                if (i < numAwards.Length)
+                {
+                    numAwards[i].Set(friendNumAward[i], i);
+                    friendNumAward[i].isDirty = false;
                 }
             }
         }
