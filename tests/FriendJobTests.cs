@@ -167,8 +167,8 @@ namespace TorreDor.Tests
             StartOnMap(save);
             // One friend invited (the reward for one invite: reward 2, one diamond); a second for the next reward.
             var settings = app.GetInstance<ISettings>();
-            settings.inviteGift.AddRange(new[] { 1, 2 });
-            settings.inviteGiftReward.AddRange(new[] { 2, 2 });
+            settings.inviteGift = new System.Collections.Generic.List<int> { 1, 2 };
+            settings.inviteGiftReward = new System.Collections.Generic.List<int> { 2, 2 };
             var code = (string)JsonNode.Parse(AppStart.Call("invite/code", uid))["code"];
             AppStart.Call("friend/addByCode", AppStart.NewPlayer(), "{\"code\":\"" + code + "\"}");
             var diamonds = user.currency;
