@@ -103,6 +103,28 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void TwentyTwoFriendsAreListedOnTheRankingsTwoPages()
+        {
+            StartOnMap(AppStart.NewSave());
+            var friends = new System.Collections.Generic.List<string> { friend };
+            for (var i = 0; i < 21; i++)
+            {
+                friends.Add(AppStart.NewPlayer());
+                AppStart.Call("friend/addById", friends[i + 1], "{\"fid\":\"" + uid + "\"}");
+            }
+            Show("!ShowRank", 60);
+            Func<string[]> rows = () => Find<RankView>().grid.GetComponentsInChildren<RankItemView>().Where(r => r.data != null).Select(r => r.data.uid).ToArray();
+            var first = rows();
+
+            Find<RankView>().OnNextPage();
+            Boot.Run(30);
+
+            Assert.Equal(20, first.Length);
+            Assert.Equal(3, rows().Length);
+            Assert.Equal(friends.Concat(new[] { uid }).OrderBy(f => f), first.Concat(rows()).OrderBy(f => f));
+        }
+
+        [Fact]
         public void AScreenshotSharedToLineGivesThePageRewardOnceAndAnInviteIsPostedWithTheCode()
         {
             var save = AppStart.NewSave();
@@ -139,6 +161,36 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void AnInviteCountRewardOnTheInviteScreenIsPaidOnce()
+        {
+            var save = AppStart.NewSave();
+            StartOnMap(save);
+            // One friend invited (the reward for one invite: reward 2, one diamond); a second for the next reward.
+            var settings = app.GetInstance<ISettings>();
+            settings.inviteGift = new System.Collections.Generic.List<int> { 1, 2 };
+            settings.inviteGiftReward = new System.Collections.Generic.List<int> { 2, 2 };
+            var code = (string)JsonNode.Parse(AppStart.Call("invite/code", uid))["code"];
+            AppStart.Call("friend/addByCode", AppStart.NewPlayer(), "{\"code\":\"" + code + "\"}");
+            var diamonds = user.currency;
+            Show("!ShowRank", 60);
+            Find<RankView>().OnInvite();
+            Boot.Run(30);
+            var slots = Find<ShareView>().numAwards;
+            Assert.True(slots[0].getButton.activeSelf);
+            Assert.False(slots[1].getButton.activeSelf);
+
+            slots[0].OnClick();
+            Boot.Run(30);
+            slots[0].OnClick();
+            Boot.Run(30);
+
+            Assert.Equal(diamonds + 1, user.currency);
+            Assert.False(slots[0].getButton.activeSelf);
+            Assert.True(slots[0].finishMark.activeSelf);
+            Assert.Equal(1, Saved(save).inviteReward.friendNumReward[0]);
+        }
+
+        [Fact]
         public void TheHudVideoAdPlaysGivesItsMailAndCountsTheViewInTheSave()
         {
             var save = AppStart.NewSave();
@@ -156,6 +208,21 @@ namespace TorreDor.Tests
             var saved = Saved(save);
             Assert.Equal(1, saved.lastVedioAdTimes);
             Assert.Single(saved.localMail, m => m.StartsWith(config.mid + "&"));
+        }
+
+        [Fact]
+        public void TheHudOfferWallOpensAndClosesAndTheMusicComesBack()
+        {
+            StartOnMap(AppStart.NewSave());
+            var finished = 0;
+            AdService.Instance.onFinishOfferWall += () => finished++;
+
+            Find<BottomAppHUDView>().OnShowOfferWall();
+            Boot.Run(30);
+
+            Assert.Equal(1, finished);
+            Assert.DoesNotContain("Common", app.GetInstance<IUIFlow>().screenStack);
+            Assert.Equal(user.hasMusic, Find<AudioService>().musicEnabled);
         }
 
         // Faults the jobs rest on.
@@ -183,11 +250,12 @@ namespace TorreDor.Tests
         }
 
         [Fact]
-        public void AnInviteCodeOfTheirOwnIsRefusedAndAFoundPlayersCodeMakesThemFriends()
+        public void AnInviteCodeOfTheirOwnIsRefusedAndAPlayerFoundBySearchIsAddedAfterAnInvite()
         {
             StartOnMap(AppStart.NewSave());
             var inviter = AppStart.NewPlayer();
             var code = (string)JsonNode.Parse(AppStart.Call("invite/code", inviter))["code"];
+            var found = AppStart.NewPlayer();
             var own = (string)JsonNode.Parse(AppStart.Call("invite/code", uid))["code"];
             Show("!ShowRank", 60);
             Find<RankView>().OnInputCode();
@@ -199,18 +267,26 @@ namespace TorreDor.Tests
             Assert.Equal(app.GetInstance<ILocalizationService>().GetText("invite_tips_wrong_self_code"), app.GetInstance<ICommonConfirm>().descLabel);
             Assert.False(user.IsSetFlag(UserFlag.Invited));
 
+            input.codeInput.value = code;
+            input.OnInviteCode();
+            Boot.Run(30);
+            Assert.True(user.IsSetFlag(UserFlag.Invited));
+            Assert.Contains(inviter, AppStart.Call("friend/list", uid));
+            var mails = user.localMail.Count;
+
+            // Search finds a player by code and adds that player (not an invite: the player was invited already).
             Show("!ShowSearch");
             var search = Find<SearchView>();
-            search.codeInput.value = code;
+            search.codeInput.value = (string)JsonNode.Parse(AppStart.Call("invite/code", found))["code"];
             search.OnSearch();
             Boot.Run(30);
-            Assert.Equal(inviter, search.data.uid);
+            Assert.Equal(found, search.data.uid);
             search.OnAddFriend();
             Boot.Run(30);
 
-            Assert.True(user.IsSetFlag(UserFlag.Invited));
-            Assert.Contains(inviter, AppStart.Call("friend/list", uid));
-            Assert.Contains(user.localMail, m => m.StartsWith("be_invite_success&"));
+            Assert.Contains(found, AppStart.Call("friend/list", uid));
+            Assert.True(search.addedMark.activeSelf);
+            Assert.Equal(mails, user.localMail.Count);
         }
 
         [Fact]

@@ -123,6 +123,28 @@ namespace TorreDor.Tests
             }
         }
 
+        [Fact]
+        public void ClosingTheLoginBonusGoesOnToTheNewbiePopup()
+        {
+            // The backend runs the newcomers' activity (its reward: id 1); the player has just played up to the
+            // hot-update level.
+            AppStart.WhileTheBackendRuns(AppStart.Activity(121, "1"), () =>
+            {
+                var app = AppStart.StartApp(AppStart.NewSave());
+                var user = app.GetInstance<IUser>();
+                user.levelScores.AddRange(Enumerable.Repeat(1000, app.GetInstance<ISettings>().hotUpdateLevel - 1));
+                user.levelStars.AddRange(Enumerable.Repeat(1, app.GetInstance<ISettings>().hotUpdateLevel - 1));
+                GoToTheMap(app);
+                Assert.EndsWith("|ContinousLoginBonus", app.GetInstance<IUIFlow>().screenStack);
+
+                UnityEngine.Object.FindObjectOfType<ContinousLoginBonusView>().OnClose();
+                Boot.Run(30);
+
+                Assert.EndsWith("|NewBieActivity", app.GetInstance<IUIFlow>().screenStack);
+                Assert.DoesNotContain("ContinousLoginBonus", app.GetInstance<IUIFlow>().screenStack);
+            });
+        }
+
         // Start on the title as a player who has seen the story and played level 1: to the map and its HUD.
         private static void GoToTheMap(IInjectionBinder app)
         {
@@ -171,6 +193,62 @@ namespace TorreDor.Tests
             Assert.DoesNotContain("Settings", app.GetInstance<IUIFlow>().screenStack);
 
             Assert.Equal("Mika", AppStart.StartApp(save).GetInstance<IUser>().userName);
+        }
+
+        [Fact]
+        public void AnEmptyNameIsRefusedWithTheNoticeAndNotSaved()
+        {
+            var save = AppStart.NewSave();
+            var app = AppStart.StartApp(save);
+            var view = OpenSettings(app);
+            view.name = "Mika";
+            view.OnClose();
+            Boot.Run(30);
+            view = OpenSettings(app);
+            view.name = "";
+            view.OnClose();
+            Boot.Run(30);
+
+            Assert.EndsWith("|Settings|Common", app.GetInstance<IUIFlow>().screenStack);
+            Assert.Equal(app.GetInstance<ILocalizationService>().GetText("bad_words_warning"), app.GetInstance<ICommonConfirm>().descLabel);
+            Assert.Equal("Mika", app.GetInstance<IUser>().userName);
+            Assert.Equal("Mika", AppStart.StartApp(save).GetInstance<IUser>().userName);
+        }
+
+        [Fact]
+        public void AchievementsOpenAfterOneGooglePlaySignInAndShowTheLevelReached()
+        {
+            // The sign-in outlives an app start; this test's app starts signed out.
+            GooglePlayGames.PlayGamesPlatform.Instance.SignOut();
+            var shown = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (message, stack, type) => { if (message.StartsWith("Social.ShowAchievementsUI")) shown.Add(message); };
+            Environment.SetEnvironmentVariable("TORREDOR_PLAYER_ID", "gp-" + Guid.NewGuid().ToString("N"));
+            Application.logMessageReceived += log;
+            try
+            {
+                // The first tap signs in; the app starts again at level 1's start screen, which unlocks its achievement.
+                var app = AppStart.StartOnMap(AppStart.NewSave());
+                OpenSettings(app).OnAchivements();
+                Boot.Run(30);
+                Assert.Empty(shown);
+                Assert.EndsWith("|PreStart|Common", app.GetInstance<IUIFlow>().screenStack);
+                UnityEngine.Object.FindObjectOfType<CommonView>().OnConfirmClick();
+                app.GetInstance<ManagedViewEventSignal>().Dispatch("PreStart!Close");
+                Boot.Run(30);
+
+                var settings = OpenSettings(app);
+                settings.OnAchivements();
+                Boot.Run(30);
+                settings.OnAchivements();
+                Boot.Run(30);
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+                Environment.SetEnvironmentVariable("TORREDOR_PLAYER_ID", null);
+            }
+
+            Assert.Equal(Enumerable.Repeat("Social.ShowAchievementsUI: ACHIEVEMENT_ID_LEVEL_1", 2), shown);
         }
 
         [Fact]
