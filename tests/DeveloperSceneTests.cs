@@ -97,5 +97,78 @@ namespace TorreDor.Tests
                 EditorLoader.isActive = false;
             }
         }
+
+        // The editor's whole job: brushes picked by key place and remove a blocker on the tapped cells, the settings form
+        // sets the moves and the name, Play plays the edited level, quitting it brings the editor back, and Save writes
+        // the level, which reads back the same.
+        [Fact]
+        public void EditorEditsALevelPlaysItAndSavesIt()
+        {
+            try
+            {
+                StartScene("EditorLoader");
+                Boot.Run(600);
+                var app = Object.FindObjectOfType<AppView>().context.injectionBinder;
+                var game = Object.FindObjectOfType<GameContextView>().context.injectionBinder;
+                var board = game.GetInstance<IBoard>();
+                var level = app.GetInstance<ILevelList>().level;
+                var cells = System.Array.FindAll(Object.FindObjectsOfType<TouchIndex>(), cell => !board.IsInvisible(cell.index));
+                int placed = cells[10].index, removed = cells[11].index;
+
+                Press(KeyCode.Alpha1);
+                TapCell(cells[10]);
+                TapCell(cells[11]);
+                Press(KeyCode.Escape);
+                TapCell(cells[11]);
+                Assert.Equal("+", level.GetFromLayer("items", "types", board.GetGridX(placed), board.GetGridY(placed)));
+                Assert.Equal("*", level.GetFromLayer("items", "types", board.GetGridX(removed), board.GetGridY(removed)));
+
+                Object.FindObjectOfType<EditorHUDView>().OnLevelSettings();
+                Boot.Run(30);
+                Object.FindObjectOfType<LevelSettingsView>().title = "edited";
+                Object.FindObjectOfType<LevelSettingsView>().moves = 7;
+                Object.FindObjectOfType<EditorHUDView>().OnPlay();
+                AppStart.Tap<PreStartView>(view => view.OnStart());
+                Boot.Run(300);
+                AppStart.Tap<GameHUDView>(view => view.OnPause());
+                Assert.Equal(7, game.GetInstance<ILevel>().maxMoves);
+                Assert.Equal("edited", game.GetInstance<ILevel>().name);
+                Assert.True(board.GetItemAt(LayerId.Items, placed).HasComponent(CId.Blocking));
+                Assert.False(board.GetItemAt(LayerId.Items, removed).HasComponent(CId.Blocking));
+
+                AppStart.Tap<PauseView>(view => view.OnQuit());
+                AppStart.Tap<SurrenderView>(view => view.OnClose());
+                AppStart.Tap<DefeatView>(view => view.OnClose());
+                Assert.Equal("Game|EditorHUD", app.GetInstance<IUIFlow>().screenStack);
+
+                Object.FindObjectOfType<EditorHUDView>().OnSave();
+                Boot.Run(30);
+                var written = Alsanor.Foundation.Json.JSON.Deserialize(File.ReadAllText(Path.Combine(save, "Resources", "Configuration", "normal_level_1.json")));
+                var read = new Level(app.GetInstance<ISettings>(), app.GetInstance<IGameConfig>(), app.GetInstance<IColors>());
+                read.Update(written.GetDictionary("content")["00000"]);
+                Assert.Equal(LitJson.JsonMapper.ToJson(level.Serialize()), LitJson.JsonMapper.ToJson(read.Serialize()));
+                Assert.Equal("edited", read.name);
+                Assert.Equal("+", read.GetFromLayer("items", "types", board.GetGridX(placed), board.GetGridY(placed)));
+            }
+            finally
+            {
+                EditorLoader.isActive = false;
+            }
+        }
+
+        private static void Press(KeyCode key)
+        {
+            Input.SetKey(key, true);
+            Boot.Run(1);
+            Input.SetKey(key, false);
+            Boot.Run(1);
+        }
+
+        private static void TapCell(TouchIndex cell)
+        {
+            FingerGestures.FingerDown(0, Vector2.zero, cell.gameObject);
+            FingerGestures.FingerUp(0, Vector2.zero, cell.gameObject);
+            Boot.Run(5);
+        }
     }
 }

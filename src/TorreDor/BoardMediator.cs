@@ -41,6 +41,9 @@ namespace TorreDor
     public HandleTapInputSignal handleTapInput { get; set; }
 
     [Inject]
+    public HandleEditorTapInputSignal handleEditorTapInput { get; set; }
+
+    [Inject]
     public IGamePhases phases { get; set; }
 
     [Inject]
@@ -157,7 +160,11 @@ namespace TorreDor
 
     private void OnTapped(int index)
     {
-      this.handleTapInput.Dispatch(index);
+      // The editor's input phase (ActivateEditorInput) places the brush instead of playing.
+      if (phases.currentType == PhaseType.Running)
+        this.handleEditorTapInput.Dispatch(index);
+      else
+        this.handleTapInput.Dispatch(index);
     }
 
 

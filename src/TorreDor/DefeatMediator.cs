@@ -72,6 +72,9 @@ namespace TorreDor
 
         [Inject]
         public IPitayaService pitaya { get; set; }
+
+        [Inject]
+        public GoBackToEditorSignal goBackToEditor { get; set; }
         
         protected override void WireUp()
         {
@@ -352,6 +355,13 @@ namespace TorreDor
         {
             audioService.Play(AudioId.NeutralButton);
             
+            // A level played from the level editor goes back to the editor.
+            if (EditorLoader.isActive)
+            {
+                goBackToEditor.Dispatch();
+                return;
+            }
+
             // Blockers levels quit to "Quit" and Mini levels to "MiniQuit", and the four
             // event-style types return to the event world map; any other level type plays only the
             // button sound and dispatches nothing.

@@ -47,6 +47,7 @@ namespace TorreDor {
 		protected override void WireUp () {
 			view.onSelectBrush      += SelectBrush;
 			view.onPlay             += Play;
+			view.onLevelSettings    += LevelSettings;
 			view.onClose            += Close;
 			view.onAdd              += OnAdd;
 			view.onSubtract         += OnSubtract;
@@ -68,6 +69,7 @@ namespace TorreDor {
 		protected override void TearDown () {
 			view.onSelectBrush      -= SelectBrush;
 			view.onPlay             -= Play;
+			view.onLevelSettings    -= LevelSettings;
 			view.onClose            -= Close;
 			view.onAdd              -= OnAdd;
 			view.onSubtract         -= OnSubtract;
@@ -261,6 +263,10 @@ namespace TorreDor {
             managedViewEvent.Dispatch("!SelectBrush");
 		}
 
+		void LevelSettings () {
+            managedViewEvent.Dispatch("!ShowLevelSettings");
+		}
+
 		/// <summary>
 		/// Saving dispatches the settings, objectives, disk-write and config-refresh signals;
 		/// discarding only refreshes the config. Both then remove the game and close the editor.
@@ -301,6 +307,7 @@ namespace TorreDor {
 		void OnFrameUpdate (float time) {
 			if (Time.time > _activateTime) {
 				activateEditorInput.Dispatch (true);
+				view.isVisible = true;
 				_activateTime = float.MaxValue;
 			}
 		}

@@ -23,7 +23,7 @@ namespace TorreDor
 
         public override void Execute()
         {
-            if (phases.currentType == PhaseType.ReceivingInput && !board.IsInvisible(index))
+            if (phases.currentType == PhaseType.Running && !board.IsInvisible(index))
             {
                 BrushData brush = editor.currentBrush;
                 LayerId layerId = brush.layerId;

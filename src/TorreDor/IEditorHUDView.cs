@@ -12,6 +12,7 @@ namespace TorreDor
 	{
 		event Action onSelectBrush;
 		event Action onPlay;
+		event Action onLevelSettings;
 		event Action<bool, string> onClose;
 		event Action onAdd;
 		event Action onSubtract;

@@ -132,6 +132,8 @@ namespace TorreDor
 		}
 
 		void OnEdit () {
+			// No title screen ends the loading in the editor: it ends here, or every screen would wait on it.
+			LoadingHandler.CurrentInstance.CleanUp ();
 			managedViewEvent.Dispatch ("!StartEditor");
 		}
     }

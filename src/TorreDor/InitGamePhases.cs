@@ -144,6 +144,8 @@ namespace TorreDor
             Add(PhaseType.ReceivingInput, null, render);
             Add(PhaseType.ActivatingCompanion, null, render);
             Add(PhaseType.ActivatingBoost, null, render);
+            // The level editor's input phase (ActivateEditorInput): HandleEditorTapInput places the brush.
+            Add(PhaseType.Running, null, render);
 
             // The swap.
             Add(PhaseType.RenderSnappingIn, checkSwapping, render);

@@ -41,6 +41,7 @@ namespace TorreDor
         [Inject] public IUnlockConfigList unlockConfigList { get; set; }
         [Inject] public PuzzleMissionDoneSignal puzzleMissionDone { get; set; }
         [Inject] public QuitGameSignal quitGameSignal { get; set; }
+        [Inject] public GoBackToEditorSignal goBackToEditor { get; set; }
         [Inject] public IActivityConfig activity { get; set; }
         [Inject] public ILevelUnlockList levelUnlockList { get; set; }
         [Inject] public IEventShopItemList eventShopItemList { get; set; }
@@ -821,6 +822,13 @@ namespace TorreDor
         {
             uiState.unlockLevel.state = 0;
             audioService.Play(AudioId.NeutralButton,true);
+
+            // A level played from the level editor goes back to the editor.
+            if (EditorLoader.isActive)
+            {
+                goBackToEditor.Dispatch();
+                return;
+            }
 
             if (LevelType.IsEventSpecialLevel(levelList.currentLevelIndex))
             {

@@ -346,7 +346,8 @@ namespace TorreDor
                 Application.targetFrameRate = 60;
 
                 view.ShowAfterLoading();
-                if (user.maxLevelIndex == 0)
+                // The level editor only passes through the map (Play, back to the editor): no first level starts by itself.
+                if (user.maxLevelIndex == 0 && !EditorLoader.isActive)
                 {
                     if (NGUIMask.CurrentInstance != null)
                     {
