@@ -25,7 +25,7 @@ namespace TorreDor.Tests
     {
         private string[] colors = { "30330", "01023", "22123", "13230", "01323" };
         private string extra = "";
-        private int position = 26;
+        private int position = 28;
         private bool tapTarget;
 
         private Headless headless;

@@ -74,17 +74,36 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void ACreditExchangeOfAFullBarGivesAnItemNotYetOwned()
+        {
+            // A player who owns the pool's first item and has filled the credit bar (100) opens the gacha: the exchange
+            // shows. The host's gacha screen has no item slots, so the tap is on a blank one named for the item lacked.
+            var save = AppStart.NewSave();
+            var app = AppStart.StartApp(save);
+            var user = app.GetInstance<IUser>();
+            user.gachaData.AddGachaItemOfPool(1, 300101);
+            user.gachaData.gachaCredit = 100;
+            var view = Open<GachaView>(app, "!ShowGacha");
+            Boot.Run(60);
+            Assert.True(view.exchangeLight.activeSelf);
+
+            view.OnClickCreditItem(new GameObject("300102"));
+            Boot.Run(120);
+
+            Assert.Equal(0, user.gachaData.gachaCredit);
+            Assert.Contains(300102, user.gachaData.GetAllItems());
+            Assert.Contains(300102, AppStart.StartApp(save).GetInstance<IUser>().gachaData.GetAllItems());
+        }
+
+        [Fact]
         public void TheSendHeartGachaSpendsAvatarHeartsOnAnItemOfTheEventsPool()
         {
-            // The backend runs the send-heart gacha (activity 120) for event 5.
+            // The backend runs the send-heart gacha (activity 120) for event 5, whose shipped pool is the one avatar item.
             AppStart.WhileTheBackendRuns(AppStart.Activity(120, "5,10"), () =>
             {
                 var save = AppStart.NewSave();
                 var app = AppStart.StartApp(save);
                 var user = app.GetInstance<IUser>();
-                // The event's pool (the shipped table lists none): the one avatar item.
-                app.GetInstance<IEventGachaItemDic>().Update(Alsanor.Foundation.Json.JSON.Deserialize(
-                    "{\"content\":[{\"id\":1,\"item_id\":300101,\"theme_id\":5,\"percent\":100}]}"));
                 var cost = app.GetInstance<ISettings>().sendAvatarCost;
                 user.avatarHeart = cost + 1;
                 var view = Open<SendHeartAvatarView>(app, "!ShowSendHeart");
@@ -106,15 +125,12 @@ namespace TorreDor.Tests
         [Fact]
         public void BuyingInTheEventShopSpendsTheEventCurrencyGivesTheRewardAndSaves()
         {
-            // The backend runs an event shop (activity 500) for event 7.
+            // The backend runs an event shop (activity 500) for event 7; its shipped item is one energy for 3 of its currency.
             AppStart.WhileTheBackendRuns(AppStart.Activity(500, "7,0"), () =>
             {
                 var save = AppStart.NewSave();
                 var app = AppStart.StartApp(save);
                 var user = app.GetInstance<IUser>();
-                // The event's shop items (the shipped table lists none): one energy reward for 3 of the event's currency.
-                app.GetInstance<IEventShopItemList>().Update(Alsanor.Foundation.Json.JSON.Deserialize(
-                    "{\"content\":[{\"id\":70,\"event_id\":7,\"price\":3,\"reward_type\":1,\"reward_id\":1,\"repeat_buy\":1}]}"));
                 user.eventShopData.AddEventCurrency(7, 5);
                 var energy = user.energy;
                 var view = Open<EventShopView>(app, "!ShowEventShop");

@@ -71,9 +71,7 @@ namespace TorreDor.Tests
             var user = app.GetInstance<IUser>();
             user.HandleCurrency(100 - user.currency, false, "test");
             var energy = user.energy;
-            // The time-limited shop's bags come with the activity's config: one bag of reward 1 (one energy), bought once.
-            app.GetInstance<IDiamondPackagesShopConfig>().Update(Alsanor.Foundation.Json.JSON.Deserialize(
-                "{\"content\":[{\"bag_id\":7,\"item_limitednum\":1,\"price_diamond\":50,\"price_discount\":30,\"item1_reward_id\":1}]}"));
+            // The shipped bag: reward 1 (one energy) for 30 diamonds instead of 50, bought once.
             MissionVO mission = null;
             app.GetInstance<PayCheckMissionDoneSignal>().AddListener(vo => mission = vo);
             app.GetInstance<ManagedViewEventSignal>().Dispatch("!ShowDiamondPackagesShop");

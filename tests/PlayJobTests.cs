@@ -148,6 +148,10 @@ namespace TorreDor.Tests
         private static IInjectionBinder TapTheFirstBoost(IInjectionBinder app)
         {
             var game = StartLevelOne(app);
+            // Level 1's tutorial step first: a tap on the board goes on.
+            var cell = UnityEngine.Object.FindObjectsOfType<TouchIndex>()[0];
+            FingerGestures.FingerDown(0, Vector2.zero, cell.gameObject);
+            FingerGestures.FingerUp(0, Vector2.zero, cell.gameObject);
             AppStart.Tap<BoostsView>(view => view.TriggerBoost(view.transform.Find("1").gameObject));
             return game;
         }

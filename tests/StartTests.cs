@@ -149,16 +149,12 @@ namespace TorreDor.Tests
             }
         }
 
-        // A tutorial the server shipped (kept in the hot-update cache) for the level start screen: the start screen shows
-        // its first step, a tap on it the second, the next tap ends it; it is marked seen and, from the save, not shown
-        // again.
+        // The shipped tutorial of the level start screen: the start screen shows its first step, a tap on it the second,
+        // the next tap ends it; it is marked seen and, from the save, not shown again.
         [Fact]
         public void TheStartScreenTutorialStepsThroughAndIsKeptAsSeen()
         {
             var save = AppStart.NewSave();
-            var cached = Path.Combine(save, calmefen.FileDefine.HOT_UPDATE_FOLDER, "Configuration", "tutorials.json");
-            Directory.CreateDirectory(Path.GetDirectoryName(cached));
-            File.WriteAllText(cached, "{\"content\":[{\"levelName\":\"luckybonus_tutorial\",\"steps\":[{\"text\":\"tutorial_start_1\"},{\"text\":\"tutorial_start_2\"}]}]}");
             var app = AppStart.StartApp(save);
             app.GetInstance<IUser>().storyPlayedData.Add("1");
 
@@ -166,11 +162,11 @@ namespace TorreDor.Tests
             UnityEngine.Object.FindObjectOfType<IntroView>().OnStart();
             Boot.Run(90);
             var tutorial = UnityEngine.Object.FindObjectOfType<CommonTutorialUIView>();
-            Assert.Equal("tutorial_start_1", tutorial.currentViewData.text);
+            Assert.Equal("tutorial_luckybonus_1", tutorial.currentViewData.text);
             Assert.True(tutorial.teacher.activeSelf);
             tutorial.ToNextStep();
             Boot.Run(30);
-            Assert.Equal("tutorial_start_2", tutorial.currentViewData.text);
+            Assert.Equal("tutorial_luckybonus_2", tutorial.currentViewData.text);
             tutorial.ToNextStep();
             Boot.Run(90);
 
@@ -180,16 +176,12 @@ namespace TorreDor.Tests
             Assert.Contains("luckybonus_tutorial", AppStart.StartApp(save).GetInstance<IUser>().tutorials);
         }
 
-        // A level tutorial the server shipped (kept in the hot-update cache) for level 1: once the round has begun its
-        // step shows; the player's tap on the board goes on, and past its last step the tutorial is over.
+        // The shipped level tutorial of level 1: once the round has begun its step shows; the player's tap on the board
+        // goes on, and past its last step the tutorial is over.
         [Fact]
         public void ALevelTutorialShowsItsStepAndATapOnTheBoardEndsIt()
         {
             var save = AppStart.NewSave();
-            var cached = Path.Combine(save, calmefen.FileDefine.HOT_UPDATE_FOLDER, "Configuration", "tutorials.json");
-            Directory.CreateDirectory(Path.GetDirectoryName(cached));
-            File.WriteAllText(cached, "{\"content\":[{\"levelName\":\"normal_1\",\"steps\":[{\"text\":\"tutorial_start_1\",\"touchToContinue\":true,\"types\":"
-                + "[\"-------\",\"-------\",\"-------\",\"-------\",\"-------\",\"-------\",\"-------\"]}]}]}");
             var app = AppStart.StartApp(save);
             app.GetInstance<IUser>().storyPlayedData.Add("1");
             UnityEngine.Object.FindObjectOfType<IntroView>().OnStart();
