@@ -135,26 +135,38 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void AComboBesideTheBossOfLevel27PlayedFromTheMapHitsIt()
+        {
+            // Level 27's boss (pivot at (1,2), parts south-west, south and south-east) beside column 3, which the swap of
+            // (2,3) and (3,3) turns to four of colour 2: their dissolving hits the boss, for the Boss goal.
+            StartFromTheMap(26, user => { });
+            var game = AppStart.WaitForBoard();
+            board = game.GetInstance<IBoard>();
+            Assert.Equal("Boss", game.GetInstance<ILevel>().bossName);
+            game.GetInstance<HandleTapInputSignal>().Dispatch(board.GetIndex(2, 3));
+            game.GetInstance<ICurrentMove>().dragStarted = true;
+            game.GetInstance<HandleDragInputSignal>().Dispatch(new PairData(board.GetIndex(2, 3), board.GetIndex(3, 3)));
+            Boot.Run(300);
+
+            var objectives = game.GetInstance<IObjectives>();
+            Assert.True(objectives.GetTypeCount(ItemTypeId.BossHit) >= 1);
+            Assert.True(objectives.GetTypeCount(ItemTypeId.Boss) >= 4);
+        }
+
+        [Fact]
         public void AClimberAtTheTopIsClearedForDiamondsOnItsContinueScreenAndTheRoundGoesOn()
         {
-            // The climber at (1,1) (of a colour that never spawns, so no cascade takes it) has the spawner row above it,
-            // whose cells hold the empty items refills leave there: after a move it has reached the top. The level stands
-            // as level 1 of the map, played by a player with 100 diamonds who revived before (so the continue is paid for).
-            types[0] = "ooooo";
-            types[1] = "*c***";
-            colors[1] = "05023";
-            position = 0;
-            var app = AppStart.StartOnMap(AppStart.NewSave());
+            // Level 28's climber at (1,1) (of a colour that never spawns, so no cascade takes it) has the spawner row
+            // above it, whose cells hold the empty items refills leave there: after a move it has reached the top. The
+            // player has 100 diamonds and revived before (so the continue is paid for).
+            var app = StartFromTheMap(27, player =>
+            {
+                player.HandleCurrency(100, false, "test");
+                player.reviveTimes = 1;
+            });
             var user = app.GetInstance<IUser>();
-            user.HandleCurrency(100, false, "test");
-            user.reviveTimes = 1;
-            var diamonds = user.currency;
-            var levels = app.GetInstance<ILevelList>();
-            levels.Delete(0);
-            levels.UpdateLevelUnit(JSON.Deserialize(LevelJson()));
-            AppStart.Tap<WorldMapView_New>(view => view.OnLevelClicked(0));
-            AppStart.Tap<PreStartView>(view => view.OnStart());
             var game = AppStart.WaitForBoard();
+            var diamonds = user.currency;
             board = game.GetInstance<IBoard>();
             game.GetInstance<HandleTapInputSignal>().Dispatch(board.GetIndex(2, 3));
             game.GetInstance<ICurrentMove>().dragStarted = true;
@@ -167,6 +179,23 @@ namespace TorreDor.Tests
             Assert.Empty(game.GetInstance<IClimber>().climbersReachedTop);
             Assert.Equal(PhaseType.ReceivingInput, game.GetInstance<IGamePhases>().currentType);
             Assert.Equal("Game|GameHUD", app.GetInstance<IUIFlow>().screenStack);
+        }
+
+        // On the map, a player who has won the levels before the shipped level at index starts it from its node; returns
+        // the app's binder.
+        private static IInjectionBinder StartFromTheMap(int index, Action<IUser> arrange)
+        {
+            var app = AppStart.StartOnMap(AppStart.NewSave());
+            var user = app.GetInstance<IUser>();
+            for (var i = 0; i < index; i++)
+            {
+                user.SetStars(i, 3);
+                user.SetScore(i, 5000);
+            }
+            arrange(user);
+            AppStart.Tap<WorldMapView_New>(view => view.OnLevelClicked(index));
+            AppStart.Tap<PreStartView>(view => view.OnStart());
+            return app;
         }
 
         // Starts the app, adds the test level to the level list as the config mapping adds level files, starts its round

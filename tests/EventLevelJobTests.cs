@@ -93,6 +93,30 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void TheSuperReviveRouletteTakesItsDiamondsAndGivesMovesAndOneOfItsBuffs()
+        {
+            // The backend runs the super revive (activity 115) for levels 1-30: out of moves, the buy button opens the
+            // roulette, whose spin lands on one of the shipped buffs.
+            AppStart.WhileTheBackendRuns(AppStart.Activity((int)ActivityType.SuperRevive, "1,30"), () =>
+            {
+                IInjectionBinder app;
+                var game = LoseLevelFive(1000, out app);
+                var round = game.GetInstance<IRound>();
+                var maxMoves = round.maxMoves;
+                var package = app.GetInstance<IBoostsConfig>().GetPackageSuper(0);
+
+                AppStart.Tap<ExtraMovesView>(view => view.OnBuyMoves());
+                AppStart.Tap<ExtraMovesView>(view => view.OnStartSpin());
+                Boot.Run(300);
+
+                Assert.Equal(1000 - package.price, app.GetInstance<IUser>().currency);
+                Assert.Equal(maxMoves + package.moves, round.maxMoves);
+                var buff = Assert.Single(game.GetInstance<IPassiveSkillDataPerRound>().superReviveSkillID);
+                Assert.Contains(buff, new[] { 101, 102, 103 });
+            });
+        }
+
+        [Fact]
         public void ARevivalTicketBuysNothingWhenThereIsNoneAndGivingUpLosesTheRound()
         {
             IInjectionBinder app;

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using TorreDor.Host;
 using UnityEngine;
 using Xunit;
@@ -34,6 +35,29 @@ namespace TorreDor.Tests
             Assert.Equal(2, user.missionData.GetMissionState(mission.id));
             Assert.Equal(energy + 1, user.energy);
             Assert.Equal(2, AppStart.StartApp(save).GetInstance<IUser>().missionData.GetMissionState(mission.id));
+        }
+
+        [Fact]
+        public void TheMissionScreenHasThePayCheckAndTotalCollectTabsOfTheRunningActivities()
+        {
+            // The backend runs a single-charge pay check (activity 111, rows of control 1) and a total collect (activity
+            // 505, control 1, from level 1): the mission screen's missions button adds their tabs beside the daily one.
+            AppStart.WhileTheBackendRuns(AppStart.Activity((int)ActivityType.ChargeSingle, "1"), () =>
+                AppStart.WhileTheBackendRuns(AppStart.Activity((int)ActivityType.TotalCollect, "1$1,30"), () =>
+                {
+                    var app = AppStart.StartOnMap(AppStart.NewSave());
+
+                    app.GetInstance<ManagedViewEventSignal>().Dispatch("!ShowMission");
+                    Boot.Run(60);
+                    Assert.EndsWith("|Mission", app.GetInstance<IUIFlow>().screenStack);
+                    var view = Array.Find(UnityEngine.Object.FindObjectsOfType<MissionView>(), screen => screen.name == "MissionScreen");
+                    view.OnMission();
+                    Boot.Run(30);
+
+                    var tabs = UnityEngine.Object.FindObjectsOfType<PayCheckTab>().Select(tab => tab.tabType).ToArray();
+                    Assert.Contains(EPayTabType.PaySingle, tabs);
+                    Assert.Contains(EPayTabType.TotalCollect, tabs);
+                }));
         }
 
         [Fact]

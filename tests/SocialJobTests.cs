@@ -93,6 +93,37 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void AReturningPlayersPopupPaysItsRewardOnClosingAndGoes()
+        {
+            // A player who won level 1 and whose save tells of a last login 40 days ago (and kept an energy time) opens the
+            // map while the backend runs the returning-player activity (33): its popup shows; closing it pays the shipped
+            // reward (one coin). The backend has seen them today already, so no login bonus comes first.
+            var save = AppStart.NewSave();
+            var before = AppStart.StartApp(save);
+            GoToTheMap(before);
+            var player = before.GetInstance<IUser>();
+            player.currentLoginInTime = DateTime.Now.AddDays(-40).ToString();
+            player.nextEnergyAt = 1;
+            before.GetInstance<SaveUserSignal>().Dispatch(true);
+            Boot.Run(30);
+            AppStart.WhileTheBackendRuns(AppStart.Activity((int)ActivityType.CallBackOldPlayer, ""), () =>
+            {
+                var app = AppStart.StartOnMap(save);
+                Boot.Run(60);
+                var user = app.GetInstance<IUser>();
+                Assert.EndsWith("|PopupCallBackOldPlayer", app.GetInstance<IUIFlow>().screenStack);
+                var coins = user.coin;
+
+                UnityEngine.Object.FindObjectOfType<PopupCallBackOldPlayerView>().OnClose();
+                Boot.Run(30);
+
+                Assert.DoesNotContain("PopupCallBackOldPlayer", app.GetInstance<IUIFlow>().screenStack);
+                Assert.Equal(coins + 1, user.coin);
+                Assert.Equal(coins + 1, AppStart.StartApp(save).GetInstance<IUser>().coin);
+            });
+        }
+
+        [Fact]
         public void ANoticeTheyChooseNotToSeeAgainDoesNotPopUpAtTheNextStart()
         {
             var server = LocalPitayaServer.Shared;
@@ -188,6 +219,31 @@ namespace TorreDor.Tests
 
             Assert.EndsWith("|Settings", app.GetInstance<IUIFlow>().screenStack);
             Assert.Equal(head.head.id, AppStart.StartApp(save).GetInstance<IUser>().head);
+        }
+
+        [Fact]
+        public void TheFAQAndFeedbackButtonsOpenTheirPagesForTheLanguage()
+        {
+            var view = OpenSettings(AppStart.StartApp(AppStart.NewSave()));
+            var opened = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (message, stack, type) =>
+            {
+                if (message.StartsWith("Application.OpenURL: "))
+                {
+                    opened.Add(message.Substring("Application.OpenURL: ".Length));
+                }
+            };
+            Application.logMessageReceived += log;
+            view.OnFAQ();
+            Boot.Run(60);
+            view.OnFeedback();
+            Boot.Run(60);
+            Application.logMessageReceived -= log;
+
+            Assert.Equal(2, opened.Count);
+            Assert.StartsWith("http://faq.example/en?SBSID=", opened[0]);
+            Assert.StartsWith("http://feedback.example/en?SBSID=", opened[1]);
+            Assert.EndsWith("&ra=en", opened[1]);
         }
 
         [Fact]
