@@ -83,9 +83,11 @@ namespace TorreDor.Host
         // the prefab's Resources path, then what it holds.
         public static readonly Dictionary<string, Action<string, GameObject>> prefabs = new Dictionary<string, Action<string, GameObject>>
         {
-            // A world map page: its path with nodes "1".."12" (sprites) and its first level.
+            // A world map page: a widget (the page fades in and out as it turns), its path with nodes "1".."12" (sprites)
+            // and its first level.
             { @"^Prefabs/UI/NGUI/WorldMap/Map(\d+)$", (path, go) =>
                 {
+                    SceneRoot.Add(go, "UIWidget", path);
                     var map = (TorreDor.WorldMapPath_New)SceneRoot.Add(go, "TorreDor.WorldMapPath_New", path);
                     map.startLevel = (int.Parse(Regex.Match(path, @"\d+$").Value) - 1) * WorldMapList.LEVEL_NUM_PER_MAP + 1;
                     var nodes = SceneRoot.Child(go, "nodes", path);
@@ -132,16 +134,47 @@ namespace TorreDor.Host
                     var treasure = (WorldMapRewardLevel)SceneRoot.Add(SceneRoot.Child(page, "rewardLevel", path + "/Map1"), "WorldMapRewardLevel", path + "/Map1/rewardLevel");
                     treasure.levelId = treasure.LevelIDCountDown = LevelType.TREASURE_BASE_LEVEL;
                     treasure.UnlockLevelId = LevelType.EVENT_AREAR_START_LEVEL + 1;
+                    // Its special level node (level index 4000) and its serial node (level indices 5000 and 5001, a dot
+                    // each), both opened by the event's first level.
+                    var special = (TorreDor.WorldMapEventSpecialLevelView)SceneRoot.Add(SceneRoot.Child(page, "specialLevel", path + "/Map1"), "TorreDor.WorldMapEventSpecialLevelView", path + "/Map1/specialLevel");
+                    special.levelId = 4000;
+                    special.preLevelId = LevelType.EVENT_AREAR_START_LEVEL;
+                    var serial = (TorreDor.WorldMapSerialLevelView)SceneRoot.Add(SceneRoot.Child(page, "serialLevel", path + "/Map1"), "TorreDor.WorldMapSerialLevelView", path + "/Map1/serialLevel");
+                    serial.serialLevels = new List<int> { 5000, 5001 };
+                    serial.preLeveID = LevelType.EVENT_AREAR_START_LEVEL;
+                    foreach (var dot in SceneRoot.Children(serial.gameObject, path + "/Map1/serialLevel", "level", 2))
+                    {
+                        serial.levelObj.Add(dot);
+                        SceneRoot.Add(dot, "UISprite", path + "/Map1/serialLevel/" + dot.name);
+                    }
                 } },
             { "/EventWorldMapView/levelNode$", (path, go) => SceneRoot.Add(go, "TorreDor.WorldMapLevelView_New", path) },
+            // The event map chooser: a button for each event map kind, in the order of the event map ids.
+            { "^Prefabs/UI/NGUI/EventMapSelectScreen/EventMapSelectView$", (path, go) =>
+                {
+                    var view = (TorreDor.EventMapSelectView)SceneRoot.Add(go, "TorreDor.EventMapSelectView", path);
+                    var kinds = new[] { ActivityType.DefaultEventMap, ActivityType.EventMap2, ActivityType.EventMap3 };
+                    view.mapItems = Array.ConvertAll(SceneRoot.Children(go, path, "mapItem", kinds.Length),
+                        item => (TorreDor.EventMapSelectItemView)SceneRoot.Add(item, "TorreDor.EventMapSelectItemView", path + "/" + item.name));
+                    for (var i = 0; i < kinds.Length; i++)
+                    {
+                        view.mapItems[i].eventType = kinds[i];
+                    }
+                } },
             // The tip over a map's locked door: stars reached and needed.
             { "^Prefabs/UI/NGUI/WorldMap/(Tip|TipLongChallenge)$", (path, go) => SceneRoot.Add(go, "MiniStarTip", path) },
+            // The map screen takes the finger's drags across it (its recognizer's drags go to the screen's OnDrag).
+            { "^Prefabs/UI/GUIScript/WorldMap/WorldMapView_New$", (path, go) => go.AddComponent<TorreDor.WorldMapView_New>().dragRecogizer = go.AddComponent<DragRecognizer>() },
             // The map list with its page count (the code keeps map pages 1-36 in Resources and 40 on in bundles).
             { "/mapList$", (path, go) => ((WorldMapList)SceneRoot.Add(go, "WorldMapList", path)).MAX_MAP_NUM = 40 },
             { "/mapList/levelNode$", (path, go) => SceneRoot.Add(go, "TorreDor.WorldMapLevelView_New", path) },
             { "/mapList/(picBubblePreb|heartBubblePreb)$", (path, go) => SceneRoot.Add(go, "WorldMapBubbleInfo", path) },
+            // The theme jump list's item model, copied for each theme reached.
+            { "/ThemeJumpView/themeItemPrefab$", (path, go) => SceneRoot.Add(go, "ThemeItem", path) },
             // A friend's head on the map, beside the level the friend has reached.
             { "/friendPrefab$", (path, go) => SceneRoot.Add(go, "ScoreRankPlayer", path) },
+            // A row of the level's score ranking, spawned from the scene's "UIPrefab" pool.
+            { "/ScoreRankView/playerPrefab$", (path, go) => PathologicalGames.PoolManager.Pools["UIPrefab"].prefabs[go.name] = SceneRoot.Add(go, "ScoreRankPlayer", path).transform },
             // The level start screen's three stars, reached and target.
             { "^Prefabs/UI/NGUI/PreStartScreen/PreStartView$", (path, go) =>
                 {
@@ -151,6 +184,13 @@ namespace TorreDor.Host
                     // The recommended avatar sits in a group of its own, which is shown and hidden.
                     var group = SceneRoot.Child(go, "recommend", path);
                     view.recommendAvatar = (UISprite)SceneRoot.Add(SceneRoot.Child(group, "recommendAvatar", path + "/recommend"), "UISprite", path + "/recommend/recommendAvatar");
+                    // The four pre-boost slots (the level's items; the fourth takes the dice's), and the serial-victory
+                    // box's reward groups of one, two and three items.
+                    view.buffItemController = Array.ConvertAll(SceneRoot.Children(go, path, "buffItem", 4),
+                        item => (TorreDor.BuffItemStateController)SceneRoot.Add(item, "TorreDor.BuffItemStateController", path + "/" + item.name));
+                    view.itemsOne = Items(go, path, "itemsOne", 1);
+                    view.itemsTwo = Items(go, path, "itemsTwo", 2);
+                    view.itemsThree = Items(go, path, "itemsThree", 3);
                 } },
             // An objective's icon: a sprite with its view.
             { "/objectiveIconPrefab$", (path, go) =>
@@ -303,6 +343,10 @@ namespace TorreDor.Host
             { "/MissionScreen/tabPrefab$", (path, go) => SceneRoot.Add(go, "TorreDor.PayCheckTab", path) },
             // The claim-all screen's reward row model, copied for each reward given.
             { "/MissionAwardScreen/rewardPrefab$", (path, go) => SceneRoot.Add(go, "TorreDor.MissionRewardItem", path) },
+            // The invite screen's reward slots, one for each invite reward.
+            { "^Prefabs/UI/NGUI/ShareScreen/ShareView$", (path, go) =>
+                ((TorreDor.ShareView)SceneRoot.Add(go, "TorreDor.ShareView", path)).levelAwards = Array.ConvertAll(SceneRoot.Children(go, path, "levelAward", 5),
+                    slot => (TorreDor.ShareAwardView)SceneRoot.Add(slot, "TorreDor.ShareAwardView", path + "/" + slot.name)) },
         };
 
         // count item sprites in a group of their own (a reward group is shown and hidden as a whole).

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using strange.extensions.context.impl;
 using strange.extensions.injector.api;
 using TorreDor.Host;
@@ -37,6 +38,69 @@ namespace TorreDor.Tests
 
             Assert.Equal(0, app.GetInstance<ILevelList>().currentLevelIndex);
             Assert.Contains("PreStart", app.GetInstance<IUIFlow>().screenStack);
+        }
+
+        // From the title to the map as a player back on a later day who has won the first levels: the day's login bonus
+        // pops up over the map first and is closed.
+        private static IInjectionBinder ReturningOnTheMap(int won)
+        {
+            var app = AppStart.StartApp(AppStart.NewSave());
+            var user = app.GetInstance<IUser>();
+            for (var i = 0; i < won; i++)
+            {
+                user.SetStars(i, 3);
+                user.SetScore(i, 5000);
+            }
+            user.storyPlayedData.Add("1");
+            AppStart.Tap<IntroView>(view => view.StartGame());
+            AppStart.Tap<ContinousLoginBonusView>(view => view.OnClose());
+            return app;
+        }
+
+        // A finger drawn sideways across the map by dx, then lifted.
+        private static void DragAcrossTheMap(float dx)
+        {
+            FingerGestures.FingerDown(0, Vector2.zero, null);
+            Boot.Run(1);
+            FingerGestures.FingerMove(0, new Vector2(dx / 2f, 0f), null);
+            Boot.Run(1);
+            FingerGestures.FingerMove(0, new Vector2(dx, 0f), null);
+            Boot.Run(1);
+            FingerGestures.FingerUp(0, new Vector2(dx, 0f), null);
+            Boot.Run(60);
+        }
+
+        [Fact]
+        public void ADragAcrossTheMapTurnsToTheNextPageAndADragBackReturns()
+        {
+            var user = ReturningOnTheMap(4).GetInstance<IUser>();
+            var map = UnityEngine.Object.FindObjectOfType<WorldMapView_New>();
+
+            DragAcrossTheMap(-300f);
+            Assert.Equal(13, map.mapList.currentMap.GetComponent<WorldMapPath_New>().startLevel);
+            Assert.Equal(13, user.currentMapStartLevel);
+
+            DragAcrossTheMap(300f);
+            Assert.Equal(1, map.mapList.currentMap.GetComponent<WorldMapPath_New>().startLevel);
+            Assert.Equal(1, user.currentMapStartLevel);
+        }
+
+        [Fact]
+        public void AThemePickedInTheThemeListTakesTheMapToThePageOfItsFirstLevel()
+        {
+            // Levels 1-11 won: both themes are reached (the second starts at level 11, index 10); the map is turned on to
+            // its second page (levels 13-24, in the second theme).
+            var app = ReturningOnTheMap(11);
+            DragAcrossTheMap(-300f);
+
+            AppStart.Tap<BottomAppHUDView>(view => view.OnJumpTheme());
+            Assert.EndsWith("|ThemeJump", app.GetInstance<IUIFlow>().screenStack);
+            var items = UnityEngine.Object.FindObjectOfType<ThemeJumpView>().themeScrollView.GetComponentsInChildren<ThemeItem>();
+            Assert.Equal(new[] { 0, 10 }, items.Select(item => item.startLevel).OrderBy(level => level));
+            AppStart.Tap<ThemeJumpView>(view => view.OnJumTo(Array.Find(items, item => item.startLevel == 0)));
+
+            Assert.Equal(1, UnityEngine.Object.FindObjectOfType<WorldMapView_New>().mapList.currentMap.GetComponent<WorldMapPath_New>().startLevel);
+            Assert.Equal(1, app.GetInstance<IUser>().currentMapStartLevel);
         }
 
         [Fact]
