@@ -180,7 +180,7 @@ namespace TorreDor.Tests
                 }
             });
             AppStart.Tap<BottomAppHUDView>(view => view.OnEventIn());
-            AppStart.Tap<EventMapSelectView>(view => view.OnEventIn(ActivityType.DefaultEventMap));
+            AppStart.Tap<EventMapSelectView>(view => view.mapItems[0].OnClick());
             return app;
         }
 
@@ -192,7 +192,7 @@ namespace TorreDor.Tests
                 // Levels 1-10 and the event map's first level won: its special level (4001, for the penguin) opens.
                 var save = AppStart.NewSave();
                 var app = OnTheEventMap(save);
-                AppStart.Tap<EventWorldMapView>(view => view.OnSpecialLevelClicked(4000, LevelType.EVENT_AREAR_START_LEVEL));
+                AppStart.Tap<WorldMapEventSpecialLevelView>(node => node.OnSpecialLevelClick());
                 Assert.EndsWith("EventSpecialLevel", app.GetInstance<IUIFlow>().screenStack);
                 AppStart.Tap<EventSpecialLevelView>(view => view.OnStart());
                 AppStart.Tap<PreStartView>(view => view.OnStart());
@@ -203,7 +203,7 @@ namespace TorreDor.Tests
                 Boot.Run(120);
 
                 // Back on the event map, the won special level now opens its victory popup.
-                AppStart.Tap<EventWorldMapView>(view => view.OnSpecialLevelClicked(4000, LevelType.EVENT_AREAR_START_LEVEL));
+                AppStart.Tap<WorldMapEventSpecialLevelView>(node => node.OnSpecialLevelClick());
                 Assert.Contains("EventWorldMap", app.GetInstance<IUIFlow>().screenStack);
                 Assert.EndsWith("EventSpecialVictory", app.GetInstance<IUIFlow>().screenStack);
                 var user = app.GetInstance<IUser>();
@@ -222,7 +222,7 @@ namespace TorreDor.Tests
                 // Levels 1-10 and the event map's first level won: its serial node (levels 5001 and 5002) opens.
                 var save = AppStart.NewSave();
                 var app = OnTheEventMap(save);
-                AppStart.Tap<EventWorldMapView>(view => view.OnSerialLevelClicked(new System.Collections.Generic.List<int> { 5000, 5001 }, LevelType.EVENT_AREAR_START_LEVEL));
+                AppStart.Tap<WorldMapSerialLevelView>(node => node.OnSerialLevelClick());
                 Assert.EndsWith("SerialLevel", app.GetInstance<IUIFlow>().screenStack);
                 AppStart.Tap<SerialLevelView>(view => view.OnStartClick());
                 AppStart.Tap<PreStartView>(view => view.OnStart());
@@ -360,7 +360,7 @@ namespace TorreDor.Tests
                 });
                 AppStart.Tap<BottomAppHUDView>(view => view.OnEventIn());
                 Assert.EndsWith("EventMapSelect", app.GetInstance<IUIFlow>().screenStack);
-                AppStart.Tap<EventMapSelectView>(view => view.OnEventIn(ActivityType.DefaultEventMap));
+                AppStart.Tap<EventMapSelectView>(view => view.mapItems[0].OnClick());
                 Boot.Run(300);
 
                 Assert.True(app.GetInstance<ILevelList>().isInEventMap);
