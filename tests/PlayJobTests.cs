@@ -104,6 +104,39 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void APreBoostPickedOnTheStartScreenIsPaidInCoinsWhenTheLevelStarts()
+        {
+            // Level 1's first pre-boost (three more moves) costs 100 coins.
+            var app = StartOnTheMap();
+            var user = app.GetInstance<IUser>();
+            user.HandleCoin(0, 1000);
+            var coins = user.coin;
+            AppStart.Tap<WorldMapView_New>(view => view.OnLevelClicked(0));
+
+            AppStart.Tap<PreStartView>(view => view.OnClickBuffItem(view.buffItemController[0].gameObject));
+            AppStart.Tap<PreStartView>(view => view.OnStart());
+            AppStart.WaitForBoard();
+
+            Assert.Equal(coins - 100, user.coin);
+            Assert.True(app.GetInstance<IRoundStats>().prestartItems.ContainsKey("101"));
+        }
+
+        [Fact]
+        public void APreBoostDearerThanTheCoinsHeldIsNotPickedAndTheCoinShopIsOffered()
+        {
+            var app = StartOnTheMap();
+            var user = app.GetInstance<IUser>();
+            Assert.True(user.coin < 100);
+            AppStart.Tap<WorldMapView_New>(view => view.OnLevelClicked(0));
+
+            AppStart.Tap<PreStartView>(view => view.OnClickBuffItem(view.buffItemController[0].gameObject));
+
+            Assert.False(UnityEngine.Object.FindObjectOfType<PreStartView>().buffItemController[0].isSelected);
+            Assert.EndsWith("|Common", app.GetInstance<IUIFlow>().screenStack);
+            Assert.Equal(app.GetInstance<ILocalizationService>().GetText("code_noenough_coin"), app.GetInstance<ICommonConfirm>().descLabel);
+        }
+
+        [Fact]
         public void StartingALevelSpendsEnergyAndBuildsTheBoard()
         {
             var app = StartOnTheMap();
