@@ -6,8 +6,8 @@ using Xunit;
 
 namespace TorreDor.Tests
 {
-    // The jobs around a round: continuing after running out of moves, mini levels, event maps and event levels; from an
-    // app started as Unity starts it, driven through the views' own handlers.
+    // The jobs around a round: continuing after running out of moves, a won level's ranking, mini levels, event maps and
+    // event levels; from an app started as Unity starts it, driven through the views' own handlers.
     public class EventLevelJobTests
     {
         // From the title to the map, as a first start goes, for a player arranged as the test needs.
@@ -157,6 +157,32 @@ namespace TorreDor.Tests
                 Assert.Single(user.localMail, mail => mail.StartsWith("AddCoin&") && mail.EndsWith("&100"));
                 Assert.Equal(1, AppStart.StartApp(save).GetInstance<IUser>().serialVectoryCount);
             });
+        }
+
+        [Fact]
+        public void AWonLevelsRankingListsTheFriendsWithTheirScores()
+        {
+            // Levels 1-4 won (the ranking shows from level 5 on); a friend on the backend scored 9000 on level 1.
+            var app = StartOnTheMap(AppStart.NewSave(), player =>
+            {
+                for (var i = 0; i < 4; i++)
+                {
+                    player.SetStars(i, 1);
+                    player.SetScore(i, 1000);
+                }
+            });
+            var friend = AppStart.NewPlayer();
+            AppStart.Call("friend/addById", friend, "{\"fid\":\"" + PlayerPrefs.GetString("pitaya_user_id", "") + "\"}");
+            AppStart.Call("player/sync", friend, "{\"name\":\"Friend\",\"current_level\":1,\"level_score\":9000}");
+
+            AppStart.Tap<WorldMapView_New>(view => view.OnLevelClicked(0));
+            AppStart.Tap<PreStartView>(view => view.OnStart());
+            PlayUntil(AppStart.WaitForBoard(), () => app.GetInstance<IUIFlow>().screenStack.Contains("ScoreRank"));
+            Boot.Run(30);
+
+            var rows = UnityEngine.Object.FindObjectOfType<ScoreRankView>().grid.GetComponentsInChildren<ScoreRankPlayer>();
+            Assert.Contains(rows, row => row.nameLabel.text == "Friend" && row.scoreLabel.text == "9,000");
+            Assert.Contains(rows, row => row.selfLabel.activeSelf && row.scoreLabel.text == app.GetInstance<IUser>().GetScore(0).ToString("#,###"));
         }
 
         // Levels 1-10 won and the event map's first level with eventStars (none when 0), the player arranged further as
