@@ -343,6 +343,27 @@ namespace TorreDor.Host
             { "/MissionScreen/tabPrefab$", (path, go) => SceneRoot.Add(go, "TorreDor.PayCheckTab", path) },
             // The claim-all screen's reward row model, copied for each reward given.
             { "/MissionAwardScreen/rewardPrefab$", (path, go) => SceneRoot.Add(go, "TorreDor.MissionRewardItem", path) },
+            // The puzzle album: on its shelf a cover for each theme's book, and the books: a catalog page (its page model
+            // copied for each page), then five pages of four pictures.
+            { "^Prefabs/UI/NGUI/PuzzleScreen/PuzzleView$", (path, go) =>
+                {
+                    var view = (TorreDor.PuzzleView)SceneRoot.Add(go, "TorreDor.PuzzleView", path);
+                    var themes = TorreDor.ModelInstance.Instance.themeLevelList.themeLevels;
+                    view.covers = new PuzzleBookCover[themes.Count];
+                    view.books = new PuzzleBook[themes.Count];
+                    for (var i = 0; i < themes.Count; i++)
+                    {
+                        view.covers[i] = (PuzzleBookCover)SceneRoot.Add(SceneRoot.Child(view.shelfNode, "cover" + i, path + "/shelfNode"), "PuzzleBookCover", path + "/shelfNode/cover" + i);
+                        view.covers[i].bookIndex = themes[i].themeID;
+                        var book = view.books[i] = (PuzzleBook)SceneRoot.Add(SceneRoot.Child(go, "book" + i, path), "PuzzleBook", path + "/book" + i);
+                        book.bookIndex = themes[i].themeID;
+                        book.catalogPageNum = 1;
+                        book.totalPage = 6;
+                        book.puzzlePicsGroup = Array.ConvertAll(SceneRoot.Children(book.pageNode, path + "/book" + i + "/pageNode", "pic", 4),
+                            pic => (PuzzlePic)SceneRoot.Add(pic, "PuzzlePic", path + "/book" + i + "/pageNode/" + pic.name));
+                    }
+                } },
+            { @"/PuzzleView/book\d+/catalogPref$", (path, go) => SceneRoot.Add(go, "PuzzleCatalog", path) },
             // The invite screen's reward slots, one for each invite reward.
             { "^Prefabs/UI/NGUI/ShareScreen/ShareView$", (path, go) =>
                 ((TorreDor.ShareView)SceneRoot.Add(go, "TorreDor.ShareView", path)).levelAwards = Array.ConvertAll(SceneRoot.Children(go, path, "levelAward", 5),

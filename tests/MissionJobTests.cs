@@ -37,19 +37,37 @@ namespace TorreDor.Tests
         }
 
         [Fact]
-        public void WinningTheLevelOfAPuzzleMissionUnlocksItsPictureInTheBook()
+        public void WinningTheLevelOfAPuzzleMissionCompletesItsPageWhichTheBookShowsWithItsReward()
         {
+            // A player holding three pictures of the first book's first page (112-114); the host's player wins level 1, the
+            // mission of the page's last picture (111).
             var save = AppStart.NewSave();
-            var app = AppStart.StartApp(save, 9000, true);
-            var user = app.GetInstance<IUser>();
-            Assert.Equal(1, user.maxLevelIndex);
-            Assert.True(user.IsGetPuzzlePic(101));
+            var first = AppStart.StartApp(save);
+            foreach (var pic in new[] { 112, 113, 114 })
+            {
+                first.GetInstance<IUser>().AddPuzzlePic(pic);
+            }
+            first.GetInstance<SaveUserSignal>().Dispatch(true);
+            Boot.Run(1);
+            AppStart.StartApp(save, 9000, true);
 
-            app.GetInstance<ManagedViewEventSignal>().Dispatch("!ShowPuzzle");
+            var app = AppStart.StartOnMap(save);
+            var user = app.GetInstance<IUser>();
+            Assert.True(user.IsGetPuzzlePic(111));
+            AppStart.Tap<BottomAppHUDView>(view => view.OnPuzzle());
+            Assert.Contains("Puzzle", app.GetInstance<IUIFlow>().screenStack);
+            AppStart.Tap<PuzzleView>(view => view.OpenBook(Array.Find(view.covers, cover => cover.bookIndex == 1)));
+            var book = Array.Find(UnityEngine.Object.FindObjectOfType<PuzzleView>().books, b => b.bookIndex == 1);
+            book.OnCatalogClick(book.catalogGrid.GetComponentsInChildren<PuzzleCatalog>()[0]);
             Boot.Run(30);
 
-            Assert.Contains("Puzzle", app.GetInstance<IUIFlow>().screenStack);
-            Assert.True(AppStart.StartApp(save).GetInstance<IUser>().IsGetPuzzlePic(101));
+            Assert.Equal(11, book.pageId);
+            Assert.True(book.pageClearNode.activeSelf);
+            Assert.True(book.hasPageAwardNode.activeSelf);
+            book.GetPageAward();
+            Boot.Run(30);
+            Assert.Contains(user.localMail, mail => mail.StartsWith("puzzle_2011&"));
+            Assert.False(user.HasPuzzleAward(2011));
         }
 
         [Fact]
