@@ -9,8 +9,9 @@ using Xunit;
 
 namespace TorreDor.Tests
 {
-    // The jobs around a round: continuing after running out of moves, mini levels, event maps and event levels, and what
-    // rounds report to analytics; from an app started as Unity starts it, driven through the views' own handlers.
+    // The jobs around a round: continuing after running out of moves, a won level's ranking, mini levels, event maps and
+    // event levels, and what rounds report to analytics; from an app started as Unity starts it, driven through the views'
+    // own handlers.
     public class EventLevelJobTests
     {
         // From the title to the map, as a first start goes, for a player arranged as the test needs.
@@ -239,6 +240,32 @@ namespace TorreDor.Tests
             });
         }
 
+        [Fact]
+        public void AWonLevelsRankingListsTheFriendsWithTheirScores()
+        {
+            // Levels 1-4 won (the ranking shows from level 5 on); a friend on the backend scored 9000 on level 1.
+            var app = StartOnTheMap(AppStart.NewSave(), player =>
+            {
+                for (var i = 0; i < 4; i++)
+                {
+                    player.SetStars(i, 1);
+                    player.SetScore(i, 1000);
+                }
+            });
+            var friend = AppStart.NewPlayer();
+            AppStart.Call("friend/addById", friend, "{\"fid\":\"" + PlayerPrefs.GetString("pitaya_user_id", "") + "\"}");
+            AppStart.Call("player/sync", friend, "{\"name\":\"Friend\",\"current_level\":1,\"level_score\":9000}");
+
+            AppStart.Tap<WorldMapView_New>(view => view.OnLevelClicked(0));
+            AppStart.Tap<PreStartView>(view => view.OnStart());
+            PlayUntil(AppStart.WaitForBoard(), () => app.GetInstance<IUIFlow>().screenStack.Contains("ScoreRank"));
+            Boot.Run(30);
+
+            var rows = UnityEngine.Object.FindObjectOfType<ScoreRankView>().grid.GetComponentsInChildren<ScoreRankPlayer>();
+            Assert.Contains(rows, row => row.nameLabel.text == "Friend" && row.scoreLabel.text == "9,000");
+            Assert.Contains(rows, row => row.selfLabel.activeSelf && row.scoreLabel.text == app.GetInstance<IUser>().GetScore(0).ToString("#,###"));
+        }
+
         // Levels 1-10 won and the event map's first level with eventStars (none when 0), the player arranged further as
         // the test needs; then on to the running event map from the HUD.
         private static IInjectionBinder OnTheEventMap(string save, int eventStars = 3, Action<IUser> arrange = null)
@@ -260,7 +287,7 @@ namespace TorreDor.Tests
                 }
             });
             AppStart.Tap<BottomAppHUDView>(view => view.OnEventIn());
-            AppStart.Tap<EventMapSelectView>(view => view.OnEventIn(ActivityType.DefaultEventMap));
+            AppStart.Tap<EventMapSelectView>(view => view.mapItems[0].OnClick());
             return app;
         }
 
@@ -272,7 +299,7 @@ namespace TorreDor.Tests
                 // Levels 1-10 and the event map's first level won: its special level (4001, for the penguin) opens.
                 var save = AppStart.NewSave();
                 var app = OnTheEventMap(save);
-                AppStart.Tap<EventWorldMapView>(view => view.OnSpecialLevelClicked(4000, LevelType.EVENT_AREAR_START_LEVEL));
+                AppStart.Tap<WorldMapEventSpecialLevelView>(node => node.OnSpecialLevelClick());
                 Assert.EndsWith("EventSpecialLevel", app.GetInstance<IUIFlow>().screenStack);
                 AppStart.Tap<EventSpecialLevelView>(view => view.OnStart());
                 AppStart.Tap<PreStartView>(view => view.OnStart());
@@ -283,7 +310,7 @@ namespace TorreDor.Tests
                 Boot.Run(120);
 
                 // Back on the event map, the won special level now opens its victory popup.
-                AppStart.Tap<EventWorldMapView>(view => view.OnSpecialLevelClicked(4000, LevelType.EVENT_AREAR_START_LEVEL));
+                AppStart.Tap<WorldMapEventSpecialLevelView>(node => node.OnSpecialLevelClick());
                 Assert.Contains("EventWorldMap", app.GetInstance<IUIFlow>().screenStack);
                 Assert.EndsWith("EventSpecialVictory", app.GetInstance<IUIFlow>().screenStack);
                 var user = app.GetInstance<IUser>();
@@ -302,7 +329,7 @@ namespace TorreDor.Tests
                 // Levels 1-10 and the event map's first level won: its serial node (levels 5001 and 5002) opens.
                 var save = AppStart.NewSave();
                 var app = OnTheEventMap(save);
-                AppStart.Tap<EventWorldMapView>(view => view.OnSerialLevelClicked(new System.Collections.Generic.List<int> { 5000, 5001 }, LevelType.EVENT_AREAR_START_LEVEL));
+                AppStart.Tap<WorldMapSerialLevelView>(node => node.OnSerialLevelClick());
                 Assert.EndsWith("SerialLevel", app.GetInstance<IUIFlow>().screenStack);
                 AppStart.Tap<SerialLevelView>(view => view.OnStartClick());
                 AppStart.Tap<PreStartView>(view => view.OnStart());
@@ -440,7 +467,7 @@ namespace TorreDor.Tests
                 });
                 AppStart.Tap<BottomAppHUDView>(view => view.OnEventIn());
                 Assert.EndsWith("EventMapSelect", app.GetInstance<IUIFlow>().screenStack);
-                AppStart.Tap<EventMapSelectView>(view => view.OnEventIn(ActivityType.DefaultEventMap));
+                AppStart.Tap<EventMapSelectView>(view => view.mapItems[0].OnClick());
                 Boot.Run(300);
 
                 Assert.True(app.GetInstance<ILevelList>().isInEventMap);
