@@ -397,6 +397,8 @@ namespace TorreDor.Host
             new KeyValuePair<string, Action<Component>>("TorreDor.WorldMapView_New",
                 view => ((TorreDor.WorldMapView_New)view).OnLevelClicked(TorreDor.ModelInstance.Instance.user.maxLevelIndex)),
             new KeyValuePair<string, Action<Component>>("TorreDor.PreStartView", view => ((TorreDor.PreStartView)view).OnStart()),
+            // The new-puzzle popup a win may show over the results is closed first.
+            new KeyValuePair<string, Action<Component>>("TorreDor.GetNewPuzzleView", view => ((TorreDor.GetNewPuzzleView)view).OnCancel()),
             new KeyValuePair<string, Action<Component>>("TorreDor.VictoryView", view =>
                 {
                     PrintResult();
@@ -421,6 +423,13 @@ namespace TorreDor.Host
                 var view = tapped.Contains(tap.Key) ? null : UnityEngine.Object.FindObjectOfType(SceneRoot.Find(tap.Key)) as Component;
                 if (view == null || !view.gameObject.activeInHierarchy)
                 {
+                    continue;
+                }
+                // The results wait, from the popup's close on, while the new-puzzle popup is over them.
+                var popup = UnityEngine.Object.FindObjectOfType<TorreDor.GetNewPuzzleView>();
+                if (view is TorreDor.VictoryView && popup != null && popup.gameObject.activeInHierarchy)
+                {
+                    shownAt.Remove(tap.Key);
                     continue;
                 }
                 if (!shownAt.ContainsKey(tap.Key))

@@ -128,6 +128,27 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void ConfirmingTheTopUpNoticeOfTheCoinShopOpensTheDiamondShop()
+        {
+            var app = AppStart.StartOnMap(AppStart.NewSave());
+            var user = app.GetInstance<IUser>();
+            user.HandleCurrency(-user.currency, false, "test");
+            var coins = user.coin;
+            UnityEngine.Object.FindObjectOfType<AppHUDView>().OnAddCoin();
+            Boot.Run(30);
+            UnityEngine.Object.FindObjectOfType<AddCoinView>().OnBuyCoin(0);
+            Boot.Run(30);
+            Assert.EndsWith("|AddCoin|Common", app.GetInstance<IUIFlow>().screenStack);
+
+            UnityEngine.Object.FindObjectOfType<CommonView>().OnConfirmClick();
+            Boot.Run(30);
+
+            Assert.EndsWith("|AddCoin|AddCurrency", app.GetInstance<IUIFlow>().screenStack);
+            Assert.True(UnityEngine.Object.FindObjectOfType<AddCurrencyView>().gameObject.activeInHierarchy);
+            Assert.Equal(coins, user.coin);
+        }
+
+        [Fact]
         public void AShopShownAgainAfterItWasClosedGetsANewScreenThatWorks()
         {
             var app = AppStart.StartOnMap(AppStart.NewSave());
