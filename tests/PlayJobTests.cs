@@ -28,6 +28,33 @@ namespace TorreDor.Tests
             return AppStart.WaitForBoard();
         }
 
+        // One swap, the board's best, played as the player drags it; then waits for the board to take input again.
+        private static void PlayAMove(IInjectionBinder game)
+        {
+            var phases = game.GetInstance<IGamePhases>();
+            Move best = null;
+            for (var i = 0; i < 600 && (phases.currentType != PhaseType.ReceivingInput || (best = Headless.BestMove((ICrossContextInjectionBinder)game)) == null); i++)
+            {
+                Boot.Run(1);
+            }
+            game.GetInstance<HandleTapInputSignal>().Dispatch(best.origin);
+            game.GetInstance<ICurrentMove>().dragStarted = true;
+            game.GetInstance<HandleDragInputSignal>().Dispatch(new PairData(best.origin, best.target));
+            for (var i = 0; i < 600 && phases.currentType != PhaseType.ReceivingInput; i++)
+            {
+                Boot.Run(1);
+            }
+        }
+
+        // The pause screen's quit, confirmed on the surrender screen and the defeat screen closed: back to the map.
+        private static void QuitFromPause()
+        {
+            AppStart.Tap<GameHUDView>(view => view.OnPause());
+            AppStart.Tap<PauseView>(view => view.OnQuit());
+            AppStart.Tap<SurrenderView>(view => view.OnClose());
+            AppStart.Tap<DefeatView>(view => view.OnClose());
+        }
+
         [Fact]
         public void PickingALevelOnTheMapOpensItsStartScreen()
         {
@@ -68,6 +95,55 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void AQuitAfterAMoveTakesALifeAtOnceAndTheNextStartTakesNoSecond()
+        {
+            var save = AppStart.NewSave();
+            var app = AppStart.StartOnMap(save);
+            var user = app.GetInstance<IUser>();
+            var lives = user.lives;
+            PlayAMove(StartLevelOne(app));
+
+            QuitFromPause();
+
+            Assert.Equal(lives - 1, user.lives);
+            Assert.Equal(0, user.lastMatchAt);
+            Assert.Equal(lives - 1, AppStart.StartApp(save).GetInstance<IUser>().lives);
+        }
+
+        [Fact]
+        public void ALaterLevelPlayedAfterLevelOneRefillsItsOwnBoard()
+        {
+            var app = AppStart.StartOnMap(AppStart.NewSave());
+            var user = app.GetInstance<IUser>();
+            for (var i = 0; i < 4; i++)
+            {
+                user.SetStars(i, 3);
+                user.SetScore(i, 5000);
+            }
+            PlayAMove(StartLevelOne(app));
+            QuitFromPause();
+            var errors = "";
+            Application.LogCallback log = (text, trace, type) => errors += type == LogType.Exception || type == LogType.Error ? text + "\n" : "";
+            Application.logMessageReceived += log;
+            try
+            {
+                // Level 5 is larger than level 1.
+                AppStart.Tap<WorldMapView_New>(view => view.OnLevelClicked(4));
+                AppStart.Tap<PreStartView>(view => view.OnStart());
+                var game = AppStart.WaitForBoard();
+                PlayAMove(game);
+
+                Assert.Equal("", errors);
+                Assert.Equal(1, game.GetInstance<IRound>().moves);
+                Assert.Equal(PhaseType.ReceivingInput, game.GetInstance<IGamePhases>().currentType);
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
+        }
+
+        [Fact]
         public void WinningLevelOneSavesStarsAndScoreAndReturnsToTheMap()
         {
             var app = AppStart.StartApp(AppStart.NewSave(), 9000, true);
@@ -78,6 +154,29 @@ namespace TorreDor.Tests
             Assert.True(user.GetScore(0) > 0);
             Assert.Equal(1, user.maxLevelIndex);
             Assert.Contains("WorldMap", app.GetInstance<IUIFlow>().screenStack);
+        }
+
+        [Fact]
+        public void NextAfterTheFirstWinAndItsNewPuzzlePopupOpensTheNextLevelsStart()
+        {
+            var app = AppStart.StartApp(AppStart.NewSave(), 60, true);
+            var flow = app.GetInstance<IUIFlow>();
+            // The host's player wins level 1; its part ends once the results are up (it would close them).
+            for (var i = 0; i < 9000 && !flow.screenStack.Contains("Victory"); i++)
+            {
+                Boot.Run(1);
+            }
+            UnityEngine.Object.Destroy(GameObject.Find("Player"));
+            AppStart.Tap<GetNewPuzzleView>(view => view.OnCancel());
+            Assert.Equal("Game|Victory|ScoreRank", flow.screenStack);
+
+            AppStart.Tap<VictoryView>(view => view.OnNext());
+            // The level won opened a companion: it is shown first, then the map opens the next level.
+            AppStart.Tap<AvatarUnlockView>(view => view.OnCancel());
+            Boot.Run(120);
+
+            Assert.EndsWith("|PreStart", flow.screenStack);
+            Assert.Equal(1, app.GetInstance<ILevelList>().currentLevelIndex);
         }
 
         [Fact]

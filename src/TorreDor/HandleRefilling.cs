@@ -86,7 +86,7 @@ namespace TorreDor {
 
 			InitFallingItemsCount();
 
-			if (lastUsedDirectionIndexForIndex == null) {
+			if (lastUsedDirectionIndexForIndex == null || lastUsedDirectionIndexForIndex.Length != board.count) {
 				ResetLastUsedDirection();
 			}
 
@@ -377,7 +377,7 @@ namespace TorreDor {
 		public ILevelList levelList { get; set; }
 
 		private void InitIsReachable() {
-			if (isReachable == null) {
+			if (isReachable == null || isReachable.Length != board.count) {
 				isReachable = new bool[board.count];
 			}
 

@@ -9,6 +9,9 @@ namespace TorreDor
 		[Inject]
 		public ILevelList levelList { get; set; }
 
+		[Inject]
+		public CancelGameSignal cancelGame { get; set; }
+
 		protected override void WireUp()
 		{
 			view.onRetry += RestartLevel;
@@ -33,6 +36,7 @@ namespace TorreDor
 		private void Quit()
 		{
 			audioService.Play(AudioId.NeutralButton, true);
+			cancelGame.Dispatch();
 			managedViewEvent.Dispatch(_screenId + "!Quit");
 		}
 
