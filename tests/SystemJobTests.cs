@@ -30,6 +30,21 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void TheOpeningStoryWatchedToItsEndGoesOnToTheMap()
+        {
+            var app = AppStart.StartApp(AppStart.NewSave());
+            UnityEngine.Object.FindObjectOfType<IntroView>().OnStart();
+            Boot.Run(30);
+            Assert.Equal("StoryManager", app.GetInstance<IUIFlow>().screenStack);
+
+            // The player only watches.
+            Boot.Run(150);
+
+            Assert.StartsWith("WorldMap", app.GetInstance<IUIFlow>().screenStack);
+            Assert.Contains("1", app.GetInstance<IUser>().storyPlayedData);
+        }
+
+        [Fact]
         public void SaveUserWritesTheDiskSaveAndTheServerBucket()
         {
             var save = AppStart.NewSave();

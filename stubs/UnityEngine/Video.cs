@@ -1,5 +1,6 @@
-// Stands in for Unity's video player (UnityEngine.Video.VideoPlayer, VideoClip): nothing is shown; a video
-// that is played ends at once and raises loopPointReached, so code waiting for the end goes on.
+// Stands in for Unity's video player (UnityEngine.Video.VideoPlayer, VideoClip): nothing is shown; a video that is
+// played ends after it has played (a second: no clip ships) and raises loopPointReached, so code waiting for the end
+// goes on. A player stopped, destroyed or hidden before then does not end.
 namespace UnityEngine.Video
 {
     public class VideoClip : Object
@@ -8,21 +9,47 @@ namespace UnityEngine.Video
 
     public class VideoPlayer : Behaviour
     {
+        private const float PLAY_SECONDS = 1f;
+
         public delegate void EventHandler(VideoPlayer source);
 
         public VideoClip clip;
         public bool isPlaying;
 
+        private float endAt;
+
         public event EventHandler loopPointReached;
 
         public void Play()
         {
+            isPlaying = true;
+            endAt = Time.time + PLAY_SECONDS;
+            Engine.onFrame -= Played;
+            Engine.onFrame += Played;
+        }
+
+        public void Stop()
+        {
+            isPlaying = false;
+            Engine.onFrame -= Played;
+        }
+
+        private void Played()
+        {
+            if (!this || !gameObject.activeInHierarchy)
+            {
+                Stop();
+                return;
+            }
+            if (Time.time < endAt)
+            {
+                return;
+            }
+            Stop();
             if (loopPointReached != null)
             {
                 loopPointReached(this);
             }
         }
-
-        public void Stop() { }
     }
 }
