@@ -41,6 +41,27 @@ namespace TorreDor.Tests
             Assert.True(File.Exists(fileList));
         }
 
+        // A new player's profile is joined to the (absent) server copy without the merge's error line, and stands merged.
+        [Fact]
+        public void ANewPlayersFirstStartJoinsTheSaveMergeWithoutAnError()
+        {
+            var errors = "";
+            Application.LogCallback log = (text, trace, type) => errors += type == LogType.Error || type == LogType.Exception ? text + "\n" : "";
+            Application.logMessageReceived += log;
+            IInjectionBinder app;
+            try
+            {
+                app = AppStart.StartApp(AppStart.NewSave());
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
+
+            Assert.DoesNotContain("isMerged", errors);
+            Assert.True(app.GetInstance<IUser>().isMergered);
+        }
+
         // A save edited outside the game fails its signature check: the next start shows the broken-save popup on the
         // title, and its only button quits.
         [Fact]

@@ -469,10 +469,11 @@ namespace Pitaya.Services
 
         public void ReadFromBucket()
         {
-            // A player not logged in yet has no account, so the server holds no copy to merge with.
+            // A player not logged in yet has no account, so the server holds no copy to merge with: the local profile
+            // stands as merged.
             if (string.IsNullOrEmpty(_uid) && _user != null)
             {
-                _user.UpdateNetwork(JSON.Factory.CreateObjectAsNode());
+                _user.isMergered = true;
                 return;
             }
             Request("bucket/read", Args("bucket", "userData"), json =>
@@ -480,9 +481,12 @@ namespace Pitaya.Services
                 JSONNode node;
                 if (Status(json, out node) != 200 || _user == null)
                     return;
-                // No copy on the server yet: the local profile is merged with an empty one (and is then marked merged).
-                JSONNode data = node.GetNode("content") ?? JSON.Factory.CreateObjectAsNode();
-                _user.UpdateNetwork(data);
+                // No copy on the server yet: the local profile stands as merged.
+                JSONNode data = node.GetNode("content");
+                if (data == null)
+                    _user.isMergered = true;
+                else
+                    _user.UpdateNetwork(data);
                 if (_saveUser != null)
                     _saveUser.Dispatch(true);
             });
