@@ -104,6 +104,42 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void TheSendHeartGachaOpenedAfterTheNormalGachaPastLevel60FindsItsThemesAndDraws()
+        {
+            AppStart.WhileTheBackendRuns(AppStart.Activity(120, "5,10"), () =>
+            {
+                var app = AppStart.StartApp(AppStart.NewSave());
+                var user = app.GetInstance<IUser>();
+                // Past level 60 the normal gacha draws from its second pool.
+                user.GMSetMaxLevel("60");
+                app.GetInstance<IEventGachaItemDic>().Update(Alsanor.Foundation.Json.JSON.Deserialize(
+                    "{\"content\":[{\"id\":1,\"item_id\":300101,\"theme_id\":5,\"percent\":100}]}"));
+                user.avatarHeart = app.GetInstance<ISettings>().sendAvatarCost;
+                var errors = "";
+                Application.LogCallback log = (text, trace, type) => errors += type == LogType.Error || type == LogType.Exception ? text + "\n" : "";
+                Application.logMessageReceived += log;
+                try
+                {
+                    Open<GachaView>(app, "!ShowGacha");
+                    var view = Open<SendHeartAvatarView>(app, "!ShowSendHeart");
+
+                    view.CurrencyGacha();
+                    Boot.Run(30);
+                    view.SkipSwfMC();
+                    Boot.Run(90);
+                }
+                finally
+                {
+                    Application.logMessageReceived -= log;
+                }
+
+                Assert.Equal("", errors);
+                Assert.Equal(0, user.avatarHeart);
+                Assert.Contains(300101, user.avatarData.GetItemIDOfAvatar(3001));
+            });
+        }
+
+        [Fact]
         public void BuyingInTheEventShopSpendsTheEventCurrencyGivesTheRewardAndSaves()
         {
             // The backend runs an event shop (activity 500) for event 7.
@@ -153,7 +189,7 @@ namespace TorreDor.Tests
         // Faults the jobs rest on.
 
         [Fact]
-        public void AFirstTicketDrawWithNoTicketPoolSetDrawsFromTheNormalPool()
+        public void AFirstTicketDrawDrawsFromTheTicketPool()
         {
             var app = AppStart.StartApp(AppStart.NewSave());
             var user = app.GetInstance<IUser>();

@@ -99,12 +99,6 @@ namespace TorreDor
 			{
                 GetGachaItemsByPoolID(themeID);
 			}
-            // An unknown theme gets no first-draw total, and no item (the gacha then falls back
-            // to its normal pool).
-            if (!theme_rate_map.ContainsKey(themeID))
-            {
-                return null;
-            }
             
             // Draws from 0 up to but excluding the first-draw weight total. For first-draw
             // percents 300 and 700 the total is 1000, so a draw of 299 lands in the first item and
