@@ -133,11 +133,14 @@ namespace TorreDor.Tests
         [Fact]
         public void APreBoostPickedOnTheStartScreenIsPaidInCoinsWhenTheLevelStarts()
         {
-            // Level 1's first pre-boost (three more moves) costs 100 coins.
-            var app = StartOnTheMap();
+            // Level 1's first pre-boost (three more moves) costs 100 coins; the coins are given before the map, which opens
+            // level 1's start screen by itself on a first start.
+            var app = AppStart.StartApp(AppStart.NewSave());
             var user = app.GetInstance<IUser>();
             user.HandleCoin(0, 1000);
             var coins = user.coin;
+            AppStart.Tap<IntroView>(view => view.StartGame());
+            AppStart.Tap<StoryManagerView>(view => view.OnEsc());
             AppStart.Tap<WorldMapView_New>(view => view.OnLevelClicked(0));
 
             AppStart.Tap<PreStartView>(view => view.OnClickBuffItem(view.buffItemController[0].gameObject));
