@@ -19,6 +19,7 @@ namespace TorreDor.Tests
         public static IInjectionBinder StartApp(string save, int frames = 600, bool player = false)
         {
             Engine.Reset();
+            SeedRandom();
             Context.firstContext = null;
             Pitaya.Services.PitayaUtils.DataError = false;
             calmefen.HotUpdateDataCache.unload();
@@ -35,6 +36,13 @@ namespace TorreDor.Tests
             Boot.LoadScene("Splash");
             Boot.Run(frames);
             return UnityEngine.Object.FindObjectOfType<AppView>().context.injectionBinder;
+        }
+
+        // The same random draws (the board's colours and refills) in every run, so a test's board plays the same.
+        public static void SeedRandom()
+        {
+            UnityEngine.Random.InitState(1);
+            Alsanor.Utils.SeededRandom.Init(1);
         }
 
         public static string NewSave()

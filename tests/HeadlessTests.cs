@@ -17,6 +17,7 @@ namespace TorreDor.Tests
         private static Headless Start()
         {
             UnityEngine.Engine.Reset();
+            AppStart.SeedRandom();
             Context.firstContext = null;
             Boot.Setup(Path.Combine(Path.GetTempPath(), "torredor-headless-" + System.Guid.NewGuid().ToString("N")));
             return Headless.Start();
