@@ -424,6 +424,38 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void TheEventMapsActivityRewardScreenShowsItsFinishedMissionWhoseRewardIsClaimedAndMarkedDone()
+        {
+            AppStart.WhileTheBackendRuns(AppStart.Activity(400, "400,1"), () =>
+            {
+                // The event map's first level won, and a mission of map 400 to win one event level for a coin (reward 3).
+                // The row is the test's: shipped, any row of map 400 turns its long challenge's mailed reward and picture
+                // into such a mission (WorldMapActivityLevel.refreshActivity), which the long-challenge tests keep.
+                var save = AppStart.NewSave();
+                var app = OnTheEventMap(save, 3, player => ModelInstance.Instance.newActivityConfigList.Update(Alsanor.Foundation.Json.JSON.Deserialize(
+                    "{\"content\":[{\"id\":1,\"activityid\":400,\"type\":1,\"count\":1,\"rewardcount\":3}]}")));
+                var user = app.GetInstance<IUser>();
+                var coins = user.coin;
+                // Once the map is in, the HUD shows its activity reward button in place of the video button.
+                Boot.Run(120);
+                Assert.True(UnityEngine.Object.FindObjectOfType<BottomAppHUDView>().activityRewardBt.activeSelf);
+                AppStart.Tap<BottomAppHUDView>(view => view.OnShowActivityReward());
+                Assert.EndsWith("|ActivityReward", app.GetInstance<IUIFlow>().screenStack);
+                var row = UnityEngine.Object.FindObjectOfType<ActivityRewardView>().grid.GetComponentInChildren<ActivityRewardItem>();
+                Assert.Equal("1/1", row.progressLabel.text);
+                Assert.True(row.getButton.activeSelf);
+
+                row.OnGet();
+                Boot.Run(60);
+                Assert.Equal(coins + 1, user.coin);
+                row = UnityEngine.Object.FindObjectOfType<ActivityRewardView>().grid.GetComponentInChildren<ActivityRewardItem>();
+                Assert.True(row.doneMark.activeSelf);
+                Assert.False(row.getButton.activeSelf);
+                Assert.Equal(2, AppStart.StartApp(save).GetInstance<IUser>().activityRewardMissionData.GetMissionState(1));
+            });
+        }
+
+        [Fact]
         public void TheEventMapsTreasureLevelGivesItsBoxRewardAndIsPlayedOnceADay()
         {
             AppStart.WhileTheBackendRuns(AppStart.Activity(400, "400,1"), () =>

@@ -1,6 +1,6 @@
 /*
- * Mediates the activity reward screen: lists the missions of the activity open at the user's
- * level and gives a finished mission's reward.
+ * Mediates the activity reward screen: lists the missions of the event map the user is in (the
+ * activity the HUD's activity reward button is shown for) and gives a finished mission's reward.
  */
 namespace TorreDor
 {
@@ -35,7 +35,7 @@ namespace TorreDor
 
         public override void RefreshView()
         {
-            int activityId = newActivityConfigList.GetActivityIdByLevelId(user.maxLevelIndex);
+            int activityId = ModelInstance.Instance.acitivtyConfigService.currentEventMapId;
             view.RefreshItems(newActivityConfigList.GetConfigListByActivityId(activityId), localizationService, rewardDic, user.activityRewardMissionData);
         }
 
@@ -56,7 +56,7 @@ namespace TorreDor
         {
             audioService.Play(AudioId.NeutralButton);
             rewardHelper.AddRewardByID(config.rewardCount, true);
-            user.activityRewardMissionData.RemoveMissionData(config.id);
+            user.activityRewardMissionData.SetMissionState(config.id, 2);
             saveUser.Dispatch(false);
             RefreshView();
         }
