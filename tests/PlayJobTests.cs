@@ -316,18 +316,7 @@ namespace TorreDor.Tests
             // Gems the player's swaps dissolve charge it (level 1: 10).
             for (var move = 0; move < 3 && companion.state != CompanionState.Ready; move++)
             {
-                Move best = null;
-                for (var i = 0; i < 600 && (phases.currentType != PhaseType.ReceivingInput || (best = Headless.BestMove((ICrossContextInjectionBinder)game)) == null); i++)
-                {
-                    Boot.Run(1);
-                }
-                game.GetInstance<HandleTapInputSignal>().Dispatch(best.origin);
-                game.GetInstance<ICurrentMove>().dragStarted = true;
-                game.GetInstance<HandleDragInputSignal>().Dispatch(new PairData(best.origin, best.target));
-            }
-            for (var i = 0; i < 600 && phases.currentType != PhaseType.ReceivingInput; i++)
-            {
-                Boot.Run(1);
+                PlayAMove(game);
             }
             Assert.Equal(CompanionState.Ready, companion.state);
 
