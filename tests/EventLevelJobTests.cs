@@ -375,7 +375,7 @@ namespace TorreDor.Tests
         }
 
         [Fact]
-        public void TheLongChallengesLastLevelPlayedAgainAndWonMailsItsRewardAndShowsItsPicture()
+        public void TheLongChallengesLastLevelPlayedAgainAndWonFinishesItsMissionWhoseRewardIsClaimedOnTheActivityRewardScreen()
         {
             AppStart.WhileTheBackendRuns(AppStart.Activity(400, "400,1"), () =>
             {
@@ -400,10 +400,21 @@ namespace TorreDor.Tests
                 AppStart.Tap<VictoryView>(view => view.OnClose());
                 Boot.Run(120);
 
-                Assert.EndsWith("PopupComplete", app.GetInstance<IUIFlow>().screenStack);
+                // Map 400's long-challenge mission (its reward 1, an energy) is done: it is claimed on the activity reward
+                // screen, not mailed.
+                Assert.EndsWith("EventWorldMap|BottomAppHUD|AppHUD", app.GetInstance<IUIFlow>().screenStack);
                 var user = app.GetInstance<IUser>();
-                Assert.Single(user.localMail, mail => mail.StartsWith("longchallenge_400_1"));
-                Assert.Contains("400_1", user.mapLongChallengeLevelPopopIDs[400]);
+                Assert.DoesNotContain(user.localMail, mail => mail.StartsWith("longchallenge_400_1"));
+                AppStart.Tap<BottomAppHUDView>(view => view.OnShowActivityReward());
+                var row = UnityEngine.Object.FindObjectOfType<ActivityRewardView>().grid.GetComponentsInChildren<ActivityRewardItem>()
+                    .Single(item => item.descLabel.text == "Win the 3 levels of the long challenge");
+                Assert.Equal("3/3", row.progressLabel.text);
+                Assert.True(row.getButton.activeSelf);
+                var energy = user.energy;
+                row.OnGet();
+                Boot.Run(60);
+                Assert.Equal(energy + 1, user.energy);
+                Assert.Equal(2, user.activityRewardMissionData.GetMissionState(2));
             });
         }
 
@@ -428,12 +439,9 @@ namespace TorreDor.Tests
         {
             AppStart.WhileTheBackendRuns(AppStart.Activity(400, "400,1"), () =>
             {
-                // The event map's first level won, and a mission of map 400 to win one event level for a coin (reward 3).
-                // The row is the test's: shipped, any row of map 400 turns its long challenge's mailed reward and picture
-                // into such a mission (WorldMapActivityLevel.refreshActivity), which the long-challenge tests keep.
+                // The event map's first level won: map 400's first mission, to win one event level for a coin (reward 3), is done.
                 var save = AppStart.NewSave();
-                var app = OnTheEventMap(save, 3, player => ModelInstance.Instance.newActivityConfigList.Update(Alsanor.Foundation.Json.JSON.Deserialize(
-                    "{\"content\":[{\"id\":1,\"activityid\":400,\"type\":1,\"count\":1,\"rewardcount\":3}]}")));
+                var app = OnTheEventMap(save);
                 var user = app.GetInstance<IUser>();
                 var coins = user.coin;
                 // Once the map is in, the HUD shows its activity reward button in place of the video button.
@@ -442,6 +450,7 @@ namespace TorreDor.Tests
                 AppStart.Tap<BottomAppHUDView>(view => view.OnShowActivityReward());
                 Assert.EndsWith("|ActivityReward", app.GetInstance<IUIFlow>().screenStack);
                 var row = UnityEngine.Object.FindObjectOfType<ActivityRewardView>().grid.GetComponentInChildren<ActivityRewardItem>();
+                Assert.Equal("Win 1 event level", row.descLabel.text);
                 Assert.Equal("1/1", row.progressLabel.text);
                 Assert.True(row.getButton.activeSelf);
 
