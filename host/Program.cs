@@ -199,7 +199,7 @@ namespace TorreDor.Host
                     // The in-game HUD's icons also play their collect animation.
                     SceneRoot.Add(go, path.EndsWith("/objectiveIconsContainer/objectiveIconPrefab") ? "TorreDor.ObjectiveViewStage" : "ObjectiveView", path);
                 } },
-            { "/(PreStartView|GetEnergyView)/vedioAdCollider$", (path, go) => SceneRoot.Add(go, "UISprite", path) },
+            { "/(PreStartView|GetEnergyView|SendHeartAvatarView)/vedioAdCollider$", (path, go) => SceneRoot.Add(go, "UISprite", path) },
             // The top bar's buttons take clicks (the shop dialogs switch their colliders off while they are up).
             { "/AppHUDView/(addCoinButton|addCurrencyButton|addEnergyButton|settingButton)$", (path, go) => SceneRoot.Add(go, "UnityEngine.BoxCollider", path) },
             // The top bar is kept in the scene's "UIPrefab" pool: hidden (in a level) it is despawned, not destroyed, so the

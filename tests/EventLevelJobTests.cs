@@ -280,6 +280,7 @@ namespace TorreDor.Tests
                 if (eventStars > 0)
                 {
                     player.SetStars(LevelType.EVENT_AREAR_START_LEVEL, eventStars);
+                    player.SetScore(LevelType.EVENT_AREAR_START_LEVEL, 5000);
                 }
                 if (arrange != null)
                 {
