@@ -10,7 +10,6 @@
 // is kept as it is; one that holds another view (the game screen's container) gets its own beside it.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Alsanor.Strange.Mediators;
 using UnityEngine;
 

@@ -607,41 +607,9 @@ namespace TorreDor
                 }
             }
 
-            string strInviteGiftReward = data.GetString("inviteGiftReward");
-            if (!String.IsNullOrEmpty(strInviteGiftReward))
-            {
-                foreach (string s in strInviteGiftReward.Split(','))
-                {
-                    if (!String.IsNullOrEmpty(s))
-                    {
-                        inviteGiftReward.Add(int.Parse(s));
-                    }
-                }
-            }
-
-            string strInviteLevelGift = data.GetString("inviteLevelGift");
-            if (!String.IsNullOrEmpty(strInviteLevelGift))
-            {
-                foreach (string s in strInviteLevelGift.Split(','))
-                {
-                    if (!String.IsNullOrEmpty(s))
-                    {
-                        inviteLevelGift.Add(int.Parse(s));
-                    }
-                }
-            }
-
-            string strInviteLevelGiftReward = data.GetString("inviteLevelGiftReward");
-            if (!String.IsNullOrEmpty(strInviteLevelGiftReward))
-            {
-                foreach (string s in strInviteLevelGiftReward.Split(','))
-                {
-                    if (!String.IsNullOrEmpty(s))
-                    {
-                        inviteLevelGiftReward.Add(int.Parse(s));
-                    }
-                }
-            }
+            ReadIntList(data, "inviteGiftReward", inviteGiftReward);
+            ReadIntList(data, "inviteLevelGift", inviteLevelGift);
+            ReadIntList(data, "inviteLevelGiftReward", inviteLevelGiftReward);
 
             string strExcludePreBuff = data.GetString("excludePreBuffID");
             if (!String.IsNullOrEmpty(strExcludePreBuff))
@@ -768,6 +736,24 @@ namespace TorreDor
             skipNoticeTime = data.GetInt("SkipNoticeTime", 1);
             hotUpdateLevel = data.GetInt("HotUpdateLevel", 5);
             superReviveLimit = data.GetInt("SuperReviveLimit", 9999);
+        }
+
+        /// <summary>
+        /// Adds the numbers of the comma-separated string under key to list.
+        /// </summary>
+        private static void ReadIntList(JSONNode data, string key, List<int> list)
+        {
+            string str = data.GetString(key);
+            if (!String.IsNullOrEmpty(str))
+            {
+                foreach (string s in str.Split(','))
+                {
+                    if (!String.IsNullOrEmpty(s))
+                    {
+                        list.Add(int.Parse(s));
+                    }
+                }
+            }
         }
 
         private void ParseOfficialAccounts(JSONNode data)
