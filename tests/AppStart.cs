@@ -45,6 +45,23 @@ namespace TorreDor.Tests
             Alsanor.Utils.SeededRandom.Init(1);
         }
 
+        // The error and exception lines the log takes while action runs.
+        public static string ErrorsWhile(Action action)
+        {
+            var errors = "";
+            Application.LogCallback log = (text, trace, type) => errors += type == LogType.Error || type == LogType.Exception ? text + "\n" : "";
+            Application.logMessageReceived += log;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
+            return errors;
+        }
+
         public static string NewSave()
         {
             return Path.Combine(Path.GetTempPath(), "torredor-" + Guid.NewGuid().ToString("N"));

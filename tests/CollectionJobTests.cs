@@ -134,10 +134,7 @@ namespace TorreDor.Tests
                 app.GetInstance<IEventGachaItemDic>().Update(Alsanor.Foundation.Json.JSON.Deserialize(
                     "{\"content\":[{\"id\":1,\"item_id\":300101,\"theme_id\":5,\"percent\":100}]}"));
                 user.avatarHeart = app.GetInstance<ISettings>().sendAvatarCost;
-                var errors = "";
-                Application.LogCallback log = (text, trace, type) => errors += type == LogType.Error || type == LogType.Exception ? text + "\n" : "";
-                Application.logMessageReceived += log;
-                try
+                var errors = AppStart.ErrorsWhile(() =>
                 {
                     Open<GachaView>(app, "!ShowGacha");
                     var view = Open<SendHeartAvatarView>(app, "!ShowSendHeart");
@@ -146,11 +143,7 @@ namespace TorreDor.Tests
                     Boot.Run(30);
                     view.SkipSwfMC();
                     Boot.Run(90);
-                }
-                finally
-                {
-                    Application.logMessageReceived -= log;
-                }
+                });
 
                 Assert.Equal("", errors);
                 Assert.Equal(0, user.avatarHeart);

@@ -222,25 +222,19 @@ namespace TorreDor.Tests
             }
             PlayAMove(StartLevelOne(app));
             QuitFromPause();
-            var errors = "";
-            Application.LogCallback log = (text, trace, type) => errors += type == LogType.Exception || type == LogType.Error ? text + "\n" : "";
-            Application.logMessageReceived += log;
-            try
+            IInjectionBinder game = null;
+            var errors = AppStart.ErrorsWhile(() =>
             {
                 // Level 5 is larger than level 1.
                 AppStart.Tap<WorldMapView_New>(view => view.OnLevelClicked(4));
                 AppStart.Tap<PreStartView>(view => view.OnStart());
-                var game = AppStart.WaitForBoard();
+                game = AppStart.WaitForBoard();
                 PlayAMove(game);
+            });
 
-                Assert.Equal("", errors);
-                Assert.Equal(1, game.GetInstance<IRound>().moves);
-                Assert.Equal(PhaseType.ReceivingInput, game.GetInstance<IGamePhases>().currentType);
-            }
-            finally
-            {
-                Application.logMessageReceived -= log;
-            }
+            Assert.Equal("", errors);
+            Assert.Equal(1, game.GetInstance<IRound>().moves);
+            Assert.Equal(PhaseType.ReceivingInput, game.GetInstance<IGamePhases>().currentType);
         }
 
         [Fact]

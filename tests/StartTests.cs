@@ -45,18 +45,8 @@ namespace TorreDor.Tests
         [Fact]
         public void ANewPlayersFirstStartJoinsTheSaveMergeWithoutAnError()
         {
-            var errors = "";
-            Application.LogCallback log = (text, trace, type) => errors += type == LogType.Error || type == LogType.Exception ? text + "\n" : "";
-            Application.logMessageReceived += log;
-            IInjectionBinder app;
-            try
-            {
-                app = AppStart.StartApp(AppStart.NewSave());
-            }
-            finally
-            {
-                Application.logMessageReceived -= log;
-            }
+            IInjectionBinder app = null;
+            var errors = AppStart.ErrorsWhile(() => app = AppStart.StartApp(AppStart.NewSave()));
 
             Assert.DoesNotContain("isMerged", errors);
             Assert.True(app.GetInstance<IUser>().isMergered);
