@@ -56,6 +56,20 @@ namespace TorreDor.Tests
             AppStart.Tap<DefeatView>(view => view.OnClose());
         }
 
+        // A first start whose level 1 the host's player wins; its part ends once the results are up (it would close
+        // them), with the new-puzzle popup over them closed.
+        private static IInjectionBinder LevelOneWonByTheHostsPlayer()
+        {
+            var app = AppStart.StartApp(AppStart.NewSave(), 60, true);
+            for (var i = 0; i < 9000 && !app.GetInstance<IUIFlow>().screenStack.Contains("Victory"); i++)
+            {
+                Boot.Run(1);
+            }
+            UnityEngine.Object.Destroy(GameObject.Find("Player"));
+            AppStart.Tap<GetNewPuzzleView>(view => view.OnCancel());
+            return app;
+        }
+
         [Fact]
         public void PickingALevelOnTheMapOpensItsStartScreen()
         {
@@ -253,15 +267,8 @@ namespace TorreDor.Tests
         [Fact]
         public void NextAfterTheFirstWinAndItsNewPuzzlePopupOpensTheNextLevelsStart()
         {
-            var app = AppStart.StartApp(AppStart.NewSave(), 60, true);
+            var app = LevelOneWonByTheHostsPlayer();
             var flow = app.GetInstance<IUIFlow>();
-            // The host's player wins level 1; its part ends once the results are up (it would close them).
-            for (var i = 0; i < 9000 && !flow.screenStack.Contains("Victory"); i++)
-            {
-                Boot.Run(1);
-            }
-            UnityEngine.Object.Destroy(GameObject.Find("Player"));
-            AppStart.Tap<GetNewPuzzleView>(view => view.OnCancel());
             Assert.Equal("Game|Victory|ScoreRank", flow.screenStack);
 
             AppStart.Tap<VictoryView>(view => view.OnNext());
@@ -271,6 +278,36 @@ namespace TorreDor.Tests
 
             Assert.EndsWith("|PreStart", flow.screenStack);
             Assert.Equal(1, app.GetInstance<ILevelList>().currentLevelIndex);
+        }
+
+        [Fact]
+        public void ALevelWonAfterTheFirstWinStartsOneRoundAndPaysItsCoinsOnce()
+        {
+            var app = LevelOneWonByTheHostsPlayer();
+            var flow = app.GetInstance<IUIFlow>();
+            var user = app.GetInstance<IUser>();
+            AppStart.Tap<VictoryView>(view => view.OnClose());
+            AppStart.Tap<AvatarUnlockView>(view => view.OnCancel());
+            user.SetStars(1, 3);
+            user.SetStars(2, 3);
+            var rounds = 0;
+            app.GetInstance<StartGameSignal>().AddListener(() => rounds++);
+            var coins = user.coin;
+
+            // Level 4, started from the map, is won: its start screens and results are made anew.
+            AppStart.Tap<WorldMapView_New>(view => view.OnLevelClicked(3));
+            AppStart.Tap<PreStartView>(view => view.OnStart());
+            var game = AppStart.WaitForBoard();
+            for (var i = 0; i < 25 && !flow.screenStack.Contains("Victory"); i++)
+            {
+                PlayAMove(game);
+            }
+            var award = 0;
+            AppStart.Tap<VictoryView>(view => award = int.Parse(view.totalCoinLabel.text));
+
+            Assert.Equal(1, rounds);
+            Assert.Equal("Game|Victory|ScoreRank", flow.screenStack);
+            Assert.Equal(coins + award, user.coin);
         }
 
         [Fact]

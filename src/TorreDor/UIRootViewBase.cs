@@ -42,10 +42,16 @@ namespace TorreDor
 
         /// <summary>
         /// Makes the prefab's view under this root and keeps it under the prefab id; null when the
-        /// prefab has no view.
+        /// prefab has no view. A view made before under the id (a screen the flow makes anew) is
+        /// removed first, so its mediators go with it.
         /// </summary>
         public IMediatableView CreateSubView(string prefabId)
         {
+            IMediatableView old;
+            if (_attachedPrefabs.TryGetValue(prefabId, out old))
+            {
+                old.Remove();
+            }
             GameObject prefab = ViewUtilitites.LoadViewPrefab(prefabId);
             IMediatableView view = ViewUtilitites.TakeView(CreateGameObject(prefab), prefabId);
             if (view != null)
