@@ -344,11 +344,16 @@ namespace TorreDor.Host
                     var row = (TorreDor.MissionItemView)SceneRoot.Add(go, "TorreDor.MissionItemView", path);
                     row.progress.transform.SetParent(SceneRoot.Child(go, "progressBar", path).transform, false);
                 } },
-            { "/MissionScreen/missionPrefab/getBt$", (path, go) =>
+            { "/MissionScreen/(missionPrefab|payCheckPrefab|totalCollectPrefab)/getBt$", (path, go) =>
                 {
                     SceneRoot.Add(go, "UISprite", path);
                     SceneRoot.Add(go, "UnityEngine.BoxCollider", path);
                 } },
+            // The pay-check and total-collect row models, copied for each row of their tabs; a claim relabels the row's
+            // claim button, which holds its label.
+            { "/MissionScreen/payCheckPrefab$", (path, go) => SceneRoot.Add(go, "TorreDor.PayCheckMissionItemView", path) },
+            { "/MissionScreen/totalCollectPrefab$", (path, go) => SceneRoot.Add(go, "TorreDor.TotalCollectMissionItemView", path) },
+            { "/MissionScreen/(payCheckPrefab|totalCollectPrefab)/getBt$", (path, go) => SceneRoot.Add(SceneRoot.Child(go, "label", path), "UILabel", path + "/label") },
             { "/MissionScreen/tabPrefab$", (path, go) => SceneRoot.Add(go, "TorreDor.PayCheckTab", path) },
             // The claim-all screen's reward row model, copied for each reward given.
             { "/MissionAwardScreen/rewardPrefab$", (path, go) => SceneRoot.Add(go, "TorreDor.MissionRewardItem", path) },

@@ -38,7 +38,7 @@ namespace TorreDor.Tests
         }
 
         [Fact]
-        public void TheMissionScreenHasThePayCheckAndTotalCollectTabsOfTheRunningActivities()
+        public void ThePayCheckAndTotalCollectTabsListTheirRowsAndACollectRowBoughtWithDiamondsPays()
         {
             // The backend runs a single-charge pay check (activity 111, rows of control 1) and a total collect (activity
             // 505, control 1, from level 1): the mission screen's missions button adds their tabs beside the daily one.
@@ -46,6 +46,8 @@ namespace TorreDor.Tests
                 AppStart.WhileTheBackendRuns(AppStart.Activity((int)ActivityType.TotalCollect, "1$1,30"), () =>
                 {
                     var app = AppStart.StartOnMap(AppStart.NewSave());
+                    var user = app.GetInstance<IUser>();
+                    user.HandleCurrency(100 - user.currency, false, "test");
 
                     app.GetInstance<ManagedViewEventSignal>().Dispatch("!ShowMission");
                     Boot.Run(60);
@@ -53,10 +55,33 @@ namespace TorreDor.Tests
                     var view = Array.Find(UnityEngine.Object.FindObjectsOfType<MissionView>(), screen => screen.name == "MissionScreen");
                     view.OnMission();
                     Boot.Run(30);
+                    var tabs = UnityEngine.Object.FindObjectsOfType<PayCheckTab>();
+                    TotalCollectMissionItemView row = null;
+                    var errors = AppStart.ErrorsWhile(() =>
+                    {
+                        Array.Find(tabs, tab => tab.tabType == EPayTabType.PaySingle).OnClick();
+                        Boot.Run(30);
+                        Assert.Equal("0/100", view.normalGrid.GetComponentInChildren<PayCheckMissionItemView>().goalLabel.text);
 
-                    var tabs = UnityEngine.Object.FindObjectsOfType<PayCheckTab>().Select(tab => tab.tabType).ToArray();
-                    Assert.Contains(EPayTabType.PaySingle, tabs);
-                    Assert.Contains(EPayTabType.TotalCollect, tabs);
+                        // The collect row's diamond button (10 diamonds), confirmed; then its reward claimed from a chest.
+                        Array.Find(tabs, tab => tab.tabType == EPayTabType.TotalCollect).OnClick();
+                        Boot.Run(30);
+                        view.normalGrid.GetComponentInChildren<TotalCollectMissionItemView>().OnAddDiamond();
+                        Boot.Run(30);
+                        UnityEngine.Object.FindObjectOfType<CommonView>().OnConfirmClick();
+                        Boot.Run(30);
+                        row = view.normalGrid.GetComponentInChildren<TotalCollectMissionItemView>();
+                        Assert.True(row.getBt.activeSelf);
+                        row.OnGetAward();
+                        Boot.Run(30);
+                        view.OnSelectCollectBox();
+                        Boot.Run(60);
+                    });
+
+                    Assert.Equal("", errors);
+                    Assert.Equal(90, user.currency);
+                    Assert.Equal(2, user.totalCollectMissionData.GetMissionState(1));
+                    Assert.Contains(user.localMail, mail => mail.StartsWith("AddCoin&"));
                 }));
         }
 
