@@ -375,6 +375,11 @@ namespace TorreDor.Host
                         book.totalPage = 6;
                         book.puzzlePicsGroup = Array.ConvertAll(SceneRoot.Children(book.pageNode, path + "/book" + i + "/pageNode", "pic", 4),
                             pic => (PuzzlePic)SceneRoot.Add(pic, "PuzzlePic", path + "/book" + i + "/pageNode/" + pic.name));
+                        // A picture's reveal, once played, uncovers the picture.
+                        foreach (var pic in book.puzzlePicsGroup)
+                        {
+                            pic.ta.onFinished.Add(new EventDelegate(pic, "TweenAlphaEnd"));
+                        }
                     }
                 } },
             { @"/PuzzleView/book\d+/catalogPref$", (path, go) => SceneRoot.Add(go, "PuzzleCatalog", path) },

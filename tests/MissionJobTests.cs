@@ -111,6 +111,8 @@ namespace TorreDor.Tests
             Boot.Run(30);
 
             Assert.Equal(11, book.pageId);
+            // The picture won by play shows uncovered once its reveal has played.
+            Assert.False(Array.Find(book.puzzlePicsGroup, pic => pic.picId == 111).emptyNode.activeSelf);
             Assert.True(book.pageClearNode.activeSelf);
             Assert.True(book.hasPageAwardNode.activeSelf);
             book.GetPageAward();

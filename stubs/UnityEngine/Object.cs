@@ -283,8 +283,16 @@ namespace UnityEngine
             {
                 return true;
             }
-            return ft.IsClass && ft.IsSerializable && !ft.IsGenericType && (ft.Namespace == null || !ft.Namespace.StartsWith("System", StringComparison.Ordinal));
+            return IsSerializableClass(ft);
         }
+
+        // A plain [Serializable] class, which Unity keeps by value.
+        static bool IsSerializableClass(Type t)
+        {
+            return t.IsClass && t.IsSerializable && !t.IsGenericType && !typeof(Delegate).IsAssignableFrom(t) && (t.Namespace == null || !t.Namespace.StartsWith("System", StringComparison.Ordinal));
+        }
+
+        static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 
         static object CopyValue(object value, Dictionary<Object, Object> map)
         {
@@ -295,12 +303,9 @@ namespace UnityEngine
             if (value is Array array)
             {
                 Array copy = (Array)array.Clone();
-                for (int i = 0; i < copy.Length; i++)
+                for (int i = 0; i < copy.Length && !array.GetType().GetElementType().IsValueType; i++)
                 {
-                    if (copy.GetValue(i) is Object e && map.TryGetValue(e, out Object m))
-                    {
-                        copy.SetValue(m, i);
-                    }
+                    copy.SetValue(CopyValue(copy.GetValue(i), map), i);
                 }
                 return copy;
             }
@@ -309,7 +314,17 @@ namespace UnityEngine
                 var copy = (IList)Activator.CreateInstance(value.GetType());
                 foreach (object e in list)
                 {
-                    copy.Add(e is Object eo && map.TryGetValue(eo, out Object m) ? m : e);
+                    copy.Add(CopyValue(e, map));
+                }
+                return copy;
+            }
+            // Each copy gets its own, its references into the copied hierarchy remapped (an NGUI callback's target).
+            if (value != null && IsSerializableClass(value.GetType()))
+            {
+                object copy = memberwiseClone.Invoke(value, null);
+                foreach (FieldInfo f in value.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    f.SetValue(copy, CopyValue(f.GetValue(value), map));
                 }
                 return copy;
             }
