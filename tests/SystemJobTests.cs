@@ -45,6 +45,29 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void TheOpeningStorysSkipButtonShowsWhileItPlaysAndSkipsToTheMap()
+        {
+            var app = AppStart.StartApp(AppStart.NewSave());
+            var skipped = "";
+            app.GetInstance<TrackFunnelSignal>().AddListener((step, description) => skipped += description == "skip_opening_movie" ? description : "");
+            UnityEngine.Object.FindObjectOfType<IntroView>().OnStart();
+            Boot.Run(30);
+            var story = UnityEngine.Object.FindObjectOfType<StoryManagerView>();
+            for (var i = 0; i < 150 && !story.storyPlayer.skipBt.activeInHierarchy; i++)
+            {
+                Boot.Run(1);
+            }
+            Assert.True(story.storyPlayer.skipBt.activeInHierarchy);
+
+            story.OnEsc();
+            Boot.Run(30);
+
+            Assert.Equal("skip_opening_movie", skipped);
+            Assert.StartsWith("WorldMap", app.GetInstance<IUIFlow>().screenStack);
+            Assert.Contains("1", app.GetInstance<IUser>().storyPlayedData);
+        }
+
+        [Fact]
         public void SaveUserWritesTheDiskSaveAndTheServerBucket()
         {
             var save = AppStart.NewSave();

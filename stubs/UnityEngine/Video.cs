@@ -1,6 +1,7 @@
 // Stands in for Unity's video player (UnityEngine.Video.VideoPlayer, VideoClip): nothing is shown; a video that is
-// played ends after it has played (a second: no clip ships) and raises loopPointReached, so code waiting for the end
-// goes on. A player stopped, destroyed or hidden before then does not end.
+// played ends after it has played (four seconds: no clip ships; longer than the opening story waits to show its skip
+// button) and raises loopPointReached, so code waiting for the end goes on. A player stopped, destroyed or hidden
+// before then does not end.
 namespace UnityEngine.Video
 {
     public class VideoClip : Object
@@ -9,7 +10,7 @@ namespace UnityEngine.Video
 
     public class VideoPlayer : Behaviour
     {
-        private const float PLAY_SECONDS = 1f;
+        private const float PLAY_SECONDS = 4f;
 
         public delegate void EventHandler(VideoPlayer source);
 
