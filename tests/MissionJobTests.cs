@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using TorreDor.Host;
 using UnityEngine;
 using Xunit;
@@ -56,7 +55,6 @@ namespace TorreDor.Tests
                     view.OnMission();
                     Boot.Run(30);
                     var tabs = UnityEngine.Object.FindObjectsOfType<PayCheckTab>();
-                    TotalCollectMissionItemView row = null;
                     var errors = AppStart.ErrorsWhile(() =>
                     {
                         Array.Find(tabs, tab => tab.tabType == EPayTabType.PaySingle).OnClick();
@@ -70,7 +68,7 @@ namespace TorreDor.Tests
                         Boot.Run(30);
                         UnityEngine.Object.FindObjectOfType<CommonView>().OnConfirmClick();
                         Boot.Run(30);
-                        row = view.normalGrid.GetComponentInChildren<TotalCollectMissionItemView>();
+                        var row = view.normalGrid.GetComponentInChildren<TotalCollectMissionItemView>();
                         Assert.True(row.getBt.activeSelf);
                         row.OnGetAward();
                         Boot.Run(30);
