@@ -373,6 +373,14 @@ namespace TorreDor.Host
                     }
                 } },
             { @"/PuzzleView/book\d+/catalogPref$", (path, go) => SceneRoot.Add(go, "PuzzleCatalog", path) },
+            // The level editor's settings form: its table row model, copied for each row (an icon, a name and an input
+            // holding the row's number).
+            { "/LevelSettingsView/rowPrefab$", (path, go) =>
+                {
+                    SceneRoot.Add(SceneRoot.Child(go, "icon", path), "UISprite", path + "/icon");
+                    SceneRoot.Add(SceneRoot.Child(go, "label", path), "UILabel", path + "/label");
+                    SceneRoot.Add(SceneRoot.Child(go, "input", path), "UIInput", path + "/input");
+                } },
         };
 
         private static TorreDor.ShareAwardView[] Slots(GameObject root, string path, string name)

@@ -99,8 +99,8 @@ namespace TorreDor.Tests
         }
 
         // The editor's whole job: brushes picked by key place and remove a blocker on the tapped cells, the settings form
-        // sets the moves and the name, Play plays the edited level, quitting it brings the editor back, and Save writes
-        // the level, which reads back the same.
+        // sets the moves and the name, and a colour goal, a spawn ratio and a colour's order typed into its rows, Play
+        // plays the edited level, quitting it brings the editor back, and Save writes the level, which reads back the same.
         [Fact]
         public void EditorEditsALevelPlaysItAndSavesIt()
         {
@@ -125,14 +125,23 @@ namespace TorreDor.Tests
 
                 Object.FindObjectOfType<EditorHUDView>().OnLevelSettings();
                 Boot.Run(30);
-                Object.FindObjectOfType<LevelSettingsView>().title = "edited";
-                Object.FindObjectOfType<LevelSettingsView>().moves = 7;
+                var form = Object.FindObjectOfType<LevelSettingsView>();
+                form.title = "edited";
+                form.moves = 7;
+                Type(form.colorObjectiveGrid, 1, 15);
+                Type(form.spawnRatioGrid, 0, 30);
+                Type(form.colorOrderGrid, 4, 4);
                 Object.FindObjectOfType<EditorHUDView>().OnPlay();
                 AppStart.Tap<PreStartView>(view => view.OnStart());
                 Boot.Run(300);
                 AppStart.Tap<GameHUDView>(view => view.OnPause());
-                Assert.Equal(7, game.GetInstance<ILevel>().maxMoves);
-                Assert.Equal("edited", game.GetInstance<ILevel>().name);
+                var played = game.GetInstance<ILevel>();
+                var colors = app.GetInstance<IColors>().allColors;
+                Assert.Equal(7, played.maxMoves);
+                Assert.Equal("edited", played.name);
+                Assert.Contains(played.colorWinningConditions, goal => goal.colors.Contains(colors[1]) && goal.amount == 15);
+                Assert.Equal(30, played.itemSpawnPercentages["Dirt_1"]);
+                Assert.Equal(colors[4], played.colorSpawningOrder[4]);
                 Assert.True(board.GetItemAt(LayerId.Items, placed).HasComponent(CId.Blocking));
                 Assert.False(board.GetItemAt(LayerId.Items, removed).HasComponent(CId.Blocking));
 
@@ -154,6 +163,12 @@ namespace TorreDor.Tests
             {
                 EditorLoader.isActive = false;
             }
+        }
+
+        // Types number into the input of the settings form's row under grid.
+        private static void Type(UIGrid grid, int row, int number)
+        {
+            grid.transform.GetChild(row).GetComponentInChildren<UIInput>().value = number.ToString();
         }
 
         private static void Press(KeyCode key)
