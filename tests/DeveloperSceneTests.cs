@@ -165,6 +165,40 @@ namespace TorreDor.Tests
             }
         }
 
+        // Closing the settings form with its own close keeps the level (its colour goal, a goal typed before the close and
+        // its colour order): Play plays it on a board that takes input.
+        [Fact]
+        public void EditorSettingsFormClosedKeepsTheLevelThatPlayPlays()
+        {
+            try
+            {
+                StartScene("EditorLoader");
+                Boot.Run(600);
+                var app = Object.FindObjectOfType<AppView>().context.injectionBinder;
+                var level = app.GetInstance<ILevelList>().level;
+                var colors = app.GetInstance<IColors>().allColors;
+                var order = new List<ColorId>(level.colorSpawningOrder);
+                var goal = level.colorWinningConditions[0];
+
+                Object.FindObjectOfType<EditorHUDView>().OnLevelSettings();
+                Boot.Run(30);
+                Type(Object.FindObjectOfType<LevelSettingsView>().colorObjectiveGrid, 5, 15);
+                Object.FindObjectOfType<LevelSettingsView>().OnClose();
+                Object.FindObjectOfType<EditorHUDView>().OnPlay();
+                AppStart.Tap<PreStartView>(view => view.OnStart());
+                var played = AppStart.WaitForBoard().GetInstance<ILevel>();
+
+                Assert.True(Object.FindObjectOfType<BoardView>().acceptingInput);
+                Assert.Equal(order, played.colorSpawningOrder);
+                Assert.Contains(played.colorWinningConditions, kept => kept.colors.Contains(goal.colors[0]) && kept.amount == goal.amount);
+                Assert.Contains(played.colorWinningConditions, typed => typed.colors.Contains(colors[5]) && typed.amount == 15);
+            }
+            finally
+            {
+                EditorLoader.isActive = false;
+            }
+        }
+
         // Types number into the input of the settings form's row under grid.
         private static void Type(UIGrid grid, int row, int number)
         {

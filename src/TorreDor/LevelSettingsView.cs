@@ -2,9 +2,10 @@
  * The level editor's settings form (see ILevelSettingsView). The single values are kept as set
  * until the mediator reads them back. Each table keeps one number per row index and, when a row
  * prefab is given, shows each row under the table's grid as the row's icon, its name and an input
- * holding the number; reading a row takes what was typed into its input. SetElementBottleShow
- * shows the settings panel of one element bottle (and hides the others). The buttons raise the
- * close and calculate events.
+ * holding the number; reading a row takes what was typed into its input. Reset takes the rows away
+ * and keeps their numbers, typed ones included, so a closed form still answers the save with them.
+ * SetElementBottleShow shows the settings panel of one element bottle (and hides the others). The
+ * buttons raise the close and calculate events.
  */
 using System;
 using System.Collections.Generic;
@@ -272,6 +273,10 @@ namespace TorreDor
 
             public void Clear()
             {
+                foreach (KeyValuePair<int, UIInput> input in _inputs)
+                {
+                    _values[input.Key] = Get(input.Key, 0);
+                }
                 foreach (GameObject row in _rows)
                 {
                     if (row != null)
@@ -280,7 +285,6 @@ namespace TorreDor
                     }
                 }
                 _rows.Clear();
-                _values.Clear();
                 _inputs.Clear();
             }
         }
