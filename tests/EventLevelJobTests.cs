@@ -186,7 +186,7 @@ namespace TorreDor.Tests
             Assert.Contains(events, e => (string)e["tag"] == "startup" && (string)e["log"]["key"] == "PreLoadJson");
             Assert.Contains(events, e => (string)e["tag"] == "startup" && (string)e["log"]["key"] == "LoadJsonComplete");
             Assert.Contains(events, e => (string)e["tag"] == "login" && (string)e["log"]["account"] == uid && (int)e["log"]["level1"] == 5);
-            Assert.Equal(new[] { "4 begin ", "5 fail OutOfMoves", "5 begin ", "6 success " }, events
+            Assert.Equal(new[] { "5 begin ", "5 fail OutOfMoves", "6 begin ", "6 success " }, events
                 .Where(e => (string)e["tag"] == "mission" && (string)e["log"]["account"] == uid)
                 .Select(e => (string)e["log"]["missionid"] + " " + (string)e["log"]["operate"] + " " + (string)e["log"]["reason"]));
             Assert.Contains(events, e => (string)e["tag"] == "level" && (string)e["log"]["account"] == uid && (int)e["log"]["level"] == 6);

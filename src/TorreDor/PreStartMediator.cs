@@ -880,7 +880,7 @@ namespace TorreDor {
 				try
 				{
 					
-					PitayaData.Mission((ModelInstance.Instance.levelListService.currentLevelIndex).ToString(), "begin", "");
+					PitayaData.Mission((ModelInstance.Instance.levelListService.level.levelNum).ToString(), "begin", "");
 				}
 				catch
 				{
