@@ -68,26 +68,29 @@ namespace TorreDor.Tests
             Assert.Equal(1, AppStart.StartApp(save).GetInstance<IUser>().lastVedioAdTimes_2);
         }
 
+        // Out of lives (the next one due in 15 minutes), Start on level 1's start screen (a first start opens it by itself)
+        // offers the lives shop before any energy is spent; its refill, for the refill price, starts the level.
         [Fact]
-        public void TheLivesScreenRefillsTheLivesForTheRefillPriceAndSaves()
+        public void AStartWithNoLivesOffersTheLivesRefillFirstAndStartsAfterIt()
         {
             var save = AppStart.NewSave();
             var app = AppStart.StartOnMap(save);
             var user = app.GetInstance<IUser>();
             var price = app.GetInstance<IPricing>().refillLivesPrice;
+            var energy = user.energy;
             user.HandleCurrency(100 - user.currency, false, "test");
             user.lives = 0;
-            // The event the level start's life-mode path (StartGameLifeSystem) sends when the player is out of lives.
-            app.GetInstance<ManagedViewEventSignal>().Dispatch("!AddLives");
-            Boot.Run(30);
+            user.nextLiveAt = Alsanor.ThreadSafe.Time.EpochTime() + 15 * 60;
+            AppStart.Tap<PreStartView>(view => view.OnStart());
             Assert.EndsWith("|AddLives", app.GetInstance<IUIFlow>().screenStack);
+            Assert.Equal(energy, user.energy);
 
-            Find<AddLivesView>().OnBuyLives();
-            Boot.Run(30);
-
+            AppStart.Tap<AddLivesView>(view => view.OnBuyLives());
             Assert.Equal(app.GetInstance<ISettings>().maxLives, user.lives);
             Assert.Equal(100 - price, user.currency);
-            Assert.DoesNotContain("AddLives", app.GetInstance<IUIFlow>().screenStack);
+
+            Assert.Equal(PhaseType.ReceivingInput, AppStart.WaitForBoard().GetInstance<IGamePhases>().currentType);
+            Assert.Equal(energy - 1, user.energy);
             Assert.Equal(100 - price, AppStart.StartApp(save).GetInstance<IUser>().currency);
         }
 

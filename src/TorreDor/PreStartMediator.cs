@@ -673,7 +673,10 @@ namespace TorreDor {
 		private void StartGame() {
 			UnityLogHandler.Log("BeginLevel");
 			audioService.Play(AudioId.NeutralButton, true);
-			StartGameEnergySystem();
+			if(settings.useEnergySystem || user.lives > 0)
+				StartGameEnergySystem();
+			else
+				StartGameLifeSystem();
 
 			int displayLevel = levelList.currentLevelIndex;
 			if(displayLevel == 12 || displayLevel == 17)
@@ -923,7 +926,7 @@ namespace TorreDor {
 				managedViewEvent.Dispatch(UI_EVENT_START_GAME);
 			} else {
 				buyLivesEnvironment.completeHandler = delegate { 
-					managedViewEvent.Dispatch(UI_EVENT_START_GAME);
+					StartGameEnergySystem();
 				};
 				managedViewEvent.Dispatch("!AddLives");
 			}

@@ -70,7 +70,6 @@ namespace Alsanor.Wallet
                     {
                         managedViewEvent.Dispatch("!LivesAdded");
                     }
-					else
 					if (buyLivesEnvironment.completeHandler != null) 
 					{
 						buyLivesEnvironment.completeHandler ();
