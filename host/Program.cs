@@ -113,6 +113,19 @@ namespace TorreDor.Host
                             corner.isCallbackInvoke = true;
                         }
                     }
+                    // A page holds the gate node of each of its levels in level_lock (the path puts it at its level).
+                    var unlocks = UnityEngine.Object.FindObjectOfType<TorreDor.AppView>().context.injectionBinder.GetInstance<TorreDor.ILevelUnlockList>();
+                    var gates = new List<TorreDor.WorldMapLevelLockView>();
+                    for (var level = map.startLevel; level < map.startLevel + WorldMapList.LEVEL_NUM_PER_MAP; level++)
+                    {
+                        if (unlocks.GetLevelUnlockConfig(level) != null)
+                        {
+                            var gate = (TorreDor.WorldMapLevelLockView)SceneRoot.Add(SceneRoot.Child(go, "lock" + level, path), "TorreDor.WorldMapLevelLockView", path + "/lock" + level);
+                            gate.levelNum = level;
+                            gates.Add(gate);
+                        }
+                    }
+                    map.unlockLevelNodes = gates.ToArray();
                 } },
             // An event map (by its map id): one page "Map1" with its path's nodes "1".."12" (the event's levels), its long
             // challenge (a door, a tip panel and a progress node for each of the challenge's three levels) and its treasure
@@ -186,12 +199,14 @@ namespace TorreDor.Host
                     view.recommendAvatar = (UISprite)SceneRoot.Add(SceneRoot.Child(group, "recommendAvatar", path + "/recommend"), "UISprite", path + "/recommend/recommendAvatar");
                     // The four pre-boost slots (the level's items; the fourth takes the dice's), and the serial-victory
                     // box's reward groups of one, two and three items.
-                    view.buffItemController = Array.ConvertAll(SceneRoot.Children(go, path, "buffItem", 4),
-                        item => (TorreDor.BuffItemStateController)SceneRoot.Add(item, "TorreDor.BuffItemStateController", path + "/" + item.name));
+                    view.buffItemController = BuffItems(go, path, 4);
                     view.itemsOne = Items(go, path, "itemsOne", 1);
                     view.itemsTwo = Items(go, path, "itemsTwo", 2);
                     view.itemsThree = Items(go, path, "itemsThree", 3);
                 } },
+            // The mini level start screen's three pre-boost slots (the mini level's items).
+            { "^Prefabs/UI/NGUI/MiniPreStartScreen/MiniPreStartView$", (path, go) =>
+                ((TorreDor.MiniPreStartView)SceneRoot.Add(go, "TorreDor.MiniPreStartView", path)).buffItemController = BuffItems(go, path, 3) },
             // An objective's icon: a sprite with its view.
             { "/objectiveIconPrefab$", (path, go) =>
                 {
@@ -328,6 +343,17 @@ namespace TorreDor.Host
             // The event shop holds its item tips, and its item model (one item, copied for each item on sale).
             { "/EventShopScreen/EventShopView$", (path, go) => SceneRoot.Add(go, "EventShopItemTips", path) },
             { "/EventShopView/EventShopItemViewPrefab$", (path, go) => SceneRoot.Add(go, "TorreDor.EventShopItemView", path) },
+            // The gacha screen's credit exchange: a panel shown through its animator, with three items to pick from, each a
+            // picture in an object that animates in.
+            { "^Prefabs/UI/NGUI/GachaScreen/GachaView$", (path, go) =>
+                {
+                    var view = (TorreDor.GachaView)SceneRoot.Add(go, "TorreDor.GachaView", path);
+                    SceneRoot.Add(view.creditExchageView, "UnityEngine.Animator", path + "/creditExchageView");
+                    var items = SceneRoot.Children(view.creditExchageView, path + "/creditExchageView", "item", 3);
+                    view.exchangeItemsAnimation = Array.ConvertAll(items, item => (Animation)SceneRoot.Add(item, "UnityEngine.Animation", path + "/creditExchageView/" + item.name));
+                    view.creditExchageItems = Array.ConvertAll(items, item =>
+                        (UITexture)SceneRoot.Add(SceneRoot.Child(item, "icon", path + "/creditExchageView/" + item.name), "UITexture", path + "/creditExchageView/" + item.name + "/icon"));
+                } },
             // The mission screen (its view on the prefab itself): the list's scroll view (a panel) sits in two nodes of
             // the screen, as the view scales the list's clip by its fourth ancestor. The row and tab models are copied
             // for each mission and each tab; a row's progress sits in a bar of its own (shown and hidden), its claim
@@ -374,6 +400,12 @@ namespace TorreDor.Host
                 } },
             { @"/PuzzleView/book\d+/catalogPref$", (path, go) => SceneRoot.Add(go, "PuzzleCatalog", path) },
         };
+
+        private static TorreDor.BuffItemStateController[] BuffItems(GameObject root, string path, int count)
+        {
+            return Array.ConvertAll(SceneRoot.Children(root, path, "buffItem", count),
+                item => (TorreDor.BuffItemStateController)SceneRoot.Add(item, "TorreDor.BuffItemStateController", path + "/" + item.name));
+        }
 
         private static TorreDor.ShareAwardView[] Slots(GameObject root, string path, string name)
         {

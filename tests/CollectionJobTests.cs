@@ -77,7 +77,7 @@ namespace TorreDor.Tests
         public void ACreditExchangeOfAFullBarGivesAnItemNotYetOwned()
         {
             // A player who owns the pool's first item and has filled the credit bar (100) opens the gacha: the exchange
-            // shows. The host's gacha screen has no item slots, so the tap is on a blank one named for the item lacked.
+            // shows the item lacked, which the player picks.
             var save = AppStart.NewSave();
             var app = AppStart.StartApp(save);
             var user = app.GetInstance<IUser>();
@@ -85,9 +85,10 @@ namespace TorreDor.Tests
             user.gachaData.gachaCredit = 100;
             var view = Open<GachaView>(app, "!ShowGacha");
             Boot.Run(60);
-            Assert.True(view.exchangeLight.activeSelf);
+            var item = view.creditExchageItems[0].gameObject;
+            Assert.True(item.activeInHierarchy);
 
-            view.OnClickCreditItem(new GameObject("300102"));
+            view.OnClickCreditItem(item);
             Boot.Run(120);
 
             Assert.Equal(0, user.gachaData.gachaCredit);

@@ -221,6 +221,30 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void APreBoostPickedOnTheMiniStartIsPaidInCoinsWhenTheMiniLevelStarts()
+        {
+            // Level 1 won opens mini character 1's levels; the mini level (999) offers pre-boosts 101-103, 101 for 100 coins.
+            var app = StartOnTheMap(AppStart.NewSave(), player =>
+            {
+                player.SetStars(0, 3);
+                player.SetScore(0, 5000);
+                player.HandleCoin(0, 1000);
+            });
+            var user = app.GetInstance<IUser>();
+            var coins = user.coin;
+            AppStart.Tap<WorldMapMiniLevelView>(view => view.OnMiniLevelClick());
+            AppStart.Tap<MiniLevelView>(view => view.OnStartMiniGame());
+            Assert.Equal(new[] { 101, 102, 103 }, UnityEngine.Object.FindObjectOfType<MiniPreStartView>().buffItemController.Select(slot => slot.itemData.item_id));
+
+            AppStart.Tap<MiniPreStartView>(view => view.OnClickBuffItem(view.buffItemController[0].gameObject));
+            AppStart.Tap<MiniPreStartView>(view => view.OnStart());
+            AppStart.WaitForBoard();
+
+            Assert.Equal(coins - 100, user.coin);
+            Assert.True(app.GetInstance<IRoundStats>().prestartItems.ContainsKey("101"));
+        }
+
+        [Fact]
         public void AWinInTheSerialVictoryRangeCountsTheStreakAndMailsItsBoxReward()
         {
             // The backend runs the serial-victory activity with batch 1 (levels 1-20; its first step's box holds 100 coins).

@@ -105,6 +105,7 @@ namespace TorreDor.Tests
             var flow = app.GetInstance<IUIFlow>();
             user.storyPlayedData.Add("1");
             user.GMSetMaxLevel((settings.showRateUsAfterLevel - 1).ToString());
+            user.friendPoint = 30;
             var player = new GameObject("Player");
             UnityEngine.Object.DontDestroyOnLoad(player);
             player.AddComponent<Player>();
@@ -115,6 +116,10 @@ namespace TorreDor.Tests
             }
             UnityEngine.Object.Destroy(player);
             Boot.Run(180);
+            // The next level (10) is gated (level_lock): its gate shows first, and once paid the invite follows.
+            AppStart.Tap<LevelUnlockView>(view => view.UnlockWithFriendPoint());
+            AppStart.Tap<LevelUnlockView>(view => view.ConfirmUnlockWithFriendPoint());
+            Boot.Run(60);
             Assert.EndsWith("|Common", flow.screenStack);
             Assert.Equal(7, app.GetInstance<ICommonConfirm>().state);
 

@@ -285,8 +285,8 @@ namespace TorreDor.Tests
             }
             user.friendPoint = 40;
 
-            // Level 10 is locked (level_lock: 30 friend points or 300 coins).
-            AppStart.Tap<WorldMapView_New>(view => view.OnLevelLockClicked(10));
+            // Level 10 is locked (level_lock: 30 friend points or 300 coins): its node on the map is the gate.
+            AppStart.Tap<WorldMapLevelLockView>(node => node.GetComponentInParent<WorldMapPath_New>().OnLevelLockClicked(node));
             Assert.Contains("LevelUnlock", app.GetInstance<IUIFlow>().screenStack);
             AppStart.Tap<LevelUnlockView>(view => view.UnlockWithFriendPoint());
             AppStart.Tap<LevelUnlockView>(view => view.ConfirmUnlockWithFriendPoint());
