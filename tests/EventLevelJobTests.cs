@@ -245,6 +245,31 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void AMiniStartWithNoLivesOffersTheLivesRefillFirstAndStartsAfterIt()
+        {
+            var app = StartOnTheMap(AppStart.NewSave(), player =>
+            {
+                player.SetStars(0, 3);
+                player.SetScore(0, 5000);
+                player.HandleCurrency(100 - player.currency, false, "test");
+                player.lives = 0;
+                player.nextLiveAt = Alsanor.ThreadSafe.Time.EpochTime() + 15 * 60;
+            });
+            var user = app.GetInstance<IUser>();
+            var energy = user.energy;
+            AppStart.Tap<WorldMapMiniLevelView>(view => view.OnMiniLevelClick());
+            AppStart.Tap<MiniLevelView>(view => view.OnStartMiniGame());
+            AppStart.Tap<MiniPreStartView>(view => view.OnStart());
+            Assert.EndsWith("|AddLives", app.GetInstance<IUIFlow>().screenStack);
+            Assert.Equal(energy, user.energy);
+
+            AppStart.Tap<AddLivesView>(view => view.OnBuyLives());
+            Assert.Equal(PhaseType.ReceivingInput, AppStart.WaitForBoard().GetInstance<IGamePhases>().currentType);
+            Assert.Equal(app.GetInstance<ISettings>().maxLives, user.lives);
+            Assert.True(user.energy < energy);
+        }
+
+        [Fact]
         public void AWinInTheSerialVictoryRangeCountsTheStreakAndMailsItsBoxReward()
         {
             // The backend runs the serial-victory activity with batch 1 (levels 1-20; its first step's box holds 100 coins).

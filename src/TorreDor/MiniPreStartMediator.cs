@@ -421,7 +421,10 @@ namespace TorreDor
 			UnityLogHandler.Log("BeginLevel");
 			audioService.Play(AudioId.NeutralButton);
 			saveUser.Dispatch(true);
-			StartGameEnergySystem();
+			if(settings.useEnergySystem || user.lives > 0)
+				StartGameEnergySystem();
+			else
+				StartGameLifeSystem();
 
 			int currlevelIndex = levelList.currentLevelIndex;
 			if(currlevelIndex== 12 || currlevelIndex== 17){
@@ -606,7 +609,7 @@ namespace TorreDor
 			{
 				buyLivesEnvironment.completeHandler = () => 
 				{
-					managedViewEvent.Dispatch( UI_EVENT_START_GAME );
+					StartGameEnergySystem();
 				};
 				managedViewEvent.Dispatch("!AddLives");
 			}
