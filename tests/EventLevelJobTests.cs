@@ -197,7 +197,7 @@ namespace TorreDor.Tests
         }
 
         [Fact]
-        public void WinningTheLastMiniLevelFromItsMapNodeCollectsTheMiniCharacter()
+        public void WinningTheLastMiniLevelFromItsMapNodeCollectsTheMiniCharacterAndLeavingItsResultShowsTheMiniScreen()
         {
             var app = StartOnTheMap(AppStart.NewSave(), player =>
             {
@@ -218,6 +218,8 @@ namespace TorreDor.Tests
 
             Assert.Contains("MiniResult", app.GetInstance<IUIFlow>().screenStack);
             Assert.Equal(3, user.miniLevelData.GetLevelScoresByID(1).Count);
+            AppStart.Tap<MiniResultView>(view => view.OnCancel());
+            Assert.StartsWith("WorldMap|BottomAppHUD|AppHUD|MiniLevel", app.GetInstance<IUIFlow>().screenStack);
         }
 
         [Fact]
@@ -323,7 +325,7 @@ namespace TorreDor.Tests
         }
 
         [Fact]
-        public void AWonSerialLevelIsMarkedClearedForTodayAndTheSerialScreenMovesOnToTheNext()
+        public void AWonSerialLevelIsMarkedClearedForTodayAndTheSerialScreenOverTheEventMapMovesOnToTheNext()
         {
             AppStart.WhileTheBackendRuns(AppStart.Activity(400, "400,1"), () =>
             {
@@ -333,6 +335,7 @@ namespace TorreDor.Tests
                 AppStart.Tap<WorldMapSerialLevelView>(node => node.OnSerialLevelClick());
                 Assert.EndsWith("SerialLevel", app.GetInstance<IUIFlow>().screenStack);
                 AppStart.Tap<SerialLevelView>(view => view.OnStartClick());
+                Assert.Equal("EventWorldMap|BottomAppHUD|AppHUD|PreStart", app.GetInstance<IUIFlow>().screenStack);
                 AppStart.Tap<PreStartView>(view => view.OnStart());
                 var game = AppStart.WaitForBoard();
                 Assert.Equal(5001, game.GetInstance<ILevel>().levelNum);
@@ -342,8 +345,10 @@ namespace TorreDor.Tests
 
                 var user = app.GetInstance<IUser>();
                 Assert.True(user.IsSerialLevelClear(5000));
-                Assert.EndsWith("SerialLevel", app.GetInstance<IUIFlow>().screenStack);
+                Assert.Equal("EventWorldMap|BottomAppHUD|AppHUD|SerialLevel", app.GetInstance<IUIFlow>().screenStack);
                 Assert.Equal(5001, app.GetInstance<ILevelList>().currentLevelIndex);
+                AppStart.Tap<SerialLevelView>(view => view.OnCancel());
+                Assert.Equal("EventWorldMap|BottomAppHUD|AppHUD", app.GetInstance<IUIFlow>().screenStack);
                 // After a restart the serial node and screen still go on from the second level.
                 Assert.Equal(5001, AppStart.StartApp(save).GetInstance<IUIState>().serialLevel.GetSerialLevelState(new System.Collections.Generic.List<int> { 5000, 5001 }));
             });

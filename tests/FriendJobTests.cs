@@ -74,6 +74,19 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void WithNoFriendsTheAskForEnergyNoticesButtonLeavesTheRankingOpen()
+        {
+            app = AppStart.StartOnMap(AppStart.NewSave());
+            app.GetInstance<IUser>().userName = "Player";
+            AppStart.Tap<AppHUDView>(view => view.OnAddEnergy());
+            AppStart.Tap<AddEnergyView>(view => view.OnAskFriends());
+            AppStart.Tap<CommonView>(view => view.OnConfirmClick());
+
+            Assert.EndsWith("|AddEnergy|Rank", app.GetInstance<IUIFlow>().screenStack);
+            Assert.True(Find<RankView>().gameObject.activeInHierarchy);
+        }
+
+        [Fact]
         public void TheRankingListsTheFriendsTakesAHeartToOneAndSavesTheChosenBanner()
         {
             var save = AppStart.NewSave();
