@@ -303,9 +303,12 @@ namespace UnityEngine
             if (value is Array array)
             {
                 Array copy = (Array)array.Clone();
-                for (int i = 0; i < copy.Length && !array.GetType().GetElementType().IsValueType; i++)
+                if (!array.GetType().GetElementType().IsValueType)
                 {
-                    copy.SetValue(CopyValue(copy.GetValue(i), map), i);
+                    for (int i = 0; i < copy.Length; i++)
+                    {
+                        copy.SetValue(CopyValue(copy.GetValue(i), map), i);
+                    }
                 }
                 return copy;
             }
