@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using strange.extensions.context.impl;
+using strange.extensions.injector.api;
 using TorreDor.Host;
 using UnityEngine;
 using Xunit;
@@ -9,7 +10,7 @@ namespace TorreDor.Tests
 {
     // The developer scenes as the host starts them by name: the scene's root built, the frames run, then driven by
     // keys and the OnGUI buttons.
-    public class DeveloperSceneTests
+    public class DeveloperSceneTests : System.IDisposable
     {
         private readonly List<string> log = new List<string>();
 
@@ -24,6 +25,19 @@ namespace TorreDor.Tests
             Boot.Setup(save);
             Boot.LoadScene(name);
             Boot.Run(5);
+        }
+
+        // The level editor started as the host starts it, its app context once it has loaded.
+        private IInjectionBinder StartEditor()
+        {
+            StartScene("EditorLoader");
+            Boot.Run(600);
+            return Object.FindObjectOfType<AppView>().context.injectionBinder;
+        }
+
+        public void Dispose()
+        {
+            EditorLoader.isActive = false;
         }
 
         private void Logged(string condition, string stackTrace, LogType type)
@@ -78,24 +92,15 @@ namespace TorreDor.Tests
         [Fact]
         public void EditorLoaderStartsTheEditorAndSavingWritesTheLevelsIntoTheSave()
         {
-            try
-            {
-                StartScene("EditorLoader");
-                Boot.Run(600);
-                var app = Object.FindObjectOfType<AppView>().context.injectionBinder;
-                Assert.Contains(app.GetInstance<IUIFlow>().screenStackHistory, stack => stack.Contains("EditorHUD"));
-                Assert.DoesNotContain(app.GetInstance<IUIFlow>().screenStackHistory, stack => stack.Contains("WorldMap"));
+            var app = StartEditor();
+            Assert.Contains(app.GetInstance<IUIFlow>().screenStackHistory, stack => stack.Contains("EditorHUD"));
+            Assert.DoesNotContain(app.GetInstance<IUIFlow>().screenStackHistory, stack => stack.Contains("WorldMap"));
 
-                Object.FindObjectOfType<EditorHUDView>().OnSave();
-                Boot.Run(30);
-                var written = Path.Combine(save, "Resources", "Configuration", "normal_level_1.json");
-                Assert.True(File.Exists(written));
-                Assert.Contains("\"00000\"", File.ReadAllText(written));
-            }
-            finally
-            {
-                EditorLoader.isActive = false;
-            }
+            Object.FindObjectOfType<EditorHUDView>().OnSave();
+            Boot.Run(30);
+            var written = Path.Combine(save, "Resources", "Configuration", "normal_level_1.json");
+            Assert.True(File.Exists(written));
+            Assert.Contains("\"00000\"", File.ReadAllText(written));
         }
 
         // The editor's whole job: brushes picked by key place and remove a blocker on the tapped cells, the settings form
@@ -104,65 +109,56 @@ namespace TorreDor.Tests
         [Fact]
         public void EditorEditsALevelPlaysItAndSavesIt()
         {
-            try
-            {
-                StartScene("EditorLoader");
-                Boot.Run(600);
-                var app = Object.FindObjectOfType<AppView>().context.injectionBinder;
-                var game = Object.FindObjectOfType<GameContextView>().context.injectionBinder;
-                var board = game.GetInstance<IBoard>();
-                var level = app.GetInstance<ILevelList>().level;
-                var cells = System.Array.FindAll(Object.FindObjectsOfType<TouchIndex>(), cell => !board.IsInvisible(cell.index));
-                int placed = cells[10].index, removed = cells[11].index;
+            var app = StartEditor();
+            var game = Object.FindObjectOfType<GameContextView>().context.injectionBinder;
+            var board = game.GetInstance<IBoard>();
+            var level = app.GetInstance<ILevelList>().level;
+            var cells = System.Array.FindAll(Object.FindObjectsOfType<TouchIndex>(), cell => !board.IsInvisible(cell.index));
+            int placed = cells[10].index, removed = cells[11].index;
 
-                Press(KeyCode.Alpha1);
-                TapCell(cells[10]);
-                TapCell(cells[11]);
-                Press(KeyCode.Escape);
-                TapCell(cells[11]);
-                Assert.Equal("+", level.GetFromLayer("items", "types", board.GetGridX(placed), board.GetGridY(placed)));
-                Assert.Equal("*", level.GetFromLayer("items", "types", board.GetGridX(removed), board.GetGridY(removed)));
+            Press(KeyCode.Alpha1);
+            TapCell(cells[10]);
+            TapCell(cells[11]);
+            Press(KeyCode.Escape);
+            TapCell(cells[11]);
+            Assert.Equal("+", level.GetFromLayer("items", "types", board.GetGridX(placed), board.GetGridY(placed)));
+            Assert.Equal("*", level.GetFromLayer("items", "types", board.GetGridX(removed), board.GetGridY(removed)));
 
-                Object.FindObjectOfType<EditorHUDView>().OnLevelSettings();
-                Boot.Run(30);
-                var form = Object.FindObjectOfType<LevelSettingsView>();
-                form.title = "edited";
-                form.moves = 7;
-                Type(form.colorObjectiveGrid, 1, 15);
-                Type(form.spawnRatioGrid, 0, 30);
-                Type(form.colorOrderGrid, 4, 4);
-                Object.FindObjectOfType<EditorHUDView>().OnPlay();
-                AppStart.Tap<PreStartView>(view => view.OnStart());
-                Boot.Run(300);
-                AppStart.Tap<GameHUDView>(view => view.OnPause());
-                var played = game.GetInstance<ILevel>();
-                var colors = app.GetInstance<IColors>().allColors;
-                Assert.Equal(7, played.maxMoves);
-                Assert.Equal("edited", played.name);
-                Assert.Contains(played.colorWinningConditions, goal => goal.colors.Contains(colors[1]) && goal.amount == 15);
-                Assert.Equal(30, played.itemSpawnPercentages["Dirt_1"]);
-                Assert.Equal(colors[4], played.colorSpawningOrder[4]);
-                Assert.True(board.GetItemAt(LayerId.Items, placed).HasComponent(CId.Blocking));
-                Assert.False(board.GetItemAt(LayerId.Items, removed).HasComponent(CId.Blocking));
+            Object.FindObjectOfType<EditorHUDView>().OnLevelSettings();
+            Boot.Run(30);
+            var form = Object.FindObjectOfType<LevelSettingsView>();
+            form.title = "edited";
+            form.moves = 7;
+            Type(form.colorObjectiveGrid, 1, 15);
+            Type(form.spawnRatioGrid, 0, 30);
+            Type(form.colorOrderGrid, 4, 4);
+            Object.FindObjectOfType<EditorHUDView>().OnPlay();
+            AppStart.Tap<PreStartView>(view => view.OnStart());
+            Boot.Run(300);
+            AppStart.Tap<GameHUDView>(view => view.OnPause());
+            var played = game.GetInstance<ILevel>();
+            var colors = app.GetInstance<IColors>().allColors;
+            Assert.Equal(7, played.maxMoves);
+            Assert.Equal("edited", played.name);
+            Assert.Contains(played.colorWinningConditions, goal => goal.colors.Contains(colors[1]) && goal.amount == 15);
+            Assert.Equal(30, played.itemSpawnPercentages["Dirt_1"]);
+            Assert.Equal(colors[4], played.colorSpawningOrder[4]);
+            Assert.True(board.GetItemAt(LayerId.Items, placed).HasComponent(CId.Blocking));
+            Assert.False(board.GetItemAt(LayerId.Items, removed).HasComponent(CId.Blocking));
 
-                AppStart.Tap<PauseView>(view => view.OnQuit());
-                AppStart.Tap<SurrenderView>(view => view.OnClose());
-                AppStart.Tap<DefeatView>(view => view.OnClose());
-                Assert.Equal("Game|EditorHUD", app.GetInstance<IUIFlow>().screenStack);
+            AppStart.Tap<PauseView>(view => view.OnQuit());
+            AppStart.Tap<SurrenderView>(view => view.OnClose());
+            AppStart.Tap<DefeatView>(view => view.OnClose());
+            Assert.Equal("Game|EditorHUD", app.GetInstance<IUIFlow>().screenStack);
 
-                Object.FindObjectOfType<EditorHUDView>().OnSave();
-                Boot.Run(30);
-                var written = Alsanor.Foundation.Json.JSON.Deserialize(File.ReadAllText(Path.Combine(save, "Resources", "Configuration", "normal_level_1.json")));
-                var read = new Level(app.GetInstance<ISettings>(), app.GetInstance<IGameConfig>(), app.GetInstance<IColors>());
-                read.Update(written.GetDictionary("content")["00000"]);
-                Assert.Equal(LitJson.JsonMapper.ToJson(level.Serialize()), LitJson.JsonMapper.ToJson(read.Serialize()));
-                Assert.Equal("edited", read.name);
-                Assert.Equal("+", read.GetFromLayer("items", "types", board.GetGridX(placed), board.GetGridY(placed)));
-            }
-            finally
-            {
-                EditorLoader.isActive = false;
-            }
+            Object.FindObjectOfType<EditorHUDView>().OnSave();
+            Boot.Run(30);
+            var written = Alsanor.Foundation.Json.JSON.Deserialize(File.ReadAllText(Path.Combine(save, "Resources", "Configuration", "normal_level_1.json")));
+            var read = new Level(app.GetInstance<ISettings>(), app.GetInstance<IGameConfig>(), app.GetInstance<IColors>());
+            read.Update(written.GetDictionary("content")["00000"]);
+            Assert.Equal(LitJson.JsonMapper.ToJson(level.Serialize()), LitJson.JsonMapper.ToJson(read.Serialize()));
+            Assert.Equal("edited", read.name);
+            Assert.Equal("+", read.GetFromLayer("items", "types", board.GetGridX(placed), board.GetGridY(placed)));
         }
 
         // Closing the settings form with its own close keeps the level (its colour goal, a goal typed before the close and
@@ -170,33 +166,24 @@ namespace TorreDor.Tests
         [Fact]
         public void EditorSettingsFormClosedKeepsTheLevelThatPlayPlays()
         {
-            try
-            {
-                StartScene("EditorLoader");
-                Boot.Run(600);
-                var app = Object.FindObjectOfType<AppView>().context.injectionBinder;
-                var level = app.GetInstance<ILevelList>().level;
-                var colors = app.GetInstance<IColors>().allColors;
-                var order = new List<ColorId>(level.colorSpawningOrder);
-                var goal = level.colorWinningConditions[0];
+            var app = StartEditor();
+            var level = app.GetInstance<ILevelList>().level;
+            var colors = app.GetInstance<IColors>().allColors;
+            var order = new List<ColorId>(level.colorSpawningOrder);
+            var goal = level.colorWinningConditions[0];
 
-                Object.FindObjectOfType<EditorHUDView>().OnLevelSettings();
-                Boot.Run(30);
-                Type(Object.FindObjectOfType<LevelSettingsView>().colorObjectiveGrid, 5, 15);
-                Object.FindObjectOfType<LevelSettingsView>().OnClose();
-                Object.FindObjectOfType<EditorHUDView>().OnPlay();
-                AppStart.Tap<PreStartView>(view => view.OnStart());
-                var played = AppStart.WaitForBoard().GetInstance<ILevel>();
+            Object.FindObjectOfType<EditorHUDView>().OnLevelSettings();
+            Boot.Run(30);
+            Type(Object.FindObjectOfType<LevelSettingsView>().colorObjectiveGrid, 5, 15);
+            Object.FindObjectOfType<LevelSettingsView>().OnClose();
+            Object.FindObjectOfType<EditorHUDView>().OnPlay();
+            AppStart.Tap<PreStartView>(view => view.OnStart());
+            var played = AppStart.WaitForBoard().GetInstance<ILevel>();
 
-                Assert.True(Object.FindObjectOfType<BoardView>().acceptingInput);
-                Assert.Equal(order, played.colorSpawningOrder);
-                Assert.Contains(played.colorWinningConditions, kept => kept.colors.Contains(goal.colors[0]) && kept.amount == goal.amount);
-                Assert.Contains(played.colorWinningConditions, typed => typed.colors.Contains(colors[5]) && typed.amount == 15);
-            }
-            finally
-            {
-                EditorLoader.isActive = false;
-            }
+            Assert.True(Object.FindObjectOfType<BoardView>().acceptingInput);
+            Assert.Equal(order, played.colorSpawningOrder);
+            Assert.Contains(played.colorWinningConditions, kept => kept.colors.Contains(goal.colors[0]) && kept.amount == goal.amount);
+            Assert.Contains(played.colorWinningConditions, typed => typed.colors.Contains(colors[5]) && typed.amount == 15);
         }
 
         // Types number into the input of the settings form's row under grid.
