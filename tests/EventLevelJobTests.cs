@@ -355,6 +355,16 @@ namespace TorreDor.Tests
                 Assert.EndsWith("EventSpecialLevel", app.GetInstance<IUIFlow>().screenStack);
                 AppStart.Tap<EventSpecialLevelView>(view => view.OnStart());
                 AppStart.Tap<PreStartView>(view => view.OnStart());
+                // Retried from the pause screen: its popup comes back over the event map, and its close goes back there.
+                AppStart.WaitForBoard();
+                AppStart.Tap<GameHUDView>(view => view.OnPause());
+                AppStart.Tap<PauseView>(view => view.OnReplay());
+                Assert.Equal("EventWorldMap|BottomAppHUD|AppHUD|EventSpecialLevel", app.GetInstance<IUIFlow>().screenStack);
+                AppStart.Tap<EventSpecialLevelView>(view => view.OnCancel());
+                Assert.Equal("EventWorldMap|BottomAppHUD|AppHUD", app.GetInstance<IUIFlow>().screenStack);
+                AppStart.Tap<WorldMapEventSpecialLevelView>(node => node.OnSpecialLevelClick());
+                AppStart.Tap<EventSpecialLevelView>(view => view.OnStart());
+                AppStart.Tap<PreStartView>(view => view.OnStart());
                 var game = AppStart.WaitForBoard();
                 Assert.Equal(4001, game.GetInstance<ILevel>().levelNum);
                 PlayUntil(game, () => app.GetInstance<IUIFlow>().screenStack.Contains("Victory"));
