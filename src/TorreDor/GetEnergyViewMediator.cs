@@ -22,6 +22,9 @@ namespace TorreDor
         [Inject]
         public IAdConfigDic adConfigDic { get; set; }
 
+        [Inject]
+        public IMFS mfs { get; set; }
+
         protected override void WireUp()
         {
             view.onCancel += OnCancel;
@@ -62,6 +65,7 @@ namespace TorreDor
         void OnAskFor()
         {
             audioService.Play(AudioId.NeutralButton);
+            mfs.type = "ask_for_energy";
             managedViewEvent.Dispatch(PopupActionEvent.AskFriends);
         }
 
