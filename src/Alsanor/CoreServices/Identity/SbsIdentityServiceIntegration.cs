@@ -113,7 +113,11 @@ namespace Alsanor.CoreServices.Identity
                     var oldPassportOption = passbook.GetIdentityOf(identity.IdentityProvider.Id);
 
                     var associdationResponse = response.BodyString.Deserialize<AssociationResponse>();
-                    var associdationResponseUserIds = associdationResponse.user_ids;
+                    var associdationResponseUserIds = associdationResponse != null ? associdationResponse.user_ids : null;
+                    if (associdationResponseUserIds == null)
+                    {
+                        return Result(IdentityResult.IdentityUnverified);
+                    }
 
                     if (associdationResponseUserIds.Length == 0)
                     {
@@ -368,13 +372,15 @@ namespace Alsanor.CoreServices.Identity
                 // local passports are already gone.
                 _context.Passbook.Clear();
                 // Re-enters the primary flow as the remote user with the conflict's ETag. The
-                // final result is relabelled IdentityChanged when a passport existed before, and
-                // IdentityChangedFromNone otherwise.
+                // final result, unless IdentityUnverified, is relabelled IdentityChanged when a
+                // passport existed before, and IdentityChangedFromNone otherwise.
                 return _context.SbsIdentityServiceIntegration.AssociatePrimaryIdentity(
                     _context.Passbook,
                     _remoteId,
                     _context.Identity,
-                    _etag).Map(a => _conflictType == ConflictType.OldIdStateVsNewIdState
+                    _etag).Map(a => a == IdentityResult.IdentityUnverified
+                                         ? a
+                                         : _conflictType == ConflictType.OldIdStateVsNewIdState
                                          ? IdentityResult.IdentityChanged
                                          : IdentityResult.IdentityChangedFromNone);
             }
@@ -414,8 +420,13 @@ namespace Alsanor.CoreServices.Identity
                     return Result(IdentityResult.IdentityUnverified);
                 }
 
-                // Only the presence of user_id in the body is checked; the status code of the
-                // new-user response is not examined.
+                // A non-success status of the new-user response gives IdentityUnverified; otherwise
+                // the presence of user_id in the body is checked.
+                var newUserStatus = (int) response.StatusCode;
+                if (newUserStatus < 200 || newUserStatus > 299)
+                {
+                    return Result(IdentityResult.IdentityUnverified);
+                }
                 var newUser = response.BodyString.Deserialize<NewUser>();
 
                 // An empty or missing id surfaces as an exception to whoever calls HandleDecision,
@@ -430,7 +441,7 @@ namespace Alsanor.CoreServices.Identity
                                                                                        newUser.user_id,
                                                                                        _context.Identity,
                                                                                        null).Map(
-                    a => IdentityResult.IdentityChangedToNew);
+                    a => a == IdentityResult.IdentityUnverified ? a : IdentityResult.IdentityChangedToNew);
             }
         }
 
