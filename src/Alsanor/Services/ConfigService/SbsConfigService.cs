@@ -209,6 +209,11 @@ namespace Alsanor.Services.ConfigService
                 ? _configLoader.GetBundledConfigs()
                 : _configLoader.GetFetchedConfigs();
 
+            if (configs == null)
+            {
+                configs = _configLoader.GetBundledConfigs();
+            }
+
             return ABTestRequirements.RequiredAbTestsOnly(configs.ab_tests, _customValidators);
         }
 
