@@ -45,6 +45,7 @@ namespace Alsanor.Services.Identity
                             resultHandler(identity);
                             return;
                         }
+                        resultHandler(Maybe.Return<Identity>(null));
                     }
                     else
                     {
