@@ -97,7 +97,11 @@ namespace Alsanor.Services.Identity
      
                 foreach (var secondaryIdentity in secondaryIdentitites)
                 {
-                    stateProvider.AssociateSecondaryIdentity(passbook, secondaryIdentity);
+                    var secondaryResult = stateProvider.AssociateSecondaryIdentity(passbook, secondaryIdentity);
+                    if (!secondaryResult.IsSuccess())
+                    {
+                        MakeGameHandleIdentityResult(HandleAssociationResult(secondaryResult, new List<Identity>()));
+                    }
                 }
 
                 PassBook.SavePassbook(passbook, PassbookDirectory);
