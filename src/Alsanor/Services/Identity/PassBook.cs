@@ -20,7 +20,7 @@ namespace Alsanor.Services.Identity
             try
             {
                 AtomicFile.WriteAllTextAtomic(Path.Combine(directory, FILE_NAME), JSON.Serialize(passbook, false, 1, ' '));
-            } catch {}
+            } catch (System.Exception e) { UnityEngine.Debug.LogError("PassBook: could not save the passbook: " + e.Message); }
         }
 
         public static PassBook LoadPassbook(string directory)
