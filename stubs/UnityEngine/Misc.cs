@@ -64,8 +64,9 @@ namespace UnityEngine
     }
 
     // There is no Java side: calls do nothing and return the default value.
-    public class AndroidJavaObject
+    public class AndroidJavaObject : System.IDisposable
     {
+        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

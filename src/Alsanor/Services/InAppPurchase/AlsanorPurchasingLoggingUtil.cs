@@ -32,8 +32,10 @@ namespace Alsanor.Services.InAppPurchase
 
         static void SetAndroidVerboseLogging(bool value)
         {
-            AndroidJavaClass abi = new AndroidJavaClass("com.alsanor.androidstore.utils.IabHelper");
-            abi.SetStatic<bool>("ForceInfoLog", value);
+            using (AndroidJavaClass abi = new AndroidJavaClass("com.alsanor.androidstore.utils.IabHelper"))
+            {
+                abi.SetStatic<bool>("ForceInfoLog", value);
+            }
         }
 	}
 }
