@@ -43,14 +43,14 @@ public class AvatarContainer : MonoBehaviour
         {
             if (_enable != value)
             {
-                _enable = value;
-                
-                if (!_enable)
+                if (!value)
                 {
                     SetState(AvatarState.Disabled);
+                    _enable = value;
                 }
                 else
                 {
+                    _enable = value;
                     SetState(AvatarState.Normal);
                 }
             }
