@@ -7,14 +7,15 @@ using UnityEngine;
 public class BounceBall : MonoBehaviour
 {
 	public bool isBounce = true;
+	private static readonly System.Random random = new System.Random();
 	void OnCollisionEnter2D(Collision2D coll)
 	{	
 		if(!isBounce)
 		{
 			return;
 		}
-		float x = (float)(new System.Random().Next(10));
-		float y = (float)(new System.Random().Next(15));
+		float x = (float)(random.Next(10));
+		float y = (float)(random.Next(15));
 		
 		if(coll != null && (Object)coll.rigidbody != null)
 		{
