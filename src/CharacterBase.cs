@@ -28,6 +28,8 @@ public class CharacterBase : MonoBehaviour
 
 	string currentState = "";
 
+	Coroutine idleCoroutine;
+
 
 	// Use this for initialization
 	void Start ()
@@ -63,10 +65,13 @@ public class CharacterBase : MonoBehaviour
 	{
 		currentState = state;
 		//如果是idle，播放随机动作
+		if (idleCoroutine != null) {
+			StopCoroutine (idleCoroutine);
+			idleCoroutine = null;
+		}
 		if (currentState == CharacterConstants.STATE_IDLE) {
-			StartCoroutine (playRandomIdleAnimation ());
+			idleCoroutine = StartCoroutine (playRandomIdleAnimation ());
 		} else {
-			StopCoroutine (playRandomIdleAnimation ());
 			SetAnimation (state, true);
 		}
 
