@@ -50,7 +50,7 @@ public class CharacterDragDropItem : UIDragDropItem
 	{
 		// Lerp covers a fixed share of the remaining gap each frame (about 6.7% at 60 fps for
 		// drop, a third of that for walk), so the pet never lands exactly. Arrival is judged by
-		// the y gap alone at 0.1, after which no branch moves the pet.
+		// the y gap at 0.1 (and for walk the x gap too), after which no branch moves the pet.
 		if (character.GetState () == CharacterConstants.STATE_DROP) {
 			if (Mathf.Abs (targetPosition.y - this.transform.localPosition.y) <= 0.1f) {
 				character.SetState (CharacterConstants.STATE_IDLE);
@@ -58,7 +58,7 @@ public class CharacterDragDropItem : UIDragDropItem
 			transform.localPosition = Vector3.Lerp (transform.localPosition, targetPosition, Time.deltaTime * CharacterConstants.DROP_SPEED);
 		} else {
 			if (character.GetState () == CharacterConstants.STATE_WALK) {
-				if (Mathf.Abs (targetPosition.y - this.transform.localPosition.y) <= 0.1f) {
+				if (Mathf.Abs (targetPosition.y - this.transform.localPosition.y) <= 0.1f && Mathf.Abs (targetPosition.x - this.transform.localPosition.x) <= 0.1f) {
 					character.SetState (CharacterConstants.STATE_IDLE);
 				}
 				//角色动态排序
@@ -71,6 +71,7 @@ public class CharacterDragDropItem : UIDragDropItem
 	public override void StartDragging ()
 	{
 		MypageView mypageView = base.GetComponentInParent<MypageView> ();
+		isUpdateSortingLayer = true;
 	}
 
 	protected override void OnDragDropMove (Vector2 delta)
