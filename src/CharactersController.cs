@@ -53,6 +53,8 @@ public class CharactersController : MonoBehaviour
 						int i = int.Parse (szPos [0]);
 						int j = int.Parse (szPos [1]);
 						index = grid.getGridByIndex (i, j);
+					} else {
+						index = grid.getRandomIndex (true);
 					}
 
 
