@@ -13,6 +13,8 @@ public class ComboView : MonoBehaviour
 	public Animator comboNumAnimator;
 	public UILabel comboNumLabel;
 
+	private Coroutine hideNumRoutine;
+
 	public void SetComboNum (int num)
 	{
 		if (num == 0) {
@@ -30,7 +32,10 @@ public class ComboView : MonoBehaviour
 			}
 			comboNumAnimator.SetInteger ("state", 1);
 
-			StartCoroutine (DelayHideNum ());
+			if (hideNumRoutine != null) {
+				StopCoroutine (hideNumRoutine);
+			}
+			hideNumRoutine = StartCoroutine (DelayHideNum ());
 		}
 	}
 
