@@ -14,7 +14,7 @@ public class EventShopItemTips : MonoBehaviour
 
     void Start()
     {
-        if(this == PanelTips)
+        if(gameObject == PanelTips)
         {
             Debug.LogError("PanelTips script target can't be this, please see OnEnable and OnDisable");
         }
