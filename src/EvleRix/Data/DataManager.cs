@@ -87,7 +87,7 @@ namespace EvleRix.Data
         {
             StringBuilder sb = new StringBuilder();
             sb.Append(this.orderid).Append(this.iapid).Append(this.amount).Append(this.timestamp);
-            return sb.GetHashCode();
+            return sb.ToString().GetHashCode();
         }
     }
     public class CommonEvent : BaseEvent
@@ -154,7 +154,7 @@ namespace EvleRix.Data
         {
             StringBuilder sb = new StringBuilder();
             sb.Append(this.account).Append(this.level1).Append(this.timestamp);
-            return sb.GetHashCode();
+            return sb.ToString().GetHashCode();
         }
     }
     public class CustomEvent : CommonEvent
@@ -182,7 +182,7 @@ namespace EvleRix.Data
                 return false;
             }
             bool b = this.eventid.Equals(localCaptain.eventid);
-            bool d = this.eventid.Equals(localCaptain.event_time);
+            bool d = this.event_time.Equals(localCaptain.event_time);
             bool c = this.event_data.Equals(localCaptain.event_data);
             if (b && d && c)
             {
@@ -195,7 +195,7 @@ namespace EvleRix.Data
         {
             StringBuilder sb = new StringBuilder();
             sb.Append(this.eventid).Append(this.event_time).Append(this.event_data);
-            return sb.GetHashCode();
+            return sb.ToString().GetHashCode();
         }
     }
     public class DeviceEvent : BaseEvent
@@ -253,7 +253,7 @@ namespace EvleRix.Data
         {
             StringBuilder sb = new StringBuilder();
             sb.Append(this.deviceid).Append(this.timestamp);
-            return sb.GetHashCode();
+            return sb.ToString().GetHashCode();
         }
     }
     public class EventManager
@@ -755,7 +755,7 @@ namespace EvleRix.Data
         {
             StringBuilder sb = new StringBuilder();
             sb.Append(this.account).Append(this.level).Append(this.timestamp).Append(this.level_type);
-            return sb.GetHashCode();
+            return sb.ToString().GetHashCode();
         }
     }
     public class LoginEvent : CommonEvent
@@ -787,7 +787,7 @@ namespace EvleRix.Data
         {
             StringBuilder sb = new StringBuilder();
             sb.Append(this.account).Append(this.account_type).Append(this.gameserver).Append(this.timestamp);
-            return sb.GetHashCode();
+            return sb.ToString().GetHashCode();
         }
     }
     public class MarketEvent : CommonEvent
@@ -841,7 +841,7 @@ namespace EvleRix.Data
             StringBuilder sb = new StringBuilder();
             sb.Append(this.marketid).Append(this.alter_key).
                 Append(this.alter_quantity).Append(this.quantity).Append(this.free);
-            return sb.GetHashCode();
+            return sb.ToString().GetHashCode();
         }
     }
     public class MissionEvent : CommonEvent
@@ -885,7 +885,7 @@ namespace EvleRix.Data
         {
             StringBuilder sb = new StringBuilder();
             sb.Append(this.missionid).Append(this.operate).Append(this.reason);
-            return sb.GetHashCode();
+            return sb.ToString().GetHashCode();
         }
     }
     public class MissionProcessEvent : CommonEvent
@@ -919,7 +919,7 @@ namespace EvleRix.Data
         {
             StringBuilder sb = new StringBuilder();
             sb.Append(this.missionid).Append(this.mission_data);
-            return sb.GetHashCode();
+            return sb.ToString().GetHashCode();
         }
     }
     public class StartUpEvent : BaseEvent
@@ -976,7 +976,7 @@ namespace EvleRix.Data
         {
             StringBuilder sb = new StringBuilder();
             sb.Append(this.key).Append(this.timestamp).Append(this.deviceid);
-            return sb.GetHashCode();
+            return sb.ToString().GetHashCode();
         }
     }
     public class TokenEvent : CommonEvent
@@ -1022,7 +1022,7 @@ namespace EvleRix.Data
         {
             StringBuilder sb = new StringBuilder();
             sb.Append(this.key).Append(this.quantity).Append(this.timestamp);
-            return sb.GetHashCode();
+            return sb.ToString().GetHashCode();
         }
     }
 }
