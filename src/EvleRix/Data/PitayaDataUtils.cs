@@ -24,7 +24,7 @@ namespace EvleRix.Data
             System.Guid id = System.Guid.NewGuid();
             System.Random random = new System.Random();
             string test = id.ToString();
-            int randomLength = random.Next(1, 11);
+            int randomLength = strLength;
             if (test.Length > randomLength)
             {
                 return test.Substring(0, randomLength);
@@ -44,7 +44,7 @@ namespace EvleRix.Data
                 }
                 else
                 {
-                    deviceID = GetCombineDeviceID();
+                    deviceID = Application.platform == RuntimePlatform.Android ? GetCombineDeviceID() : null;
                     if (string.IsNullOrEmpty(deviceID))
                     {
                         deviceID = GenerateRandomDeviceID();
@@ -82,6 +82,10 @@ namespace EvleRix.Data
 
         public static string GetMemorySize()
         {
+            if (Application.platform != RuntimePlatform.Android)
+            {
+                return GetPCMemorySize();
+            }
             return GetAndroidMemorySize();
         }
 
@@ -107,7 +111,7 @@ namespace EvleRix.Data
         {
 
             string countryCode = "unknow";
-            countryCode = GetAndroidCountryCode();
+            countryCode = Application.platform == RuntimePlatform.Android ? GetAndroidCountryCode() : GetPcCountryCode();
             if (!string.IsNullOrEmpty(countryCode))
             {
                 return countryCode;
@@ -146,25 +150,31 @@ namespace EvleRix.Data
 
         private static string GetAndroidMemorySize()
         {
-            var deviceInfo = new AndroidJavaClass("com.evlerix.deviceinfo.Device");
-            var memorySize = deviceInfo.CallStatic<long>("GetMemorySize");
-            return string.Format("{0}GB", Mathf.CeilToInt(memorySize / 1024 / 1024 / 1000));
+            using (var deviceInfo = new AndroidJavaClass("com.evlerix.deviceinfo.Device"))
+            {
+                var memorySize = deviceInfo.CallStatic<long>("GetMemorySize");
+                return string.Format("{0}GB", Mathf.CeilToInt(memorySize / 1024f / 1024f / 1000f));
+            }
         }
 
         private static string GetAndroidCountryCode()
         {
-            var unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject activity = unityClass.GetStatic<AndroidJavaObject>("currentActivity");
-            var deviceInfo = new AndroidJavaClass("com.evlerix.deviceinfo.Device");
-            return deviceInfo.CallStatic<string>("GetCountryCode",activity);
+            using (var unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (AndroidJavaObject activity = unityClass.GetStatic<AndroidJavaObject>("currentActivity"))
+            using (var deviceInfo = new AndroidJavaClass("com.evlerix.deviceinfo.Device"))
+            {
+                return deviceInfo.CallStatic<string>("GetCountryCode",activity);
+            }
         }
 
         private static string GetCombineDeviceID()
         {
-            var unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject activity = unityClass.GetStatic<AndroidJavaObject>("currentActivity");
-            var deviceInfo = new AndroidJavaClass("com.evlerix.deviceinfo.Device");
-            return deviceInfo.CallStatic<string>("GetCombineDeviceId", activity);
+            using (var unityClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (AndroidJavaObject activity = unityClass.GetStatic<AndroidJavaObject>("currentActivity"))
+            using (var deviceInfo = new AndroidJavaClass("com.evlerix.deviceinfo.Device"))
+            {
+                return deviceInfo.CallStatic<string>("GetCombineDeviceId", activity);
+            }
         }
     }
 }
