@@ -211,7 +211,7 @@ namespace EvleRix.Data
                     while (startPos != null)
                     {
                         sendCount++;
-                        if (sendCount < c_MaxCountSendMsg)
+                        if (sendCount <= c_MaxCountSendMsg)
                         {
                             TagData sendTagData = new TagData(startPos.Value.tag, startPos.Value.log);
                             ModifyTime(sendTagData, timeDiff);
@@ -221,7 +221,7 @@ namespace EvleRix.Data
                         }
                         else
                         {
-                            return needSendEvents;
+                            break;
                         }
                     }
 
@@ -259,7 +259,10 @@ namespace EvleRix.Data
 
                     for (int i = removeIndex; i < removeInfo.m_PreSendData.Count; i++)
                     {
-                        accorvingVersionDatas.Remove(removeInfo.m_PreSendData[i]);
+                        if (accorvingVersionDatas.Remove(removeInfo.m_PreSendData[i]) && m_CurrentEventCount > 0)
+                        {
+                            m_CurrentEventCount--;
+                        }
                     }
                 }
         }
