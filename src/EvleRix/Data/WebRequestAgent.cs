@@ -125,7 +125,7 @@ namespace EvleRix.Data
             int code = (int)responseData["code"];
             if (code == 200 || code == 201 || code == 202)
             {
-                lock (SuccessCallBack)
+                lock (this)
                 {
                     if (SuccessCallBack != null)
                     {
@@ -137,7 +137,7 @@ namespace EvleRix.Data
             }
             else if (code == 205 )
             {
-                lock (FailCallBack)
+                lock (this)
                 {
                     if (FailCallBack != null)
                     {
@@ -149,8 +149,23 @@ namespace EvleRix.Data
             }
             else
             {
-                m_CurrntRetryCount++;
-                m_Status = WebRequestStatus.Retry;
+                if (m_CurrntRetryCount > m_RetryCount)
+                {
+                    lock (this)
+                    {
+                        if (FailCallBack != null)
+                        {
+                            FailCallBack(this);
+                        }
+                    }
+                    m_Task.IsDone = true;
+                    m_Status = WebRequestStatus.Finish;
+                }
+                else
+                {
+                    m_CurrntRetryCount++;
+                    m_Status = WebRequestStatus.Retry;
+                }
             }
             Dispose();
         }
@@ -161,7 +176,7 @@ namespace EvleRix.Data
             {
                 if (m_CurrntRetryCount > m_RetryCount)
                 {
-                    lock (FailCallBack)
+                    lock (this)
                     {
                         if (FailCallBack != null)
                         {
@@ -169,7 +184,7 @@ namespace EvleRix.Data
                         }
                     }
                     m_Task.IsDone = true;
-                    m_Status = WebRequestStatus.Retry;
+                    m_Status = WebRequestStatus.Finish;
                 }
                 else
                 {
