@@ -40,7 +40,7 @@ public class IntroAnimationController_Spine : MonoBehaviour
 
     private IEnumerator Play() {
 
-        while(spineAnim.state == null && logoAnimation.state == null)
+        while(spineAnim.state == null || logoAnimation.state == null)
         {
             yield return null;
         }
