@@ -406,6 +406,10 @@ public class LongChallengeLevelView : MonoBehaviour
     {
         int tmpCurrentActivityId = TorreDor.ModelInstance.Instance.acitivtyConfigService.currentEventMapId;
         TorreDor.LongChallengeConfig.LongChallengeInfo tmpInfo = GetConditionInfo();
+        if (tmpInfo == null)
+        {
+            return false;
+        }
         return TorreDor.ModelInstance.Instance.user.dicLongChallengeLevelProgress.ContainsKey(tmpInfo.conditionID);
     }
 }
