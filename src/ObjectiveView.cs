@@ -82,6 +82,7 @@ public class ObjectiveView : MonoBehaviour
  
     private int _value = 0;
     private int _targetValue = 0;
+    private bool _hideLabel = false;
 
     float nextUpdateTime;
 
@@ -92,6 +93,7 @@ public class ObjectiveView : MonoBehaviour
     public void SetValue(int value, bool animate, bool hideLabel)
     {
         _targetValue = value;
+        _hideLabel = hideLabel;
         if (!animate || _value < _targetValue)
         {
             _value = _targetValue;
@@ -201,7 +203,7 @@ public class ObjectiveView : MonoBehaviour
         if (this._value > this._targetValue && Time.time > nextUpdateTime)
         {
             this._value--;
-            UpdateScoreText();
+            UpdateScoreText(_hideLabel);
             nextUpdateTime = Time.time + 1f / TICKS_PER_SECOND;
         }
     }
