@@ -266,7 +266,7 @@ namespace Pitaya.Services
         /// <returns>The current server timestamp.</returns>
         public long GetCurrentServerTimestampSeconds() {
             DateTime unixStart = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-            long secondsSinceEpoch = (long)((nowDate - unixStart.AddHours(9)).TotalSeconds);
+            long secondsSinceEpoch = (long)((nowDate.ToUniversalTime() - unixStart).TotalSeconds);
             return secondsSinceEpoch;
         }
 
