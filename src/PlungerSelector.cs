@@ -15,8 +15,7 @@ public class PlungerSelector : MonoBehaviour
         int newIndex = index % arrows.Length;
         for (int n = 0; n < arrows.Length; n++)
         {
-            if (n != newIndex)
-                arrows[n].SetActive(false);
+            arrows[n].SetActive(n == newIndex);
         }
         arrows[newIndex].GetComponent<SpriteRenderer>().sortingOrder = index;
     }
