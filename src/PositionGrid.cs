@@ -84,7 +84,7 @@ public class PositionGrid : MonoBehaviour
             index_keys.Add (name);
         }
 
-        index_keys.Sort ();
+        index_keys.Sort ((a, b) => int.Parse (a.Trim ()).CompareTo (int.Parse (b.Trim ())));
         
     }
 
