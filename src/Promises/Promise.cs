@@ -65,8 +65,7 @@ namespace Promises
 		            if (deferred.state == PromiseState.Pending)
 		            {
 		                results[localIndex] = result;
-		                Interlocked.Increment(ref done);
-		                if (done == promisesLength)
+		                if (Interlocked.Increment(ref done) == promisesLength)
 		                {
 		                    deferred.Fulfill(results);
 		                }
