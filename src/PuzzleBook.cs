@@ -130,14 +130,23 @@ public class PuzzleBook : MonoBehaviour
         if (user.HasPuzzleNew(clearValue))
         {
             float delay = isBook ? 0.8f : 0.1f;
+            int shownPage = currPageIndex;
             Loom.QueueOnMainThread(() =>
             {
+                if (!isBook && currPageIndex != shownPage)
+                {
+                    return;
+                }
                 clearAnimator.gameObject.SetActive(true);
                 clearAnimator.enabled = true;
             }, delay);
 
             Loom.QueueOnMainThread(() =>
             {
+                if (!isBook && currPageIndex != shownPage)
+                {
+                    return;
+                }
                 clearNode.SetActive(true);
                 clearAnimator.gameObject.SetActive(false);
             }, delay + 0.8f);
