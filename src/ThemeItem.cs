@@ -45,6 +45,6 @@ public class ThemeItem : MonoBehaviour
 
     public void Clear()
     {
-        Resources.UnloadAsset(texture);
+        Resources.UnloadAsset(texture.mainTexture);
     }
 }
