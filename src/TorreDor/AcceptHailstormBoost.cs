@@ -84,7 +84,8 @@ namespace TorreDor
                         for (int k = 0, hitCount = Math.Min(indices.Count, count2); k < hitCount; k++)
                         {
                             var index = indices[k];
-                            _hitableIndices.Add(index);
+                            if (!_hitableIndices.Contains(index))
+                                _hitableIndices.Add(index);
                         }							
                     }
                 }

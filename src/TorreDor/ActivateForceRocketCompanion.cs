@@ -159,7 +159,8 @@ namespace TorreDor
                         for (int k = 0, numHitable = Math.Min(hittableIndices.Count, numHits); k < numHitable; k++)
                         {
                             int index = hittableIndices[k];
-                            _hitableIndices.Add(index);
+                            if (!_hitableIndices.Contains(index))
+                                _hitableIndices.Add(index);
                         }
                     }
                 } 

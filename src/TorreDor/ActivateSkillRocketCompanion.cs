@@ -138,7 +138,8 @@ namespace TorreDor
                         for (int k = 0, jlen = Math.Min(indices.Count, amount); k < jlen; k++)
                         {
                             int boardIndex = indices[k];
-                            _hitableIndices.Add(boardIndex);
+                            if (!_hitableIndices.Contains(boardIndex))
+                                _hitableIndices.Add(boardIndex);
                         }
                     }
                 }

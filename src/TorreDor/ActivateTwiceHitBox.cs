@@ -682,7 +682,8 @@ namespace TorreDor
                         for (int k = 0; k < numItemsToDestroy; k++)
                         {
                             var boardIndex = colorIndices[k];
-                            _hitableIndices.Add(boardIndex);
+                            if (!_hitableIndices.Contains(boardIndex))
+                                _hitableIndices.Add(boardIndex);
                         }
                     }
                 }

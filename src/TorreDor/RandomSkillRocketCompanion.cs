@@ -172,7 +172,8 @@ namespace TorreDor
                         for (int k = 0, n3 = Math.Min(indices.Count, remainingAmount); k < n3; k++)
                         {
                             int index = indices[k];
-                            _hitableIndices.Add(index);
+                            if (!_hitableIndices.Contains(index))
+                                _hitableIndices.Add(index);
                         }
                     }
                 }
