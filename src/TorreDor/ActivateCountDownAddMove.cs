@@ -90,9 +90,6 @@ namespace TorreDor
                         IEnumerable<Entity> allNormalGems = board.FindItemsWithComponent (LayerId.Items, CId.ItemColor);
                         var allValidIndices = new List<int> ();
                         GetNormalGems (allNormalGems, allValidIndices);
-                        if (allValidIndices.Count == 0) {
-                            break;
-                        }
                         var delay = 0.0f;
                         for (int k = 0; k < 1; k++) {
                             if (allValidIndices.Count == 0) {
