@@ -86,7 +86,7 @@ namespace TorreDor
 						var allValidIndices = new List<int> ();
 						GetNormalGems (allNormalGems, allValidIndices, ebc.type);
 						if (allValidIndices.Count == 0) {
-							break;
+							continue;
 						}
 						var delay = 0.0f;
 						for (int k = 0; k < ebc.amount; k++) {
