@@ -182,6 +182,7 @@ namespace TorreDor
             if (_hitableIndices.Count < hitCount)
             {
                 _lowPriorityHitableIndices.Shuffle();
+                _lowPriorityHitableIndices.RemoveAll(_hitableIndices.Contains);
                 _hitableIndices.AddRange(_lowPriorityHitableIndices);
             }
 

@@ -258,11 +258,13 @@ namespace TorreDor
 
             if (_hitableIndices.Count < hitCount) {
                 _lowPriorityHitableIndices.Shuffle();
+                _lowPriorityHitableIndices.RemoveAll(_hitableIndices.Contains);
                 _hitableIndices.AddRange(_lowPriorityHitableIndices);
             }
 
             if (_hitableIndices.Count < hitCount) {
                 List<int> indices = CollectIndicesForColor();
+                indices.RemoveAll(_hitableIndices.Contains);
                 indices.Shuffle();
                 _hitableIndices.AddRange(indices);
             }

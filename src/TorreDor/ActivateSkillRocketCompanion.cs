@@ -261,12 +261,14 @@ namespace TorreDor
             if (_hitableIndices.Count < hitCount)//补充
             {
                 _lowPriorityHitableIndices.Shuffle();
+                _lowPriorityHitableIndices.RemoveAll(_hitableIndices.Contains);
                 _hitableIndices.AddRange(_lowPriorityHitableIndices);
             }
             ISkill skill;
             if (_hitableIndices.Count < hitCount)//一色
             {
                 List<int> indices = CollectIndicesForColor();
+                indices.RemoveAll(_hitableIndices.Contains);
                 indices.Shuffle();
                 _hitableIndices.AddRange(indices);
             }

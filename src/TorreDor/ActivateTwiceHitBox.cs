@@ -554,11 +554,13 @@ namespace TorreDor
             if (_hitableIndices.Count < hitCount)
             {
                 _lowPriorityHitableIndices.Shuffle();
+                _lowPriorityHitableIndices.RemoveAll(_hitableIndices.Contains);
                 _hitableIndices.AddRange(_lowPriorityHitableIndices);
             }
             if (_hitableIndices.Count < hitCount)
             {
                 List<int> normalIndices = CollectIndicesForColor();
+                normalIndices.RemoveAll(_hitableIndices.Contains);
                 normalIndices.Shuffle();
                 _hitableIndices.AddRange(normalIndices);
             }
