@@ -79,7 +79,7 @@ namespace TorreDor
 
 		private void FindUsableIndices(int maxCount, int startIndex, IList<int> usableIndices)
 		{
-			usableIndices.Add(startIndex);
+			if (!usableIndices.Contains(startIndex)) usableIndices.Add(startIndex);
 			Queue<int> queue = new Queue<int>();
 			queue.Enqueue(startIndex);
 			while (queue.Count > 0 && usableIndices.Count < maxCount)
