@@ -105,10 +105,10 @@ namespace TorreDor
                     this.itemFactory.InitColorBombWithSprite(color_item, GetMoveStartIndex(), ColorId.Color5, "bomb_color_green_new");
                     break;
                 case yellowTri:
-                    this.itemFactory.InitColorTribulletWithSprite(color_item, GetMoveStartIndex(), ColorId.Color3, "star_color_red_new");
+                    this.itemFactory.InitColorTribulletWithSprite(color_item, GetMoveStartIndex(), ColorId.Color2, "tribullet_color_yellow_new");
                     break;
                 case brownStar:
-                    this.itemFactory.InitColorStarWithSprite(color_item, GetMoveStartIndex(), ColorId.Color2, "tribullet_color_yellow_new");
+                    this.itemFactory.InitColorStarWithSprite(color_item, GetMoveStartIndex(), ColorId.Color3, "star_color_red_new");
                     break;
                 case blueRain:
                     this.itemFactory.InitColorRainbowWithSprite(color_item, GetMoveStartIndex(), ColorId.Color0,"rainbow_color_lightblue_new");
