@@ -59,10 +59,10 @@ namespace TorreDor
 				itemFactory.InitColorBombWithSprite (skillBomb, GetMoveStartIndex (), ColorId.Color5, "bomb_color_green_new");
 				break;
 			case brownTri:
-				itemFactory.InitColorTribulletWithSprite (skillBomb, GetMoveStartIndex (), ColorId.Color3, "star_color_red_new");
+				itemFactory.InitColorTribulletWithSprite (skillBomb, GetMoveStartIndex (), ColorId.Color2, "tribullet_color_yellow_new");
 				break;
 			case yellowStar:
-				itemFactory.InitColorStarWithSprite (skillBomb, GetMoveStartIndex (), ColorId.Color2, "tribullet_color_yellow_new");
+				itemFactory.InitColorStarWithSprite (skillBomb, GetMoveStartIndex (), ColorId.Color3, "star_color_red_new");
 				break;
 			case blueRain:
 				itemFactory.InitColorRainbowWithSprite (skillBomb, GetMoveStartIndex (), ColorId.Color0, "rainbow_color_lightblue_new");
