@@ -136,7 +136,7 @@ namespace TorreDor
                         if (countDownAddMoves.count <= 0) {
                             isBossDead = true;
                             var damageComponent = bossItem.EnsureComponent<Damage> (CId.Damage);
-                            damageComponent.destroy = damageComponent.destroy;
+                            damageComponent.destroy = true;
                             bossItem.EnsureComponent<Hitpoints> (CId.Hitpoints).amount = 0;
                             bossItem.AddComponent (CId.Dissolvable);
                         }

@@ -170,7 +170,7 @@ namespace TorreDor
                         // Zero hitpoints plus Dissolvable mark the fired box for removal when the
                         // item-handling phase runs.
                         var damage = item.EnsureComponent<Damage>(CId.Damage);
-                        damage.destroy = damage.destroy;
+                        damage.destroy = true;
                         item.EnsureComponent<Hitpoints>(CId.Hitpoints).amount = 0;
                         item.AddComponent(CId.Dissolvable);
                     }
