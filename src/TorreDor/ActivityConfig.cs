@@ -451,6 +451,8 @@ namespace TorreDor
 			rewardLevelCanPlayedTimes = 1;
 			treasureRewardUpRatio = 1;
 			isCallBackOldPlayer = false;
+			isDiamondPackagesShopOpened = false;
+			isOpendFirstGoldBox = false;
 			FirstCurrencyDiscount = false;
 			sendHeartActivityId = 0;
 			sendHeartMainLevelNum = 1;
@@ -608,7 +610,7 @@ namespace TorreDor
 					if (toysScoreUpArgs.Length != 3)
 						continue;
 
-					toysScoreUpRate = float.Parse(toysScoreUpArgs[0]);
+					toysScoreUpRate = float.Parse(toysScoreUpArgs[0], System.Globalization.CultureInfo.InvariantCulture);
 					toysScoreUpAvatar = int.Parse(toysScoreUpArgs[1]) / 1000;
 					string[] toysScorepLevelConfigArrays = toysScoreUpArgs[2].Split(new char[] { '|' });
 					foreach (var aPair in toysScorepLevelConfigArrays)
@@ -658,7 +660,7 @@ namespace TorreDor
 						continue;
 					themeScoreUpLevel = int.Parse(themeScoreUpArgs[0]);
 					themeScoreUpAvatar = int.Parse(themeScoreUpArgs[1]) / 1000;
-					themeScoreUpRate = float.Parse(themeScoreUpArgs[2]);
+					themeScoreUpRate = float.Parse(themeScoreUpArgs[2], System.Globalization.CultureInfo.InvariantCulture);
 					break;
 				case ActivityType.FreeBuff:
 					FreeBuffActivity.UpdateFromServer(iActivity);
@@ -1073,11 +1075,11 @@ namespace TorreDor
 		private int CompareVersion (string[] verA, string[] verB)
 		{
 			int result = 0;
-			if (verA.Length != verB.Length) {
-				return -1;
-			}
-			for (int i = 0; i < verA.Length; i++) {
-				result = int.Parse (verA [i]) - int.Parse (verB [i]);
+			int count = Math.Max (verA.Length, verB.Length);
+			for (int i = 0; i < count; i++) {
+				int a = i < verA.Length ? int.Parse (verA [i]) : 0;
+				int b = i < verB.Length ? int.Parse (verB [i]) : 0;
+				result = a - b;
 				if (result != 0) {
 					return result;
 				}
