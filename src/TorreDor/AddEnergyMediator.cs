@@ -413,6 +413,10 @@ namespace TorreDor
                     dictionary["amount"] = 1.ToString();
                     pitaya.pushLog(dictionary);
                 }
+                else
+                {
+                    return;
+                }
                 rewardHelper.AddRewardByID(reward.id);
 
                 view.ConfirmShowVedioAd();

@@ -1078,6 +1078,10 @@ namespace TorreDor {
 					tracking["amount"] = (1).ToString();
 					pitaya.pushLog(tracking);	
 				}
+				else
+				{
+					return;
+				}
 				view.ConfirmShowVedioAd();
 				view.isAdOpen = true;
 				OnUpdateUI();
