@@ -64,7 +64,7 @@ namespace TorreDor
 
             if (item.HasComponent(CId.ScoreColor))
             {
-                evt.options["color"] = UnityEngine.Color.white;
+                evt.options["color"] = item.GetComponent<ScoreColor>(CId.ScoreColor).color;
             }
 
             evt.AddBaseDelay(item);
