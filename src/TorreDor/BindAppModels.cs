@@ -136,9 +136,9 @@ namespace TorreDor
             // receives the same object.
             injectionBinder.Bind<IGameFrameUpdate>().To(gameFrameUpdate).ToSingleton().CrossContext();
 
-            // Unlike the two frame-update bindings above, this one is chained with neither
-            // ToSingleton nor CrossContext.
-            injectionBinder.Bind<ITutorial>().To(new Tutorial());
+            // Like the app frame update binding above, this one is chained with ToSingleton
+            // but not CrossContext.
+            injectionBinder.Bind<ITutorial>().To(new Tutorial()).ToSingleton();
 
             Bind<ITreasureSpawnList, TreasureSpawnList> ().CrossContext ();
             Bind<IInfiniteItemList, InfiniteItemList> ().CrossContext ();

@@ -75,7 +75,7 @@ namespace TorreDor {
                 // Rebinding makes later injections of ITutorial, such as a following run with an
                 // empty name, receive this tutorial.
                 injectionBinder.Unbind<ITutorial>();
-                injectionBinder.Bind<ITutorial>().To(currTutorial);
+                injectionBinder.Bind<ITutorial>().To(currTutorial).ToSingleton();
                 currTutorialSet = true;
             }
             else {
