@@ -104,13 +104,13 @@ namespace TorreDor
             while (index >= 0)
             {
                 allIndicesByScreenPositionBottomLeftToTop.Add(index);
-                if (index % width == (width - evenColumn))
+                if (index % width == (width - 1 - oddColumn))
                 {
                     index -= (width - oddColumn);
                 }
                 else if (index % width == (width - 1 - evenColumn))
                 {
-                    index -= (width * 2);
+                    index -= (width * 2 + oddColumn);
                 }
                 index += 2;
             }
@@ -614,7 +614,7 @@ namespace TorreDor
         {
             if (_fixedItemList.ContainsKey(cid))
             {
-                _fixedItemList[cid] = null;
+                _fixedItemList.Remove(cid);
             }
         }
 
@@ -805,14 +805,14 @@ namespace TorreDor
         public void AddBlockDirs(int startIndex, int dir, List<int> blockDirs)
         {
             int blockIndex = BlockIndexOnDirection(startIndex, dir,true);
-            if (blockIndex > 0)
+            if (blockIndex >= 0)
             {
                 blockDirs.Add(dir);
 
                 var item = GetItemAt(LayerId.Items, blockIndex);
             }
             blockIndex = BlockIndexOnDirection(startIndex, BoardNeighbors.OPPOSITE_OF(dir),false);
-            if (blockIndex > 0)
+            if (blockIndex >= 0)
             {
                 blockDirs.Add(BoardNeighbors.OPPOSITE_OF(dir));
             }
