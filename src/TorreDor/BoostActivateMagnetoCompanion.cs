@@ -55,7 +55,11 @@ namespace TorreDor
                 var overflowQueue = GetOverflowNeighbors(magnetsCount, activatedIndex, usableIndices);
                 while (usableIndices.Count < magnetsCount && overflowQueue.Count > 0)
                 {
-                    FindUsableIndices(magnetsCount, overflowQueue.Dequeue(), usableIndices);
+                    var overflowIndex = overflowQueue.Dequeue();
+                    if (!usableIndices.Contains(overflowIndex))
+                    {
+                        FindUsableIndices(magnetsCount, overflowIndex, usableIndices);
+                    }
                 }
             }
 
