@@ -109,6 +109,8 @@ namespace TorreDor
       {
         m = 0;
         timeLimited = false;
+        if (onTimeOut != null)
+          onTimeOut();
       }
       int d = m / 3600 / 24;
       int h = m%(3600*24)/3600;
