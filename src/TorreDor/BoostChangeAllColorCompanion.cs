@@ -47,7 +47,7 @@ namespace TorreDor {
 
 			if (colorIds.Count > 1)
 			{
-				int randomIndex = UnityEngine.Random.Range(0, colorIds.Count - 1);
+				int randomIndex = UnityEngine.Random.Range(0, colorIds.Count);
 				ColorId colorId = colorIds[randomIndex];
 				colorIds.Remove(colorId);
 				entityList = null;
