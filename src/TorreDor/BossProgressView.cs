@@ -25,6 +25,7 @@ namespace TorreDor
 				{
 					_currentProgress = val;
 					val = Mathf.Lerp (MIN_BAR_PROGRESS, 1f, val);
+					StopAllCoroutines ();
 					if (val < bossProgressBar.fillAmount && gameObject.activeInHierarchy)
 					{
 						StartCoroutine (AnimateProgress (bossProgressBar.fillAmount, val));
