@@ -183,6 +183,8 @@ namespace TorreDor
 			view.onShowOfferWall -= OnShowOfferWall;
 			view.onOfferWallFinish -= OnOfferWallFinish;
 			view.onGetKeepOnlineReward -= OnGetKeepOnlineReward;
+			view.onFriend -= OnFriend;
+			tickService.onFrameUpdate -= OnUpdate;
 			updateEventCurrency.RemoveListener (onUpdateEventCurrency);
 			getNewAvatarSignal.RemoveListener(OnGetNewAvatar);
 			refreshMissionSignal.RemoveListener(RefreshMissionNum);
@@ -227,11 +229,15 @@ namespace TorreDor
 			user.keepOnlineData.AddMissionSecond(onLineActivityConfigList);
 			foreach (var item in onLineActivityConfigList.DailyMissionConfigs)
 			{
-				if (user.keepOnlineData.GetMissionData(item.id) >= item.time && user.keepOnlineData.hasGotId < item.id)
+				if (user.keepOnlineData.GetMissionData(item.id) >= item.time && user.keepOnlineData.hasGotId < item.id
+					&& (user.keepOnlineData.currentId == 0 || item.id < user.keepOnlineData.currentId))
 				{
 					user.keepOnlineData.currentId = item.id;
-					saveUser.Dispatch (false);
 				}
+			}
+			if (user.keepOnlineData.currentId != 0)
+			{
+				saveUser.Dispatch (false);
 			}
 		}
 
