@@ -273,10 +273,11 @@ namespace TorreDor
         {
             // The gacha tag text is chosen only when the current pool has a new item. Rate-up or
             // credit-up gives "Event", then a discount gives "Sale", otherwise "New". This method
-            // only hides the label and never re-activates it; UnlockEntry restores its visibility
-            // from gachaLock.
+            // hides the label when there is no new item, and otherwise shows it unless gachaLock
+            // is set.
             if (ModelInstance.Instance.user.gachaData.HasNewItemInCurrentGachaPool())
             {
+                gacha_event_label.gameObject.SetActive(!gachaLock);
                 if (activity.rateUpAvatar > 0 || activity.creditUp)
                 {
                     gacha_event_label.text = "Event";
@@ -1107,7 +1108,7 @@ namespace TorreDor
             puzzleMask.SetActive(puzzleLock);
             gachaMask.SetActive(gachaLock);
             eventGachaMask.SetActive(eventGachaLock);
-            // This is the only place that re-activates the gacha tag after SetActivity hides it.
+            // The gacha tag's visibility also follows gachaLock here.
             gacha_event_label.gameObject.SetActive(!gachaLock);
             eventMask.SetActive(eventLock);
             missionButton.SetActive(config.GetUnlockLevel(UnlockEntryType.MissionEntry) <= curr_level);
