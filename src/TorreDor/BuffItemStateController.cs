@@ -115,6 +115,7 @@ namespace TorreDor
             switch (bgState)
             {
                 case BuffItemBGState.Select:
+                    buff_label.SetActive(false);
                     bg_select.gameObject.SetActive(true);
                     select_tip.gameObject.SetActive(true);
                     bg_unselect.gameObject.SetActive(false);
