@@ -151,14 +151,14 @@ namespace TorreDor {
         /// </summary>
         /// <param name="position">Position.</param>
         public void SetCharacterPosition(CharacterPosition position, float delay, Action callback) {
-            if (delay == 0 && base.gameObject.activeInHierarchy) {
+            if (base.gameObject.activeInHierarchy) {
                 if (_positionContainer != null) {
                     float duration = Mathf.Abs (
                                          Mathf.Abs (Mathf.Abs (_positionContainer.transform.localPosition.y) - Mathf.Abs (positionMapping[position])) / MAX_DISTANCE *
                                          MAX_DURATION);
 
                     if (callback != null) {
-                        StartCoroutine (DelayCallback (callback, duration));
+                        StartCoroutine (DelayCallback (callback, duration + delay));
                     }
                     SetCharactersVerticalPosition (duration, positionMapping[position], delay);
                 } else {
@@ -185,9 +185,13 @@ namespace TorreDor {
             SetCompanionChargePosition(currentState);
         }
 
+        Coroutine containerCoroutine;
+
         void SetCharactersVerticalPosition(float time, float targetPosition, float delay = 0) {
-            StopCoroutine("AnimateContainer");
-            StartCoroutine(AnimateContainer(time, _positionContainer.transform.localPosition.y, targetPosition, Alsanor.Utils.Equations.QuadEaseInOut, delay));
+            if (containerCoroutine != null) {
+                StopCoroutine(containerCoroutine);
+            }
+            containerCoroutine = StartCoroutine(AnimateContainer(time, _positionContainer.transform.localPosition.y, targetPosition, Alsanor.Utils.Equations.QuadEaseInOut, delay));
         }
 
         IEnumerator AnimateContainer(float duration, float startValue, float endValue, Alsanor.Utils.EquationDelegate equation, float delay = 0) {
