@@ -58,8 +58,8 @@ namespace TorreDor
                 var numUpdates = diff / settings.lifeUpdateInterval;
 
                 user.lives = Math.Min(settings.maxLives, user.lives + (int)numUpdates);
-                // Unlike energy, the next life is scheduled a full interval from now.
-                user.nextLiveAt = time + settings.lifeUpdateInterval;
+                // As with energy, partial progress is kept; at full lives the next one is a full interval away.
+                user.nextLiveAt = user.lives >= settings.maxLives ? time + settings.lifeUpdateInterval : user.nextLiveAt + (int)numUpdates * settings.lifeUpdateInterval;
                 saveUser.Dispatch(true);
             }
         }

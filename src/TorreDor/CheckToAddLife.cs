@@ -21,7 +21,7 @@ namespace TorreDor
 			{
 				int addCount = (now - (user.nextLiveAt - settings.lifeUpdateInterval)) / settings.lifeUpdateInterval;
 				user.lives = Math.Min(settings.maxLives, user.lives + addCount);
-				user.nextLiveAt = now + settings.lifeUpdateInterval;
+				user.nextLiveAt = user.lives >= settings.maxLives ? now + settings.lifeUpdateInterval : user.nextLiveAt + addCount * settings.lifeUpdateInterval;
 
 				saveUser.Dispatch(true);
 			}
