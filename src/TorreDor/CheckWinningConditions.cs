@@ -42,7 +42,7 @@ namespace TorreDor
             {
                 require += level.minScoreWinningCondition;
                 collected += score.amount;
-                bool scoreSuccess = score.amount > level.minScoreWinningCondition;
+                bool scoreSuccess = score.amount >= level.minScoreWinningCondition;
                 bool moveSuccess = level.maxMoves > 0 && round.moves < round.maxMoves;
                 if (scoreSuccess && !moveSuccess) _conditionFullfilled = true;
             }
