@@ -25,7 +25,6 @@ namespace TorreDor {
             yield return new WaitForSeconds(delay);
 
             if (GetComponent<Animation>()[ani_name]) {
-                yield return new WaitForSeconds(delay);
                 GetComponent<Animation>()[ani_name].speed = 1;
                 GetComponent<Animation>().Play(ani_name, PlayMode.StopAll);
                 if (ani_name == "chocolate_dissolving") {
