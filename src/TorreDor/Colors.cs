@@ -76,13 +76,13 @@ namespace TorreDor
 
         public IList<ColorId> GetColorIds(ColorId startId)
         {
-            int startIndex = _colorIds.IndexOf(startId);
+            int startIndex = allColors.IndexOf(startId);
             List<ColorId> colors = new List<ColorId>();
-            int size = _colorIds.Count - 1;
+            int size = allColors.Count;
             for (int i = 0; i < size; i++)
             {
                 int index = (i + startIndex) % size;
-                ColorId id = _colorIds[index];
+                ColorId id = allColors[index];
                 colors.Add(id);
             }
             return colors;
