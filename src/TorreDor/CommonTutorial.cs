@@ -69,7 +69,7 @@ namespace TorreDor {
 
                 // No Tutorial after welcome level
                 if (LevelType.IsMainLevel(levelList.currentLevelIndex) == false) {
-                    this.tutorial = new Tutorial();
+                    currTutorial = new Tutorial();
                 }
                 
                 // Rebinding makes later injections of ITutorial, such as a following run with an
