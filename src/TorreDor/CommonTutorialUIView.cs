@@ -62,6 +62,8 @@ namespace TorreDor
 
 		private string currentText = "";
 
+		private Coroutine animateContainerRoutine;
+
 		private void OnEnable()
 		{
 			Reset();
@@ -227,8 +229,11 @@ namespace TorreDor
 
 		private void SetCharactersVerticalPosition(float time, float targetPosition)
 		{
-			StopCoroutine("AnimateContainer");
-			StartCoroutine(AnimateContainer(time, targetPosition));
+			if (animateContainerRoutine != null)
+			{
+				StopCoroutine(animateContainerRoutine);
+			}
+			animateContainerRoutine = StartCoroutine(AnimateContainer(time, targetPosition));
 		}
 
 		private IEnumerator AnimateContainer(float duration, float endValue)
