@@ -25,6 +25,7 @@ namespace TorreDor
         {
             view.OnClose -= OnClose;
             view.OnConfirm -= OnConfirm;
+            showMessage.RemoveListener(OnShowMessage);
         }
 
         protected override void OnShow()
