@@ -296,6 +296,7 @@ namespace TorreDor {
 
 		private void OnRoundStart(){
 
+			_companionPrechargeGotAdded = false;
 			if(tutorial.hasSteps==false) {
 				AddPrechargeBoost();
 				showCharacterSignal.Dispatch(CharacterPosition.bottom, 0f, null);
