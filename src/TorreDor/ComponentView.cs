@@ -11,6 +11,7 @@ namespace TorreDor
         const string GEMS_POOL = "Gems";
 
         IDictionary<int, GameObject> _layers = new Dictionary<int, GameObject>();
+        IDictionary<int, Coroutine> _layerRoutines = new Dictionary<int, Coroutine>();
         ComponentEventReceiverBase[] _evenReceivers = new ComponentEventReceiverBase[0];
 
         void Awake()
@@ -78,10 +79,14 @@ namespace TorreDor
 
         public void UpdateLayer(int index, string spriteName, string layerName, int cullingLayer, Alsanor.Utils.Math.Vector4<float> color = null)
         {
-            StopAllCoroutines();
+            Coroutine pending;
+            if (_layerRoutines.TryGetValue(index, out pending) && pending != null)
+            {
+                StopCoroutine(pending);
+            }
             if (gameObject.activeInHierarchy)
             {
-                StartCoroutine(DelayedUpdateLayerRoutine(index, spriteName, layerName, cullingLayer, color));
+                _layerRoutines[index] = StartCoroutine(DelayedUpdateLayerRoutine(index, spriteName, layerName, cullingLayer, color));
                 return;
             }
             Debug.LogError("xxxxxxxxxx");
