@@ -273,7 +273,7 @@ namespace TorreDor
             {
                 if (!isSuccess)
                 {
-                    _iCurrentLoadCount = 3;//语言表已经读取了。
+                    _iCurrentLoadCount = user.maxLevelIndex >= settings.hotUpdateLevel ? 0 : 3;//语言表已经读取了，需要重读时从0开始计数。
                     foreach (var configId in CONFIG_IDS)
                     {
                         var id = configId;
