@@ -19,6 +19,7 @@ namespace TorreDor
 		{
 			view.OnClose -= OnClose;
 			view.OnConfirm -= OnConfirm;
+			showMessage.RemoveListener(OnShowMessage);
 		}
 
 		public override void RefreshView()
