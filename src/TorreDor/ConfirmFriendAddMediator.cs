@@ -17,6 +17,7 @@ namespace TorreDor
 		{
 			view.OnClose -= OnClose;
 			view.OnConfirm -= OnConfirm;
+			showMessage.RemoveListener(OnShowMessage);
 		}
 
 		public override void RefreshView()
