@@ -28,7 +28,9 @@ namespace TorreDor
 
 		public int GetConnection(LayerId layerId, int index) {
 			var connection = -1;
-			_connectionMap[layerId].TryGetValue(index, out connection);
+			if (!_connectionMap[layerId].TryGetValue(index, out connection)) {
+				connection = -1;
+			}
 			return connection;
 		}
 	}
