@@ -238,7 +238,7 @@ namespace TorreDor
 			for (int i=0; i<itemsChanged.Count; i++)
 			{
 				var changedIndex = itemsChanged[i];
-				var neighbors = board.GetNeighborIndices(pos.index);
+				var neighbors = board.GetNeighborIndices(changedIndex);
 				indicesChanged.AddRange(neighbors);
 				indicesChanged.Add(changedIndex);
 			}
