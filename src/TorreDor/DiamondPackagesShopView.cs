@@ -50,6 +50,7 @@ namespace TorreDor
                 // report a purchase.
                 item.onBuy = null;
             }
+            itemList.Clear();
             calmefen.UnityHelper.RemoveChildren(packagesGrid.gameObject);
         }
 
