@@ -22,8 +22,8 @@ namespace TorreDor
 
             for (int i = 0; i < colors.Length; i++)
             {
-                colors[i] = 0;
-                colors2[i] = 0;
+                colors[i] = -1;
+                colors2[i] = -1;
             }
             _adsPosition =null;
             foreach (var item in lockColorItems)
@@ -32,7 +32,7 @@ namespace TorreDor
                 _adsPosition = item.GetComponent<BoardPosition>(CId.BoardPosition);
 
                 int itemcolorvalue = (int)item.GetComponent<ItemColor>(CId.Lock_Color).id;
-                if (colors[itemcolorvalue] == 0)
+                if (colors[itemcolorvalue] == -1)
                 {
                     colors[itemcolorvalue] = _adsPosition.index;
                 }
@@ -49,7 +49,7 @@ namespace TorreDor
             {
                 colors_tmp = colors[i];
                 colors2_tmp = colors2[i];
-                if (colors_tmp > 0 && colors2_tmp > 0)
+                if (colors_tmp >= 0 && colors2_tmp >= 0)
                 {
                     SwithItem(colors_tmp,colors2_tmp);
                 }
