@@ -53,10 +53,10 @@ namespace TorreDor
 		}
 
         /// <summary>
-        /// Weighted pick: sums every percent, draws an int from 1 up to but excluding the sum, then
+        /// Weighted pick: sums every percent, draws an int from 1 up to and including the sum, then
         /// walks a running total and returns the first item whose total reaches the draw. For
-        /// percents 30 and 70 the sum is 100 and the draw is 1–99, so 1–30 gives the first item and
-        /// 31–99 the second.
+        /// percents 30 and 70 the sum is 100 and the draw is 1–100, so 1–30 gives the first item and
+        /// 31–100 the second.
         /// </summary>
         public IEventGachaItem GetRandomItemByList(List<IEventGachaItem> inputList)
         {
@@ -65,7 +65,7 @@ namespace TorreDor
             {
                 sumPercent += item.percent;
             }
-            int randomPercentage = Random.Range(1, sumPercent);
+            int randomPercentage = Random.Range(1, sumPercent + 1);
             int tempPercentage = 0;
             for (int i = 0; i < inputList.Count; i++)
             {
@@ -95,8 +95,9 @@ namespace TorreDor
 
         public void Update(JSONNode data)
         {
-            // Only the theme map is cleared; allGachaItems is appended to, not reset.
+            // Both the theme map and allGachaItems are reset before loading.
             gachaItemDic.Clear();
+            this.allGachaItems.Clear();
             foreach (var item in data.GetCollection("content"))
             {
                 var gachaItem = new EventGachaItem();
