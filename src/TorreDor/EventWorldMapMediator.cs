@@ -177,7 +177,7 @@ namespace TorreDor
                 }
             }
             
-            var canRefresh = GetCanRefresh();
+            var canRefresh = !haveEnteredEvent && activityConfig.openOfficialRank && !havePopup && GetCanRefresh();
             
             if (!haveEnteredEvent && activityConfig.openOfficialRank && !havePopup && canRefresh)
             {
