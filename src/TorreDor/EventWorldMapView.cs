@@ -82,8 +82,8 @@ namespace TorreDor
 		/// </summary>
 		public WorldMapTween.TweenState currentTweenState = WorldMapTween.TweenState.None;
 		/// <summary>
-		/// The sign picks the slide offsets in InitFadeInMap, InitFadeOutMap and TweenMap, and both
-		/// GoPreMap and GoNextMap set it to -1.
+		/// The sign picks the slide offsets in InitFadeInMap, InitFadeOutMap and TweenMap; GoPreMap
+		/// sets it to 1 and GoNextMap sets it to -1.
 		/// </summary>
 		int direction = 0;		
 		Vector3 fadeOutTargetPos;
@@ -459,14 +459,15 @@ namespace TorreDor
                 return;
             }
 
-            GameObject flyGAF = GAFAssetbundleCreater.createFlashByAssetBundle("Assets/GAF_Source/Story/" + data.cornerAni, clip =>
+            var flyClip = GAFAssetbundleCreater.createFlashByAssetBundle("Assets/GAF_Source/Story/" + data.cornerAni, clip =>
             {
                 // The clip is put on the HUD sprite layer and the UI layer so that it renders
                 // together with the interface.
                 clip.settings.spriteLayerName = "HUD";
                 clip.settings.spriteLayerValue = 7;
                 clip.gameObject.layer = LayerMask.NameToLayer("UI");
-            }).gameObject;
+            });
+            GameObject flyGAF = flyClip != null ? flyClip.gameObject : null;
             
             if (flyGAF == null)
             {
@@ -842,10 +843,10 @@ namespace TorreDor
 			else
 			{
 				audioService.Play(AudioId.MapSlide, true);
-				// With direction -1 the incoming page starts at x 200 and the outgoing page moves
-				// 200 to the left. currentMapIndex changes only after both are set up, because
+				// With direction 1 the incoming page starts at x -200 and the outgoing page moves
+				// 200 to the right. currentMapIndex changes only after both are set up, because
 				// InitFadeOutMap needs the old value.
-				direction = -1;
+				direction = 1;
 				InitFadeInMap(nextMap);
 				InitFadeOutMap(currentMapIndex);
 				currentTweenState = WorldMapTween.TweenState.Auto;
@@ -963,9 +964,9 @@ namespace TorreDor
 				TweenMap();
 			}
 
-			// GetKey is true on every frame the key is held, and on each of those frames LockUI
-			// decides whether onApplicationQuit is raised again.
-			if (Input.GetKey(KeyCode.Escape) && !WorldMapView_New.NoEscape)
+			// GetKeyDown is true only on the frame the key is pressed, and on that frame LockUI
+			// decides whether onApplicationQuit is raised.
+			if (Input.GetKeyDown(KeyCode.Escape) && !WorldMapView_New.NoEscape)
 			{
 				if (this.LockUI(0.5f))
 				{

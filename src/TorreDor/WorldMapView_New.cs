@@ -100,7 +100,7 @@ namespace TorreDor
 
 		private void Update()
 		{
-			if (Input.GetKey(KeyCode.Escape) && !NoEscape)
+			if (Input.GetKeyDown(KeyCode.Escape) && !NoEscape)
 			{
 				if (movie  != null)
 				{
@@ -596,7 +596,7 @@ namespace TorreDor
                        baseClip.settings.spriteLayerValue = 99;
                         baseClip.gameObject.layer = 5;
                
-                    }).gameObject;
+                    })?.gameObject;
             }
             else
             {
