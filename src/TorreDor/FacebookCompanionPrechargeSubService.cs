@@ -32,7 +32,7 @@ namespace TorreDor
 
             if (levelHelper.Count() < 5)
             {
-                if (!levelHelper.users.Contains(facebookId))
+                if (System.Array.IndexOf(levelHelper.users.Split(','), facebookId) < 0)
                 {
                     if (levelHelper.users.Length > 0)
                     {
