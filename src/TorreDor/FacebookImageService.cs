@@ -71,11 +71,12 @@ namespace TorreDor
 
 		private IEnumerator LoadPictureEnumerator(string url, System.Action<byte[]> callback)
 		{
-			var www = new WWW(url);
+			using (var www = new WWW(url))
+			{
+				yield return www;
 
-			yield return www;
-
-			callback(www.bytes);
+				callback(www.bytes);
+			}
 		}
     }
 }

@@ -85,7 +85,7 @@ namespace UnityEngine
     }
 
     // There is no network: a download ends at once with no data.
-    public class WWW
+    public class WWW : System.IDisposable
     {
         public readonly string url;
 
@@ -96,6 +96,7 @@ namespace UnityEngine
 
         public bool isDone { get { return true; } }
         public byte[] bytes { get { return new byte[0]; } }
+        public void Dispose() { }
     }
 
     // Layers by name: the engine's built-in layers (this game defines no others).
