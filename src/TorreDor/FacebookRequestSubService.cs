@@ -149,15 +149,20 @@ namespace TorreDor
 			{
 				TrackRequest(result);
 			}
+			else if (_sendRequestsType.Count > 0)
+			{
+				_sendRequestsType.Dequeue();
+			}
 		}
 
 		private void TrackRequest(IResult result)
 		{
+			string sentType = _sendRequestsType.Count > 0 ? _sendRequestsType.Dequeue() : null;
 			if (result != null && result.Error == null && result.RawResult != null)
 			{
 				JSONNode node = JSON.Deserialize(result.RawResult);
 
-				if (node.HasKey("request") && node.HasKey("to") && _sendRequestsType.Count>0)
+				if (node.HasKey("request") && node.HasKey("to") && sentType != null)
 				{
 					List<string> ids = new List<string>();
 					IList<JSONNode> to = node.GetCollection("to");
@@ -167,7 +172,7 @@ namespace TorreDor
 						ids.Add(toNode.AsString());
 					}
 
-					string requestType = _sendRequestsType.Dequeue().ToLower();
+					string requestType = sentType.ToLower();
 					
 					_trackingService.TrackFacebookRequestsSend(requestType, string.Join(",",ids.ToArray()), node.GetString("request"), ids.Count);
 				}
