@@ -328,8 +328,8 @@ namespace TorreDor
 		private void LoginCallback(ILoginResult result)
 		{
 			_nextLoginAttempt = float.MaxValue;
-			// UpdateState keeps state at LoggedIn when the saved flag is set, even if this login
-			// failed.
+			// UpdateState sets state from the SDK's login status, so a failed login leaves it at
+			// LoggedOut.
 			UpdateState();
 			if (FB.IsLoggedIn)
 			{
@@ -358,9 +358,8 @@ namespace TorreDor
 
 		private void UpdateState()
 		{
-			// Either source counts as logged in, so a saved login outlasts an SDK session that has
-			// expired.
-			state = (_persistentData.data.isLoggedIn || FB.IsLoggedIn) ? FacebookState.LoggedIn : FacebookState.LoggedOut;
+			// Only the SDK session counts here, so an expired session allows a new login.
+			state = FB.IsLoggedIn ? FacebookState.LoggedIn : FacebookState.LoggedOut;
 		}
 
 		public void Logout()
@@ -369,9 +368,11 @@ namespace TorreDor
 
 			users.Clear();
 
-			// The persisted list is cleared before Write, so it is also removed from the saved
+			// The persisted lists are cleared before Write, so they are also removed from the saved
 			// file.
 			usersPlayingGame.Clear();
+			friendsNotPlaying.Clear();
+			levelHelpers.Clear();
 			_imageCachingService.Clear();
 			myself = null;
 
