@@ -36,6 +36,7 @@ namespace TorreDor
                         error =>
                         {
                             Log.Info("FRIENDS SCORE SERVICE : REQUEST FAILED WITH EXCEPTION " + error.Message);
+                            callback(null);
                         });
             }
             else
