@@ -183,9 +183,9 @@ namespace TorreDor
                         return;
                     }
                     int point_max = allPoint[total_count - 1];
-                    // Unity's integer Range excludes the maximum. With totals 10, 40 the value
-                    // lies in 1..39, and 25 stops the scan at index 1, the item covering 11..40.
-                    int point_random = UnityEngine.Random.Range(1, point_max);
+                    // Unity's integer Range excludes the maximum, so one is added. With totals 10, 40 the value
+                    // lies in 1..40, and 25 stops the scan at index 1, the item covering 11..40.
+                    int point_random = UnityEngine.Random.Range(1, point_max + 1);
 
                     int index = 0;
                     for (; index < allPoint.Count; index++)
