@@ -103,7 +103,9 @@ namespace TorreDor
             // Draws from 0 up to but excluding the first-draw weight total. For first-draw
             // percents 300 and 700 the total is 1000, so a draw of 299 lands in the first item and
             // 300 in the second.
-            int randomPercent = UnityEngine.Random.Range(0, theme_rate_map[themeID]);
+            int first_total;
+            theme_rate_map.TryGetValue(themeID, out first_total);
+            int randomPercent = UnityEngine.Random.Range(0, first_total);
             IList<IGachaItem> gachaItemList = this.GetGachaItemsByPoolID(themeID);
             int end_percent = 0;
             for (int i = 0; i < gachaItemList.Count; i++)
@@ -190,6 +192,8 @@ namespace TorreDor
             // be rebuilt from the new data.
             gachaItemDic.Clear();
             themeItemDic.Clear();
+            theme_rate_map.Clear();
+            allGachaItems.Clear();
             foreach (var item in data.GetCollection("content"))
             {
                 var gachaItem = new GachaItem();
