@@ -94,6 +94,7 @@ namespace TorreDor
             view.onCheckCreditExchange -= OnCheckCreditExchange;
             view.onGachaSpecialDone -= OnGachaSpecialDone;
             view.onShowGachaTicketList -= OnShowGachaTicketList;
+            view.onSetAnnouncementPanel -= OnSetAnnouncementPanel;
             updateAppUI.RemoveListener(RefreshCoin);
         }
 
@@ -426,7 +427,7 @@ namespace TorreDor
                 user.gachaData.gachaTicket = currentTicket > 0 ? currentTicket : 0;
             }
 
-            if (view.isDiamondGacha && user.currency > diamond)
+            if (view.isDiamondGacha && user.currency >= diamond)
             {
                 pitaya.syncEcnomicLaw(user.HandleCurrency(-diamond, false, "DiamondGacha", 1L), "DiamondGacha");
                 payCheckMissionDone.Dispatch(new MissionVO(3, 0, diamond));
