@@ -59,10 +59,11 @@ namespace TorreDor {
 			}
 			float from = Math.Max(0, start / max);
 			float to = Mathf.Min((start + delta) / max, 1);
-			while (progressBar.fillAmount != to) {
+			while (Time.time - startTime < 1f) {
 				progressBar.fillAmount = Mathf.Lerp(from, to, Time.time - startTime);
 				yield return new WaitForEndOfFrame();
 			}
+			progressBar.fillAmount = to;
 			if (deltaLabel != null) {
 				deltaLabel.gameObject.SetActive(false);
 			}
