@@ -109,7 +109,7 @@ namespace TorreDor
 
             view = _companionCharacterView as MediatableView;
 
-            if(_companionView != null || _tutorialView != null)
+            if(level.companionType != LevelCompanionType.none || tutorial.hasSteps)
             {
                 view.gameObject.SetActive( true );
             }
