@@ -42,9 +42,10 @@ namespace TorreDor
 
 		private void Stop()
 		{
-			if (currentPhase != null)
+			IPhase phase;
+			if (_phases.TryGetValue(currentType, out phase) && phase != null)
 			{
-				currentPhase.Stop ();
+				phase.Stop ();
 			}
 		}
 
