@@ -96,6 +96,7 @@ namespace TorreDor
             Rect texrect = image.sprite.rect;
             _texture.SetPixels((int)texrect.x, (int)texrect.y, (int)texrect.width, (int)texrect.height, pixels);
             _texture.Apply();
+            Destroy(src);
 
 
             return image;
