@@ -59,7 +59,10 @@ namespace TorreDor
 					{
 						int levelId1 = level.levelNum - 1;
 						if (!TreasureBoxConstants.treasureBoxMap.ContainsKey(levelId1))
+						{
 							UnityEngine.Debug.LogError("1 " + "not find treasure data see 'TreasureBoxConstants.treasureBoxMap', level id=" + levelId1);
+							break;
+						}
 
 						int dropcont = TreasureBoxConstants.treasureBoxMap[levelId1][2];
 						itemFactory.InitTreasureBoxDroppingItem(item, index, dropcont, ItemTypeId.TreasureBoxDrop1);
@@ -70,7 +73,10 @@ namespace TorreDor
 					{
 						int levelId2 = level.levelNum - 1;
 						if (!TreasureBoxConstants.treasureBoxMap.ContainsKey(levelId2))
+						{
 							UnityEngine.Debug.LogError("2 " + "not find treasure data see 'TreasureBoxConstants.treasureBoxMap', level id=" + levelId2);
+							break;
+						}
 
 						int dropcont = TreasureBoxConstants.treasureBoxMap[levelId2][1];
 						itemFactory.InitTreasureBoxDroppingItem(item, index, dropcont, ItemTypeId.TreasureBoxDrop2);
@@ -81,7 +87,10 @@ namespace TorreDor
 					{
 						int levelId3 = level.levelNum - 1;
 						if (!TreasureBoxConstants.treasureBoxMap.ContainsKey(levelId3))
+						{
 							UnityEngine.Debug.LogError("3 " + "not find treasure data see 'TreasureBoxConstants.treasureBoxMap', level id=" + levelId3);
+							break;
+						}
 
 						int dropcont = TreasureBoxConstants.treasureBoxMap[levelId3][0];
 						itemFactory.InitTreasureBoxDroppingItem(item, index, dropcont, ItemTypeId.TreasureBoxDrop3);
