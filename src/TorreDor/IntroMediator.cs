@@ -280,7 +280,7 @@ namespace TorreDor
                     nvc[name] = value;
                     if ((i == (count - 1)) && (queryString[i] == '&'))
                     {
-                        nvc[name] = string.Empty;
+                        nvc[string.Empty] = string.Empty;
                     }
                 }
             }
