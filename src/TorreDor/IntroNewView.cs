@@ -43,15 +43,20 @@ namespace TorreDor
         {
             // An existing object tagged "IntroAnimation" is reused; the prefab is loaded and
             // instantiated only when none is found.
-            _introAnimation = GameObject.FindGameObjectWithTag("IntroAnimation");
+            if (_introAnimation == null)
+            {
+                _introAnimation = GameObject.FindGameObjectWithTag("IntroAnimation");
+            }
             if (_introAnimation == null)
             {
                 UnityEngine.Object gameObject = calmefen.ResourcesEx.LoadResourcesOrLocal("Prefabs/Intro/IntroAnimation");
                 _introAnimation = UnityEngine.Object.Instantiate(gameObject) as GameObject;
                 _introAnimation.SetActive(true);
             }
+            _introAnimation.SetActive(true);
 
             _animatorView = _introAnimation.GetComponentInChildren<IntroAnimatorView>();
+            _animatorView.onAnimationFinished -= OnAnimationFinished;
             _animatorView.onAnimationFinished += OnAnimationFinished;
         }
 
