@@ -99,6 +99,7 @@ namespace TorreDor
 						GameObject pooledObject = pooledObjects[i][0];
 						pooledObjects[i].RemoveAt(0);
 						pooledObject.transform.parent = null;
+						pooledObject.SetActive(true);
 						return pooledObject;
 					}
 					else if (!onlyPooled)
