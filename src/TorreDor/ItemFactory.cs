@@ -550,7 +550,7 @@ namespace TorreDor
 			string sprite = colors.GetSpriteId(color.id);
 			AddSerialization("colors", (colors.GetColorCode(color.id)));
 			AddSerialization("types", "y");
-			AddSerialization("hitpoints", _hitpoints.ToString());
+			AddSerialization("hitpoints", hitpoints.ToString());
 			InitializeHitpointsView(hitpoints);
 			AddItemView("Prefabs/Game/Items/LockPrefab_"+sprite);
 			AddSound(CId.PlaySoundAtLayerHit, AudioId.RemoveCage);
