@@ -18,6 +18,8 @@ namespace TorreDor
 
         public int Count()
         {
+            if (users.Length == 0)
+                return 0;
             return users.Split(new char[] { ',' }).Length;
         }
 
