@@ -118,10 +118,10 @@ namespace TorreDor {
 		/// renumbers levels under 1000 by list position.
 		/// </summary>
 		void OnNew () {
-            var currentLevel = levels.levels[editor.selectedIndex];
+            var currentLevel = editor.selectedIndex >= 0 ? levels.levels[editor.selectedIndex] : null;
             var level = new Level(settings, gameConfig, colors);
             level.id = CreateNewLevelId();
-            level.levelNum = currentLevel.levelNum + 1;
+            level.levelNum = currentLevel != null ? currentLevel.levelNum + 1 : 1;
             levels.SetLevel(level);
             var index = levels.levels.IndexOf(level);
 			ShowList();
