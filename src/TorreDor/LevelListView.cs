@@ -64,7 +64,7 @@ namespace TorreDor {
 		/// </summary>
 		public void AddItemLoop (IList<ILevel> list) {
             levelList = list;
-            for (int i = 0; i < uiLoopDrag.mDisplayCount; i++)
+            for (int i = 0; i < uiLoopDrag.mDisplayCount && i < levelList.Count; i++)
             {
                 AddItem(i, levelList[i].name, levelList[i].levelNum);
             }
@@ -143,11 +143,11 @@ namespace TorreDor {
         /// matched against levelNum, and the list position found becomes the first data index.
         /// </summary>
         public void GoToLevel() {
-            CleanUp();
             bool isFound = false;
             int index = 0;
             if (!string.IsNullOrEmpty(goLevel.text))
             {
+                CleanUp();
                 int level = int.Parse(goLevel.text);
                 index = level;
                 for (int i = 0; i < levelList.Count; i++)
@@ -225,9 +225,9 @@ namespace TorreDor {
         }
 
         void _resetSelect() {
-            // Acts only when the stored index falls within the built rows.
-            if (_iPrevSelectIndex >= 0 && _iPrevSelectIndex < _displayedItems.Count) {
-                _displayedItems[_iPrevSelectIndex].isSelected = false;
+            // Clears the highlight on every built row.
+            for (int i = 0; i < _displayedItems.Count; i++) {
+                _displayedItems[i].isSelected = false;
             }
         }
 
