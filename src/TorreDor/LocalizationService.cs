@@ -50,7 +50,7 @@ namespace TorreDor
             Dictionary<string, string> keyValueCollection = new Dictionary<string, string>();
             try{
                 var text = JsonMapper.ToObject<Dictionary<string, string>>(config);
-                if (keyValueCollection != null)
+                if (text != null)
                 {
                     keyValueCollection = text;
                     _map = keyValueCollection;
