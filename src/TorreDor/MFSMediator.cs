@@ -131,7 +131,8 @@ namespace TorreDor
                     sendNum ++;
                 }
             }  
-            pitaya.sendMail("ask_heart", mailReceiverUidStr, 1, null);
+            if (sendNum > 0)
+                pitaya.sendMail("ask_heart", mailReceiverUidStr, 1, null);
             OnClose();
             UnityLogHandler.Log("OnSend = " + mailReceiverUidStr);  
             saveUser.Dispatch(true);
