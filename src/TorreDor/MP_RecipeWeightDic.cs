@@ -56,6 +56,8 @@ namespace TorreDor
         public void Update(JSONNode data)
         {
             recipeWeightDic.Clear();
+            avatarRecipeDic.Clear();
+            bgRecipeDic.Clear();
             foreach (JSONNode n in data.GetCollection("content"))
             {
                 IMP_RecipeWeight recipeWeight = new MP_RecipeWeight();
