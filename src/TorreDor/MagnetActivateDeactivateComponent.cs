@@ -39,6 +39,11 @@ namespace TorreDor
 
             yield return new WaitForSeconds(delay);
 
+            if (currentItemEventID == itemEvent.id)
+            {
+                yield break;
+            }
+
             if (itemEvent.id == ItemEventId.Initial)
             {
                 // Speed -1 with time set to the clip length plays the clip from its end back to
