@@ -182,7 +182,7 @@ namespace TorreDor
                         if (avatarValue < 10000)
                         {
                             NGUITools.DestroyChildren(DynRoot);
-                            localPicture.mainTexture = ResourcesEx.LoadResourcesOrLocal<Texture>("mail_texture/head_" + data.avatar);
+                            localPicture.mainTexture = ResourcesEx.LoadResourcesOrLocal<Texture>("mail_texture/head_" + avatarValue);
                         }
                         else
                         {
