@@ -495,7 +495,7 @@ public class WorldMapActivityLevel : WorldMapActivity
 		}
 		else if (Reward.IsSpecialTicket(reward.type))
 		{
-			user.gachaData.AddSpeiciTicket(reward.type, reward.num);
+			user.gachaData.AddSpeiciTicket(reward.type, num);
 		}
 		else if (reward.type == 21 || reward.type == 81 || reward.type == 78)
 		{

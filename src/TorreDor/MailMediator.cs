@@ -404,6 +404,7 @@ namespace TorreDor
                                 view.RemoveMail(mdata.mid);
                                 view.RefrushMailNum(mailList.Count);
                             }
+							saveUser.Dispatch(false);
 							if(rewardIcons.Count > 0)
 							{
 								commonConfirmContext.Reset();
@@ -563,7 +564,7 @@ namespace TorreDor
 			}
             else if (Reward.IsSpecialTicket(reward.type))
             {
-                user.gachaData.AddSpeiciTicket(reward.type, reward.num);
+                user.gachaData.AddSpeiciTicket(reward.type, num);
             }
             else if(reward.type == 21 || reward.type == 81 ||
 				reward.type == 78)
@@ -712,7 +713,7 @@ namespace TorreDor
 			}
             else if (Reward.IsSpecialTicket(reward.type))
             {
-                user.gachaData.AddSpeiciTicket(reward.type, reward.num);
+                user.gachaData.AddSpeiciTicket(reward.type, num);
             }
             else if(reward.type == 21 || reward.type == 81 ||
 				reward.type == 78)
