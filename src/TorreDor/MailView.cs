@@ -240,7 +240,13 @@ public class MailView : WireableView, IMailView, Alsanor.Strange.Mediators.IMedi
 				mailItem.gameObject.SetActive(false);
 
 				this.RepositionList();
-				this.RefrushMailNum(children.Count - 1);
+				int activeCount = 0;
+				for (int j = 0; j < children.Count; j++)
+				{
+					if (children[j].gameObject.activeSelf)
+						activeCount++;
+				}
+				this.RefrushMailNum(activeCount);
 				break;
 			}
 		}
