@@ -161,7 +161,7 @@ namespace TorreDor
 						untouchableIndicies.Remove(i);
 					}
 
-					if (itemType != null && ignoreCovers.Contains(itemType.id))
+					if (itemType != null && ignoreCovers.Contains(itemType.id) && !untouchableIndicies.Contains(i))
 					{
 						untouchableIndicies.Add(i);
 					}
