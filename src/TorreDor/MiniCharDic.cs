@@ -32,7 +32,10 @@ namespace TorreDor
             for(int i=0;i < ids.Count;i++)
             {
                 IMiniChar character = getMiniCharByID(ids[i]);
-                characters.Add(character);
+                if (character != null)
+                {
+                    characters.Add(character);
+                }
             }
             if(characters.Count > 0)
             {
