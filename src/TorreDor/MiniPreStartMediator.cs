@@ -142,6 +142,7 @@ namespace TorreDor
 				view.titleText = localizationService.GetText ("ui_defeat_title", levelList.currentLevelIndex + 1);
 			view.buttonText = localizationService.GetText ( "button_play" );
 			view.energyButtonText = localizationService.GetText ( "button_play" );
+			InitCustomLevel();
 			view.energyAmountText = localizationService.GetText ("ui_energy_prefix", GetRequiredEnergy());
 			view.energyAmount = GetRequiredEnergy();
 			int level_stars = user.GetStars(levelList.currentLevelIndex);
@@ -246,7 +247,7 @@ namespace TorreDor
 				content = user.avatarData.GetItemIDOfAvatar(originAvatarID);
 			}
 
-			content = user.avatarData.GetItemIDOfAvatar(avatarID);
+			content = content ?? user.avatarData.GetItemIDOfAvatar(avatarID);
 			List<IAvatarItem> itemList;
 			itemList = avatarItemDic.GetAvatarGotItems(content);
 
