@@ -144,6 +144,8 @@ namespace TorreDor
 
 		IEnumerator PlaySumikkoAnimation(){
 			yield return new WaitForSeconds (spine_delay_time);
+			if (currentVictorySumikko == null)
+				yield break;
 			if (star_num > 2) {
 				spark.gameObject.SetActive (true);
 			}
