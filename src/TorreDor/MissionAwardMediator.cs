@@ -171,7 +171,7 @@ public class MissionAwardMediator : Mediator<IMissionAwardView>
             {
                 commonConfirmContext.icon = "avatar_heart_icon";
             }
-            commonConfirmContext.num = reward.GetMissionRewardNum(mission); 
+            commonConfirmContext.num = reward.type == 0 ? Mathf.Min(Mathf.Abs(num), 999) : Mathf.Abs(num);
             commonConfirmContext.btnLabel =localizationService.GetText("code_ok");
             commonConfirmContext.state = 4;
             managedViewEvent.Dispatch("!ShowCommonView");
