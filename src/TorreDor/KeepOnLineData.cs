@@ -32,7 +32,7 @@ namespace TorreDor{
 		/// realtimeSinceStartup of the last check that got past the 10-second throttle; it is not
 		/// saved.
 		/// </summary>
-		private float lastCheckTime = 0;
+		private float lastCheckTime = float.NegativeInfinity;
 		
 		public void Update (JSONNode data) {
 			//星期位属于新字段

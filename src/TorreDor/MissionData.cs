@@ -28,10 +28,9 @@ namespace TorreDor
         private const string Mission_FRESH_TIME = "Mission_FRESH_TIME";
 
         /// <summary>
-        /// Starts at 0, so CheckIsNewDay returns false for any call in the first 10 seconds of the
-        /// app's run.
+        /// Starts at negative infinity, so the first call to CheckIsNewDay always runs its check.
         /// </summary>
-        private float lastCheckTime;
+        private float lastCheckTime = float.NegativeInfinity;
 
         public void Update(JSONNode data)
         {
