@@ -62,10 +62,12 @@ namespace TorreDor
                 if (num == 1)
                 {
                     completeLabel.gameObject.SetActive(false);
+                    getLabel.gameObject.SetActive(true);
                 }
                 else
                 {
                     getLabel.gameObject.SetActive(false);
+                    completeLabel.gameObject.SetActive(true);
                 }
                 getBt.GetComponentInChildren<BoxCollider>().enabled = (num == 1);
                 getBt.GetComponent<UISprite>().spriteName = ((num == 1) ? "common_button_pink" : "common_button_gray");
