@@ -461,6 +461,14 @@ namespace TorreDor
             commonConfirmContext.Reset();
 
             int num = reward.GetMissionRewardNum(mission);
+            if (num < 0)
+            {
+                num = -num;
+            }
+            if (reward.type == 0 && num > 999)
+            {
+                num = 999;
+            }
             int num2 = reward.GetMissionRewardNum(mission);
             commonConfirmContext.descLabel = mission.missionName;
 
@@ -488,7 +496,7 @@ namespace TorreDor
             {
                 commonConfirmContext.icon = reward.icon;
             }
-            commonConfirmContext.num = reward.GetMissionRewardNum(mission);
+            commonConfirmContext.num = num;
             commonConfirmContext.btnLabel = localizationService.GetText("code_ok");
             commonConfirmContext.state = 1;
             managedViewEvent.Dispatch("!ShowCommonView");
