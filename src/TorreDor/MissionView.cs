@@ -106,10 +106,10 @@ namespace TorreDor
 				this.Clear();
 				// The backdrop hides after 0.5 s and the map is re-enabled after 0.3 s, so both
 				// happen during or just after the reverse clip.
-				base.DelayInvoke(delegate
+				base.StartCoroutine(base.DelayInvoke(delegate
 				{
 					this.bg.SetActive(false);
-				}, 0.5f);
+				}, 0.5f));
 				Loom.QueueOnMainThread(delegate
 				{
 					this.onEnableMap(true);
@@ -465,10 +465,10 @@ namespace TorreDor
 					this.animationController.Play("Mission");
 					this.isOpen = false;
 					this.Clear();
-					base.DelayInvoke(delegate
+					base.StartCoroutine(base.DelayInvoke(delegate
 					{
 						this.bg.SetActive(false);
-					}, 0.5f);
+					}, 0.5f));
 					this.ResetClip();
 				}
 				else
