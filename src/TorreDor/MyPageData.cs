@@ -287,6 +287,7 @@ namespace TorreDor
             }
 
             // for test	
+#if MYPAGE_TEST_BG
             KeyValuePair<int, string> BgThum1 = new KeyValuePair<int, string>(1, "mypge_bg_001");
             bgThums.Add(BgThum1);
             KeyValuePair<int, string> BgThum2 = new KeyValuePair<int, string>(2, "mypge_bg_002");
@@ -297,6 +298,7 @@ namespace TorreDor
             bgThums.Add(BgThum4);
             KeyValuePair<int, string> BgThum5 = new KeyValuePair<int, string>(5, "mypge_bg_001");
             bgThums.Add(BgThum5);
+#endif
 
             return bgThums;
         }
