@@ -513,6 +513,7 @@ namespace TorreDor
             if (avatar_percent_map.ContainsKey(avatar_id))
             {
                 int temPercent = avatar_percent_map[avatar_id];
+                percent += temPercent;
                 if (percent > 100)
                 {
                     percent = 100;
