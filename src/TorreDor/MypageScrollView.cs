@@ -49,8 +49,8 @@ namespace TorreDor {
 
             if (Mathf.Abs (transform.localPosition.x - targetPos.x) > 4f) {
                 var from = transform.localPosition;
-                transform.localPosition = Vector3.Lerp (transform.localPosition, targetPos, Time.deltaTime*15f);
-                MoveRelative(transform.localPosition - from);
+                var to = Vector3.Lerp (from, targetPos, Time.deltaTime*15f);
+                MoveRelative(to - from);
                 return;
             }
 
