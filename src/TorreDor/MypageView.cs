@@ -303,7 +303,10 @@ namespace TorreDor
             else
             {
                 AStartIndex parent = GetPositionOfCurrentBg(forbiddenPos, animation.space);
-                last_avatar_pos_map.Add(avatar_id, parent.gameObject.name);
+                if (parent != null)
+                {
+                    last_avatar_pos_map.Add(avatar_id, parent.gameObject.name);
+                }
                 AddAvatar(avatar_id, items, animation, parent, recipeID, reward);
 
             }
@@ -809,6 +812,9 @@ namespace TorreDor
         /// </summary>
         public void SetTantou(List<int> avatar_ids)
         {
+            StopCoroutine("DelayTantou");
+            CancelInvoke("HideTantouTip");
+            CancelInvoke("RandomTalk");
             ClearTantouAvatar();
             ShowTantouAvatar();
 
@@ -921,6 +927,7 @@ namespace TorreDor
             {
                 ani.Stop();
                 CancelInvoke("RandomTalk");
+                CancelInvoke("HideTantouTip");
                 RandomTalk();
             }
         }
