@@ -121,6 +121,9 @@ namespace TorreDor
             levelIds.Sort((a,b)=> {
                 return a.CompareTo(b);
             });
+            if (levelIds.Count == 0) {
+                return levelRanges;
+            }
             var start = levelIds[0];
             for (int i = 0; i < levelIds.Count - 1; i++)
             {
