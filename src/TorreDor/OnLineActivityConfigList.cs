@@ -69,10 +69,10 @@ namespace TorreDor
                 onLineItemConfig.Update(item);
 
                 var dayOfWeek = onLineItemConfig.dayOfWeek;
-                // An out-of-range day ends the whole load here, so entries after it are never
-                // added to either list.
+                // An out-of-range day skips only this entry; entries after it are still
+                // added to both lists.
                 if (dayOfWeek < 0 || dayOfWeek > 6)
-                    return;
+                    continue;
 
 
                 _allDailyMissionConfigs.Add(onLineItemConfig);
