@@ -66,7 +66,7 @@ namespace TorreDor
 			{
 				RecycleCureLabel ();
 				_currentView.Remove();
-				if(PoolManager.Pools["UIPrefab"].prefabs.ContainsKey(_portraitScreen.name))
+				if(PoolManager.Pools["UIPrefab"].IsSpawned(_currentView.transform))
 				{
 					_currentView.transform.SetParent(null);
 					PoolManager.Pools["UIPrefab"].Despawn(_currentView.transform);
