@@ -142,12 +142,13 @@ namespace TorreDor
 		/// </summary>
 		/// <param name="score">add score when Score Component will be Replace.</param>
 		public void AddScore(IScore score){
+			int original = score.amount;
 			for(int i = 0;i<passiveSkillID.Count;i++){
 				int id = passiveSkillID [i];
 				IBuff buff = buffDic.getBuffById (id);
 				BuffTypeID type = (BuffTypeID)buff.buff_type;
 				if(type == BuffTypeID.ADD_SCORE && score.amount > 0){
-					int temp = score.amount;
+					int temp = original;
 					if (buff.id == 10006 && GetAddScoreStatus (levelList.currentLevelIndex)) {
 						score.amount += temp * activity.addScoreRate / BASE;
 					} else {
