@@ -466,14 +466,12 @@ namespace TorreDor {
 		}
 
 		/// <summary>
-		/// Parses the formatted price text as a float; text with a currency symbol, such as
-		/// "$4.99", does not parse and records 0.
+		/// Records the store's numeric price amount, so a price text with a currency symbol,
+		/// such as "$4.99", still records 4.99.
 		/// </summary>
 		private void HandleUpdateTrackingService(string productIdentifier) {
 			if (_trackingService != null) {
-				string strPayment = GetPrice (productIdentifier);
-				float fPayment = 0f;
-				float.TryParse (strPayment, out fPayment);
+				float fPayment = GetPriceAmount (productIdentifier);
 				_trackingService.AddPayment (fPayment);
 			}
 		}
