@@ -263,6 +263,7 @@ namespace TorreDor {
 			
 			view.buttonText = localizationService.GetText("button_play");
 			view.energyButtonText = localizationService.GetText("button_play");
+			InitCustomLevel();
 			view.energyAmountText = localizationService.GetText("ui_energy_prefix", GetRequiredEnergy());
 			
 			view.energyAmount = GetRequiredEnergy();
@@ -501,6 +502,7 @@ namespace TorreDor {
 				user.avatarData.currentFightAvatarID = validAvatarID;
 				character = characterInfoList.GetCharacterByID(validAvatarID);
 				equippedItems = user.avatarData.GetItemIDOfAvatar(validAvatarID);
+				avatarID = validAvatarID;
 			}
 			
 			equippedItems  = user.avatarData.GetItemIDOfAvatar(avatarID);
