@@ -88,7 +88,7 @@ namespace TorreDor
 		{
 			if (AdService.Instance != null)
 			{
-				AdService.Instance.onFinishVedio += onVedioAdFinish;
+				AdService.Instance.onFinishVedio += HandleVedioAdFinish;
 			}
 		}
 
@@ -96,7 +96,15 @@ namespace TorreDor
 		{
 			 if (AdService.Instance != null)
 			{
-				AdService.Instance.onFinishVedio -= onVedioAdFinish;
+				AdService.Instance.onFinishVedio -= HandleVedioAdFinish;
+			}
+		}
+
+		private void HandleVedioAdFinish()
+		{
+			if (onVedioAdFinish != null)
+			{
+				onVedioAdFinish();
 			}
 		}
 

@@ -150,7 +150,7 @@ namespace TorreDor
         void OnDisable()
         {
             if (AdService.Instance != null) {
-                AdService.Instance.onFinishVedio -= onVedioAdFinish;    
+                AdService.Instance.onFinishVedio -= HandleVedioAdFinish;    
             }
         }
 
@@ -793,6 +793,7 @@ namespace TorreDor
             tex.ReadPixels(new Rect((int)real_x, (int)real_y, (int)real_width, ((int)real_height)), 0, 0);
             tex.Apply();
             byte[] bytes = tex.EncodeToPNG();
+            Object.Destroy(tex);
             string name = String.Format("screen_{0}x{1}_{2}.png", (int)real_width, (int)real_height,DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss"));
             string path = Application.persistentDataPath + "/" + name;
             File.WriteAllBytes(path, bytes);
@@ -819,9 +820,16 @@ namespace TorreDor
         void OnEnable()
         {
             if (AdService.Instance != null) {
-                AdService.Instance.onFinishVedio += onVedioAdFinish;    
+                AdService.Instance.onFinishVedio += HandleVedioAdFinish;    
             }
             
+        }
+
+        private void HandleVedioAdFinish()
+        {
+            if (onVedioAdFinish != null) {
+                onVedioAdFinish();
+            }
         }
 
         public Collider vedioAdCollider;
