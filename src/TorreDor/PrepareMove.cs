@@ -41,7 +41,7 @@ namespace TorreDor
             resetHint.Dispatch();
             List<PossibleMove> possibleMoves = new List<PossibleMove>();
             findPossibleMoves.Dispatch(possibleMoves, board.allIndices, false);
-            if (possibleMoves.Count == 0)
+            if (possibleMoves.Count <= 1)
             {
                 var amount = possibleMoves.Count == 0 ? 2 : 1;
                 var resultValue = new ReturnValue<int>();
