@@ -62,6 +62,9 @@ namespace TorreDor
 				case ProjectileType.Rocket:
 					current = plunger.gameObject;
 					break;
+				case ProjectileType.Hand:
+					current = hand;
+					break;
 			}
 		}
 		
