@@ -286,6 +286,7 @@ namespace TorreDor
             if (_hitableIndices.Count < hitCount)
             {
                 List<int> hitableNormalIndices = CollectIndicesForColor();
+                hitableNormalIndices.RemoveAll(_hitableIndices.Contains);
                 hitableNormalIndices.Shuffle();
                 _hitableIndices.AddRange(hitableNormalIndices);
             }
