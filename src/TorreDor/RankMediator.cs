@@ -298,6 +298,7 @@ namespace TorreDor
 					FriendData frienddata = new FriendData();
 					string tempUid = user.officialAccouts[i];
 					int index = settings.officialAccouts.IndexOf(tempUid);
+					if(index < 0) continue;
 					frienddata.name = settings.officialAccout_names[index];
 					frienddata.uid = tempUid;
 					frienddata.stars = settings.officialAccout_stars[index];
@@ -347,7 +348,7 @@ namespace TorreDor
 				user.userName = localizationService.GetText ("common_new_defaultname");
 			}
 
-			pitaya.getRankList(pageNum, string.IsNullOrEmpty(facebookService.userName) ? user.userName : facebookService.userName, user.avatar, lStar.Count, star, user.currentBanner, LoadDataCallback);
+			pitaya.getRankList(pageNum, string.IsNullOrEmpty(facebookService.userName) ? user.userName : facebookService.userName, user.avatar, user.levelStars.Count, star, user.currentBanner, LoadDataCallback);
 		}
 	
 		#endregion
@@ -397,6 +398,7 @@ namespace TorreDor
 					isInviteDataUpdated = false;
 				}
 			} catch (Exception e) {
+				isInviteDataUpdated = false;
 				view.NetWorkError ();
 				Log.Warning ("Failed to load Invite data: " +json , e.Message);
 			}
