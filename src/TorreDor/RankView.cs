@@ -146,7 +146,7 @@ namespace TorreDor
 				total_mask_len = Math.Max(1,gift_list[0]);
 			}
 			int count = giftNums.Length;
-			for (int i = 0; i < count; i++) {
+			for (int i = 0; i < count && i < gift_list.Count; i++) {
 				if(num>=gift_list[i]){
 					giftClear [i].SetActive (true);
 					giftNums [i].gameObject.SetActive (false);
@@ -288,7 +288,7 @@ namespace TorreDor
 		public void PlayFriendPointAnim(string uid,string num)
 		{
 			var itemView = GetItemByID (uid);
-			if (itemView.gameObject.activeInHierarchy) {
+			if (itemView != null && itemView.gameObject.activeInHierarchy) {
 				itemView.PlayFriendPointAni (send_interval);
 			}
 			StartCoroutine (PlayFriendPointAnim (num));
@@ -304,7 +304,7 @@ namespace TorreDor
 			var children_list = grid.GetChildList ();
 			for (int i = 0; i < children_list.Count; i++) {
 				var rankItemView = children_list [i].GetComponent<RankItemView> ();
-				if (rankItemView.data.uid.Trim () == uid.Trim ()) {
+				if (rankItemView != null && rankItemView.data.uid.Trim () == uid.Trim ()) {
 					return rankItemView;
 				}
 			}
@@ -382,7 +382,7 @@ namespace TorreDor
 			var children_list = grid.GetChildList ();
 			for (int i = 0; i < children_list.Count; i++) {
 				var rankItemView = children_list [i].GetComponent<RankItemView> ();
-				if (rankItemView.data.uid.Trim () == userID) {
+				if (rankItemView != null && rankItemView.data.uid.Trim () == userID) {
                     rankItemView.bannerSprite.mainTexture = calmefen.ResourcesEx.LoadResourcesOrLocal<Texture>("RankBanner/" + banner);
 					return;
 				}
