@@ -27,7 +27,7 @@ namespace TorreDor {
                 flyIndices.Add(index);
             }
 
-            AddFlyIndices(endIndices, flyIndices, 1);
+            AddFlyIndices(endIndices, flyIndices, count);
             int endIndex = 0;
             for (int i = 0; i < flyIndices.Count; i++) {
                 endIndex = flyIndices[i];
