@@ -24,14 +24,14 @@ namespace TorreDor
             this.GetNormalGems(itemsWithComponent, normalGems);
             var normalList = new List<int>();
             normalList.Add(index);
-            this.AddFlyIndices(normalGems, normalList, countDown);
+            this.AddFlyIndices(normalGems, normalList, num);
             int gemIndex = 0;
             for (int i = 0; i < normalList.Count; i++)
             {
                 gemIndex = normalList[i];
                 Entity gem = null;
                 gem = this.RemoveItem(gemIndex);
-                this.itemFactory.InitCountDownBomb(gem, this.GetMoveStartIndex(), str, num);
+                this.itemFactory.InitCountDownBomb(gem, this.GetMoveStartIndex(), str, countDown);
                 gem.AddComponent(CId.Companion_Skill_Add);
                 this.AddMoveAnimation(gem, gemIndex, this.GetMoveDelay(i));
             }
