@@ -45,6 +45,7 @@ namespace TorreDor
 
                 it.AddComponent(CId.Companion_Skill_Add);
                 this.AddMoveAnimation(it, item, GetMoveDelay(i));
+                i++;
             }
         }
     }
