@@ -9,7 +9,7 @@ namespace TorreDor {
         public int id { get; set; }
         public int num {
             get {
-                int count = UnityEngine.Random.Range (start, end);
+                int count = UnityEngine.Random.Range (start, end + 1);
                 return count;
             }
         }
