@@ -234,7 +234,7 @@ namespace TorreDor
             }
             else if (Reward.IsSpecialTicket(reward.type))
             {
-                user.gachaData.AddSpeiciTicket(reward.type, reward.num);
+                user.gachaData.AddSpeiciTicket(reward.type, rewardNum);
             }
             else if (reward.type == 7)
             {
@@ -314,7 +314,7 @@ namespace TorreDor
             }
             else if (Reward.IsSpecialTicket(reward.type))
             {
-                user.gachaData.AddSpeiciTicket(reward.type, reward.num);
+                user.gachaData.AddSpeiciTicket(reward.type, rewardNum);
             }
             else if (reward.type == 7)
             {
@@ -454,7 +454,7 @@ namespace TorreDor
             for (int i = 0; i < list.Count; i++)
             {
                 totalPercent += list[i].percent;
-                if (totalPercent >= r)
+                if (totalPercent > r)
                 {
                     index = i;
                     break;
@@ -895,13 +895,12 @@ namespace TorreDor
         private int CompareVersion(string[] verA,string[] verB)
         {
             int result = 0;
-            if(verA.Length!=verB.Length)
+            int count = Math.Max(verA.Length, verB.Length);
+            for (int i = 0; i < count; ++i)
             {
-                return -1;
-            }
-            for (int i = 0; i < verA.Length; ++i)
-            {
-                result = int.Parse(verA[i]) - int.Parse(verB[i]);
+                int a = i < verA.Length ? int.Parse(verA[i]) : 0;
+                int b = i < verB.Length ? int.Parse(verB[i]) : 0;
+                result = a - b;
                 if(result != 0)
                 {
                     break;
