@@ -102,7 +102,7 @@ namespace TorreDor
                 try
                 {
                     JSONNode result = JSON.Deserialize(json);
-                    if (result.GetInt("status") != 200) { return; }
+                    if (result.GetInt("status") != 200) { AddNPCScoreRank(levelList.currentLevelIndex); ScoreRankFetchOk(); return; }
                     SortedDictionary<long, PlayerScore> newScores = new SortedDictionary<long, PlayerScore>();
                     JSONArray contents = result.GetCollection("content");
                     PlayerScore playerScore = null;
@@ -238,7 +238,9 @@ namespace TorreDor
                         return;
                     }
                     score.Value.score = userScore;
-                    scores[90000000000 - userScore * 10] = score.Value;
+                    long newKey = 90000000000 - userScore * 10;
+                    while (scores.ContainsKey(newKey)) newKey--;
+                    scores[newKey] = score.Value;
                     scores.Remove(score);
                     return;
                 }
@@ -251,7 +253,9 @@ namespace TorreDor
             {
                 self.fb_id = facebook.facebookId;
             }
-            scores[90000000000 - self.score * 10] = self;
+            long selfKey = 90000000000 - self.score * 10;
+            while (scores.ContainsKey(selfKey)) selfKey--;
+            scores[selfKey] = self;
         }
 
         private int[] GetRandomIndex(int levelNum)
