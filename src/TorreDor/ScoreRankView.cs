@@ -140,7 +140,12 @@ namespace TorreDor
         private void ShowPlayers(int start)
         {
             if (grid == null) return;
-            NGUITools.DestroyChildren(grid.transform);
+            ScoreRankPlayer[] children = grid.GetComponentsInChildren<ScoreRankPlayer>();
+            for (int i = 0; children != null && i < children.Length; i++)
+            {
+                children[i].transform.SetParent(null);
+                PoolManager.Pools["UIPrefab"].Despawn(children[i].transform);
+            }
             if (playerDic == null) return;
             int rank = 0;
             foreach (KeyValuePair<long, PlayerScore> item in playerDic)
