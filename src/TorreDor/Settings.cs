@@ -668,7 +668,7 @@ namespace TorreDor
             valmetiaFeedUrl_en = data.GetString("valmetiaFeed_en", "");
             lawB_ch_test = data.GetString("lawB_zh_hant_test", "");
             valmetiaFAQUrl_ch_test = data.GetString("valmetiaFAQ_zh_hant_test", "");
-            lawB_ch = data.GetString("lawB_zh_hant_", "");
+            lawB_ch = data.GetString("lawB_zh_hant", "");
             valmetiaFAQUrl_ch = data.GetString("valmetiaFAQ_zh_hant", "");
             valmetiaFeedUrl_ch = data.GetString("valmetiaFeed_zh_hant", "");
             lawA = data.GetString("lawA", "");
@@ -678,7 +678,7 @@ namespace TorreDor
             officalAccout1_star = data.GetInt("officalAccount1_star", 0);
             officalAccout1_level = data.GetInt("officalAccount1_level", 0);
             officalAccout1_avatar = data.GetInt("officalAccount1_avatar", 1);
-            officalAccout1_localMail = data.GetString("officalAccount11_localmail");
+            officalAccout1_localMail = data.GetString("officalAccount1_localmail");
             officialAccout1_bg = data.GetString("OfficialAccount1_bg", "");
             officalAccout2 = data.GetString("officalAccount2", "");
             officalAccout2_name = data.GetString("officalAccount2_name", "");
