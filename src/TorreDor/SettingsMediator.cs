@@ -185,6 +185,7 @@ namespace TorreDor
             view.onFAQ                                    -= OnFAQ;
             view.onFeedback                               -= OnFeedback;
             view.onLoginGPGC -= OnLoginGPGC;
+            view.onSetLanguage                            -= View_onSetLanguage;
             socialIDLoginStatusChanged.RemoveListener(OnSocialIDLoginStatusChanged);
             facebook.onLogin                              -= UpdateLoginLabel;
             facebook.imageService.onImageUpdate           -= UpdateLoginProfile;
