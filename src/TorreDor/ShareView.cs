@@ -110,13 +110,13 @@ namespace TorreDor
         public void OnClickLevelAward(ShareAwardView awardView)
         {
             int index = awardView.index;
-            onGetLevelAward(index);
+            if (onGetLevelAward != null) onGetLevelAward(index);
         }
         
         public void OnClidkNumAward(ShareAwardView awardView)
         {
             int index = awardView.index;
-            onGetNumAward(index);
+            if (onGetNumAward != null) onGetNumAward(index);
         }
 
         public void OnFaceBook()
