@@ -321,6 +321,12 @@ namespace TorreDor
 
             _identityConflict = conflict;
 
+            MainThreadDispatcher.Dispatch(() =>
+            {
+                _state                 = ServiceState.Idle;
+                _lifeCycleService.mode = LifeCycleService.Mode.Unity;
+            });
+
             return Unit.Default;
         }
 
@@ -368,6 +374,7 @@ namespace TorreDor
             {
                 case IdentityResult.IdentityLoginFailed:
                 case IdentityResult.IdentityUnverified:
+                case IdentityResult.NotAuthenticated:
                 {
                     loginState = LoginState.LoggedOut;
                     break;
@@ -376,7 +383,6 @@ namespace TorreDor
                 case IdentityResult.IdentityVerifiedFirstTime:
                 case IdentityResult.IdentityChanged:
                 case IdentityResult.IdentityConflict:
-                case IdentityResult.NotAuthenticated:
                 {
                     loginState = LoginState.LoggedIn;
                     break;
