@@ -80,7 +80,7 @@ namespace TorreDor
             foreach (var prefab in list)
             {
                 var effectView = prefab.GetComponent<EffectView>();
-                if (HasEffectRunning(effectView.id))
+                if (effectView == null || HasEffectRunning(effectView.id))
                 {
                     continue;
                 }
