@@ -8,6 +8,7 @@ namespace TorreDor
     public class SpiderComponentView : RegistryView, IComponentView
     {
         IDictionary<int, GameObject> _layers = new Dictionary<int, GameObject>();
+        IDictionary<int, Coroutine> _layerRoutines = new Dictionary<int, Coroutine>();
         ComponentEventReceiverBase[] _evenReceivers = new ComponentEventReceiverBase[0];
 
         void Awake()
@@ -56,8 +57,12 @@ namespace TorreDor
 
         public void UpdateLayer(int index, string spriteName, string layerName, int cullingLayer, Alsanor.Utils.Math.Vector4<float> color = null)
         {
-            StopAllCoroutines();
-            StartCoroutine(DelayedUpdateLayerRoutine(index, spriteName, layerName, cullingLayer, color));
+            Coroutine pending;
+            if (_layerRoutines.TryGetValue(index, out pending) && pending != null)
+            {
+                StopCoroutine(pending);
+            }
+            _layerRoutines[index] = StartCoroutine(DelayedUpdateLayerRoutine(index, spriteName, layerName, cullingLayer, color));
         }
 
         public void Remove(float delay = 0f)
