@@ -51,9 +51,9 @@ namespace TorreDor
 				if (_thetaStart < 0) { _thetaStart += 2 * Mathf.PI; }
 
 				StartCoroutine(StartAnimation(itemEvent.delay));
-				// The motion starts after delay + startDelay, so an event delay of 0.3 returns 1.8
-				// while the spiral runs from 0.5 s to 2.0 s.
-				delay = duration + itemEvent.delay;
+				// The motion starts after delay + startDelay, so an event delay of 0.3 returns 2.0
+				// and the spiral runs from 0.5 s to 2.0 s.
+				delay = duration + itemEvent.delay + startDelay;
 			}
 			return delay;
 		}
