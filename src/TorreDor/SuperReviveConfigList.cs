@@ -32,7 +32,7 @@ namespace TorreDor
             foreach (var item in SuperReviveItemDatas)
             {
                 begin += item.percent ;
-                if (randomNum <= begin)
+                if (randomNum < begin)
                 {
                     ret = item;
                     break;
@@ -61,7 +61,7 @@ namespace TorreDor
                 if (!item.animation.Equals("roulette_stop3"))
                 {
                     begin += item.percent;
-                    if (randomNum <= begin)
+                    if (randomNum < begin)
                     {
                         ret = item;
                         break;
@@ -91,7 +91,7 @@ namespace TorreDor
                 if (!except.Contains(item.animation))
                 {
                     begin += item.percent;
-                    if (randomNum <= begin)
+                    if (randomNum < begin)
                     {
                         ret = item;
                         break;
@@ -118,7 +118,7 @@ namespace TorreDor
             foreach (var item in SuperReviveItemDatas)
             {
                 begin += item.percent;
-                if (randomNum <= begin)
+                if (randomNum < begin)
                 {
                     itemConfig = item;
                     break;
