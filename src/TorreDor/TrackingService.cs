@@ -309,8 +309,6 @@ namespace TorreDor
                     dict["tw_rounds"] = _persistentData.data.roundsWon;
                     dict["tl_rounds"] = _persistentData.data.roundsLost;
                     dict["pay_pit"] = _persistentData.data.totalAmountSpent;
-
-                    Alsanor.Tracking.Tracking.facebookUserId = _persistentData.data.fbId;
                 }
 
                 if(trackCall != null)
@@ -320,6 +318,11 @@ namespace TorreDor
                 }
 
                 AddServiceData(dict);
+
+                if (_persistentData.data != null)
+                {
+                    Alsanor.Tracking.Tracking.facebookUserId = _persistentData.data.fbId;
+                }
 			}
 			catch(Exception)
 			{
@@ -394,8 +397,9 @@ namespace TorreDor
 				}
 
 			}
-			catch(Exception)
+			catch(Exception e)
 			{
+				Log.Error("TrackingService TrackRoundStart Exception", e.ToString());
 			}
 		}
 
@@ -516,8 +520,9 @@ namespace TorreDor
                 { "is_luckbonus",trackingCall.isGoldBonus.ToString()},
             };
 			}
-			catch(Exception)
+			catch(Exception e)
 			{
+				Log.Error("TrackingService TrackRoundEnd Exception", e.ToString());
 			}
 		}
 
@@ -648,8 +653,9 @@ namespace TorreDor
                 }
 
             }
-	        catch (Exception) {
-
+	        catch (Exception e) {
+		        Log.Error("TrackingService OnSessionStart Exception", e.ToString());
+		        return false;
             }
 
             return true;
