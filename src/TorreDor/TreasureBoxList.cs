@@ -57,7 +57,7 @@ namespace TorreDor
             for (int i = 0; i < tempList.Count; i++) {
                 treasure = tempList[i];
                 weightSum += treasure.weight;    
-                if (weightSum >= randomWeight)
+                if (weightSum > randomWeight)
                 {
                     break;
                 }
