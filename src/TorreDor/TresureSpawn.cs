@@ -22,7 +22,7 @@ namespace TorreDor
             int randomIndex = UnityEngine.Random.Range(0, total);
             for (int i = 0; i < spawnPercentage.Count; i++)
             {
-                if (spawnPercentage[i] >= randomIndex)
+                if (spawnPercentage[i] > randomIndex)
                 {
                     return i;
                 }
