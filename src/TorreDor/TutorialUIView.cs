@@ -18,6 +18,8 @@ namespace TorreDor {
 
 		private CharacterPosition lastPosition;
 
+		private Coroutine animateContainerRoutine;
+
 		public float delay { get; set;}
 
 		public TutorialViewData currentViewData { get; set;}
@@ -81,8 +83,8 @@ namespace TorreDor {
 			float targetPosition = GetBubblePositionFromCharacter(position);
 
 			//Call Animation to Step 1 with time based on distance
-			float copiedDistance = Mathf.Abs(teacher.transform.localPosition.y);
-			float targetDistance = Mathf.Abs(targetPosition);
+			float copiedDistance = teacher.transform.localPosition.y;
+			float targetDistance = targetPosition;
 			float animTime = Mathf.Abs(Mathf.Abs(copiedDistance - targetDistance)/MAX_DISTANCE*MAX_DURATION);
 
 			if(lastPosition != position){
@@ -104,8 +106,10 @@ namespace TorreDor {
 				return;
 			}
 
-			StopCoroutine("AnimateContainer");
-			StartCoroutine(AnimateContainer(time,targetPosition));
+			if(animateContainerRoutine != null){
+				StopCoroutine(animateContainerRoutine);
+			}
+			animateContainerRoutine = StartCoroutine(AnimateContainer(time,targetPosition));
 		}
 
 		private IEnumerator AnimateContainer(float duration,float endValue) {
