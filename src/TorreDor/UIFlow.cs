@@ -83,6 +83,7 @@ namespace TorreDor
         {
             screens.Clear();
             transitions.Clear();
+            defaultFinalState = "";
 
             Add(data);
         }
@@ -106,7 +107,7 @@ namespace TorreDor
                 transitions.Add(transition);
             }
 
-            defaultFinalState = data.GetString(CONFIG_KEY_DEFAULT_FINAL_STATE, "");
+            defaultFinalState = data.GetString(CONFIG_KEY_DEFAULT_FINAL_STATE, defaultFinalState);
         }
         
         public string GetScreenId(string prefabId)
