@@ -68,6 +68,9 @@ namespace TorreDor
         public void Update(JSONNode data)
         {
             _unlockMap.Clear();
+            _unlockCornerDic.Clear();
+            _unlockAvatarDic.Clear();
+            _unlockDic.Clear();
             foreach (var e in data.GetCollection("content", null))
             {
                 IUnlockConfig uc = new UnlockConfig();
