@@ -196,6 +196,28 @@ namespace TorreDor.Tests
             Assert.DoesNotContain(logged, line => line.Contains("PitayaData") || line.Contains("Pitaya.Mission error"));
         }
 
+        // A run whose analytics queue filled up (300 events) and was then sent: the events that come after it all reach
+        // the server, none pushed out by a queue that still counts the sent ones.
+        [Fact]
+        public void TheEventsAfterAFullAnalyticsQueueWasSentAllReachTheServer()
+        {
+            StartOnTheMap(AppStart.NewSave(), player => { });
+            var run = Guid.NewGuid().ToString("N");
+            for (var i = 0; i < 300; i++)
+            {
+                EvleRix.Data.PitayaData.StartUp(run + "-fill");
+            }
+            // The events go out every 10 s, 200 at a time.
+            Boot.Run(1800);
+            EvleRix.Data.PitayaData.StartUp(run + "-a");
+            EvleRix.Data.PitayaData.StartUp(run + "-b");
+            Boot.Run(900);
+
+            var keys = LocalAnalyticsServer.Shared.LogEvents().Where(e => (string)e["tag"] == "startup").Select(e => (string)e["log"]["key"]).ToArray();
+            Assert.Contains(run + "-a", keys);
+            Assert.Contains(run + "-b", keys);
+        }
+
         [Fact]
         public void WinningTheLastMiniLevelFromItsMapNodeCollectsTheMiniCharacterAndLeavingItsResultShowsTheMiniScreen()
         {
