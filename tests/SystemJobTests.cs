@@ -133,6 +133,24 @@ namespace TorreDor.Tests
             Assert.Equal(4, AppStart.StartApp(save).GetInstance<IUser>().lives);
         }
 
+        // Lives lost 2000 s ago (interval 900 s) came back at 900 s and 1800 s: the next is due 700 s from now, not 900.
+        [Fact]
+        public void ALifeRefillKeepsThePartOfTheNextIntervalAlreadyRun()
+        {
+            var app = AppStart.StartApp(AppStart.NewSave());
+            var user = app.GetInstance<IUser>();
+            var now = Alsanor.ThreadSafe.Time.EpochTime();
+            for (var i = 0; i < 3; i++)
+            {
+                app.GetInstance<SubtractLifeSignal>().Dispatch(now - 2000);
+            }
+
+            Boot.Run(1);
+
+            Assert.Equal(4, user.lives);
+            Assert.Equal(now + 700, user.nextLiveAt);
+        }
+
         [Fact]
         public void BackOnTheTitleAsksAndConfirmingQuits()
         {
