@@ -37,6 +37,24 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void TheMissionButtonClosesThePanelAndItsBackdropAfterIt()
+        {
+            // The mission screen's button opens the panel over its backdrop; pressed again, it closes the panel, and
+            // the backdrop hides 0.5 s later.
+            var app = AppStart.StartOnMap(AppStart.NewSave());
+            app.GetInstance<ManagedViewEventSignal>().Dispatch("!ShowMission");
+            Boot.Run(60);
+            var view = Array.Find(UnityEngine.Object.FindObjectsOfType<MissionView>(), screen => screen.name == "MissionScreen");
+            view.OnMission();
+            Boot.Run(30);
+            Assert.True(view.bg.activeSelf);
+
+            view.OnMission();
+            Boot.Run(60);
+            Assert.False(view.bg.activeSelf);
+        }
+
+        [Fact]
         public void ThePayCheckAndTotalCollectTabsListTheirRowsAndACollectRowBoughtWithDiamondsPays()
         {
             // The backend runs a single-charge pay check (activity 111, rows of control 1) and a total collect (activity
