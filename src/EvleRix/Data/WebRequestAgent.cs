@@ -137,35 +137,11 @@ namespace EvleRix.Data
             }
             else if (code == 205 )
             {
-                lock (this)
-                {
-                    if (FailCallBack != null)
-                    {
-                        FailCallBack(this);
-                    }
-                }
-                m_Task.IsDone = true;
-                m_Status = WebRequestStatus.Finish;
+                Fail();
             }
             else
             {
-                if (m_CurrntRetryCount > m_RetryCount)
-                {
-                    lock (this)
-                    {
-                        if (FailCallBack != null)
-                        {
-                            FailCallBack(this);
-                        }
-                    }
-                    m_Task.IsDone = true;
-                    m_Status = WebRequestStatus.Finish;
-                }
-                else
-                {
-                    m_CurrntRetryCount++;
-                    m_Status = WebRequestStatus.Retry;
-                }
+                RetryOrFail();
             }
             Dispose();
         }
@@ -174,25 +150,36 @@ namespace EvleRix.Data
         {
             if (m_Request.isNetworkError || m_Request.isHttpError)
             {
-                if (m_CurrntRetryCount > m_RetryCount)
-                {
-                    lock (this)
-                    {
-                        if (FailCallBack != null)
-                        {
-                            FailCallBack(this);
-                        }
-                    }
-                    m_Task.IsDone = true;
-                    m_Status = WebRequestStatus.Finish;
-                }
-                else
-                {
-                    m_CurrntRetryCount++;
-                    m_Status = WebRequestStatus.Retry;
-                }
+                RetryOrFail();
             }
             Dispose();
+        }
+
+        // Past the retry count the request fails for good; otherwise it is sent again.
+        private void RetryOrFail()
+        {
+            if (m_CurrntRetryCount > m_RetryCount)
+            {
+                Fail();
+            }
+            else
+            {
+                m_CurrntRetryCount++;
+                m_Status = WebRequestStatus.Retry;
+            }
+        }
+
+        private void Fail()
+        {
+            lock (this)
+            {
+                if (FailCallBack != null)
+                {
+                    FailCallBack(this);
+                }
+            }
+            m_Task.IsDone = true;
+            m_Status = WebRequestStatus.Finish;
         }
 
         public void Init()
