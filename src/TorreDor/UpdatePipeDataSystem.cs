@@ -61,7 +61,7 @@ namespace TorreDor
 				int nCount = 0;
 				PipeType preData = null;
 				Entity preItem = null;
-				while (nextIndex > 0)
+				while (nextIndex >= 0)
                 {
 					nCount++;
 					if (nCount >= times)
