@@ -834,6 +834,7 @@ namespace TorreDor
 				{
 					boxMC.state.SetAnimation(0, "chest2_open", false);
 				}
+				boxMC.state.Complete -= RepeatShakeBox;
 				boxMC.state.Complete += RepeatShakeBox;
 			}
 		}
