@@ -54,10 +54,10 @@ namespace TorreDor
 
         public Vector3 ConstrainToMoveArea(Vector3 p)
         {
-            p.x = 0; // constrain to vertical line
+            p.y = transform.localPosition.y; // constrain to horizontal line
 
-            // limit vertical position
-            p.y = Mathf.Clamp(p.y, _lowerMinPosition, _upperMaxPosition);
+            // limit horizontal position
+            p.x = Mathf.Clamp(p.x, _lowerMinPosition, _upperMaxPosition);
 
             // remove the z component of the worldspace position
             p.z = _fixedZPosition;
@@ -68,7 +68,7 @@ namespace TorreDor
         void Update()
         {
             // update position on X axis
-            _idealPos.x = transform.localPosition.x - _force;
+            _idealPos.x = Mathf.Clamp(transform.localPosition.x - _force, _lowerMinPosition, _upperMaxPosition);
 
             // update position on Y axis
             _idealPos.y = transform.localPosition.y;
