@@ -187,7 +187,7 @@ namespace TorreDor
             var keepStars = ModelInstance.Instance.user.GetStars(levelIndex - 1);
             if (keepStars > 0 && keepStars != currentState && currentState != Current && currentState != Flying && currentState != 0)
             {
-                animator.SetInteger("state", currentState);
+                animator.SetInteger("state", keepStars);
             }
         }
 
