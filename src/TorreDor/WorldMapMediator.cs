@@ -1531,7 +1531,7 @@ namespace TorreDor
             }
             else
             {
-                int remainStar = miniChar.unlock_stars ;
+                int remainStar = miniChar.unlock_stars - curStars;
                 remainStar = remainStar < 0 ? 0 : remainStar;
                 tips = localizationService.GetText("mini_board_remain_text", remainStar.ToString());
             }
