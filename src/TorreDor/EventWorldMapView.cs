@@ -245,7 +245,7 @@ namespace TorreDor
 					node_container.layer = newNode.layer;
 
 					newNode.transform.SetParent(node_container.transform);
-					newNode.transform.localPosition = Vector3.one;
+					newNode.transform.localPosition = Vector3.zero;
 
 					newNode.transform.localScale = Vector3.one;
 					int.Parse(newNode.name);

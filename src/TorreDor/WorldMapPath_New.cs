@@ -132,7 +132,7 @@ namespace TorreDor
                 child.name = levelNode.name + "_offset";
                 child.layer = levelNode.layer;
                 levelNode.transform.SetParent(child.transform);
-                levelNode.transform.localPosition = Vector3.one;
+                levelNode.transform.localPosition = Vector3.zero;
                 levelNode.transform.localScale = Vector3.one;
 
                 int level = int.Parse(levelNode.name);
