@@ -11,6 +11,8 @@ namespace TorreDor
 
         private bool _levelSelected;
         private float _lastTapTimestamp;
+        private Coroutine _clickAnimationRoutine;
+        private WorldMapLevelView_New _clickAnimationView;
 
         public event Action<int> onLevelClicked;
         public event Action onUnlockAnimationFinished;
@@ -26,8 +28,16 @@ namespace TorreDor
 
         public void OnLevelClick(WorldMapLevelView_New levelView)
         {
-            StopAllCoroutines();
-            StartCoroutine(DelayDisableClickAnimation(levelView));
+            if (_clickAnimationRoutine != null)
+            {
+                StopCoroutine(_clickAnimationRoutine);
+                if (_clickAnimationView != null)
+                {
+                    _clickAnimationView.clickAnimation.enabled = false;
+                }
+            }
+            _clickAnimationView = levelView;
+            _clickAnimationRoutine = StartCoroutine(DelayDisableClickAnimation(levelView));
 
             if (!_levelSelected && levelView != null)
             {
