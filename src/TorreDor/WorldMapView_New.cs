@@ -324,7 +324,7 @@ namespace TorreDor
 			}
 			else if (dir < 0)
 			{
-				if (mapList.CanMovePre())
+				if (mapList.CanMoveNext())
 				{
 					return true;
 				}
