@@ -68,21 +68,22 @@ namespace TorreDor
 			int rand = 0;
 
 			int rareCon = is_gold ? GOLD_RARE : 1;
+			int skippedPercent = SkippedPercent(rareCon, hasBoss, isMini, selectedBuffs, false);
 			
 			if(isMini)
 			{
-				rand = UnityEngine.Random.Range(0, (is_gold ? gold_mini_percent : silver_mini_percent));
+				rand = UnityEngine.Random.Range(0, (is_gold ? gold_mini_percent : silver_mini_percent) - skippedPercent);
 			}
 			else if(is_gold)
 			{
-				rand = UnityEngine.Random.Range (0, hasBoss?gold_all_percent:gold_percent);
+				rand = UnityEngine.Random.Range (0, (hasBoss?gold_all_percent:gold_percent) - skippedPercent);
 			}else{
 				
-				rand = UnityEngine.Random.Range (0, hasBoss?silver_all_percent:silver_percent);
+				rand = UnityEngine.Random.Range (0, (hasBoss?silver_all_percent:silver_percent) - skippedPercent);
 			}
 
 			if (forceGoldBonus) {
-				rand = UnityEngine.Random.Range (0, gold_real_percent);
+				rand = UnityEngine.Random.Range (0, gold_real_percent - SkippedPercent(rareCon, hasBoss, isMini, selectedBuffs, true));
 			}
 			
 			int percentTemp = 0;
@@ -90,10 +91,6 @@ namespace TorreDor
 			for (int i = 0; i < bonusBuffList.Count; i++)
 			{
 				var node = bonusBuffList [i];
-				if (selectedBuffs != null && selectedBuffs.Contains(10005) && node.item_id == 11027) {
-					continue;
-				}
-
 				if (forceGoldBonus) {
 					if (11022 == node.item_id) {
 						getDiceBuff = node;
@@ -108,13 +105,7 @@ namespace TorreDor
 					}
 				}
 				
-				if(node.boss_only&&!hasBoss)
-				{
-					continue;
-				}
-				
-				if(isMini&&node.flag!=1)
-				{
+				if (IsLeftOut(node, hasBoss, isMini, selectedBuffs)) {
 					continue;
 				}
 
@@ -131,6 +122,25 @@ namespace TorreDor
 			else {
 				return getDiceBuff;
 			}
+		}
+
+		private int SkippedPercent(int rareCon, bool hasBoss, bool isMini, IList<int> selectedBuffs, bool forceGoldBonus)
+		{
+			int skipped = 0;
+			foreach (var node in bonusBuffList) {
+				bool inRange = forceGoldBonus ? node.rare_type >= 4 : (node.rare_type >= rareCon && (isMini ? node.flag == 1 : (hasBoss || !node.boss_only)));
+				if (inRange && IsLeftOut(node, hasBoss, isMini, selectedBuffs)) {
+					skipped += node.percent;
+				}
+			}
+			return skipped;
+		}
+
+		// A buff that a draw never gives: 11027 once 10005 is picked, a boss-only one on a level without a boss, and on
+		// a mini level one not flagged for it.
+		private bool IsLeftOut(IDiceBuff node, bool hasBoss, bool isMini, IList<int> selectedBuffs)
+		{
+			return (selectedBuffs != null && selectedBuffs.Contains(10005) && node.item_id == 11027) || (node.boss_only && !hasBoss) || (isMini && node.flag != 1);
 		}
 
 		public void Update(JSONNode data)
