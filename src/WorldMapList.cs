@@ -55,7 +55,7 @@ public class WorldMapList : MonoBehaviour
 
         int maxIndex = maxLevel / LEVEL_NUM_PER_MAP;
         int myIndex = level / LEVEL_NUM_PER_MAP;
-        myIndex = Clamp(0, myIndex, MAX_MAP_NUM - 1);
+        myIndex = Clamp(myIndex, 0, MAX_MAP_NUM - 1);
         currentMapIndex = myIndex + 1;
         int showMapNum = 1;
         GameObject map;
