@@ -211,7 +211,7 @@ public class WorldMapRewardLevel : MonoBehaviour
         var user = ModelInstance.Instance.user;
 
         var remainTime = this.getRemainTime();
-        if (remainTime.TotalMinutes < 1)
+        if (remainTime.Ticks <= 0)
         {
             return true;
         }
