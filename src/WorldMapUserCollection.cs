@@ -20,6 +20,11 @@ public class WorldMapUserCollection : MonoBehaviour
 
         _friendCountPerLevel.Clear();
 
+        foreach (var oldPic in _friendPictures.Values)
+        {
+            oldPic.gameObject.SetActive(false);
+        }
+
         int count;
         WorldMapUserPic pic;
 
@@ -50,6 +55,7 @@ public class WorldMapUserCollection : MonoBehaviour
                 _friendPictures[user.facebookId] = pic;
             }
 
+            pic.gameObject.SetActive(true);
             pic.SetSprite(user.facebookPicture);
             pic.SetArrow(count == 0);
             pic.SetDepth(count);
