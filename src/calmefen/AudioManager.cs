@@ -211,7 +211,7 @@ namespace calmefen
         /// <summary>
         /// Volume example: 0.5 is used as is, while the default 1.0 or a value of 0 falls back to
         /// MusicVolume when looping and to SoundEffectVolume otherwise. A name without the path
-        /// separator is used as its own key; a path is cut down by FileHelper.
+        /// separator is used as its own key; a path is cut down by GetAudioKey.
         /// </summary>
         static AudioSource PlayAudio(string audioName, bool isLoop = false, float volume = 1.0f, bool isAutoDestroyWhenEndOfPlay = false, GameObject BindTarget = null)
         {
@@ -227,16 +227,15 @@ namespace calmefen
             }
             if (audioName.Contains(FileDefine.PATH_FLAG_SPLIT))
             {
-                key = FileHelper.GetLastFileNameLevel(audioName, FileDefine.PATH_FLAG_SPLIT, false, self._iKeyPathLevel);
+                key = GetAudioKey(audioName);
             }
             else
             {
                 key = audioName;
             }
 
-            // On a miss the clip is loaded and registered through AddAudioClip, which builds its
-            // key with GetAudioKey and may add a "(n)" suffix, so the stored key can differ from
-            // the key computed above.
+            // On a miss the clip is loaded and registered through AddAudioClip, and the key that
+            // it stores (GetAudioKey's, with a "(n)" suffix where that is taken) is the one used.
             if (!GameEntry.GetComponentInstance<AudioManager>()._mapAudioInfo.ContainsKey(key))
             {
                 AudioClip audioClip = ResourcesEx.LoadResourcesOrLocal(audioName, typeof(AudioClip)) as AudioClip;
@@ -245,7 +244,7 @@ namespace calmefen
                     Log.Error("can't create AudioClip, please check path is valid, audioName=" + audioName);
                     return source;
                 }
-                GameEntry.GetComponentInstance<AudioManager>().AddAudioClip(audioClip, audioName);
+                key = GameEntry.GetComponentInstance<AudioManager>().AddAudioClip(audioClip, audioName);
             }
             if (string.IsNullOrEmpty(key))
             {
@@ -267,6 +266,7 @@ namespace calmefen
                 delegateInfo = target.AddComponent<AudioInfoDelegate>();
             }
             delegateInfo.isDestroyWhenEndOfPlay = isAutoDestroyWhenEndOfPlay;
+            delegateInfo.CallfuncPlayEnd = null;
             delegateInfo.BindTarget = BindTarget;
             delegateInfo.isBindTarget = BindTarget != null;
             // Stop before Play restarts the clip from the beginning.
