@@ -181,6 +181,22 @@ namespace TorreDor.Tests
         }
 
         [Fact]
+        public void AGoldLuckyBonusDrawsOnlyGoldBuffsWhenAPickedBuffRulesOneOut()
+        {
+            // With buff 10005 picked, 11027 is never drawn; its weight is not in the roll either, so a gold draw cannot
+            // fall through to the first (silver) entry.
+            var app = AppStart.StartApp(AppStart.NewSave());
+            var dice = app.GetInstance<IDiceBuffDic>();
+            dice.UpdateBonus(Alsanor.Foundation.Json.JSON.Deserialize("{\"content\":[{\"buff_id\":101,\"weight\":50,\"rare_type\":1},"
+                + "{\"buff_id\":11027,\"weight\":50,\"rare_type\":3},{\"buff_id\":103,\"weight\":50,\"rare_type\":3}]}"));
+
+            for (var i = 0; i < 40; i++)
+            {
+                Assert.Equal(103, dice.GetRandomBonusBuff(true, false, false, new[] { 10005 }).item_id);
+            }
+        }
+
+        [Fact]
         public void StartingALevelSpendsEnergyAndBuildsTheBoard()
         {
             var app = StartOnTheMap();
