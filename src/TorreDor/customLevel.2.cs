@@ -68,7 +68,7 @@ namespace TorreDor
 			int rand = 0;
 
 			int rareCon = is_gold ? GOLD_RARE : 1;
-			int skippedPercent = SkippedPercent(rareCon, hasBoss, isMini, selectedBuffs, false);
+			int skippedPercent = SkippedPercent(rareCon, hasBoss, isMini, selectedBuffs, forceGoldBonus);
 			
 			if(isMini)
 			{
@@ -83,7 +83,7 @@ namespace TorreDor
 			}
 
 			if (forceGoldBonus) {
-				rand = UnityEngine.Random.Range (0, gold_real_percent - SkippedPercent(rareCon, hasBoss, isMini, selectedBuffs, true));
+				rand = UnityEngine.Random.Range (0, gold_real_percent - skippedPercent);
 			}
 			
 			int percentTemp = 0;
