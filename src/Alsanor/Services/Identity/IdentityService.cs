@@ -26,7 +26,7 @@ namespace Alsanor.Services.Identity
         {
             PrimaryIdentityProvider = primaryIdentityProvider;
             SecondaryIdentityProviders = secondaryIdentityProviders;
-            MakeGameHandleIdentityResult = (IdentityResultHandler)delegate(Either<IdentityResult, IdentityConflict> result)
+            MakeGameHandleIdentityResult = delegate(Either<IdentityResult, IdentityConflict> result)
             {
                 Alsanor.ThreadSafe.Scheduler.ExecuteOnMainThread(() =>
                 {
