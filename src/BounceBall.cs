@@ -17,7 +17,7 @@ public class BounceBall : MonoBehaviour
 		float x = (float)(random.Next(10));
 		float y = (float)(random.Next(15));
 		
-		if(coll != null && (Object)coll.rigidbody != null)
+		if(coll != null && coll.rigidbody != null)
 		{
 			coll.rigidbody.AddForce(new Vector2(x,y));
 		}
