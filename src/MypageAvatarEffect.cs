@@ -15,7 +15,7 @@ public class MypageAvatarEffect : MonoBehaviour
         }
         acceptInput = false;
 
-        var effect = Instantiate(calmefen.ResourcesEx.LoadResourcesOrLocal(FLOWER) as GameObject) as GameObject;
+        var effect = Instantiate(calmefen.ResourcesEx.LoadResourcesOrLocal(FLOWER) as GameObject);
         effect.transform.SetParent(this.transform);
         effect.SetActive(true);
         effect.transform.localScale = new Vector3(scale, scale, 1);

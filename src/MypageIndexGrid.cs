@@ -37,7 +37,7 @@ public class MypageIndexGrid : MonoBehaviour
 
     GameObject CreateItem(GameObject src)
     {
-        var ret = Instantiate(src) as GameObject;
+        var ret = Instantiate(src);
         return ret;
     }
 

@@ -266,7 +266,7 @@ public class WorldMapList : MonoBehaviour
             return null;
         }
 
-        GameObject map = Instantiate(prefab) as GameObject;
+        GameObject map = Instantiate(prefab);
         map.name = "Map" + index;
         return map;
     }

@@ -136,14 +136,14 @@ namespace TorreDor
                 levelNode.transform.localScale = Vector3.one;
 
                 int level = int.Parse(levelNode.name);
-                var picBubblePreb = GameObject.Instantiate(list.picBubblePreb) as GameObject;
+                var picBubblePreb = GameObject.Instantiate(list.picBubblePreb);
                 var info1 = picBubblePreb.GetComponent<WorldMapBubbleInfo>();
                 picBubblePreb.SetActive(false);
                 picBubblePreb.transform.SetParent(levelNode.transform);
                 picBubblePreb.transform.localPosition = info1.bubbleOffset;
                 picBubblePreb.transform.localScale = Vector3.one;
                 //爱心奖励
-                var heartBubblePreb = GameObject.Instantiate(list.heartBubblePreb) as GameObject;
+                var heartBubblePreb = GameObject.Instantiate(list.heartBubblePreb);
                 var info2 = heartBubblePreb.GetComponent<WorldMapBubbleInfo>();
                 heartBubblePreb.SetActive(false);
                 heartBubblePreb.transform.SetParent(levelNode.transform);
@@ -467,7 +467,7 @@ namespace TorreDor
                             continue;
                         }
 
-                        GameObject rankObj = GameObject.Instantiate(prefab) as GameObject;
+                        GameObject rankObj = GameObject.Instantiate(prefab);
                         rankObj.SetActive(true);
                         var friendHead = rankObj.GetComponent<ScoreRankPlayer>();
                         friendHead.SetHead(data.avatar.ToString(), ScoreRankPlayerSize.small);
