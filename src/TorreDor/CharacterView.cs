@@ -116,7 +116,7 @@ namespace TorreDor {
             {
                 return;
             }
-            GameObject avatar = UnityEngine.Object.Instantiate(old) as GameObject;
+            GameObject avatar = UnityEngine.Object.Instantiate(old);
             avatar.transform.SetParent(parent);
             avatar.transform.localPosition = maxAniOffset;
             avatar.transform.localScale = maxAniScale;

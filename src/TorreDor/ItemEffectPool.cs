@@ -63,7 +63,7 @@ namespace TorreDor
 
 				for (int n = 0; n < bufferAmount; n++)
 				{
-					GameObject newObj = Instantiate(obj) as GameObject;
+					GameObject newObj = Instantiate(obj);
 					newObj.name = obj.name;
 					PoolObject(newObj);
 				}
@@ -104,7 +104,7 @@ namespace TorreDor
 					}
 					else if (!onlyPooled)
 					{
-						GameObject newObj = Instantiate(objectPrefabs[i]) as GameObject;
+						GameObject newObj = Instantiate(objectPrefabs[i]);
 						newObj.name = objectPrefabs[i].name;
 						return newObj;
 					}

@@ -101,7 +101,7 @@ namespace TorreDor
 			}
 			else
 			{
-				instance = Instantiate(prefab.gameObject) as GameObject;
+				instance = Instantiate(prefab.gameObject);
 			}
 			_currentView = instance.GetComponent<WireableView>();
 			_currentView.orientatedView = this;

@@ -15,7 +15,7 @@ namespace TorreDor
 		public void OnTargetReached() {
 			this.rocketMesh.enabled = false;
 			if(explosionEffectPrefab != null) {
-				GameObject explosionEffect = Object.Instantiate(explosionEffectPrefab) as GameObject;
+				GameObject explosionEffect = Object.Instantiate(explosionEffectPrefab);
 				explosionEffect.transform.parent = this.gameObject.transform;
 				explosionEffect.transform.localPosition = Vector3.zero;
 			}

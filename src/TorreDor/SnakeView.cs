@@ -34,7 +34,7 @@ namespace  TorreDor {
 		IEnumerator SpawnSnakeBody(Vector2 position, bool hasBeam, int beamDirection, float targetTime, float dissolveDelay) {
 			yield return new WaitForSeconds(targetTime);
 
-			GameObject go = Object.Instantiate(snakeBodyPrefab.gameObject) as GameObject;
+			GameObject go = Object.Instantiate(snakeBodyPrefab.gameObject);
 			go.transform.parent = transform;
 			go.transform.localPosition = (Vector3)position - transform.localPosition; // hack: ignore local transform of view due to async position update bug
 
