@@ -152,7 +152,7 @@ namespace TorreDor
 		GameObject GetMiniMCByID (int miniID, int state)
 		{
 			
-			GameObject obj = UnityEngine.Object.Instantiate (calmefen.ResourcesEx.LoadResourcesOrLocal ("Prefabs/Avatar/Mini/" + miniID + "_rescue") as GameObject) as GameObject;
+			GameObject obj = UnityEngine.Object.Instantiate (calmefen.ResourcesEx.LoadResourcesOrLocal ("Prefabs/Avatar/Mini/" + miniID + "_rescue") as GameObject);
 			SkeletonAnimation spineMc = obj.GetComponent<SkeletonAnimation> ();
 			if (spineMc != null) {
 				spineMc.skeleton.A = 0.0f;
@@ -196,7 +196,7 @@ namespace TorreDor
 
 		GameObject GetAvatarByID (int id)
 		{
-			return UnityEngine.Object.Instantiate (calmefen.ResourcesEx.LoadResourcesOrLocal ("Prefabs/Avatar/" + id.ToString ()) as GameObject) as GameObject;
+			return UnityEngine.Object.Instantiate (calmefen.ResourcesEx.LoadResourcesOrLocal ("Prefabs/Avatar/" + id.ToString ()) as GameObject);
 		}
 
 

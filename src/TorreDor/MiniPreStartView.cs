@@ -472,7 +472,7 @@ namespace TorreDor
 		private GameObject GetAvatarByID(int id)
 		{
 			var newAvatar = ResourcesEx.LoadResourcesOrLocal("Prefabs/Avatar/" + id) as GameObject;
-			return (GameObject)Instantiate(newAvatar);
+			return Instantiate(newAvatar);
 		}
 
 		private void RemoveOldAnimation(GameObject gameObj)

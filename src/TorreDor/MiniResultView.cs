@@ -23,7 +23,7 @@ namespace TorreDor
 
 		GameObject GetPrefab (string path, string prefabname)
 		{
-			return UnityEngine.Object.Instantiate (calmefen.ResourcesEx.LoadResourcesOrLocal (path + prefabname) as GameObject) as GameObject;
+			return UnityEngine.Object.Instantiate (calmefen.ResourcesEx.LoadResourcesOrLocal (path + prefabname) as GameObject);
 		}
 
 		public void OnCancel ()

@@ -97,7 +97,7 @@ namespace TorreDor
 		}
 
 		SkeletonAnimation AddVictoryAvatar(int avatarType) {
-			GameObject victorySumikko = UnityEngine.Object.Instantiate(calmefen.ResourcesEx.LoadResourcesOrLocal("Prefabs/UI/NGUI/VictoryScreen/clear_" + avatarType) as GameObject) as GameObject;
+			GameObject victorySumikko = UnityEngine.Object.Instantiate(calmefen.ResourcesEx.LoadResourcesOrLocal("Prefabs/UI/NGUI/VictoryScreen/clear_" + avatarType) as GameObject);
 			victorySumikko.transform.SetParent(victorySumikkoContainer.transform);
 			victorySumikko.transform.localScale = new Vector3(100, 100, 1);
 			victorySumikko.transform.localPosition = new Vector3(0, 150, 0);

@@ -17,7 +17,7 @@ namespace TorreDor
 
         GameObject GetPrefab(string path, string prefabname)
         {
-            return Instantiate(calmefen.ResourcesEx.LoadResourcesOrLocal(path + prefabname) as GameObject) as GameObject;
+            return Instantiate(calmefen.ResourcesEx.LoadResourcesOrLocal(path + prefabname) as GameObject);
         }
 
         public void OnCancel()
