@@ -206,7 +206,7 @@ namespace Pitaya.Services
 
         public void syncFBFriendIds(string fbids)
         {
-            Request("friend/fbsync", Args("fbids", fbids), (RestfulCallback)null);
+            Request("friend/fbsync", Args("fbids", fbids), null);
         }
 
         public void getRankList(int page, string cur_name, string cur_avatar, int cur_level, int cur_stars, string banner, RestfulCallback callback = null)
@@ -328,7 +328,7 @@ namespace Pitaya.Services
             if (formData != null)
                 foreach (var pair in formData)
                     args[pair.Key] = pair.Value;
-            Request("log/push", args, (RestfulCallback)null);
+            Request("log/push", args, null);
         }
 
         public void friendRequest(string friendID, RestfulCallback callback = null)
@@ -464,7 +464,7 @@ namespace Pitaya.Services
         {
             if (_user == null || string.IsNullOrEmpty(_uid))
                 return;
-            Request("bucket/write", Args("bucket", "userData", "data", _user.ExportToNetwork()), (RestfulCallback)null);
+            Request("bucket/write", Args("bucket", "userData", "data", _user.ExportToNetwork()), null);
         }
 
         public void ReadFromBucket()
@@ -514,7 +514,7 @@ namespace Pitaya.Services
         {
             var data = JSON.Factory.CreateObject();
             data["data"] = commands;
-            Request("bucket/write", Args("bucket", "Command", "data", data), (RestfulCallback)null);
+            Request("bucket/write", Args("bucket", "Command", "data", data), null);
         }
 
         /// <summary>
