@@ -57,9 +57,9 @@ namespace TorreDor
                 var diff = time - (user.nextLiveAt - settings.lifeUpdateInterval);
                 var numUpdates = diff / settings.lifeUpdateInterval;
 
-                user.lives = Math.Min(settings.maxLives, user.lives + (int)numUpdates);
+                user.lives = Math.Min(settings.maxLives, user.lives + numUpdates);
                 // As with energy, partial progress is kept; at full lives the next one is a full interval away.
-                user.nextLiveAt = user.lives >= settings.maxLives ? time + settings.lifeUpdateInterval : user.nextLiveAt + (int)numUpdates * settings.lifeUpdateInterval;
+                user.nextLiveAt = user.lives >= settings.maxLives ? time + settings.lifeUpdateInterval : user.nextLiveAt + numUpdates * settings.lifeUpdateInterval;
                 saveUser.Dispatch(true);
             }
         }
