@@ -90,7 +90,7 @@ namespace TorreDor
 
         public void Update(JSONNode data)
         {
-            var anime = data.GetString("body_ani", (string)null);
+            var anime = data.GetString("body_ani", null);
             var fpaps = data.GetInt("body_fraps");
             var layer = data.GetInt("body_layer");
             var item_id = BODY_ITEM_ID;
@@ -104,7 +104,7 @@ namespace TorreDor
             };
             animationLayers[aLayer.item_id] = aLayer;
 
-            anime = data.GetString("tshirt_ani", (string)null);
+            anime = data.GetString("tshirt_ani", null);
             layer = data.GetInt("tshirt_layer");
             item_id = data.GetInt("tshirt_id");
             fpaps = data.GetInt("tshirt_fraps");
@@ -118,7 +118,7 @@ namespace TorreDor
             };
             animationLayers[aLayer.item_id] = aLayer;
 
-            anime = data.GetString("mini_ani", (string)null);
+            anime = data.GetString("mini_ani", null);
             item_id = data.GetInt("mini_id");
             layer = data.GetInt("mini_layer");
             fpaps = data.GetInt("mini_fraps");
@@ -133,7 +133,7 @@ namespace TorreDor
 
             animationLayers[aLayer.item_id] = aLayer;
 
-            anime = data.GetString("hat_ani", (string)null);
+            anime = data.GetString("hat_ani", null);
             item_id = data.GetInt("hat_id");
             layer = data.GetInt("hat_layer");
             fpaps = data.GetInt("hat_fraps");
@@ -148,7 +148,7 @@ namespace TorreDor
 
             animationLayers[aLayer.item_id] = aLayer;
 
-            anime = data.GetString("hand_ani", (string)null);
+            anime = data.GetString("hand_ani", null);
             fpaps = data.GetInt("hand_fraps");
             item_id = data.GetInt("hand_id");
             layer = data.GetInt("hand_layer");
