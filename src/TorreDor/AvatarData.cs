@@ -72,14 +72,14 @@ namespace TorreDor{
 					int itemID = itemsIDList[i];
 					// Each pooled item id must resolve in the dictionary, since the result is used
 					// straight away without a null check.
-					avatarItem = (IAvatarItem)avatarItemDic.GetAvatarItemByID(itemID);
+					avatarItem = avatarItemDic.GetAvatarItemByID(itemID);
 					avatarID = avatarItem.GetAvatarID();
 					avatarType = avatarItem.GetAvatarType();
 					
 					if(avatar_items.ContainsKey(avatarType)){
-						Dictionary<int, List<int>> avatarDic = (Dictionary<int, List<int>>)avatar_items[avatarType];
+						Dictionary<int, List<int>> avatarDic = avatar_items[avatarType];
 						if(avatarDic.ContainsKey(avatarID)){
-							List<int> itemIDs = (List<int>)avatarDic[avatarID];
+							List<int> itemIDs = avatarDic[avatarID];
 							if(!itemIDs.Contains(itemID)){
 								itemIDs.Add(itemID);	
 							}
@@ -113,11 +113,11 @@ namespace TorreDor{
 			
 			for (int i = 0; i < avatarIDs.Count; i++)
 			{ 
-				avatarID = (int)avatarIDs[i];
+				avatarID = avatarIDs[i];
 				avatarType = GetAvatarType(avatarID);
 					
 				if(avatar_items.ContainsKey(avatarType)){
-					Dictionary<int, List<int>> avatarDic = (Dictionary<int, List<int>>)avatar_items[avatarType];
+					Dictionary<int, List<int>> avatarDic = avatar_items[avatarType];
 					if(!avatarDic.ContainsKey(avatarID)){
 						List<int> itemIDs = new List<int> ();
 						avatarDic[avatarID] = itemIDs;
@@ -228,7 +228,7 @@ namespace TorreDor{
 			int avatarType = GetAvatarType(avatarID);
 			if(avatar_items.ContainsKey(avatarType))
 			{
-				Dictionary<int, List<int>> avatarDic = (Dictionary<int, List<int>>)avatar_items[avatarType];
+				Dictionary<int, List<int>> avatarDic = avatar_items[avatarType];
 				
 				if(avatarDic.ContainsKey( avatarID ))
 				{
@@ -260,7 +260,7 @@ namespace TorreDor{
 			int defaultAvatarID = char_id;
 			for (int i = 0; i < itemListOfAvatarID.Count; i++)
 			{
-				int avatarID = (int)itemListOfAvatarID[i];
+				int avatarID = itemListOfAvatarID[i];
 				List<int> no = ModelInstance.Instance.user.avatarData.GetItemIDOfAvatar(avatarID);
 
 				// The mini belongs to char_id's character, so when it has been collected it adds
