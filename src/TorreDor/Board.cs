@@ -699,7 +699,7 @@ namespace TorreDor
         public List<Entity> FindItemsAtSameRow(int index)
         {
             List<Entity> result = new List<Entity>();
-            int rowStart = ((int)(index / width)) * width;
+            int rowStart = (index / width) * width;
             int rowEnd = rowStart + width;
             for (int ii = rowStart; ii < rowEnd; ii++)
             {
