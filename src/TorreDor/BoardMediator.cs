@@ -116,7 +116,7 @@ namespace TorreDor
     private void OnLockBoard(float lockTime)
     {
       this.view.acceptingInput = false;
-      Loom.QueueOnMainThread((Action)(() => { this.view.acceptingInput = true; }), lockTime);
+      Loom.QueueOnMainThread(() => { this.view.acceptingInput = true; }, lockTime);
     }
 
     private void InitBlockEdge()
@@ -131,7 +131,7 @@ namespace TorreDor
     private void GameStarted()
     {
       view.acceptingInput = false;
-      Loom.QueueOnMainThread((Action)(() => { view.acceptingInput = true; }), 4.5f);
+      Loom.QueueOnMainThread(() => { view.acceptingInput = true; }, 4.5f);
     }
 
     private void OnDragStarted(int startIndex)
