@@ -495,7 +495,7 @@ namespace TorreDor {
 
 			companion.state = CompanionState.Activated;
 
-			if( (CompanionInputType)companion.inputType == 0 ) {
+			if( companion.inputType == 0 ) {
 				phases.Enter( PhaseType.ActivatingCompanion );
 				setBackgroundColor.Dispatch(new Alsanor.Utils.Math.Vector4<float>(){ r = 0.5f, g = 0.5f, b = 0.5f, a = 1 });
 			}
