@@ -205,7 +205,7 @@ namespace TorreDor
 
             var now = ModelInstance.Instance.pitayaService.nowDate;
             var ts = now - activityConfig.GetActivity(400).start_time;
-            int days = ((TimeSpan)ts).Days;
+            int days = ts.Days;
             int add = 0;
             if (now.Hour >= 12)
             {
