@@ -57,7 +57,7 @@ namespace TorreDor{
 		{
 			if(eventCurrencyData.ContainsKey(shopEventID))
 			{
-				return (int)eventCurrencyData[shopEventID];
+				return eventCurrencyData[shopEventID];
 			}
 			else
 			{
@@ -72,7 +72,7 @@ namespace TorreDor{
 		{
 			if(eventCurrencyData.ContainsKey(shopEventID))
 			{
-				int currencyNum = (int)eventCurrencyData[shopEventID];
+				int currencyNum = eventCurrencyData[shopEventID];
 				eventCurrencyData[shopEventID] = currencyNum+num;
 			}
 			else
@@ -89,7 +89,7 @@ namespace TorreDor{
 		{
 			if(eventCurrencyData.ContainsKey(shopEventID))
 			{
-				int currencyNum = (int)eventCurrencyData[shopEventID] - num;
+				int currencyNum = eventCurrencyData[shopEventID] - num;
 				if( currencyNum < 0 )
 				{
 					currencyNum = 0;
@@ -106,10 +106,10 @@ namespace TorreDor{
 			Dictionary<int , int> singleEventShopData = null;
 			if(eventShopData.ContainsKey( eventID ))
 			{
-				singleEventShopData = (Dictionary<int , int>)eventShopData[eventID];
+				singleEventShopData = eventShopData[eventID];
 				if(singleEventShopData.ContainsKey( itemID ))
 				{
-					return (int)singleEventShopData[itemID];
+					return singleEventShopData[itemID];
 				}
 				else
 				{
@@ -129,11 +129,11 @@ namespace TorreDor{
 			Dictionary<int , int> singleEventShopData = null;
 			if(eventShopData.ContainsKey( eventID ))
 			{
-				singleEventShopData = (Dictionary<int , int>)eventShopData[eventID];
+				singleEventShopData = eventShopData[eventID];
 				
 				if(singleEventShopData.ContainsKey(itemID))
 				{
-					int tempNum = (int)singleEventShopData[itemID];
+					int tempNum = singleEventShopData[itemID];
 					singleEventShopData[itemID] = tempNum+num;
 				}
 				else
