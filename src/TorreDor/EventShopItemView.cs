@@ -152,7 +152,7 @@ namespace TorreDor
             else
 			{
 				itemSprite.spriteName = "";
-				var item_icon = data.item_icon as string;
+				var item_icon = data.item_icon;
 				if(item_icon.StartsWith("DynHead"))
 				{
 					NGUITools.DestroyChildren(DynRoot);
