@@ -96,7 +96,7 @@ namespace TorreDor{
 				foreach( int key in specialGachaDic.Keys )
 				{
 					// Sums the counts of all special ticket ids.
-					count = count + (int)specialGachaDic[key];
+					count = count + specialGachaDic[key];
 				}
 				return count;
 			}
@@ -108,7 +108,7 @@ namespace TorreDor{
 			// when none is left.
 			foreach( int key in specialGachaDic.Keys )
 			{
-				if((int)specialGachaDic[key] > 0 )
+				if(specialGachaDic[key] > 0 )
 				{
 					return key;
 				}
@@ -121,7 +121,7 @@ namespace TorreDor{
 			if(specialGachaDic.ContainsKey(id))
 			{
 				// Adds num (default 1), creating the entry when missing.
-				int tempNum = (int)specialGachaDic[id];
+				int tempNum = specialGachaDic[id];
 				specialGachaDic[id] = tempNum+num;
 			}
 			else
@@ -134,7 +134,7 @@ namespace TorreDor{
 		{
 			if(specialGachaDic.ContainsKey(id))
 			{
-				int tempNum = (int)specialGachaDic[id];
+				int tempNum = specialGachaDic[id];
 				// Clamps at 0, so 1 minus 3 stores 0; an unknown id is stored with 0.
 				tempNum = tempNum - num;
 				specialGachaDic[id] = tempNum > 0 ? tempNum :0 ;
@@ -240,7 +240,7 @@ namespace TorreDor{
 			
 			IGachaItem gachaItem = null;
 			for( int i = 0 ; i < gachaItemsOfPool.Count ; i++ ){
-				gachaItem = (IGachaItem)gachaItemsOfPool[i];
+				gachaItem = gachaItemsOfPool[i];
 				if(!allItemIDs.Contains(gachaItem.item_id)){
 					return true;
 				}
@@ -259,7 +259,7 @@ namespace TorreDor{
 
 			IEventGachaItem gachaItem = null;
 			for( int i = 0 ; i < gachaItemsOfPool.Count ; i++ ){
-				gachaItem = (IEventGachaItem)gachaItemsOfPool[i];
+				gachaItem = gachaItemsOfPool[i];
 				if(!allItemIDs.Contains(gachaItem.item_id) && !allMiniIDs.Contains(gachaItem.item_id)){
 					return true;
 				}
@@ -279,7 +279,7 @@ namespace TorreDor{
 
 			IEventGachaItem gachaItem = null;
 			for( int i = 0 ; i < gachaItemsOfPool.Count ; i++ ){
-				gachaItem = (IEventGachaItem)gachaItemsOfPool[i];
+				gachaItem = gachaItemsOfPool[i];
 				if(!allItemIDs.Contains(gachaItem.item_id) && !allMiniIDs.Contains(gachaItem.item_id)){
 					newGachaItems.Add(gachaItem);
 				}
