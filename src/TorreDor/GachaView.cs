@@ -383,7 +383,7 @@ namespace TorreDor
 				ticketSelectorPanel.SetActive(true);	
 			}
 
-			GameObject ticket = NGUITools.AddChild(((Component)ticketGrid).gameObject, this.ticketPrefab);
+			GameObject ticket = NGUITools.AddChild(ticketGrid.gameObject, this.ticketPrefab);
 
 			ticket.SetActive(true);
 			GachaTicket _gachaTicket = ticket.GetComponent<GachaTicket>();
@@ -411,7 +411,7 @@ namespace TorreDor
 		/// 隐藏券按钮，无作用，仅隐藏
 		/// </summary>
 		public void CloseTicketSelector(){
-			NGUITools.DestroyChildren (((Component)ticketGrid).transform);
+			NGUITools.DestroyChildren (ticketGrid.transform);
 			ticketSelectorPanel.SetActive(false);
 		}
 
