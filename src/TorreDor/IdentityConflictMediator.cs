@@ -100,7 +100,7 @@ namespace TorreDor {
 				commonConfirmContext.btnLabel = localizationService.GetText("code_ok");
 				// MSG state with a null callback gives a single-button notice that does nothing on
 				// close.
-				commonConfirmContext.state = (int)CommonConfirmState.MSG;
+				commonConfirmContext.state = CommonConfirmState.MSG;
 				commonConfirmContext.callback = null;
 				this.managedViewEvent.Dispatch("!ShowCommonView");
 			}
@@ -128,7 +128,7 @@ namespace TorreDor {
 					this.commonConfirmContext.Reset();
 					this.commonConfirmContext.descLabel = localizationService.GetText("bind_ok");
 					this.commonConfirmContext.btnLabel = localizationService.GetText("code_ok");
-					this.commonConfirmContext.state = (int)CommonConfirmState.MSG;
+					this.commonConfirmContext.state = CommonConfirmState.MSG;
 					this.commonConfirmContext.callback = null;
 					this.managedViewEvent.Dispatch("!ShowCommonView");
 					return;
@@ -167,7 +167,7 @@ namespace TorreDor {
 					pitayaService.SyncConflictUserID(_socialConflictData);
 					return;
 				};
-				this.commonConfirmContext.state = (int)CommonConfirmState.CONFIRM;
+				this.commonConfirmContext.state = CommonConfirmState.CONFIRM;
 				this.managedViewEvent.Dispatch("!ShowCommonView");
 				return;
 			}
