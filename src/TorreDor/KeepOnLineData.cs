@@ -91,7 +91,7 @@ namespace TorreDor{
 		{
 			if(missionDoneData.ContainsKey(Mission_id))
 			{
-				return (int)missionDoneData[Mission_id];
+				return missionDoneData[Mission_id];
 			}
 			else
 			{
