@@ -142,7 +142,7 @@ namespace TorreDor{
 			// Keeps the highest star count seen: stored 2 and a new 1 stays 2, while a new 3
 			// replaces it; always returns true.
 			if (miniLevelStars.ContainsKey(str)) {
-				int value = (int)miniLevelStars [str];
+				int value = miniLevelStars [str];
 					
 				if (star > value) {
 					miniLevelStars [str] = star;
@@ -159,7 +159,7 @@ namespace TorreDor{
 			string str = miniID.ToString ();
 			
 			if (miniLevelScores.ContainsKey (str)) {				
-				List<int> list = (List<int>)miniLevelScores  [str];
+				List<int> list = miniLevelScores  [str];
 				
 				if (list == null) {
 					list = new List<int> ();
