@@ -49,7 +49,7 @@ namespace TorreDor {
 				} else {
 					// 99 means colorful
 					for (int i = 0; i <= 5; i++) {
-						colorId = (ColorId)ColorId.Color0 + i;
+						colorId = ColorId.Color0 + i;
 						result += passiveSkillData._objective.GetColorCount(colorId);
 					}
 				}
