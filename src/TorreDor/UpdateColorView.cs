@@ -22,7 +22,7 @@ namespace TorreDor
 					int index = (int) itemEvent.options["color"];
 					if ( index >= 0 && index < sprites.Length )
 					{
-						spriteRenderer.sprite = sprites [(int)index];
+						spriteRenderer.sprite = sprites [index];
 					}
 					break;
 			}
