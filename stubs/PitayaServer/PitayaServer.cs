@@ -221,7 +221,7 @@ namespace PitayaServer
                     }
                     return Answer(200, taken);
                 case "mail/list":
-                    return Answer(200, new JsonArray(me.mails.Select(m => (JsonNode)m.DeepClone()).ToArray()));
+                    return Answer(200, new JsonArray(me.mails.Select(m => m.DeepClone()).ToArray()));
                 case "mail/count":
                     return Answer(200, me.mails.Count);
                 case "checkin/get":
