@@ -182,7 +182,7 @@ namespace TorreDor
                 {
                     commonConfirmContext.descLabel = localizationService.GetText("fb_login_notice");
                     commonConfirmContext.icon = "common_icon_error";
-                    commonConfirmContext.state = 7;
+                    commonConfirmContext.state = CommonConfirmState.TwoButtonsIcon;
                     commonConfirmContext.callback = () =>
                     {
                         facebook.Login();
@@ -193,7 +193,7 @@ namespace TorreDor
             else
             {
                 commonConfirmContext.descLabel = localizationService.GetText("common_tips_facebook_unavaliable");
-                commonConfirmContext.state = 5;
+                commonConfirmContext.state = CommonConfirmState.OneButton;
                 managedViewEvent.Dispatch("!ShowCommonView");
             }
         }
