@@ -114,7 +114,7 @@ namespace TorreDor
         {
             commonConfirmContext.descLabel = localizationService.GetText(msg);
             commonConfirmContext.num = 0;
-            commonConfirmContext.state = 8;
+            commonConfirmContext.state = CommonConfirmState.MSG;
             if (close_self)
             {
                 commonConfirmContext.callback = () =>

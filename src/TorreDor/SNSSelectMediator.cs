@@ -70,7 +70,7 @@ namespace TorreDor
         {
             this.commonConfirmContext.descLabel = this.localizationService.GetText(msg);
             this.commonConfirmContext.num = 0;
-            this.commonConfirmContext.state = 8;
+            this.commonConfirmContext.state = CommonConfirmState.MSG;
             if (close_self)
             {
                 this.commonConfirmContext.callback = delegate
