@@ -586,7 +586,7 @@ namespace TorreDor
             commonConfirmContext.descLabel = localizationService.GetText("UI_mypage_modifyconfirm");
             commonConfirmContext.titleLabel = localizationService.GetText("code_Msg");
             commonConfirmContext.callback = GiveUpRecipeAward;
-            commonConfirmContext.state = 0;
+            commonConfirmContext.state = CommonConfirmState.CONFIRM;
             managedViewEvent.Dispatch("!ShowCommonView");
         }
 
