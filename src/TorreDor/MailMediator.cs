@@ -243,7 +243,7 @@ namespace TorreDor
 			commonConfirmContext.Reset();
 			commonConfirmContext.descLabel = localizationService.GetText("mail_max_energy_limit");
 			commonConfirmContext.titleLabel = "";
-			commonConfirmContext.state = 8;
+			commonConfirmContext.state = CommonConfirmState.MSG;
 			managedViewEvent.Dispatch("!ShowCommonView");
 		}
 
@@ -423,7 +423,7 @@ namespace TorreDor
                                 {
 
                                 };          
-								commonConfirmContext.state = 8;
+								commonConfirmContext.state = CommonConfirmState.MSG;
 		                        managedViewEvent.Dispatch("!ShowCommonView");					
 							}
 						}
@@ -463,7 +463,7 @@ namespace TorreDor
                     {
 
                     };          
-					commonConfirmContext.state = 8;
+					commonConfirmContext.state = CommonConfirmState.MSG;
                     managedViewEvent.Dispatch("!ShowCommonView");					
 				}
 			}
@@ -506,7 +506,7 @@ namespace TorreDor
 		private void ShowNetworkdError()
 		{
             commonConfirmContext.descLabel = localizationService.GetText("network_connect_fail");
-            commonConfirmContext.state = 5;
+            commonConfirmContext.state = CommonConfirmState.OneButton;
             managedViewEvent.Dispatch("!ShowCommonView");  
 		}
 
