@@ -411,7 +411,7 @@ namespace TorreDor
 								commonConfirmContext.titleLabel = localizationService.GetText("receive_mail_all_title");
 								commonConfirmContext.mailRewardIcons = rewardIcons;
 	                            commonConfirmContext.btnLabel = localizationService.GetText("code_ok");
-	                            commonConfirmContext.state = 15;
+	                            commonConfirmContext.state = ModalType.ShopDunkaResource;
 								managedViewEvent.Dispatch("!ShowCommonView");
 							}
 							else
@@ -451,7 +451,7 @@ namespace TorreDor
 					commonConfirmContext.titleLabel = localizationService.GetText("receive_mail_all_title");
 					commonConfirmContext.mailRewardIcons = rewardIcons;
                     commonConfirmContext.btnLabel = localizationService.GetText("code_ok");
-                    commonConfirmContext.state = 15;
+                    commonConfirmContext.state = ModalType.ShopDunkaResource;
 					managedViewEvent.Dispatch("!ShowCommonView");
 				}
 				else
