@@ -92,7 +92,7 @@ namespace TorreDor
             commonConfirmContext.Reset();
             commonConfirmContext.descLabel = localizationService.GetText(shopItem.descKkey);
             commonConfirmContext.btnLabel = localizationService.GetText("code_ok");
-            commonConfirmContext.state = 8;
+            commonConfirmContext.state = CommonConfirmState.MSG;
             managedViewEvent.Dispatch("!ShowCommonView");
         }
 
@@ -116,7 +116,7 @@ namespace TorreDor
             commonConfirmContext.Reset();
             commonConfirmContext.descLabel = localizationService.GetText(shopItem.descKkey);
             commonConfirmContext.btnLabel = localizationService.GetText("code_ok");
-            commonConfirmContext.state = 8;
+            commonConfirmContext.state = CommonConfirmState.MSG;
             managedViewEvent.Dispatch("!ShowCommonView");
         }
 
@@ -136,7 +136,7 @@ namespace TorreDor
             commonConfirmContext.Reset();
             commonConfirmContext.descLabel = localizationService.GetText(shopItem.descKkey);
             commonConfirmContext.btnLabel = localizationService.GetText("code_ok");
-            commonConfirmContext.state = 8;
+            commonConfirmContext.state = CommonConfirmState.MSG;
             managedViewEvent.Dispatch("!ShowCommonView");
         }
         void OnReceiveInfiniteHeartWithConfig(IEventShopItem shopItem, bool showConfirm = true)
@@ -157,7 +157,7 @@ namespace TorreDor
             commonConfirmContext.Reset();
             commonConfirmContext.descLabel = localizationService.GetText(shopItem.descKkey);
             commonConfirmContext.btnLabel = localizationService.GetText("code_ok");
-            commonConfirmContext.state = 8;
+            commonConfirmContext.state = CommonConfirmState.MSG;
             managedViewEvent.Dispatch("!ShowCommonView");
         }
 
