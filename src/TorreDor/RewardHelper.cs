@@ -211,7 +211,7 @@ namespace TorreDor
             {
                 rewardNum = -rewardNum;
             }
-            if (reward.type == 0)
+            if (reward.type == (int)Reward.REWARD_TYPE.DIAMOND)
             {
                 if (rewardNum > 999)
                 {
@@ -220,15 +220,15 @@ namespace TorreDor
                 
                 pitaya.syncEcnomicLaw(user.HandleCurrency(rewardNum, false, "MailR" + reward.id), "MailR" + reward.id);
             }
-            else if (reward.type == 1)
+            else if (reward.type == (int)Reward.REWARD_TYPE.HEART)
             {
                 user.energy += rewardNum;
             }
-            else if (reward.type == 2)
+            else if (reward.type == (int)Reward.REWARD_TYPE.COIN)
             {
                 pitaya.syncEcnomicLaw(user.HandleCoin(0, 0, rewardNum),"MailR" + reward.id);
             }
-            else if (reward.type == 3)
+            else if (reward.type == (int)Reward.REWARD_TYPE.GACHA_TICKET)
             {
                 user.gachaData.gachaTicket += rewardNum;
             }
@@ -236,19 +236,19 @@ namespace TorreDor
             {
                 user.gachaData.AddSpeiciTicket(reward.type, rewardNum);
             }
-            else if (reward.type == 7)
+            else if (reward.type == (int)Reward.REWARD_TYPE.ADD_HEART_LIMIT)
             {
                 user.add_heart_limit += rewardNum;
             }
-            else if (reward.type == 4)
+            else if (reward.type == (int)Reward.REWARD_TYPE.MAIL_FRIEND_POINT)
             {
                 user.friendPoint += rewardNum;
             }
-            else if (reward.type == 5)
+            else if (reward.type == (int)Reward.REWARD_TYPE.MAIl_FB_FRIEND_POINT)
             {
                 user.friendPoint += rewardNum;
             }
-            else if (reward.type == 9)
+            else if (reward.type == (int)Reward.REWARD_TYPE.AVATAR_HEART)
             {
                 user.avatarHeart += rewardNum;
             }
@@ -292,7 +292,7 @@ namespace TorreDor
             {
                 rewardNum = -rewardNum;
             }
-            if (reward.type == 0)
+            if (reward.type == (int)Reward.REWARD_TYPE.DIAMOND)
             {
                 if (rewardNum > 999)
                 {
@@ -300,15 +300,15 @@ namespace TorreDor
                 }                
                 pitaya.syncEcnomicLaw(user.HandleCurrency(rewardNum, false, "MailR" + reward.id), "MailR" + reward.id);
             }
-            else if (reward.type == 1)
+            else if (reward.type == (int)Reward.REWARD_TYPE.HEART)
             {
                 user.energy += rewardNum;
             }
-            else if (reward.type == 2)
+            else if (reward.type == (int)Reward.REWARD_TYPE.COIN)
             {
                 pitaya.syncEcnomicLaw(user.HandleCoin(0, 0, rewardNum),"MailR" + reward.id);
             }
-            else if (reward.type == 3)
+            else if (reward.type == (int)Reward.REWARD_TYPE.GACHA_TICKET)
             {
                 user.gachaData.gachaTicket += rewardNum;
             }
@@ -316,11 +316,11 @@ namespace TorreDor
             {
                 user.gachaData.AddSpeiciTicket(reward.type, rewardNum);
             }
-            else if (reward.type == 7)
+            else if (reward.type == (int)Reward.REWARD_TYPE.ADD_HEART_LIMIT)
             {
                 user.add_heart_limit += rewardNum;
             }
-            else if (reward.type == 8)
+            else if (reward.type == (int)Reward.REWARD_TYPE.AVATAR_ITEM)
             {
                 int itemid = int.Parse(reward.item);
                 List<int> userallItemID = user.gachaData.GetAllItems();
@@ -338,11 +338,11 @@ namespace TorreDor
 
                 }
             }
-            else if (reward.type == 9)
+            else if (reward.type == (int)Reward.REWARD_TYPE.AVATAR_HEART)
             {
                 user.avatarHeart += rewardNum;
             }
-            else if (reward.type == 10)
+            else if (reward.type == (int)Reward.REWARD_TYPE.REVIVE_TICKET)
             {
                 user.reviveTicket += rewardNum;
             }
