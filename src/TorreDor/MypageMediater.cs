@@ -607,7 +607,7 @@ namespace TorreDor
             int num = cReward.num;
             if (num < 0) num = -num;
 
-            if (cReward.type == 0)//得到金币
+            if (cReward.type == (int)Reward.REWARD_TYPE.DIAMOND)//得到金币
             {
                 if (num > 999)
                 {
@@ -615,7 +615,7 @@ namespace TorreDor
                 }
                 pitaya.syncEcnomicLaw(user.HandleCurrency(cReward.num, false, "MypageR" + num, 1), "MypageR" + num, null);
             }
-            else if (cReward.type == 1)
+            else if (cReward.type == (int)Reward.REWARD_TYPE.HEART)
             {
                 user.energy += cReward.num;
             }
