@@ -534,7 +534,7 @@ namespace TorreDor
                     }
                 }
             }
-            if (reward.type == 0)
+            if (reward.type == (int)Reward.REWARD_TYPE.DIAMOND)
 			{
 				if(num > 999)
 				{
@@ -542,23 +542,23 @@ namespace TorreDor
 				}
                 pitaya.syncEcnomicLaw(user.HandleCurrency(num, false, "MailR" + reward.id), "MailR" + reward.id);
             }
-			else if(reward.type == 1)
+			else if(reward.type == (int)Reward.REWARD_TYPE.HEART)
 			{
 				user.energy += num;
 			}
-			else if(reward.type == 4)
+			else if(reward.type == (int)Reward.REWARD_TYPE.MAIL_FRIEND_POINT)
             {
                 user.friendPoint += num;
             }
-            else if(reward.type == 5)
+            else if(reward.type == (int)Reward.REWARD_TYPE.MAIl_FB_FRIEND_POINT)
             {
                 user.friendPoint += num;
             }
-            else if (reward.type == 2)
+            else if (reward.type == (int)Reward.REWARD_TYPE.COIN)
 			{
                 pitaya.syncEcnomicLaw(user.HandleCoin(0, 0, num, "", 0), "MailR" + reward.id);
 			}
-			else if (reward.type == 3)
+			else if (reward.type == (int)Reward.REWARD_TYPE.GACHA_TICKET)
 			{
 				user.gachaData.gachaTicket += num;
 			}
@@ -572,15 +572,15 @@ namespace TorreDor
                 user.eventShopData.AddEventCurrency(reward.type, num);
                 updateEventCurrency.Dispatch();
             }
-			else if(reward.type == 7)
+			else if(reward.type == (int)Reward.REWARD_TYPE.ADD_HEART_LIMIT)
 			{
 				user.add_heart_limit += num;
 			}
-			else if(reward.type == 9)
+			else if(reward.type == (int)Reward.REWARD_TYPE.AVATAR_HEART)
 			{
 				user.avatarHeart += num;
 			}
-			else if(reward.type == 10)
+			else if(reward.type == (int)Reward.REWARD_TYPE.REVIVE_TICKET)
             {
                 user.reviveTicket += num;
             }
@@ -623,7 +623,7 @@ namespace TorreDor
                 commonConfirmContext.state = 1;
                 managedViewEvent.Dispatch("!ShowCommonView");
             }
-			else if(reward.type == 8)
+			else if(reward.type == (int)Reward.REWARD_TYPE.AVATAR_ITEM)
 			{
 				int aditemID = int.Parse(reward.item);
 				List<int> totalAvatarItems = user.gachaData.GetAllItems();
@@ -683,7 +683,7 @@ namespace TorreDor
                     }
                 }
             }
-            if (reward.type == 0)
+            if (reward.type == (int)Reward.REWARD_TYPE.DIAMOND)
 			{
 				if(num > 999)
 				{
@@ -691,23 +691,23 @@ namespace TorreDor
 				}
                 pitaya.syncEcnomicLaw(user.HandleCurrency(num, false, "MailR" + reward.id), "MailR" + reward.id);
             }
-			else if(reward.type == 1)
+			else if(reward.type == (int)Reward.REWARD_TYPE.HEART)
 			{
 				user.energy += num;
 			}
-			else if(reward.type == 4)
+			else if(reward.type == (int)Reward.REWARD_TYPE.MAIL_FRIEND_POINT)
             {
                 user.friendPoint += num;
             }
-            else if(reward.type == 5)
+            else if(reward.type == (int)Reward.REWARD_TYPE.MAIl_FB_FRIEND_POINT)
             {
                 user.friendPoint += num;
             }
-            else if (reward.type == 2)
+            else if (reward.type == (int)Reward.REWARD_TYPE.COIN)
 			{
                 pitaya.syncEcnomicLaw(user.HandleCoin(0, 0, num, "", 0), "MailR" + reward.id);
 			}
-			else if (reward.type == 3)
+			else if (reward.type == (int)Reward.REWARD_TYPE.GACHA_TICKET)
 			{
 				user.gachaData.gachaTicket += num;
 			}
@@ -721,15 +721,15 @@ namespace TorreDor
                 user.eventShopData.AddEventCurrency(reward.type, num);
                 updateEventCurrency.Dispatch();
             }
-			else if(reward.type == 7)
+			else if(reward.type == (int)Reward.REWARD_TYPE.ADD_HEART_LIMIT)
 			{
 				user.add_heart_limit += num;
 			}
-			else if(reward.type == 9)
+			else if(reward.type == (int)Reward.REWARD_TYPE.AVATAR_HEART)
 			{
 				user.avatarHeart += num;
 			}
-			else if(reward.type == 10)
+			else if(reward.type == (int)Reward.REWARD_TYPE.REVIVE_TICKET)
             {
                 user.reviveTicket += num;
             }
@@ -751,7 +751,7 @@ namespace TorreDor
                     user.totalBanners.Add(reward.type.ToString());
                 }
             }
-			else if(reward.type == 8)
+			else if(reward.type == (int)Reward.REWARD_TYPE.AVATAR_ITEM)
 			{
 				int aditemID = int.Parse(reward.item);
 				List<int> totalAvatarItems = user.gachaData.GetAllItems();
