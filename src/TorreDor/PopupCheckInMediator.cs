@@ -30,7 +30,7 @@ namespace TorreDor
             audioService.Play(AudioId.MenuAppearance, true);
             view.SetAwardConfig(loginActivityConfigList.LoginActivityConfigs, rewardDic, user.checkInCount);
             // Activity 9 is the daily check-in; its dates go with the backend call.
-            IActivity activity = activityConfig.GetActivity(9);
+            IActivity activity = activityConfig.GetActivity((int)ActivityType.DailyLogin);
             List<string> args = new List<string>();
             if (activity != null)
             {
