@@ -46,7 +46,7 @@ namespace TorreDor
 			int index = item.GetComponent<BoardPosition>(CId.BoardPosition).index;
 
 			// 始点
-			if (1 == data.pipeType)
+			if ((int)PIPE_TYPE_ENUM.LINE_START == data.pipeType)
 			{
 				List<int> indexList = new List<int>();
 
@@ -85,7 +85,7 @@ namespace TorreDor
 					indexList.Add(nextIndex);
 					AddInitViewEvent(preItem);
 
-					if (3 == preData.pipeType)
+					if ((int)PIPE_TYPE_ENUM.LINE_END == preData.pipeType)
 					{
 						nextIndex = -1;
 					}
@@ -99,7 +99,7 @@ namespace TorreDor
 				return;
 			}
 
-			if (3 == data.pipeType)
+			if ((int)PIPE_TYPE_ENUM.LINE_END == data.pipeType)
             {
 				if (data.fromDirection >= 0 && data.toDirection >= 0)
                 {
@@ -120,7 +120,7 @@ namespace TorreDor
 				return;
             }
 
-			if (2 == data.pipeType)
+			if ((int)PIPE_TYPE_ENUM.MIDDLE == data.pipeType)
 			{
 				if (data.fromDirection >= 0 && data.toDirection >= 0)
 				{
