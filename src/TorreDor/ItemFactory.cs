@@ -883,7 +883,7 @@ namespace TorreDor
 			pipeCOmp.pipeType = int.Parse(pipeTypeStr);
 			pipeCOmp.index = index;
 			string options = GetStringFromLevel (LayerId.Fields, "options", _index);
-			if (pipeCOmp.pipeType == 1)
+			if (pipeCOmp.pipeType == (int)PIPE_TYPE_ENUM.LINE_START)
 			{
 				pipeCOmp.fromDirection = int.Parse(options);
 				string colors = GetStringFromLevel (LayerId.Fields, "colors", _index); 
@@ -901,7 +901,7 @@ namespace TorreDor
 				pipeCOmp.toDirection = int.Parse(options);
 			}
 			item.AddComponent(CId.UpdatePipe);
-			if (pipeCOmp.pipeType == 1)
+			if (pipeCOmp.pipeType == (int)PIPE_TYPE_ENUM.LINE_START)
 			{
 				item.AddComponent(CId.PipeStart);
 			}
