@@ -89,7 +89,7 @@ namespace TorreDor {
 			CheckPuzzleMission(3, false, true);
 			CheckPuzzleMission(4, 0, objectives.GetTotalSkillCount());
 			CheckPuzzleMission(5, 0, score.amountBySkill);
-			if (roundStats.result == 0) {
+			if (roundStats.result == RoundStats.Result.Lost) {
 				passiveSkillDataPerRound.AddScore(score);	// 因為是最後一步，所以要自己加上去
 			}
 			CheckPuzzleMission(6, 0, score.amount);
