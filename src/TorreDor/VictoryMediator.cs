@@ -205,12 +205,12 @@ namespace TorreDor
 
             if (activity.themeScoreUpAvatar > 0)
             {
-                view.themeScoreUpAvatar = localizationService.GetText("sumikko_name_" + (activity.themeScoreUpAvatar * 1000), new object[] { });
+                view.themeScoreUpAvatar = localizationService.GetText("sumikko_name_" + (activity.themeScoreUpAvatar * CharacterConstants.CHARACTER_NUM_LIMIT), new object[] { });
             }
 
             if (activity.toysScoreUpAvatar > 0)
             {
-                view.toysScoreUpAvatar = localizationService.GetText("sumikko_name_" + (activity.toysScoreUpAvatar * 1000), new object[] { });
+                view.toysScoreUpAvatar = localizationService.GetText("sumikko_name_" + (activity.toysScoreUpAvatar * CharacterConstants.CHARACTER_NUM_LIMIT), new object[] { });
             }
         }
         
@@ -436,14 +436,14 @@ namespace TorreDor
             //5.17亲密度活动预存
             int currentLevelAvatar  = user.avatarData.currentFightAvatarID;
             int currentLevelAvatarID = (currentLevelAvatar) / CharacterConstants.CHARACTER_NUM_LIMIT;
-            int bestLevelAvatarID = (itemConfig.best_char <= 0) ? 0 : itemConfig.best_char / 1000;
+            int bestLevelAvatarID = (itemConfig.best_char <= 0) ? 0 : itemConfig.best_char / CharacterConstants.CHARACTER_NUM_LIMIT;
 
             if (isFirstTimePlayed)
             {
                 firstAward = itemConfig.first_award;
                 if (IsLevelDoubleCoin(levelList.currentLevelIndex + 1))
                 {
-                    if(activity.coinDoubleAvatar == 0 || (activity.coinDoubleAvatar == (user.avatarData.currentFightAvatarID / 1000)))
+                    if(activity.coinDoubleAvatar == 0 || (activity.coinDoubleAvatar == (user.avatarData.currentFightAvatarID / CharacterConstants.CHARACTER_NUM_LIMIT)))
                     {
                         firstAward = firstAward * 2;
                         coinAward = coinAward * 2;
