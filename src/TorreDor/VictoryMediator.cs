@@ -1247,15 +1247,15 @@ namespace TorreDor
         {
             if (id == 301)
             {
-                return user.avatarData.IsGotWithAvatarType(4000);
+                return user.avatarData.IsGotWithAvatarType(CharacterConstants.CHARACTER_TYPE_ID_PIG);
             }
             else if (id == 302)
             {
-                return user.avatarData.IsGotWithAvatarType(1000);
+                return user.avatarData.IsGotWithAvatarType(CharacterConstants.CHARACTER_TYPE_ID_BEAR);
             }
             else if (id == 303)
             {
-                return user.avatarData.IsGotWithAvatarType(5000);
+                return user.avatarData.IsGotWithAvatarType(CharacterConstants.CHARACTER_TYPE_ID_CAT);
             }
             return false;
         }
