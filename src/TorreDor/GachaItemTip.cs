@@ -33,7 +33,7 @@ namespace TorreDor {
 
 		public void SetAvatar(int avatar_id) {
 
-			avatar_id = (avatar_id / 1000) - 1;
+			avatar_id = (avatar_id / CharacterConstants.CHARACTER_NUM_LIMIT) - 1;
 			for (int a = 0; a < avatars.Length; a++) {
 				avatars[a].SetActive(avatar_id == a);
 			}

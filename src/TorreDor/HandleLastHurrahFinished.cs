@@ -73,7 +73,7 @@ namespace TorreDor
             {
                 // An avatar setting of 0 matches any avatar; otherwise it is compared with the
                 // fight avatar ID divided by 1000, so ID 3012 matches setting 3.
-                if (activity.toysScoreUpAvatar == 0 || activity.toysScoreUpAvatar == user.avatarData.currentFightAvatarID / 1000)
+                if (activity.toysScoreUpAvatar == 0 || activity.toysScoreUpAvatar == user.avatarData.currentFightAvatarID / CharacterConstants.CHARACTER_NUM_LIMIT)
                 {
                     int levelNum = levelList.currentLevelIndex + 1;     // 新的关卡数值还没更新，所以要+1
                     bool inLevelScoreUp = IsLevelInToysScoreup(levelNum);
@@ -97,7 +97,7 @@ namespace TorreDor
             // the two bonuses stack; 1000 at rate 1.2 becomes 1200, with fractions cut off.
             if (activity.themeScoreUpRate > 1)
             {
-                if (activity.themeScoreUpAvatar == 0 || activity.themeScoreUpAvatar == user.avatarData.currentFightAvatarID / 1000)
+                if (activity.themeScoreUpAvatar == 0 || activity.themeScoreUpAvatar == user.avatarData.currentFightAvatarID / CharacterConstants.CHARACTER_NUM_LIMIT)
                 {
                     // The check uses the one-based level number, so the bonus covers every level
                     // from themeScoreUpLevel onward.

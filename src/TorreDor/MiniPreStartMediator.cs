@@ -282,7 +282,7 @@ namespace TorreDor
 			if(custom_level==null)return;
 			view.avatarSprite = custom_level.best_char+"_tip";
 
-			int cur_original_id = user.avatarData.currentFightAvatarID/1000*1000;
+			int cur_original_id = user.avatarData.currentFightAvatarID/CharacterConstants.CHARACTER_NUM_LIMIT*CharacterConstants.CHARACTER_NUM_LIMIT;
 
             ICharacterInfo rcm_info = characterInfoList.GetCharacterByID(custom_level.best_char);
 			view.avatarID = custom_level.best_char;

@@ -534,7 +534,7 @@ namespace TorreDor {
 				return;
 			}
 			view.avatarSprite = custom_level.best_char + "_tip";
-			int isInGirlTeam = user.avatarData.currentFightAvatarID / 1000 * 1000;
+			int isInGirlTeam = user.avatarData.currentFightAvatarID / CharacterConstants.CHARACTER_NUM_LIMIT * CharacterConstants.CHARACTER_NUM_LIMIT;
 			ICharacterInfo character = characterInfoList.GetCharacterByID(custom_level.best_char);
 			
 			view.avatarID = custom_level.best_char;

@@ -44,7 +44,7 @@ namespace TorreDor
             countType = data.GetInt("type", 0);
 
             //0表示无限制
-            avatarOnly = data.GetInt("char", 0) / 1000;
+            avatarOnly = data.GetInt("char", 0) / CharacterConstants.CHARACTER_NUM_LIMIT;
 
             minLevel = data.GetInt("start", 0);
             maxLevel = data.GetInt("end", 0);

@@ -118,7 +118,7 @@ namespace TorreDor {
 				if ( (currLevelIndex < missionConfig.minLevel - 1) || (currLevelIndex >= missionConfig.maxLevel) ) {
 					continue;
 				}
-				if ( (missionConfig.avatarOnly != 0) && ( (user.avatarData.currentFightAvatarID / 1000) != missionConfig.avatarOnly) ) {
+				if ( (missionConfig.avatarOnly != 0) && ( (user.avatarData.currentFightAvatarID / CharacterConstants.CHARACTER_NUM_LIMIT) != missionConfig.avatarOnly) ) {
 					continue;
 				}
 				if (missionConfig.goalPara2.Count == 0) {
@@ -187,7 +187,7 @@ namespace TorreDor {
 				if ( (currLevelIndex < missionConfig.minLevel - 1) || (currLevelIndex >= missionConfig.maxLevel) ) {
 					continue;
 				}
-				if ( (missionConfig.avatarOnly != 0) && ( (user.avatarData.currentFightAvatarID / 1000) != missionConfig.avatarOnly) ) {
+				if ( (missionConfig.avatarOnly != 0) && ( (user.avatarData.currentFightAvatarID / CharacterConstants.CHARACTER_NUM_LIMIT) != missionConfig.avatarOnly) ) {
 					continue;
 				}
 				if ( (missionConfig.goalPara2.Count > 0) && ( !missionConfig.goalPara2.Contains(mission_param) ) ) {

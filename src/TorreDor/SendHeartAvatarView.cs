@@ -247,7 +247,7 @@ namespace TorreDor
                 avatarObj.name = avatarID.ToString();
             }
 
-            int bgID = Mathf.Max(1, avatarID % 1000);
+            int bgID = Mathf.Max(1, avatarID % CharacterConstants.CHARACTER_NUM_LIMIT);
             NGUITools.LoadNGUITexture("AvatarBG/" + bgID.ToString(), bgTexture);
         }
 

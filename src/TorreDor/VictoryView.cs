@@ -222,7 +222,7 @@ namespace TorreDor
 
 		IEnumerator InitVictorySumikko()
 		{
-			int avatarIndex = currentFightAvatar/1000 * 1000;
+			int avatarIndex = currentFightAvatar/CharacterConstants.CHARACTER_NUM_LIMIT * CharacterConstants.CHARACTER_NUM_LIMIT;
 
 			currentVictorySumikko = AddVictoryAvatar(avatarIndex);
 			if (currentVictorySumikko != null)
@@ -244,7 +244,7 @@ namespace TorreDor
 
 		private SkeletonAnimation AddVictoryAvatar(int avatarType)
 		{
-			var VictoryAvatarIndex = avatarType / 1000;
+			var VictoryAvatarIndex = avatarType / CharacterConstants.CHARACTER_NUM_LIMIT;
 			if (VictoryAvatarIndex < 1)
 			{
 				VictoryAvatarIndex = 1;
