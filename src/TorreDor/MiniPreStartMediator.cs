@@ -308,7 +308,7 @@ namespace TorreDor
 			    view.SetAvatatBtn(true);
 			}
 
-			if(levelList.currentLevelIndex == 11 && cur_original_id != 4000){
+			if(levelList.currentLevelIndex == 11 && cur_original_id != CharacterConstants.CHARACTER_TYPE_ID_PIG){
 				commonTutorialSignal.Dispatch("avatar_tutorial");
 			}
 
