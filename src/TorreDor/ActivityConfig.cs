@@ -611,7 +611,7 @@ namespace TorreDor
 						continue;
 
 					toysScoreUpRate = float.Parse(toysScoreUpArgs[0], System.Globalization.CultureInfo.InvariantCulture);
-					toysScoreUpAvatar = int.Parse(toysScoreUpArgs[1]) / 1000;
+					toysScoreUpAvatar = int.Parse(toysScoreUpArgs[1]) / CharacterConstants.CHARACTER_NUM_LIMIT;
 					string[] toysScorepLevelConfigArrays = toysScoreUpArgs[2].Split(new char[] { '|' });
 					foreach (var aPair in toysScorepLevelConfigArrays)
 					{
@@ -633,7 +633,7 @@ namespace TorreDor
 					var coinDoubleArgs = iActivity.arg.Split(new char[] { '$' });
 					if (coinDoubleArgs.Length != 2)
 						continue;
-					coinDoubleAvatar = int.Parse(coinDoubleArgs[0])/1000;
+					coinDoubleAvatar = int.Parse(coinDoubleArgs[0])/CharacterConstants.CHARACTER_NUM_LIMIT;
 					string[] CoinDoubleConfigArrays = coinDoubleArgs[1].Split(new char[] { '|' });
 					foreach (var aPair in CoinDoubleConfigArrays)
 					{
@@ -659,7 +659,7 @@ namespace TorreDor
 					if (themeScoreUpArgs.Length != 3)
 						continue;
 					themeScoreUpLevel = int.Parse(themeScoreUpArgs[0]);
-					themeScoreUpAvatar = int.Parse(themeScoreUpArgs[1]) / 1000;
+					themeScoreUpAvatar = int.Parse(themeScoreUpArgs[1]) / CharacterConstants.CHARACTER_NUM_LIMIT;
 					themeScoreUpRate = float.Parse(themeScoreUpArgs[2], System.Globalization.CultureInfo.InvariantCulture);
 					break;
 				case ActivityType.FreeBuff:

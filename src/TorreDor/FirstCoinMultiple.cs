@@ -44,7 +44,7 @@ namespace TorreDor
                 {
                     coinMultiple.startTime = DateTime.Parse(args[i * argsCountEveryGroup]);
                     coinMultiple.overTime = DateTime.Parse(args[i * argsCountEveryGroup + 1]);
-                    coinMultiple.needAvatarType = int.Parse(args[i * argsCountEveryGroup + 2]) / 1000;
+                    coinMultiple.needAvatarType = int.Parse(args[i * argsCountEveryGroup + 2]) / CharacterConstants.CHARACTER_NUM_LIMIT;
                     coinMultiple.itemLevelMin = int.Parse(args[i * argsCountEveryGroup + 3]);
                     coinMultiple.itemLevelMax = int.Parse(args[i * argsCountEveryGroup + 4]);
                 }
@@ -66,7 +66,7 @@ namespace TorreDor
             for (var i = 0; i < coinMultipleInfos.Count; i++)
             {
                 var coinMultipleInfo = coinMultipleInfos[i];
-                if (user.avatarData.currentFightAvatarID / 1000 == coinMultipleInfo.needAvatarType
+                if (user.avatarData.currentFightAvatarID / CharacterConstants.CHARACTER_NUM_LIMIT == coinMultipleInfo.needAvatarType
                    ||coinMultipleInfo.needAvatarType == 0)
                 {
                     var level = levelListService.currentLevelIndex + 1;
