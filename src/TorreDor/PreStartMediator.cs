@@ -560,7 +560,7 @@ namespace TorreDor {
 				view.SetAvatatBtn(true);
 			}
 
-			if(levelList.currentLevelIndex == 11 && isInGirlTeam != 4000)
+			if(levelList.currentLevelIndex == 11 && isInGirlTeam != CharacterConstants.CHARACTER_TYPE_ID_PIG)
 			{
 				commonTutorialSignal.Dispatch("avatar_tutorial");
 			}
