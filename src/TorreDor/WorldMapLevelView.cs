@@ -159,7 +159,7 @@ namespace TorreDor
                 yield return new WaitForEndOfFrame();
                 try
                 {
-                    animator.SetInteger("state", 5);
+                    animator.SetInteger("state", Flying);
                 }
                 catch (System.Exception)
                 {
@@ -185,7 +185,7 @@ namespace TorreDor
             currentState = newState;
             animator.SetInteger("state", currentState);
             var keepStars = ModelInstance.Instance.user.GetStars(levelIndex - 1);
-            if (keepStars > 0 && keepStars != currentState && currentState != Current && currentState != Flying && currentState != 0)
+            if (keepStars > 0 && keepStars != currentState && currentState != Current && currentState != Flying && currentState != Locked)
             {
                 animator.SetInteger("state", keepStars);
             }
