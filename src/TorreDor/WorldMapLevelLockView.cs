@@ -56,7 +56,7 @@ namespace TorreDor
             {
                 case Current_Locked:
                     SetLockVisible(true);
-                    base.SetStars(4);
+                    base.SetStars(Current);
                     break;
                 case Locked:
                     base.SetStars(newState);
@@ -64,7 +64,7 @@ namespace TorreDor
                     break;
                 case Current_Unlocked:
                     SetLockVisible(false);
-                    base.SetStars(4);
+                    base.SetStars(Current);
                     break;
                 default:
                     SetLockVisible(false);
