@@ -811,7 +811,7 @@ namespace TorreDor
         
         void StartNextLevel()
         {
-            uiState.unlockLevel.state = 1;
+            uiState.unlockLevel.state = UIState.UnlockLevel.NEXT_LEVEL;
             audioService.Play(AudioId.NeutralButton,true);
             int eventId = (levelList.currentLevelIndex + 1) * 100 + 50;
             trackFunnel.Dispatch (eventId, "pushed Go to Next of level   " + (levelList.currentLevelIndex +1));
@@ -820,7 +820,7 @@ namespace TorreDor
 
         void Quit()
         {
-            uiState.unlockLevel.state = 0;
+            uiState.unlockLevel.state = UIState.UnlockLevel.CLOSE;
             audioService.Play(AudioId.NeutralButton,true);
 
             // A level played from the level editor goes back to the editor.
@@ -1134,7 +1134,7 @@ namespace TorreDor
 
         void OnMiniQuit()
         {
-            uiState.unlockLevel.state = 0;
+            uiState.unlockLevel.state = UIState.UnlockLevel.CLOSE;
             audioService.Play(AudioId.NeutralButton,true);
             //miniLevel结束Dispatch高分榜
             if (LevelType.GetLevelType(levelList.currentLevelIndex) == LevelType.TypeID.Mini)
