@@ -43,7 +43,7 @@ public class AvatarItemUnit : MonoBehaviour
     /// </summary>
     public const int STATE_NO = 0;
     public const int STATE_GOT = 2;
-    private int state = 0;
+    private int state = STATE_NO;
     /// <summary>
     /// Both branches load the same image path: an owned item goes into the normal texture, an
     /// unowned one into the shadow texture. Only one texture and one matching background are left
