@@ -64,7 +64,7 @@ namespace TorreDor
 			managedViewEvent.Dispatch("!ShowWorldMap");
 			saveUser.Dispatch(false);
 			if(isSkip)
-				trackFunnel.Dispatch(6, TrackingFunnelId.skip_opening_movie.ToString());
+				trackFunnel.Dispatch((int)TrackingFunnelId.skip_opening_movie, TrackingFunnelId.skip_opening_movie.ToString());
 		}
 	}
 }
