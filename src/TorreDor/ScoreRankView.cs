@@ -183,7 +183,7 @@ namespace TorreDor
             spawned.name = player.rank.ToString("D2");
             playerComp.nameLabel.text = player.self ? userName : player.name;
             playerComp.scoreLabel.text = player.score > 0 ? player.score.ToString("#,###") : "0";
-            playerComp.SetHead(player.self ? userHead : player.avatar, 12);
+            playerComp.SetHead(player.self ? userHead : player.avatar, ScoreRankPlayerSize.small);
             playerComp.SetRank(player.rank);
 
             playerComp.selfLabel.SetActive(player.self);
