@@ -305,7 +305,7 @@ namespace TorreDor
 		/// <param name="buff"></param>
 		private void AddBossHurt(IObjectives objectives, int damage, IBuff buff){
 			float autoDamage = damage;
-			objectives.AddTypeFloat (ItemTypeId.Boss, buff.param_1 * autoDamage / 100);
+			objectives.AddTypeFloat (ItemTypeId.Boss, buff.param_1 * autoDamage / BASE);
 			objectives.AddType (ItemTypeId.BossHit, 1);
 		}
 
