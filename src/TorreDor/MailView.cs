@@ -462,7 +462,7 @@ public class MailView : WireableView, IMailView, Alsanor.Strange.Mediators.IMedi
                  continue;
              }
 			 //用户下一关不等于1时的每日登录
-			 if (item.id == 1001 && activityConfig.dailyLogin == false)
+			 if (item.id == (int)NoticeType.checkIn && activityConfig.dailyLogin == false)
 			 {
 			    continue;
 			 }
