@@ -57,7 +57,7 @@ namespace TorreDor
 
         private void TrackProgress()
         {
-            if (levelList.currentLevelIndex <= 36)
+            if (levelList.currentLevelIndex <= TrackingConstants.TRACKING_FUNNEL_LEVEL_MAX)
             {
                 if (tutorial.hasSteps && !tutorial.IsTutorialEnd())
                 {

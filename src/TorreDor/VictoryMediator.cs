@@ -1094,7 +1094,7 @@ namespace TorreDor
 
         public void TrackFunnel()
         {
-            if (levelList.currentLevelIndex - 1 <= 36 )
+            if (levelList.currentLevelIndex - 1 <= TrackingConstants.TRACKING_FUNNEL_LEVEL_MAX )
             {
                 int newEvent = levelList.currentLevelIndex -1 + 1;
                 int eventId = (newEvent + 1) * 20 - 1;
