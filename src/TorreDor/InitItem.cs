@@ -129,7 +129,7 @@ namespace TorreDor
 				// /
 				case "/": itemFactory.InitSkillDoubleBomb(item, index); break;
 				// c
-				case "c": colorId = (ColorId)(options.initFromLevelData ? (int)GetColorId() : 7); itemFactory.InitClimber(item, index, colorId); break;
+				case "c": colorId = (ColorId)(options.initFromLevelData ? (int)GetColorId() : (int)ColorId.Random); itemFactory.InitClimber(item, index, colorId); break;
 				// $
 				case "$": itemFactory.InitBoss(item, index); break;
 				// %
@@ -177,7 +177,7 @@ namespace TorreDor
 				// J 
 				case "J": itemFactory.InitElementBottle(item, index, options.initFromLevelData); break;
 				case "*":
-					colorId = (ColorId)(options.initFromLevelData ? (int)GetColorId() : 7); // ColorId.Random, -> numColors
+					colorId = (ColorId)(options.initFromLevelData ? (int)GetColorId() : (int)ColorId.Random); // ColorId.Random, -> numColors
 
 					itemFactory.InitNormalGem(item, index, colorId);
 					break;
