@@ -262,7 +262,7 @@ namespace TorreDor
     int GetGridX(int index)
     {
 
-      int columns = 7;
+      int columns = AppConstants.DEFAULT_WIDTH;
       var x = index % columns;
       if (x < 0)
       {
@@ -273,13 +273,13 @@ namespace TorreDor
 
     int GetGridY(int index)
     {
-      int columns = 7;
+      int columns = AppConstants.DEFAULT_WIDTH;
       var y = Mathf.FloorToInt(index / (float)columns);
       return y;
     }
     public float GetScreenX(float x)
     {
-      int columns = 7;
+      int columns = AppConstants.DEFAULT_WIDTH;
       float screenX = Math.Abs(x) + columns / -2;
       return screenX;
     }
@@ -287,7 +287,7 @@ namespace TorreDor
     public float GetScreenY(float y, float x)
     {
       int floorX = Mathf.FloorToInt(x);
-      int rows = 11;
+      int rows = AppConstants.DEFAULT_HEIGHT;
       float offsetY = (x % 1) * -.5f;
       if (floorX % 2 != 0)
       {
