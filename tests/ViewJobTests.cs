@@ -5,7 +5,7 @@ using Xunit;
 
 namespace TorreDor.Tests
 {
-    // Screens whose views this session wrote, opened through their routes from an app started as Unity starts it.
+    // Screens opened through their routes from an app started as Unity starts it.
     public class ViewJobTests
     {
         [Fact]
