@@ -23,13 +23,13 @@ namespace TorreDor
                 positionList = new List<int>();
                 if (!string.IsNullOrEmpty(positions))
                 {
-                    string[] strs = positions.Split(new char[] { '|' });
-                    for (int i = 0; i < strs.Length; i++)
+                    string[] parts = positions.Split(new char[] { '|' });
+                    for (int i = 0; i < parts.Length; i++)
                     {
-                        string str = strs[i].Trim();
-                        if (str != "")
+                        string part = parts[i].Trim();
+                        if (part != "")
                         {
-                            positionList.Add(int.Parse(str));
+                            positionList.Add(int.Parse(part));
                         }
                     }
                 }
