@@ -9,7 +9,7 @@ namespace TorreDor
         string titleText { set; }
         event Action onClose;
 
-        void UpdateOfficialItems(OfficialRankData packages, int type, int playerScore, ILocalizationService localization, ISettings settings, bool showFlower);
+        void UpdateOfficialItems(OfficialRankData package, int type, int playerScore, ILocalizationService localization, ISettings settings, bool showFlower);
         event Action<int> onRangeComplete;
     }
 }

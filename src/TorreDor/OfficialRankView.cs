@@ -25,10 +25,10 @@ namespace TorreDor
 
         public List<OfficialRankItemData> items { get; private set; }
 
-        public void UpdateOfficialItems(OfficialRankData packages, int type, int playerScore, ILocalizationService localization, ISettings settings, bool showFlower)
+        public void UpdateOfficialItems(OfficialRankData package, int type, int playerScore, ILocalizationService localization, ISettings settings, bool showFlower)
         {
             items = new List<OfficialRankItemData>();
-            int[] scores = { packages.score1, packages.score2, packages.score3 };
+            int[] scores = { package.score1, package.score2, package.score3 };
             for (int i = 0; i < scores.Length; i++)
             {
                 var item = new OfficialRankItemData();
