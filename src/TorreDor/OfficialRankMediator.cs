@@ -28,15 +28,15 @@ namespace TorreDor
             IList<OfficialRankData> packages = officialRankConfig.GetPackageByActivityId(activityConfig.officialRankActivityId);
             if (packages != null && packages.Count > 0)
             {
-                OfficialRankData data = packages[0];
-                foreach (OfficialRankData p in packages)
+                OfficialRankData package = packages[0];
+                foreach (OfficialRankData candidate in packages)
                 {
-                    if (p.Day == user.officialRankDayrecord)
+                    if (candidate.Day == user.officialRankDayrecord)
                     {
-                        data = p;
+                        package = candidate;
                     }
                 }
-                view.UpdateOfficialItems(data, data.Rank_Type, 0, localizationService, settings, false);
+                view.UpdateOfficialItems(package, package.Rank_Type, 0, localizationService, settings, false);
             }
             base.OnShow();
         }
