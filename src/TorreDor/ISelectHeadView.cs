@@ -15,7 +15,7 @@ namespace TorreDor
         int userHeadID { get; set; }
         IAudioService audioService { get; set; }
 
-        void InitHeads(List<HeadData> friendList, IImageCachingService imageCache);
+        void InitHeads(List<HeadData> heads, IImageCachingService imageCache);
 
         void OnEsc();
     }

@@ -39,7 +39,7 @@ namespace TorreDor
             set { confirmLabel.text = value; }
         }
 
-        public void InitHeads(List<HeadData> friendList, IImageCachingService imageCache)
+        public void InitHeads(List<HeadData> heads, IImageCachingService imageCache)
         {
             NGUITools.SetActive(itemTemplate.gameObject, false);
             foreach (SelectHeadItem item in _items)
@@ -47,7 +47,7 @@ namespace TorreDor
                 Destroy(item.gameObject);
             }
             _items.Clear();
-            foreach (HeadData head in friendList)
+            foreach (HeadData head in heads)
             {
                 GameObject go = NGUITools.AddChild(grid.gameObject, itemTemplate.gameObject);
                 NGUITools.SetActive(go, true);
