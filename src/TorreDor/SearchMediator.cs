@@ -65,13 +65,13 @@ namespace TorreDor
                     ShowTip("invite_tips_wrong_code");
                     return;
                 }
-                JSONNode j = result.GetNode("content");
+                JSONNode content = result.GetNode("content");
                 FriendData friend = new FriendData();
-                friend.uid = j.GetString("uid");
-                friend.fb_id = j.GetString("fb_id");
-                friend.name = j.GetString("name");
-                friend.level = j.GetInt("level") + 1;
-                friend.avatar = j.GetInt("avatar");
+                friend.uid = content.GetString("uid");
+                friend.fb_id = content.GetString("fb_id");
+                friend.name = content.GetString("name");
+                friend.level = content.GetInt("level") + 1;
+                friend.avatar = content.GetInt("avatar");
                 if (string.IsNullOrEmpty(friend.fb_id))
                 {
                     friend.fb_id = friend.uid;
