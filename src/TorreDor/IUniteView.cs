@@ -5,7 +5,7 @@ namespace TorreDor
 {
     public interface IUniteView : IWireableView, IMediatableView
     {
-        void SetContext(IMissionConfig missionConfig, IReward reward, string des);
+        void SetContext(IMissionConfig missionConfig, IReward reward, string description);
 
         event Action onClose;
         event Action onLinkTo;

@@ -18,10 +18,10 @@ namespace TorreDor
         public UISprite rewardIcon;
         public UILabel rewardNumLabel;
 
-        public void SetContext(IMissionConfig missionConfig, IReward reward, string des)
+        public void SetContext(IMissionConfig missionConfig, IReward reward, string description)
         {
             titleLabel.text = missionConfig.missionName;
-            descLabel.text = des;
+            descLabel.text = description;
             rewardIcon.spriteName = reward.icon;
             rewardNumLabel.text = "x" + reward.GetMissionRewardNum(missionConfig);
         }
