@@ -85,7 +85,7 @@ namespace strange.extensions.injector.impl
             return Invoke(best, null, args);
         }
 
-        private object Resolve(Type type, object name, IDictionary<Type, object> typedValues, string wanter)
+        private object Resolve(Type type, object name, IDictionary<Type, object> typedValues, string neededBy)
         {
             object value;
             if (name == null && typedValues != null && typedValues.TryGetValue(type, out value))
@@ -95,7 +95,7 @@ namespace strange.extensions.injector.impl
             var binding = _binder.GetBinding(type, name) as InjectionBinding;
             if (binding == null)
             {
-                throw new InjectionException(wanter + ": no binding for " + InjectionBinder.Describe(type, name));
+                throw new InjectionException(neededBy + ": no binding for " + InjectionBinder.Describe(type, name));
             }
             return _binder.Resolve(binding);
         }
