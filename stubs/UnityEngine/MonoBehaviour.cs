@@ -279,7 +279,7 @@ namespace UnityEngine
     {
         static readonly Dictionary<Type, LifeMessages> cache = new Dictionary<Type, LifeMessages>();
         static readonly Type[] none = Type.EmptyTypes;
-        static readonly Type[] flag = { typeof(bool) };
+        static readonly Type[] oneBool = { typeof(bool) };
 
         public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, FixedUpdate, OnDisable, OnDestroy, OnGUI;
         public MethodInfo OnApplicationPause, OnApplicationFocus, OnApplicationQuit;
@@ -301,8 +301,8 @@ namespace UnityEngine
                         OnDisable = Find(type, "OnDisable", none),
                         OnDestroy = Find(type, "OnDestroy", none),
                         OnGUI = Find(type, "OnGUI", none),
-                        OnApplicationPause = Find(type, "OnApplicationPause", flag),
-                        OnApplicationFocus = Find(type, "OnApplicationFocus", flag),
+                        OnApplicationPause = Find(type, "OnApplicationPause", oneBool),
+                        OnApplicationFocus = Find(type, "OnApplicationFocus", oneBool),
                         OnApplicationQuit = Find(type, "OnApplicationQuit", none)
                     };
                     cache[type] = m;
