@@ -438,7 +438,7 @@ namespace TorreDor.Tests
             var game = TapTheFirstBoost(app);
             var board = game.GetInstance<IBoard>();
             var phases = game.GetInstance<IGamePhases>();
-            var item = board.GetItemAt(LayerId.Items, 30).creationIndex;
+            var creationIndex = board.GetItemAt(LayerId.Items, 30).creationIndex;
             Assert.Equal(PhaseType.ActivatingBoost, phases.currentType);
 
             game.GetInstance<HandleTapInputSignal>().Dispatch(30);
@@ -447,7 +447,7 @@ namespace TorreDor.Tests
                 Boot.Run(1);
             }
 
-            Assert.NotEqual(item, board.GetItemAt(LayerId.Items, 30).creationIndex);
+            Assert.NotEqual(creationIndex, board.GetItemAt(LayerId.Items, 30).creationIndex);
             Assert.Equal(0, user.boosts[BoostType.TileClear].amount);
             Assert.Equal(1, app.GetInstance<IRoundStats>().boostsUsed[BoostType.TileClear]);
         }
