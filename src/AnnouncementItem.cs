@@ -24,66 +24,66 @@ public class AnnouncementItem : MonoBehaviour {
 		IUser iUser = ModelInstance.Instance.user;
 		// The pool's items are copied into a new list, so the sort below reorders only this local
 		// list.
-		List<IGachaItem> list = new List<IGachaItem> (igachaitemDic.GetGachaItemsByPoolID (iUser.gachaData.currentGachaPoolID).ToArray ());
-		string str = string.Empty;
-		string str2 = string.Empty;
+		List<IGachaItem> gachaItems = new List<IGachaItem> (igachaitemDic.GetGachaItemsByPoolID (iUser.gachaData.currentGachaPoolID).ToArray ());
+		string names = string.Empty;
+		string percents = string.Empty;
 		// Height starts from the background's current height, adds 48 per row and loses 90 at the
 		// end. With a height of 200 and 3 rows this gives 200+144-90=254.
-		int num = this.background.height;
+		int height = this.background.height;
 		if (isTheme) {
 			this.title.text = iLocalizationService.GetText ("announcement_theme_title", new object[0]);
-			using (List<IThemeLevel>.Enumerator enumerator = iThemeLevelList.themeLevels.GetEnumerator ()) {
-				while (enumerator.MoveNext ()) {
-					IThemeLevel current = enumerator.Current;
-					float num2 = 0f;
-					foreach (IGachaItem gachaItem in list) {
+			using (List<IThemeLevel>.Enumerator themeLevelEnumerator = iThemeLevelList.themeLevels.GetEnumerator ()) {
+				while (themeLevelEnumerator.MoveNext ()) {
+					IThemeLevel current = themeLevelEnumerator.Current;
+					float percent = 0f;
+					foreach (IGachaItem gachaItem in gachaItems) {
 						// A theme's chance is the sum of percent over the items whose theme_order
 						// equals its themeID. Themes whose sum is zero get no row.
 						if (current.themeID == gachaItem.theme_order) {
-							num2 += (float)gachaItem.percent;
+							percent += (float)gachaItem.percent;
 						}
 					}
-					if (num2 != 0f) {
-						str += iLocalizationService.GetText (current.themeName_key, new object[0]);
-						str += "\n";
+					if (percent != 0f) {
+						names += iLocalizationService.GetText (current.themeName_key, new object[0]);
+						names += "\n";
 						// The stored percent is divided by 100 for display, so a stored 250 shows
 						// as 2.5%.
-						str2 = str2 + (float)num2 / 100f + "%\n";
-						num += 48;
+						percents = percents + (float)percent / 100f + "%\n";
+						height += 48;
 					}
 				}
 			}
 		} else {
 			this.title.text = iLocalizationService.GetText ("announcement_item_title", new object[0]);
-			list.Sort ((IGachaItem x, IGachaItem y) => {
+			gachaItems.Sort ((IGachaItem x, IGachaItem y) => {
 				if (x.percent <= y.percent) {
 					return 1;
 				}
 				return -1;
 			});
-			using (List<IGachaItem>.Enumerator enumerator = list.GetEnumerator ()) {
-				while (enumerator.MoveNext ()) {
-					IGachaItem current = enumerator.Current;
+			using (List<IGachaItem>.Enumerator gachaItemEnumerator = gachaItems.GetEnumerator ()) {
+				while (gachaItemEnumerator.MoveNext ()) {
+					IGachaItem current = gachaItemEnumerator.Current;
 					if (current.percent != 0) {
-						str = str + iLocalizationService.GetText (avatarItemDic.GetAvatarItemByID (current.item_id).item_name, new object[0]);
-						str += "\n";
-						float num2 = (float)current.percent;
-						str2 = str2 + num2 / 100f + "%\n";
-						num += 48;
+						names = names + iLocalizationService.GetText (avatarItemDic.GetAvatarItemByID (current.item_id).item_name, new object[0]);
+						names += "\n";
+						float percent = (float)current.percent;
+						percents = percents + percent / 100f + "%\n";
+						height += 48;
 					}
 				}
 			}
 		}
-		num -= 90;
-		this.background.height = num;
+		height -= 90;
+		this.background.height = height;
 		base.GetComponent<BoxCollider> ().size = this.background.localSize;
 
-		this.itemName.text = str;
-		this.itemPercent.text = str2;
-		// With num 254 and position_y 10, the panel sits at y = -(127+10) = -137. num / 2 is
+		this.itemName.text = names;
+		this.itemPercent.text = percents;
+		// With height 254 and position_y 10, the panel sits at y = -(127+10) = -137. height / 2 is
 		// integer division.
-		base.gameObject.transform.localPosition = new Vector3 (0f, (float)(-(float)(num / 2 + position_y)), 0f);
-		return num;
+		base.gameObject.transform.localPosition = new Vector3 (0f, (float)(-(float)(height / 2 + position_y)), 0f);
+		return height;
 	}
 
 	public int InitItem_eventGacha(IAvatarItemDic avatarItemDic, IMiniCharDic miniCharDic, List<IEventGachaItem> items) {
