@@ -44,12 +44,12 @@ public class EventShopItemTips : MonoBehaviour
 
     void OnShowItemTips(object sender, calmefen.Base.BaseEventArg arg)
     {
-        var arg2 = arg as EventShopItemTipsArg;
+        var tipsArg = arg as EventShopItemTipsArg;
         PanelTips.SetActive(true);
-        calmefen.UnityHelper.ChangeParentLocalPosition(PanelTips, arg2.itemView.gameObject);
+        calmefen.UnityHelper.ChangeParentLocalPosition(PanelTips, tipsArg.itemView.gameObject);
         // The offset mirrors the item's x position toward the centre, so an item at x = 200 puts
         // the tip at x = -125 and 25 units below the item.
-        PanelTips.transform.localPosition = new Vector3(-arg2.itemView.gameObject.transform.localPosition.x * 0.625f, -25, 0);
-        LabelTips.text = ModelInstance.Instance.localizationService.GetText(arg2.itemView.itemDescritpion);
+        PanelTips.transform.localPosition = new Vector3(-tipsArg.itemView.gameObject.transform.localPosition.x * 0.625f, -25, 0);
+        LabelTips.text = ModelInstance.Instance.localizationService.GetText(tipsArg.itemView.itemDescritpion);
     }
 }

@@ -111,18 +111,18 @@ public class HotUpdateTest : MonoBehaviour
 
 	void OnLoadLargeFileByMemoryCallBack ()
 	{
-		UnityEngine.Object obj = null;
-		UnityEngine.Object obj2 = null;
+		UnityEngine.Object userFile = null;
+		UnityEngine.Object userFile2 = null;
 		// A name left empty is not read, so its object stays null and is logged as null.
 		if (!string.IsNullOrEmpty(UserFileName))
 		{
-			obj = calmefen.HotUpdateDataCache.read(UserFilePath, UserFileName);
+			userFile = calmefen.HotUpdateDataCache.read(UserFilePath, UserFileName);
 		}
 		if (!string.IsNullOrEmpty(UserFileName2))
 		{
-			obj2 = calmefen.HotUpdateDataCache.read(UserFilePath, UserFileName2);
+			userFile2 = calmefen.HotUpdateDataCache.read(UserFilePath, UserFileName2);
 		}
-		UnityEngine.Debug.Log("load large file obj=" + obj);
-		UnityEngine.Debug.Log("load large file obj2=" + obj2);
+		UnityEngine.Debug.Log("load large file obj=" + userFile);
+		UnityEngine.Debug.Log("load large file obj2=" + userFile2);
 	}
 }
