@@ -361,10 +361,10 @@ namespace TorreDor
             IList<Entity> otherItems = CollectHittableItems(index, false);
             for (int i = 0; i < otherItems.Count; i++)
             {
-                Entity item2 = otherItems[i];
-                if (!item2.HasComponent(CId.TwiceHitBox))
+                Entity otherItem = otherItems[i];
+                if (!otherItem.HasComponent(CId.TwiceHitBox))
                 {
-                    HitCollateral(item2, true);
+                    HitCollateral(otherItem, true);
                 }
             }
             
