@@ -16,15 +16,15 @@ namespace TorreDor
 
         protected override void Process(Entity item)
         {
-            BoardPosition component = item.GetComponent<BoardPosition>(CId.BoardPosition);
-            int num = 0;
-            if (component != null)
+            BoardPosition boardPosition = item.GetComponent<BoardPosition>(CId.BoardPosition);
+            int boardIndex = 0;
+            if (boardPosition != null)
             {
-                num = component.index;
+                boardIndex = boardPosition.index;
             }
-            ViewComponent component2 = item.GetComponent<ViewComponent>(CId.ViewComponent);
-            IItemView view = component2.view;
-            addViewComponent.Dispatch(component2, "_" + num);
+            ViewComponent viewComponent = item.GetComponent<ViewComponent>(CId.ViewComponent);
+            IItemView view = viewComponent.view;
+            addViewComponent.Dispatch(viewComponent, "_" + boardIndex);
             item.RemoveComponent(CId.AddItemView);
             item.EnsureComponent(CId.UpdateScreenPosition);
             if (item.HasComponent(CId.ElementBottle))
