@@ -52,34 +52,34 @@ namespace TorreDor
 
 		private string GetTime()
 		{
-			string text = "";
-			int num = (int)(timelong - ModelInstance.Instance.pitayaService.GetCurrentServerTimestampSeconds());
-			if (num < 0)
+			string timeText = "";
+			int secondsLeft = (int)(timelong - ModelInstance.Instance.pitayaService.GetCurrentServerTimestampSeconds());
+			if (secondsLeft < 0)
 			{
-				num = 0;
+				secondsLeft = 0;
 				base.gameObject.SetActive(false);
 				if (onTimeOut != null)
 				{
 					onTimeOut();
 				}
 			}
-			int num2 = num / 86400;
-			int num3 = num % 86400 / 3600;
-			int num4 = num % 3600 / 60;
-			int num5 = num % 60;
-			if (num2 > 0)
+			int days = secondsLeft / 86400;
+			int hours = secondsLeft % 86400 / 3600;
+			int minutes = secondsLeft % 3600 / 60;
+			int seconds = secondsLeft % 60;
+			if (days > 0)
 			{
-				text = num2 + ":" + ((num3 >= 10) ? num3.ToString() : ("0" + num3)) + ":" + ((num4 >= 10) ? num4.ToString() : ("0" + num4));
+				timeText = days + ":" + ((hours >= 10) ? hours.ToString() : ("0" + hours)) + ":" + ((minutes >= 10) ? minutes.ToString() : ("0" + minutes));
 			}
-			else if (num3 > 0)
+			else if (hours > 0)
 			{
-				text = ((num3 >= 10) ? num3.ToString() : ("0" + num3)) + ":" + ((num4 >= 10) ? num4.ToString() : ("0" + num4));
+				timeText = ((hours >= 10) ? hours.ToString() : ("0" + hours)) + ":" + ((minutes >= 10) ? minutes.ToString() : ("0" + minutes));
 			}
 			else
 			{
-				text = ((num4 >= 10) ? num4.ToString() : ("0" + num4)) + ":" + ((num5 >= 10) ? num5.ToString() : ("0" + num5));
+				timeText = ((minutes >= 10) ? minutes.ToString() : ("0" + minutes)) + ":" + ((seconds >= 10) ? seconds.ToString() : ("0" + seconds));
 			}
-			return text;
+			return timeText;
 		}
 
 		private void Update()
