@@ -20,39 +20,39 @@ namespace TorreDor
 			item.RemoveComponent(CId.BombShooting);
 			int index = item.GetComponent<BoardPosition>(CId.BoardPosition).index;
 			int fromIndex = item.GetComponent<Activated>(CId.Activated).fromIndex;
-			int num = GetDirection(index, fromIndex);
+			int direction = GetDirection(index, fromIndex);
 			if (item.HasComponent(CId.ShootingDirection))
 			{
-				num = item.GetComponent<ShootingDirection>(CId.ShootingDirection).direction;
+				direction = item.GetComponent<ShootingDirection>(CId.ShootingDirection).direction;
 			}
-			Dictionary<int, int> dictionary = new Dictionary<int, int>();
-			CollectIndices(index, num, dictionary, startItemCanBlockForwardCollection: false);
-			AddBlockDirectionEffect(index, num);
-			AddBlockDirectionEffect(index, BoardNeighbors.OPPOSITE_OF(num));
-			List<int> list = new List<int>(dictionary.Keys);
-			Dictionary<int, int> dictionary2 = CollectNeighborLineIndices(num, -1, list);
-			Dictionary<int, int> dictionary3 = CollectNeighborLineIndices(num, 1, list);
-			List<int> list2 = new List<int>(dictionary2.Keys);
-			List<int> list3 = new List<int>(dictionary3.Keys);
-			list.AddRange(list2);
-			list.AddRange(list3);
-			animationHelper.AddDelayedAnimation(index, list, settings.bulletAnimationDelay);
-			Shoot(index, list, hitOriginalPosition: true);
+			Dictionary<int, int> indicesToDirections = new Dictionary<int, int>();
+			CollectIndices(index, direction, indicesToDirections, startItemCanBlockForwardCollection: false);
+			AddBlockDirectionEffect(index, direction);
+			AddBlockDirectionEffect(index, BoardNeighbors.OPPOSITE_OF(direction));
+			List<int> indices = new List<int>(indicesToDirections.Keys);
+			Dictionary<int, int> leftIndicesToDirections = CollectNeighborLineIndices(direction, -1, indices);
+			Dictionary<int, int> rightIndicesToDirections = CollectNeighborLineIndices(direction, 1, indices);
+			List<int> leftIndices = new List<int>(leftIndicesToDirections.Keys);
+			List<int> rightIndices = new List<int>(rightIndicesToDirections.Keys);
+			indices.AddRange(leftIndices);
+			indices.AddRange(rightIndices);
+			animationHelper.AddDelayedAnimation(index, indices, settings.bulletAnimationDelay);
+			Shoot(index, indices, hitOriginalPosition: true);
 			ItemEvents itemEvents = item.EnsureComponent<ItemEvents>(CId.ItemEvents);
 			ItemEvents.Event @event = new ItemEvents.Event
 			{
 				id = ItemEventId.Activated
 			};
-			@event.options["directions"] = new int[1] { num };
+			@event.options["directions"] = new int[1] { direction };
 			@event.options["triple"] = true;
-			AddExcludeDirs(@event, index, num, 0);
-			if (list2.Count > 0)
+			AddExcludeDirs(@event, index, direction, 0);
+			if (leftIndices.Count > 0)
 			{
-				AddExcludeDirs(@event, list2[0], num, -1);
+				AddExcludeDirs(@event, leftIndices[0], direction, -1);
 			}
-			if (list3.Count > 0)
+			if (rightIndices.Count > 0)
 			{
-				AddExcludeDirs(@event, list3[0], num, 1);
+				AddExcludeDirs(@event, rightIndices[0], direction, 1);
 			}
 			itemEvents.events.Add(@event);
 			item.AddComponent<PlaySound>(CId.PlaySound).audioId = AudioId.Bulletbomb;
@@ -62,15 +62,15 @@ namespace TorreDor
 				item.RemoveComponent(CId.Damage);
 				item.RemoveComponent(CId.Activated);
 				item.AddComponent(CId.BombShooting);
-				ItemType component = item.GetComponent<ItemType>(CId.ItemType);
-				objectives.AddType(component.id);
+				ItemType itemType = item.GetComponent<ItemType>(CId.ItemType);
+				objectives.AddType(itemType.id);
 			}
 			else if (itemHelper.IsCountDownStoneBomb(item))
 			{
-				RoundCount component2 = item.GetComponent<RoundCount>(CId.CountDownRoundEndBomb);
-				component2.roundCount--;
-				AddCountDownEvent(item, component2.roundCount);
-				if (component2.roundCount > 0)
+				RoundCount roundCount = item.GetComponent<RoundCount>(CId.CountDownRoundEndBomb);
+				roundCount.roundCount--;
+				AddCountDownEvent(item, roundCount.roundCount);
+				if (roundCount.roundCount > 0)
 				{
 					item.RemoveComponent(CId.Damage);
 					item.RemoveComponent(CId.Activated);
@@ -84,10 +84,10 @@ namespace TorreDor
 			}
 			else if (itemHelper.IsCountDownBomb(item))
 			{
-				RoundCount component3 = item.GetComponent<RoundCount>(CId.CountDownBomb);
-				component3.roundCount--;
-				AddCountDownEvent(item, component3.roundCount);
-				if (component3.roundCount > 0)
+				RoundCount roundCount = item.GetComponent<RoundCount>(CId.CountDownBomb);
+				roundCount.roundCount--;
+				AddCountDownEvent(item, roundCount.roundCount);
+				if (roundCount.roundCount > 0)
 				{
 					item.RemoveComponent(CId.Damage);
 					item.RemoveComponent(CId.Activated);
@@ -107,20 +107,20 @@ namespace TorreDor
 
 		private Dictionary<int, int> CollectNeighborLineIndices(int direction, int offset, IList<int> indices)
 		{
-			Dictionary<int, int> dictionary = new Dictionary<int, int>();
-			int num = -1;
-			for (int i = 0; num < 0 && i < indices.Count; i++)
+			Dictionary<int, int> indicesToDirections = new Dictionary<int, int>();
+			int lineStart = -1;
+			for (int i = 0; lineStart < 0 && i < indices.Count; i++)
 			{
-				int direction2 = (direction + offset + 6) % 6;
-				num = board.GetNeighborIndex(indices[i], direction2);
+				int sideDirection = (direction + offset + 6) % 6;
+				lineStart = board.GetNeighborIndex(indices[i], sideDirection);
 			}
-			if (num >= 0)
+			if (lineStart >= 0)
 			{
-				AddBlockDirectionEffect(num, direction);
-				AddBlockDirectionEffect(num, BoardNeighbors.OPPOSITE_OF(direction));
-				CollectIndices(num, direction, dictionary, startItemCanBlockForwardCollection: true);
+				AddBlockDirectionEffect(lineStart, direction);
+				AddBlockDirectionEffect(lineStart, BoardNeighbors.OPPOSITE_OF(direction));
+				CollectIndices(lineStart, direction, indicesToDirections, startItemCanBlockForwardCollection: true);
 			}
-			return dictionary;
+			return indicesToDirections;
 		}
 	}
 }
