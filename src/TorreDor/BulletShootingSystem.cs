@@ -17,58 +17,58 @@ namespace TorreDor
 
 		protected override void Process(Entity item)
 		{
-			ItemType component = item.GetComponent<ItemType>(CId.ItemType);
+			ItemType itemType = item.GetComponent<ItemType>(CId.ItemType);
 			item.RemoveComponent(CId.BulletShooting);
 			int index = item.GetComponent<BoardPosition>(CId.BoardPosition).index;
 			int fromIndex = item.GetComponent<Activated>(CId.Activated).fromIndex;
-			int num = GetDirection(index, fromIndex);
+			int direction = GetDirection(index, fromIndex);
 			if (item.HasComponent(CId.ShootingDirection))
 			{
-				num = item.GetComponent<ShootingDirection>(CId.ShootingDirection).direction;
+				direction = item.GetComponent<ShootingDirection>(CId.ShootingDirection).direction;
 			}
-			Dictionary<int, int> dictionary = new Dictionary<int, int>();
-			CollectIndices(index, num, dictionary, startItemCanBlockForwardCollection: false);
-			List<int> list = new List<int>(dictionary.Keys);
-			float num2 = 0f;
+			Dictionary<int, int> indicesToDirections = new Dictionary<int, int>();
+			CollectIndices(index, direction, indicesToDirections, startItemCanBlockForwardCollection: false);
+			List<int> indices = new List<int>(indicesToDirections.Keys);
+			float baseDelay = 0f;
 			if (item.HasComponent(CId.ItemEventsBaseDelay))
 			{
-				num2 = item.GetComponent<Delay>(CId.ItemEventsBaseDelay).delay;
+				baseDelay = item.GetComponent<Delay>(CId.ItemEventsBaseDelay).delay;
 			}
-			int count = list.Count;
+			int count = indices.Count;
 			for (int i = 0; i < count; i++)
 			{
-				board.GetItemAt(LayerId.Items, list[i]).EnsureComponent<Bullet_Dissolve>(CId.Bullet_Activated).direction = dictionary[list[i]];
+				board.GetItemAt(LayerId.Items, indices[i]).EnsureComponent<Bullet_Dissolve>(CId.Bullet_Activated).direction = indicesToDirections[indices[i]];
 			}
-			AddBlockDirectionEffect(index, num);
-			AddBlockDirectionEffect(index, BoardNeighbors.OPPOSITE_OF(num));
-			animationHelper.AddDelayedAnimation(index, list, settings.bulletAnimationDelay, num2);
-			Shoot(index, list, hitOriginalPosition: true);
+			AddBlockDirectionEffect(index, direction);
+			AddBlockDirectionEffect(index, BoardNeighbors.OPPOSITE_OF(direction));
+			animationHelper.AddDelayedAnimation(index, indices, settings.bulletAnimationDelay, baseDelay);
+			Shoot(index, indices, hitOriginalPosition: true);
 			ItemEvents itemEvents = item.EnsureComponent<ItemEvents>(CId.ItemEvents);
 			ItemEvents.Event @event = new ItemEvents.Event
 			{
 				id = ItemEventId.Activated
 			};
-			@event.options["directions"] = new int[1] { num };
-			@event.delay = num2;
-			AddExcludeDirs(@event, index, num);
+			@event.options["directions"] = new int[1] { direction };
+			@event.delay = baseDelay;
+			AddExcludeDirs(@event, index, direction);
 			itemEvents.events.Add(@event);
 			PlaySound playSound = item.AddComponent<PlaySound>(CId.PlaySound);
 			playSound.audioId = AudioId.Bullet;
-			playSound.delay = num2;
+			playSound.delay = baseDelay;
 			item.EnsureComponent<Damage>(CId.Damage).destroy = true;
 			if (itemHelper.IsStoneBomb(item))
 			{
 				item.RemoveComponent(CId.Damage);
 				item.RemoveComponent(CId.Activated);
 				item.AddComponent(CId.BulletShooting);
-				objectives.AddType(component.id);
+				objectives.AddType(itemType.id);
 			}
 			else if (itemHelper.IsCountDownStoneBomb(item))
 			{
-				RoundCount component2 = item.GetComponent<RoundCount>(CId.CountDownRoundEndBomb);
-				component2.roundCount--;
-				AddCountDownEvent(item, component2.roundCount);
-				if (component2.roundCount > 0)
+				RoundCount roundCount = item.GetComponent<RoundCount>(CId.CountDownRoundEndBomb);
+				roundCount.roundCount--;
+				AddCountDownEvent(item, roundCount.roundCount);
+				if (roundCount.roundCount > 0)
 				{
 					item.RemoveComponent(CId.Damage);
 					item.RemoveComponent(CId.Activated);
@@ -82,10 +82,10 @@ namespace TorreDor
 			}
 			else if (itemHelper.IsCountDownBomb(item))
 			{
-				RoundCount component3 = item.GetComponent<RoundCount>(CId.CountDownBomb);
-				component3.roundCount--;
-				AddCountDownEvent(item, component3.roundCount);
-				if (component3.roundCount > 0)
+				RoundCount roundCount = item.GetComponent<RoundCount>(CId.CountDownBomb);
+				roundCount.roundCount--;
+				AddCountDownEvent(item, roundCount.roundCount);
+				if (roundCount.roundCount > 0)
 				{
 					item.RemoveComponent(CId.Damage);
 					item.RemoveComponent(CId.Activated);
