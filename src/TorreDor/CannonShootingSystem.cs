@@ -27,20 +27,20 @@ namespace TorreDor
 			item.RemoveComponent(CId.Activated);
 			int index = item.GetComponent<BoardPosition>(CId.BoardPosition).index;
 			int direction = item.GetComponent<Rotating>(CId.Rotating).direction;
-			Dictionary<int, int> dictionary = new Dictionary<int, int>();
-			board.CollectInDirection(index, direction, dictionary, startItemCanBlock: false);
-			List<int> list = new List<int>(dictionary.Keys);
-			if (list.Contains(index))
+			Dictionary<int, int> indicesToDirections = new Dictionary<int, int>();
+			board.CollectInDirection(index, direction, indicesToDirections, startItemCanBlock: false);
+			List<int> indices = new List<int>(indicesToDirections.Keys);
+			if (indices.Contains(index))
 			{
-				list.Remove(index);
+				indices.Remove(index);
 			}
-			float num = 0f;
+			float baseDelay = 0f;
 			if (item.HasComponent(CId.ItemEventsBaseDelay))
 			{
-				num = item.GetComponent<Delay>(CId.ItemEventsBaseDelay).delay;
+				baseDelay = item.GetComponent<Delay>(CId.ItemEventsBaseDelay).delay;
 			}
-			animationHelper.AddDelayedAnimation(index, list, settings.bulletAnimationDelay, num);
-			Shoot(index, list, hitOriginalPosition: false);
+			animationHelper.AddDelayedAnimation(index, indices, settings.bulletAnimationDelay, baseDelay);
+			Shoot(index, indices, hitOriginalPosition: false);
 			ItemEvents itemEvents = item.EnsureComponent<ItemEvents>(CId.ItemEvents);
 			ItemEvents.Event @event = itemEvents.GetEventByID(ItemEventId.Activated);
 			if (@event == null)
@@ -52,42 +52,42 @@ namespace TorreDor
 				itemEvents.events.Add(@event);
 			}
 			@event.options["directions"] = new int[1] { direction };
-			@event.delay = num;
-			bool flag = true;
+			@event.delay = baseDelay;
+			bool readyToRemove = true;
 			if (item.HasComponent(CId.DelayMovesToRemove))
 			{
-				DelayMovesToRemove component = item.GetComponent<DelayMovesToRemove>(CId.DelayMovesToRemove);
-				if (component.deltaMoves > 0)
+				DelayMovesToRemove delayMovesToRemove = item.GetComponent<DelayMovesToRemove>(CId.DelayMovesToRemove);
+				if (delayMovesToRemove.deltaMoves > 0)
 				{
-					component.deltaMoves--;
+					delayMovesToRemove.deltaMoves--;
 				}
-				if (component.deltaMoves > 0)
+				if (delayMovesToRemove.deltaMoves > 0)
 				{
-					flag = false;
+					readyToRemove = false;
 				}
 			}
-			if (!flag)
+			if (!readyToRemove)
 			{
 				item.EnsureComponent(CId.ToActivateOnceOnHit);
 			}
 			if (item.HasComponent(CId.CountDownCannon))
 			{
-				RoundCount component2 = item.GetComponent<RoundCount>(CId.CountDownCannon);
-				component2.roundCount--;
-				AddCountDownEvent(item, component2.roundCount);
+				RoundCount roundCount = item.GetComponent<RoundCount>(CId.CountDownCannon);
+				roundCount.roundCount--;
+				AddCountDownEvent(item, roundCount.roundCount);
 			}
-			if (flag && item.HasComponent(CId.DissolveAfterActivation))
+			if (readyToRemove && item.HasComponent(CId.DissolveAfterActivation))
 			{
 				itemEvents = item.EnsureComponent<ItemEvents>(CId.ItemEvents);
-				ItemEvents.Event event2 = new ItemEvents.Event
+				ItemEvents.Event dissolveEvent = new ItemEvents.Event
 				{
 					id = ItemEventId.Dissolve
 				};
-				event2.AddBaseDelay(item);
-				itemEvents.events.Add(event2);
+				dissolveEvent.AddBaseDelay(item);
+				itemEvents.events.Add(dissolveEvent);
 				if (item.HasComponent(CId.SpawnItemByType))
 				{
-					event2.options["delay"] = 0.5f;
+					dissolveEvent.options["delay"] = 0.5f;
 					removeAndScoreItem.Dispatch(item, new RemoveAndScoreItem.Options
 					{
 						removeView = false,
@@ -105,8 +105,8 @@ namespace TorreDor
 			}
 			PlaySound playSound = item.AddComponent<PlaySound>(CId.PlaySound);
 			playSound.audioId = AudioId.Bullet;
-			playSound.delay = num;
-			if (flag && item.HasComponent(CId.Companion_Skill_Add))
+			playSound.delay = baseDelay;
+			if (readyToRemove && item.HasComponent(CId.Companion_Skill_Add))
 			{
 				passiveSkillDataPerRound_Game.UpdateCompanionFlag();
 				item.RemoveComponent(CId.Companion_Skill_Add);
