@@ -30,9 +30,9 @@ namespace TorreDor
             }
             for (int i = 0; i < indices.Count; i++)
             {
-                Entity item1 = board.GetItemAt(LayerId.Items, indices[i]);
+                Entity targetItem = board.GetItemAt(LayerId.Items, indices[i]);
                 int direction = indicesToDirections[indices[i]];
-                Bullet_Dissolve bullet_Dissolve = item1.EnsureComponent<Bullet_Dissolve>(CId.Bullet_Activated);
+                Bullet_Dissolve bullet_Dissolve = targetItem.EnsureComponent<Bullet_Dissolve>(CId.Bullet_Activated);
                 bullet_Dissolve.direction = direction;
             }
             Shoot(index, indices, true);
