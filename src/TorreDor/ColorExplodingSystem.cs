@@ -27,17 +27,17 @@ namespace TorreDor
 			HitItem(item);
 			item.RemoveComponent(CId.ColorExploding);
 			ItemEvents itemEvents = item.EnsureComponent<ItemEvents>(CId.ItemEvents);
-			ItemEvents.Event item2 = new ItemEvents.Event
+			ItemEvents.Event activatedEvent = new ItemEvents.Event
 			{
 				id = ItemEventId.Activated
 			};
-			itemEvents.events.Add(item2);
-			List<int> list = new List<int>();
+			itemEvents.events.Add(activatedEvent);
+			List<int> indices = new List<int>();
 			ReturnValue<ColorId> returnValue = new ReturnValue<ColorId>
 			{
 				value = colorId
 			};
-			spawnItemOnColors.Dispatch(returnValue, "b", list, index);
+			spawnItemOnColors.Dispatch(returnValue, "b", indices, index);
 			item.EnsureComponent<Damage>(CId.Damage).destroy = true;
 			item.AddComponent<PlaySound>(CId.PlaySound).audioId = AudioId.Rainbomb;
 		}
