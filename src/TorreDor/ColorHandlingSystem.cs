@@ -51,23 +51,23 @@ namespace TorreDor
 
 		private List<int> SortIndices(List<int> indices)
 		{
-			List<IndexDistance> list = new List<IndexDistance>();
+			List<IndexDistance> indexDistances = new List<IndexDistance>();
 			int i = 0;
 			for (int count = indices.Count; i < count; i++)
 			{
-				int num = indices[i];
-				IndexDistance item = new IndexDistance
+				int boardIndex = indices[i];
+				IndexDistance indexDistance = new IndexDistance
 				{
-					index = num,
-					distance = board.GetDistance(0, num)
+					index = boardIndex,
+					distance = board.GetDistance(0, boardIndex)
 				};
-				list.Add(item);
+				indexDistances.Add(indexDistance);
 			}
-			list.Sort((IndexDistance a, IndexDistance b) => a.distance.CompareTo(b.distance));
+			indexDistances.Sort((IndexDistance a, IndexDistance b) => a.distance.CompareTo(b.distance));
 			int j = 0;
-			for (int count2 = list.Count; j < count2; j++)
+			for (int count2 = indexDistances.Count; j < count2; j++)
 			{
-				IndexDistance indexDistance = list[j];
+				IndexDistance indexDistance = indexDistances[j];
 				indices[j] = indexDistance.index;
 			}
 			return indices;
@@ -76,12 +76,12 @@ namespace TorreDor
 		protected void AddCountDownEvent(Entity item, int roundCount)
 		{
 			ItemEvents itemEvents = item.EnsureComponent<ItemEvents>(CId.ItemEvents);
-			ItemEvents.Event item2 = new ItemEvents.Event
+			ItemEvents.Event countDownEvent = new ItemEvents.Event
 			{
 				id = ItemEventId.CountDown
 			};
-			itemEvents.events.Add(item2);
-			item2.options["count_down"] = roundCount;
+			itemEvents.events.Add(countDownEvent);
+			countDownEvent.options["count_down"] = roundCount;
 		}
 	}
 }
