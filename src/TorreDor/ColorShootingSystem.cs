@@ -26,18 +26,18 @@ namespace TorreDor
             HitItem(item);
             item.RemoveComponent(CId.ColorShooting);
             ItemEvents itemEvents = item.EnsureComponent<ItemEvents>(CId.ItemEvents);
-            ItemEvents.Event item2 = new ItemEvents.Event
+            ItemEvents.Event activatedEvent = new ItemEvents.Event
             {
                 id = ItemEventId.Activated
             };
-            itemEvents.events.Add(item2);
+            itemEvents.events.Add(activatedEvent);
 
-            List<int> list = new List<int>();
+            List<int> indices = new List<int>();
             ReturnValue<ColorId> returnValue = new ReturnValue<ColorId>
             {
                 value = colorId
             };
-            spawnItemOnColors.Dispatch(returnValue, "s", list, index);
+            spawnItemOnColors.Dispatch(returnValue, "s", indices, index);
             item.EnsureComponent<Damage>(CId.Damage).destroy = true;
             item.AddComponent<PlaySound>(CId.PlaySound).audioId = AudioId.Rainbullet;
         }
