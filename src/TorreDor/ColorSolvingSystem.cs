@@ -44,15 +44,15 @@ namespace TorreDor
 				item.EnsureComponent(CId.ColorSolving);
 				item.RemoveComponent(CId.Activated);
 				item.RemoveComponent(CId.Damage);
-				ItemType component = item.GetComponent<ItemType>(CId.ItemType);
-				objectives.AddType(component.id);
+				ItemType itemType = item.GetComponent<ItemType>(CId.ItemType);
+				objectives.AddType(itemType.id);
 			}
 			else if (itemHelper.IsCountDownStoneBomb(item))
 			{
-				RoundCount component2 = item.GetComponent<RoundCount>(CId.CountDownRoundEndBomb);
-				component2.roundCount--;
-				AddCountDownEvent(item, component2.roundCount);
-				if (component2.roundCount > 0)
+				RoundCount roundCount = item.GetComponent<RoundCount>(CId.CountDownRoundEndBomb);
+				roundCount.roundCount--;
+				AddCountDownEvent(item, roundCount.roundCount);
+				if (roundCount.roundCount > 0)
 				{
 					item.EnsureComponent(CId.ColorSolving);
 					item.RemoveComponent(CId.Activated);
@@ -66,10 +66,10 @@ namespace TorreDor
 			}
 			else if (itemHelper.IsCountDownBomb(item))
 			{
-				RoundCount component3 = item.GetComponent<RoundCount>(CId.CountDownBomb);
-				component3.roundCount--;
-				AddCountDownEvent(item, component3.roundCount);
-				if (component3.roundCount > 0)
+				RoundCount roundCount = item.GetComponent<RoundCount>(CId.CountDownBomb);
+				roundCount.roundCount--;
+				AddCountDownEvent(item, roundCount.roundCount);
+				if (roundCount.roundCount > 0)
 				{
 					item.EnsureComponent(CId.ColorSolving);
 					item.RemoveComponent(CId.Activated);
