@@ -30,10 +30,8 @@ namespace TorreDor
 			showTutorialStep.AddListener(Show);
 			hideTutorial.AddListener(HideTutorial);
 			characterReachedPosition = (Action)Delegate.Combine(characterReachedPosition, new Action(OnCharacterReachedPosition));
-			ICommonTutorialUIView obj = view;
-			obj.refreshLastStep = (Action)Delegate.Combine(obj.refreshLastStep, new Action(RefreshLastStep));
-			ICommonTutorialUIView obj2 = view;
-			obj2.toNextStep = (Action)Delegate.Combine(obj2.toNextStep, new Action(ToNextStep));
+			view.refreshLastStep = (Action)Delegate.Combine(view.refreshLastStep, new Action(RefreshLastStep));
+			view.toNextStep = (Action)Delegate.Combine(view.toNextStep, new Action(ToNextStep));
 		}
 
 		public override void OnRemove()
@@ -42,10 +40,8 @@ namespace TorreDor
 			showTutorialStep.RemoveListener(Show);
 			hideTutorial.RemoveListener(HideTutorial);
 			characterReachedPosition = (Action)Delegate.Remove(characterReachedPosition, new Action(OnCharacterReachedPosition));
-			ICommonTutorialUIView obj = view;
-			obj.refreshLastStep = (Action)Delegate.Remove(obj.refreshLastStep, new Action(RefreshLastStep));
-			ICommonTutorialUIView obj2 = view;
-			obj2.toNextStep = (Action)Delegate.Remove(obj2.toNextStep, new Action(ToNextStep));
+			view.refreshLastStep = (Action)Delegate.Remove(view.refreshLastStep, new Action(RefreshLastStep));
+			view.toNextStep = (Action)Delegate.Remove(view.toNextStep, new Action(ToNextStep));
 		}
 
 		private void OnGameEnded()
