@@ -187,13 +187,13 @@ namespace TorreDor
 		{
 			teacher.SetActive(value: true);
 			float bubblePositionFromCharacter = GetBubblePositionFromCharacter(position);
-			float num = Mathf.Abs(teacher.transform.localPosition.y - bubblePositionFromCharacter) / 800f;
-			num = Math.Max(delay, num);
+			float moveDuration = Mathf.Abs(teacher.transform.localPosition.y - bubblePositionFromCharacter) / 800f;
+			moveDuration = Math.Max(delay, moveDuration);
 			if (callback != null)
 			{
-				StartCoroutine(DelayCallback(callback, num));
+				StartCoroutine(DelayCallback(callback, moveDuration));
 			}
-			SetCharactersVerticalPosition(num, bubblePositionFromCharacter);
+			SetCharactersVerticalPosition(moveDuration, bubblePositionFromCharacter);
 		}
 
 		public Transform FindTransform(string path)
@@ -295,11 +295,11 @@ namespace TorreDor
 
 		private void CheckHighlightPanel()
 		{
-			string text = currentViewData.highlightPanel;
+			string highlightPanelPath = currentViewData.highlightPanel;
 			goalPanel = null;
-			if (text != null)
+			if (highlightPanelPath != null)
 			{
-				goalPanel = FindHighlightUI(text);
+				goalPanel = FindHighlightUI(highlightPanelPath);
 			}
 			if (!(goalPanel == null))
 			{
@@ -336,20 +336,20 @@ namespace TorreDor
 		{
 			path = path.Trim();
 			char[] separator = new char[1] { '/' };
-			string[] array = path.Split(separator);
-			string text = array[array.Length - 1];
-			GameObject[] array2 = GameObject.FindGameObjectsWithTag("Tutorial");
-			string text2 = "";
-			int num = 0;
-			while (num < array2.Length)
+			string[] pathParts = path.Split(separator);
+			string targetName = pathParts[pathParts.Length - 1];
+			GameObject[] tutorialObjects = GameObject.FindGameObjectsWithTag("Tutorial");
+			string objectName = "";
+			int index = 0;
+			while (index < tutorialObjects.Length)
 			{
-				text2 = array2[num].gameObject.name;
-				if (!text.Equals(text2))
+				objectName = tutorialObjects[index].gameObject.name;
+				if (!targetName.Equals(objectName))
 				{
-					num++;
+					index++;
 					continue;
 				}
-				return array2[num].transform;
+				return tutorialObjects[index].transform;
 			}
 			return null;
 		}
@@ -357,11 +357,11 @@ namespace TorreDor
 		private void CheckHighlightButton()
 		{
 			CheckHighlightPanel();
-			string text = currentViewData.highlightButton;
+			string highlightButtonPath = currentViewData.highlightButton;
 			goalButton = null;
-			if (text != null)
+			if (highlightButtonPath != null)
 			{
-				goalButton = FindHighlightUI(text);
+				goalButton = FindHighlightUI(highlightButtonPath);
 			}
 			if (goalButton != null)
 			{
