@@ -320,8 +320,7 @@ namespace TorreDor
 		{
 			if (goalPanels != null)
 			{
-				UIPanel[] array = goalPanels;
-				foreach (UIPanel uIPanel in array)
+				foreach (UIPanel uIPanel in goalPanels)
 				{
 					if (!(uIPanel == null))
 					{
@@ -399,8 +398,7 @@ namespace TorreDor
 		{
 			if (goalBtPanels != null)
 			{
-				UIPanel[] array = goalBtPanels;
-				foreach (UIPanel uIPanel in array)
+				foreach (UIPanel uIPanel in goalBtPanels)
 				{
 					if (!(uIPanel == null))
 					{
@@ -411,8 +409,7 @@ namespace TorreDor
 			}
 			if (goalClip != null)
 			{
-				GAFMovieClip[] array2 = goalClip;
-				foreach (GAFMovieClip gAFMovieClip in array2)
+				foreach (GAFMovieClip gAFMovieClip in goalClip)
 				{
 					if (!(gAFMovieClip == null))
 					{
