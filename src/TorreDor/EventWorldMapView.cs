@@ -481,17 +481,16 @@ namespace TorreDor
                 return;
             }
 
-            GameObject obj = flyGAF;
             // While the clip plays, map dragging is off and blackTochNode is shown. The stop
             // cleanup undoes both, and StopCornerAnim also turns dragging back on.
             SetEventWorldMapDrag(false);
             blackTochNode.SetActive(true);
-            Transform obj_trans = obj.transform;
-            obj_trans.parent = animNode.transform;
-            movie = obj.GetComponent<GAFMovieClip>();
+            Transform flyTransform = flyGAF.transform;
+            flyTransform.parent = animNode.transform;
+            movie = flyGAF.GetComponent<GAFMovieClip>();
             if (movie == null)
             {
-                GameObject.Destroy(obj);
+                GameObject.Destroy(flyGAF);
             }
             TriggerAnimation(animNode, ANIMATION_STATE_TRIGGER_SHOW);
 
@@ -500,7 +499,7 @@ namespace TorreDor
             movie.settings.playAutomatically = true;
 
             //play finished
-            movie.on_stop_play += (GAFInternal.Core.IGAFMovieClip obj2) =>
+            movie.on_stop_play += (GAFInternal.Core.IGAFMovieClip stoppedClip) =>
             {
                 //hide node
                 TriggerAnimation(animNode, ANIMATION_STATE_TRIGGER_HIDE);
@@ -534,15 +533,15 @@ namespace TorreDor
             // scale differs for corner_4_4 clips.
             if (data.cornerAni.Contains("corner_4_4"))
             {
-                obj_trans.localScale = new Vector3(1.2857143f, 1.2857143f, 1.0f);
-                obj_trans.localPosition = new Vector3(-428, 520);
+                flyTransform.localScale = new Vector3(1.2857143f, 1.2857143f, 1.0f);
+                flyTransform.localPosition = new Vector3(-428, 520);
             }
             else
             {
-                obj_trans.localScale = new Vector3(1.8f, 1.8f, 1.0f);
+                flyTransform.localScale = new Vector3(1.8f, 1.8f, 1.0f);
             }
 
-            obj_trans.localPosition = new Vector3(-428, 520);
+            flyTransform.localPosition = new Vector3(-428, 520);
         
             // This is the reverse of the Story-to-WorldMap crossfade in the stop cleanup.
             ModelInstance.Instance.audioService.Crossfade(MusicStreamId.WorldMap, MusicStreamId.Story, false);
