@@ -574,14 +574,14 @@ namespace TorreDor
             movie.stop();
         }
 
-        private void TriggerAnimation(GameObject obj, string trigger)
+        private void TriggerAnimation(GameObject animatedObject, string trigger)
         {
-            Animator ani = obj.GetComponent<Animator>();
+            Animator ani = animatedObject.GetComponent<Animator>();
             if (ani == null)
             {
                 return;
             }
-            obj.SetActive(true); //patch avoid init crash
+            animatedObject.SetActive(true); //patch avoid init crash
             // Both triggers are reset first, so a Show or Hide still pending from an earlier call
             // cannot fire after the new one.
             ani.ResetTrigger(ANIMATION_STATE_TRIGGER_HIDE);
