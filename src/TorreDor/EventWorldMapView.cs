@@ -612,7 +612,7 @@ namespace TorreDor
             GameObject originPrefab = ResourcesEx.LoadResourcesOrLocal<GameObject>("Prefabs/UI/NGUI/EventWorldMap/" + activitConfig.currentEventMapId);
             if (originPrefab != null)
             {
-                GameObject newMap = GameObject.Instantiate(originPrefab) as GameObject;
+                GameObject newMap = GameObject.Instantiate(originPrefab);
                 newMap.name = activitConfig.currentEventMapId.ToString();
                 newMap.transform.SetParent(PanelActivity.transform);
                 newMap.transform.localPosition = Vector3.zero;
