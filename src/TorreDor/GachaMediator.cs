@@ -151,9 +151,9 @@ namespace TorreDor
         {
             List<int> itemIDs = user.avatarData.GetAllAvatarIDByItem();
             List<int> miniIDs = user.miniLevelData.GetAllMini();
-            var list = characterInfoList.GetAllAvatarID(itemIDs, miniIDs);
+            var ownedAvatarIDs = characterInfoList.GetAllAvatarID(itemIDs, miniIDs);
             bool isNewAvatar = false;
-            if (!list.Contains(avatarID))
+            if (!ownedAvatarIDs.Contains(avatarID))
             {
                 isNewAvatar = true;
             }
@@ -281,26 +281,26 @@ namespace TorreDor
                     if (!user.gachaData.hasGachaData)
                     {
                         isFirstGacha = true;
-                        IGachaItem item1 = gachaItemDic.GetFirstGachItem(settings.gacha_pool_ticket);
-                        if (item1 == null)
+                        IGachaItem firstTicketItem = gachaItemDic.GetFirstGachItem(settings.gacha_pool_ticket);
+                        if (firstTicketItem == null)
                         {
                             itemID = gachaItemDic.GetFirstGachItem(user.gachaData.currentGachaPoolID).item_id;
                         }
                         else
                         {
-                            itemID = item1.item_id;
+                            itemID = firstTicketItem.item_id;
                         }
                     }
                     else
                     {
-                        IGachaItem item2 = gachaItemDic.GetGachItemByPercent(settings.gacha_pool_ticket, gachaItemDic.GetRandomPercent());
-                        if (item2 == null)
+                        IGachaItem randomTicketItem = gachaItemDic.GetGachItemByPercent(settings.gacha_pool_ticket, gachaItemDic.GetRandomPercent());
+                        if (randomTicketItem == null)
                         {
                             itemID = gachaItemDic.GetGachItemByPercent(user.gachaData.currentGachaPoolID, gachaItemDic.GetRandomPercent()).item_id;
                         }
                         else
                         {
-                            itemID = item2.item_id;
+                            itemID = randomTicketItem.item_id;
                         }
                     }
 
@@ -485,14 +485,14 @@ namespace TorreDor
         private void CaculateScoreUp(int avatarID, List<int> scoreUp)
         {
             List<int> itemIDList = user.avatarData.GetItemIDOfAvatar(avatarID);
-            List<IAvatarItem> list = avatarItemDic.GetAvatarGotItems(itemIDList);
+            List<IAvatarItem> avatarItems = avatarItemDic.GetAvatarGotItems(itemIDList);
             IBuff buff = null;
             int mSkill = 0;
             int mCharge = 0; 
             int mSpeed = 0;  
-            for (int i = 0; i < list.Count; i++)
+            for (int i = 0; i < avatarItems.Count; i++)
             {
-                List<int> buffs = list[i].GetBuffList();
+                List<int> buffs = avatarItems[i].GetBuffList();
                 for (int j = 0; j < buffs.Count; j++)
                 {
                     buff = buffDic.getBuffById(buffs[j]);
@@ -620,9 +620,9 @@ namespace TorreDor
                     string[] contents = lastExchangeItems.Split(',');
                     foreach (var content in contents)
                     {
-                        var num = int.Parse(content);
-                        lastList.Add(num);
-                        if (!itemIDs.Contains(num))
+                        var lastItemID = int.Parse(content);
+                        lastList.Add(lastItemID);
+                        if (!itemIDs.Contains(lastItemID))
                         {
                             sameAsLast = false;
                         }
