@@ -246,15 +246,15 @@ namespace TorreDor
                 for (int i = 0; i < count; i++)
                 {
                     int startIndex = i;
-                    int num2 = -1;
+                    int equalsIndex = -1;
                     while (i < count)
                     {
                         char ch = queryString[i];
                         if (ch == '=')
                         {
-                            if (num2 < 0)
+                            if (equalsIndex < 0)
                             {
-                                num2 = i;
+                                equalsIndex = i;
                             }
                         }
                         else if (ch == '&')
@@ -265,13 +265,13 @@ namespace TorreDor
                     }
                     string name = null;
                     string value = null;
-                    if (num2 >= 0)
+                    if (equalsIndex >= 0)
                     {
-                        name = queryString.Substring(startIndex, num2 - startIndex);
-                        // The length (i - num2) - 1 covers the characters between '=' and the
+                        name = queryString.Substring(startIndex, equalsIndex - startIndex);
+                        // The length (i - equalsIndex) - 1 covers the characters between '=' and the
                         // ending '&' or end; for "a=1&b", with '=' at 1 and '&' at 3, it takes one
                         // character, "1".
-                        value = queryString.Substring(num2 + 1, (i - num2) - 1);
+                        value = queryString.Substring(equalsIndex + 1, (i - equalsIndex) - 1);
                     }
                     else
                     {
