@@ -47,19 +47,19 @@ namespace TorreDor
                 missionData = ((missionData < 0) ? 0 : missionData);
                 this.reward = reward;
                 this.missionConfigs = missionConfigs;
-                int num = missionData / 1000;
-                int num2 = missionData % 1000;
+                int missionState = missionData / 1000;
+                int progressCount = missionData % 1000;
                 desc.text = missionConfigs.missionName;
                 this.num.text = "x" + reward.GetMissionRewardNum(missionConfigs);
                 itemIcon.spriteName = reward.icon;
-                goalLabel.text = string.Concat(num2, "/", missionConfigs.goalPara1);
-                progress.fillAmount = (float)num2 / (float)missionConfigs.goalPara1;
-                progress.transform.parent.gameObject.SetActive(num == 0);
-                overSprite.gameObject.SetActive(num != 0);
-                getBt.gameObject.SetActive(num != 0);
+                goalLabel.text = string.Concat(progressCount, "/", missionConfigs.goalPara1);
+                progress.fillAmount = (float)progressCount / (float)missionConfigs.goalPara1;
+                progress.transform.parent.gameObject.SetActive(missionState == 0);
+                overSprite.gameObject.SetActive(missionState != 0);
+                getBt.gameObject.SetActive(missionState != 0);
                 getLabel.text = ModelInstance.Instance.localizationService.GetText("mission_getbutton");
                 completeLabel.text = ModelInstance.Instance.localizationService.GetText("mission_already_get");
-                if (num == 1)
+                if (missionState == 1)
                 {
                     completeLabel.gameObject.SetActive(false);
                     getLabel.gameObject.SetActive(true);
@@ -69,27 +69,27 @@ namespace TorreDor
                     getLabel.gameObject.SetActive(false);
                     completeLabel.gameObject.SetActive(true);
                 }
-                getBt.GetComponentInChildren<BoxCollider>().enabled = (num == 1);
-                getBt.GetComponent<UISprite>().spriteName = ((num == 1) ? "common_button_pink" : "common_button_gray");
-                itemBg.spriteName = ((num == 0) ? "activityrewardItemBg" : "activityrewardItemBg1");
+                getBt.GetComponentInChildren<BoxCollider>().enabled = (missionState == 1);
+                getBt.GetComponent<UISprite>().spriteName = ((missionState == 1) ? "common_button_pink" : "common_button_gray");
+                itemBg.spriteName = ((missionState == 0) ? "activityrewardItemBg" : "activityrewardItemBg1");
             }
             else
             {
                 missionData = ((missionData < 0) ? 0 : missionData);
                 this.reward = reward;
                 this.missionConfigs = missionConfigs;
-                int num = missionData / 1000;
-                int num2 = missionData % 1000;
+                int missionState = missionData / 1000;
+                int progressCount = missionData % 1000;
                 desc.text = missionConfigs.missionName;
                 this.num.text = "x" + reward.GetMissionRewardNum(missionConfigs);
                 itemIcon.spriteName = reward.icon;
                 progress.transform.parent.gameObject.SetActive(false);
-                overSprite.gameObject.SetActive(num!=0);
-                getBt.gameObject.SetActive(num==1);
-                LinkBt.SetActive(num==0);
+                overSprite.gameObject.SetActive(missionState!=0);
+                getBt.gameObject.SetActive(missionState==1);
+                LinkBt.SetActive(missionState==0);
                 corner.gameObject.SetActive(true);
-                itemBg.spriteName = ((num == 0) ? "friend_text_bg" : "friend_text_bg0");
-                getBt.GetComponent<UISprite>().spriteName = ((num == 1) ? "common_button_pink" : "common_button_gray");
+                itemBg.spriteName = ((missionState == 0) ? "friend_text_bg" : "friend_text_bg0");
+                getBt.GetComponent<UISprite>().spriteName = ((missionState == 1) ? "common_button_pink" : "common_button_gray");
                 iconBg.spriteName = "bg_orange";
             }
 		}
