@@ -404,42 +404,42 @@ namespace TorreDor
 		private void OnGetAward(IReward reward, bool showConfirm, IMissionConfig mission)
 		{
 			needSave = true;
-			int num = reward.GetMissionRewardNum(mission);
-			if (num < 0)
+			int rewardAmount = reward.GetMissionRewardNum(mission);
+			if (rewardAmount < 0)
 			{
-				num = -num;
+				rewardAmount = -rewardAmount;
 			}
 			if (reward.type == 0)
 			{
-				if (num > 999)
+				if (rewardAmount > 999)
 				{
-					num = 999;
+					rewardAmount = 999;
 				}
-				pitaya.syncEcnomicLaw(user.HandleCurrency(num, false, "MissionR" + reward.id, 1L), "MissionR" + reward.id, null);
+				pitaya.syncEcnomicLaw(user.HandleCurrency(rewardAmount, false, "MissionR" + reward.id, 1L), "MissionR" + reward.id, null);
 			}
 			else if (reward.type == 1)
 			{
-				user.energy += num;
+				user.energy += rewardAmount;
 			}
 			else if (reward.type == 2)
 			{
-				pitaya.syncEcnomicLaw(user.HandleCoin(0, 0, num), "MissionR" + reward.id, null);
+				pitaya.syncEcnomicLaw(user.HandleCoin(0, 0, rewardAmount), "MissionR" + reward.id, null);
 			}
             else if (reward.type == 3)
             {
-                user.gachaData.gachaTicket += num;
+                user.gachaData.gachaTicket += rewardAmount;
             }
 			else if (reward.type == 9)
 			{
-				user.avatarHeart += num;
+				user.avatarHeart += rewardAmount;
 			}
 			else if (reward.type == 10)
 			{
-				user.reviveTicket += num;
+				user.reviveTicket += rewardAmount;
 			}
 			else if (reward.type == 21 || reward.type == 81 || reward.type == 78)
 			{
-				user.eventShopData.AddEventCurrency(reward.type, num);
+				user.eventShopData.AddEventCurrency(reward.type, rewardAmount);
 				updateEventCurrency.Dispatch();
 			}
             if (showConfirm)
@@ -460,14 +460,14 @@ namespace TorreDor
         {
             commonConfirmContext.Reset();
 
-            int num = reward.GetMissionRewardNum(mission);
-            if (num < 0)
+            int rewardAmount = reward.GetMissionRewardNum(mission);
+            if (rewardAmount < 0)
             {
-                num = -num;
+                rewardAmount = -rewardAmount;
             }
-            if (reward.type == 0 && num > 999)
+            if (reward.type == 0 && rewardAmount > 999)
             {
-                num = 999;
+                rewardAmount = 999;
             }
             int num2 = reward.GetMissionRewardNum(mission);
             commonConfirmContext.descLabel = mission.missionName;
@@ -496,7 +496,7 @@ namespace TorreDor
             {
                 commonConfirmContext.icon = reward.icon;
             }
-            commonConfirmContext.num = num;
+            commonConfirmContext.num = rewardAmount;
             commonConfirmContext.btnLabel = localizationService.GetText("code_ok");
             commonConfirmContext.state = 1;
             managedViewEvent.Dispatch("!ShowCommonView");
