@@ -276,7 +276,7 @@ namespace TorreDor
 			commonConfirmContext.Reset();
 			commonConfirmContext.descLabel = localizationService.GetText("paycheck_getreward_tips");
 			commonConfirmContext.state = 8;
-			commonConfirmContext.callback = (Action)delegate
+			commonConfirmContext.callback = delegate
 			{
 			};
 			managedViewEvent.Dispatch("!ShowCommonView");
@@ -363,7 +363,7 @@ namespace TorreDor
 				commonConfirmContext.shopIcon = shopIcon;
 				commonConfirmContext.descLabel = "[7E634DFF]" + config.tipstring;
 				commonConfirmContext.titleLabel = localizationService.GetText("buy_collectmission_title");
-				commonConfirmContext.callback = (Action)delegate
+				commonConfirmContext.callback = delegate
 				{
 					pitaya.syncEcnomicLaw(user.HandleCurrency(-dia, false, "CollectMission" + config.id, 1L), "CollectMission" + config.id, null);
 					payCheckMissionDone.Dispatch(new MissionVO(3, 0, dia));
@@ -392,7 +392,7 @@ namespace TorreDor
 				commonConfirmContext.icon = "hud_d_icon";
 				commonConfirmContext.num = 0;
 				commonConfirmContext.state = 2;
-				commonConfirmContext.callback = (Action)delegate
+				commonConfirmContext.callback = delegate
 				{
                     buyCurrencyEnvironment.completeHandler = null;
 					managedViewEvent.Dispatch("!AddCurrency");
