@@ -189,18 +189,18 @@ namespace TorreDor
                 // Uses the indexer, so a repeated id points at the newest row; the claim handler
                 // finds rows only through this dictionary.
                 this.paycheckMissionDic[current.id] = gameObject;
-				PayCheckMissionItemView component = gameObject.GetComponent<PayCheckMissionItemView>();
+				PayCheckMissionItemView rowView = gameObject.GetComponent<PayCheckMissionItemView>();
 				// The row calls back into OnGetPayCheckAward when it is claimed.
-				component.getAward = new Action<PayCheckItemConfig, List<IReward>>(this.OnGetPayCheckAward);
+				rowView.getAward = new Action<PayCheckItemConfig, List<IReward>>(this.OnGetPayCheckAward);
 				current.tipstring = this.localService.GetText(current.tips, new object[0]);
-				List<IReward> list = new List<IReward>();
+				List<IReward> rewards = new List<IReward>();
 				// Each mail id is resolved to its mail and then to the reward named by that mail's
 				// reward_id, so the reward list follows the order of mailIds.
-				foreach (string current2 in current.mailIds)
+				foreach (string mailId in current.mailIds)
 				{
-					list.Add(this.rewardDic.GetItemByID(ModelInstance.Instance.localMailDic.GetMailByID(current2).reward_id));
+					rewards.Add(this.rewardDic.GetItemByID(ModelInstance.Instance.localMailDic.GetMailByID(mailId).reward_id));
 				}
-				component.SetMissionInfo(current, missionData, list);
+				rowView.SetMissionInfo(current, missionData, rewards);
 			}
 			this.normalGrid.Reposition();
 			this.scrollView.ResetPosition();
@@ -218,15 +218,15 @@ namespace TorreDor
 				GameObject gameObject = NGUITools.AddChild(this.normalGrid.gameObject, this.payCheckPrefab);
                 gameObject.name = (current.id + ((missionData < 1000000) ? 2000 : ((missionData < 2000000) ? 1000 : 3000))).ToString();
                 this.paycheckMissionDic[current.id] = gameObject;
-				PayCheckMissionItemView component = gameObject.GetComponent<PayCheckMissionItemView>();
-				component.getAward = new Action<PayCheckItemConfig, List<IReward>>(this.OnGetPayCheckAward);
+				PayCheckMissionItemView rowView = gameObject.GetComponent<PayCheckMissionItemView>();
+				rowView.getAward = new Action<PayCheckItemConfig, List<IReward>>(this.OnGetPayCheckAward);
 				current.tipstring = this.localService.GetText(current.tips, new object[0]);
-				List<IReward> list = new List<IReward>();
-				foreach (string current2 in current.mailIds)
+				List<IReward> rewards = new List<IReward>();
+				foreach (string mailId in current.mailIds)
 				{
-					list.Add(this.rewardDic.GetItemByID(ModelInstance.Instance.localMailDic.GetMailByID(current2).reward_id));
+					rewards.Add(this.rewardDic.GetItemByID(ModelInstance.Instance.localMailDic.GetMailByID(mailId).reward_id));
 				}
-				component.SetMissionInfo(current, missionData, list);
+				rowView.SetMissionInfo(current, missionData, rewards);
 			}
 			this.normalGrid.Reposition();
 			this.scrollView.ResetPosition();
@@ -243,21 +243,21 @@ namespace TorreDor
 			{
 				if (current.Key == tab.costTypeId)
 				{
-					foreach (PayCheckItemConfig current2 in current.Value)
+					foreach (PayCheckItemConfig itemConfig in current.Value)
 					{
-						int missionData = this.payCheckMissionData.GetMissionData(current2.id);
+						int missionData = this.payCheckMissionData.GetMissionData(itemConfig.id);
 						GameObject gameObject = NGUITools.AddChild(this.normalGrid.gameObject, this.payCheckPrefab);
-                        gameObject.name = (current2.id + ((missionData < 1000000) ? 2000 : ((missionData < 2000000) ? 1000 : 3000))).ToString();
-                        this.paycheckMissionDic[current2.id] = gameObject;
-						PayCheckMissionItemView component = gameObject.GetComponent<PayCheckMissionItemView>();
-						component.getAward = new Action<PayCheckItemConfig, List<IReward>>(this.OnGetPayCheckAward);
-						current2.tipstring = this.localService.GetText(current2.tips, new object[0]);
-						List<IReward> list = new List<IReward>();
-						foreach (string current3 in current2.mailIds)
+                        gameObject.name = (itemConfig.id + ((missionData < 1000000) ? 2000 : ((missionData < 2000000) ? 1000 : 3000))).ToString();
+                        this.paycheckMissionDic[itemConfig.id] = gameObject;
+						PayCheckMissionItemView rowView = gameObject.GetComponent<PayCheckMissionItemView>();
+						rowView.getAward = new Action<PayCheckItemConfig, List<IReward>>(this.OnGetPayCheckAward);
+						itemConfig.tipstring = this.localService.GetText(itemConfig.tips, new object[0]);
+						List<IReward> rewards = new List<IReward>();
+						foreach (string mailId in itemConfig.mailIds)
 						{
-							list.Add(this.rewardDic.GetItemByID(ModelInstance.Instance.localMailDic.GetMailByID(current3).reward_id));
+							rewards.Add(this.rewardDic.GetItemByID(ModelInstance.Instance.localMailDic.GetMailByID(mailId).reward_id));
 						}
-						component.SetMissionInfo(current2, missionData, list);
+						rowView.SetMissionInfo(itemConfig, missionData, rewards);
 					}
 					this.costCheckLabel.text = this.localService.GetText("cost_paycheck_tips_" + tab.costTypeId, new object[0]);
 				}
@@ -281,18 +281,18 @@ namespace TorreDor
 				GameObject gameObject = NGUITools.AddChild(this.normalGrid.gameObject, this.totalCollectPrefab);
                 gameObject.name = (current.id + ((missionData < 1000000) ? 2000 : ((missionData < 2000000) ? 1000 : 3000))).ToString();
                 this.totalCollectMissionDic[current.id] = gameObject;
-				TotalCollectMissionItemView component = gameObject.GetComponent<TotalCollectMissionItemView>();
+				TotalCollectMissionItemView rowView = gameObject.GetComponent<TotalCollectMissionItemView>();
 				// Claiming opens the chest picker through OnGetPayCheckAward_Collect; a diamond
 				// spend goes to OnAddDiamondCollect.
-				component.getAward = new Action<TotalCollectItemConfig, IReward>(this.OnGetPayCheckAward_Collect);
-				component.addDiamond = new Action<TotalCollectItemConfig, int>(this.OnAddDiamondCollect);
+				rowView.getAward = new Action<TotalCollectItemConfig, IReward>(this.OnGetPayCheckAward_Collect);
+				rowView.addDiamond = new Action<TotalCollectItemConfig, int>(this.OnAddDiamondCollect);
 				// The tip text is formatted with the item price as its only argument.
 				current.tipstring = this.localService.GetText(current.tips, new object[]
 				{
 					current.price
 				});
 				IReward itemByID = this.rewardDic.GetItemByID(ModelInstance.Instance.localMailDic.GetMailByID(current.mailId).reward_id);
-				component.SetMissionInfo(current, missionData, itemByID, isFirstNoIOS);
+				rowView.SetMissionInfo(current, missionData, itemByID, isFirstNoIOS);
 				if (missionData < 2000000)
 				{
 					isFirstNoIOS = false;
