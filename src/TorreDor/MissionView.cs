@@ -333,63 +333,63 @@ namespace TorreDor
 			this.activityConfig = activity;
 			this.payCheckConfigList = payConfigList;
 			this.totalCollectConfigList = totalCollectList;
-			GameObject gameObject = NGUITools.AddChild(this.tabGrid.gameObject, this.tabPrefab);
-			PayCheckTab component = gameObject.GetComponent<PayCheckTab>();
-			component.InitTab(local.GetText("mission_dailytap", new object[0]), this.missionData.GetRewardCount(this.missionConfigs.DailyMissionConfigs), EPayTabType.DailyMission);
-			component.onClick += new Action<PayCheckTab>(this.TabOnClick);
-			this.currentTab = component;
-			component.SetTabState(EPayCheckTabState.Selected);
-			this.payCheckTabs.Add(component);
+			GameObject dailyTabObject = NGUITools.AddChild(this.tabGrid.gameObject, this.tabPrefab);
+			PayCheckTab tab = dailyTabObject.GetComponent<PayCheckTab>();
+			tab.InitTab(local.GetText("mission_dailytap", new object[0]), this.missionData.GetRewardCount(this.missionConfigs.DailyMissionConfigs), EPayTabType.DailyMission);
+			tab.onClick += new Action<PayCheckTab>(this.TabOnClick);
+			this.currentTab = tab;
+			tab.SetTabState(EPayCheckTabState.Selected);
+			this.payCheckTabs.Add(tab);
 			if (this.activityConfig.chargeSingle)
 			{
-				List<PayCheckItemConfig> itemDataByType = payConfigList.GetItemDataByType(1, this.activityConfig.chargeSingleControlId);
-				if (itemDataByType.Count > 0)
+				List<PayCheckItemConfig> singleChargeItems = payConfigList.GetItemDataByType(1, this.activityConfig.chargeSingleControlId);
+				if (singleChargeItems.Count > 0)
 				{
-					GameObject gameObject2 = NGUITools.AddChild(this.tabGrid.gameObject, this.tabPrefab);
-					component = gameObject2.GetComponent<PayCheckTab>();
-					component.InitTab(local.GetText("mission_paycheck_singletap", new object[0]), this.payCheckMissionData.GetRewardCount(itemDataByType), EPayTabType.PaySingle);
-					component.onClick += new Action<PayCheckTab>(this.TabOnClick);
-					component.SetTabState(EPayCheckTabState.Unselected);
-					this.payCheckTabs.Add(component);
+					GameObject singleTabObject = NGUITools.AddChild(this.tabGrid.gameObject, this.tabPrefab);
+					tab = singleTabObject.GetComponent<PayCheckTab>();
+					tab.InitTab(local.GetText("mission_paycheck_singletap", new object[0]), this.payCheckMissionData.GetRewardCount(singleChargeItems), EPayTabType.PaySingle);
+					tab.onClick += new Action<PayCheckTab>(this.TabOnClick);
+					tab.SetTabState(EPayCheckTabState.Unselected);
+					this.payCheckTabs.Add(tab);
 				}
 			}
 			if (this.activityConfig.chargeTotal)
 			{
-				List<PayCheckItemConfig> itemDataByType2 = payConfigList.GetItemDataByType(2, this.activityConfig.chargeTotalControlId);
-				if (itemDataByType2.Count > 0)
+				List<PayCheckItemConfig> totalChargeItems = payConfigList.GetItemDataByType(2, this.activityConfig.chargeTotalControlId);
+				if (totalChargeItems.Count > 0)
 				{
-					GameObject gameObject3 = NGUITools.AddChild(this.tabGrid.gameObject, this.tabPrefab);
-					component = gameObject3.GetComponent<PayCheckTab>();
-					component.InitTab(local.GetText("mission_paycheck_totaltap", new object[0]), this.payCheckMissionData.GetRewardCount(itemDataByType2), EPayTabType.PayTotal);
-					component.onClick += new Action<PayCheckTab>(this.TabOnClick);
-					component.SetTabState(EPayCheckTabState.Unselected);
-					this.payCheckTabs.Add(component);
+					GameObject totalTabObject = NGUITools.AddChild(this.tabGrid.gameObject, this.tabPrefab);
+					tab = totalTabObject.GetComponent<PayCheckTab>();
+					tab.InitTab(local.GetText("mission_paycheck_totaltap", new object[0]), this.payCheckMissionData.GetRewardCount(totalChargeItems), EPayTabType.PayTotal);
+					tab.onClick += new Action<PayCheckTab>(this.TabOnClick);
+					tab.SetTabState(EPayCheckTabState.Unselected);
+					this.payCheckTabs.Add(tab);
 				}
 			}
-			// num counts positions in CostTotalControlIds, not created tabs: for ids [7, 9] where
+			// costTabNumber counts positions in CostTotalControlIds, not created tabs: for ids [7, 9] where
 			// only 9 has items, the single tab reads "mission_costcheck_2".
-			int num = 1;
+			int costTabNumber = 1;
 			if (this.activityConfig.costTotal)
 			{
 				Dictionary<int, List<PayCheckItemConfig>> itemDataCostType = payConfigList.GetItemDataCostType();
 				if (itemDataCostType.Count > 0)
 				{
-					foreach (int current in this.activityConfig.CostTotalControlIds)
+					foreach (int controlId in this.activityConfig.CostTotalControlIds)
 					{
-						foreach (KeyValuePair<int, List<PayCheckItemConfig>> current2 in itemDataCostType)
+						foreach (KeyValuePair<int, List<PayCheckItemConfig>> costGroup in itemDataCostType)
 						{
-							if (current == current2.Key)
+							if (controlId == costGroup.Key)
 							{
-								GameObject gameObject4 = NGUITools.AddChild(this.tabGrid.gameObject, this.tabPrefab);
-								component = gameObject4.GetComponent<PayCheckTab>();
-								component.InitTab(local.GetText("mission_costcheck_" + num, new object[0]), this.payCheckMissionData.GetRewardCount(current2.Value), EPayTabType.CostTotal);
-								component.costTypeId = current2.Key;
-								component.onClick += new Action<PayCheckTab>(this.TabOnClick);
-								component.SetTabState(EPayCheckTabState.Unselected);
-								this.payCheckTabs.Add(component);
+								GameObject costTabObject = NGUITools.AddChild(this.tabGrid.gameObject, this.tabPrefab);
+								tab = costTabObject.GetComponent<PayCheckTab>();
+								tab.InitTab(local.GetText("mission_costcheck_" + costTabNumber, new object[0]), this.payCheckMissionData.GetRewardCount(costGroup.Value), EPayTabType.CostTotal);
+								tab.costTypeId = costGroup.Key;
+								tab.onClick += new Action<PayCheckTab>(this.TabOnClick);
+								tab.SetTabState(EPayCheckTabState.Unselected);
+								this.payCheckTabs.Add(tab);
 							}
 						}
-						num++;
+						costTabNumber++;
 					}
 				}
 			}
@@ -400,12 +400,12 @@ namespace TorreDor
 				List<TotalCollectItemConfig> configByControlId = this.totalCollectConfigList.GetConfigByControlId(this.activityConfig.totalCollectControlId);
 				if (configByControlId.Count > 0)
 				{
-					GameObject gameObject5 = NGUITools.AddChild(this.tabGrid.gameObject, this.tabPrefab);
-					component = gameObject5.GetComponent<PayCheckTab>();
-					component.InitTab(local.GetText("mission_collect_totaltap", new object[0]), this.totalCollectMissionData.GetRewardCount(configByControlId), EPayTabType.TotalCollect);
-					component.onClick += new Action<PayCheckTab>(this.TabOnClick);
-					component.SetTabState(EPayCheckTabState.Unselected);
-					this.payCheckTabs.Add(component);
+					GameObject collectTabObject = NGUITools.AddChild(this.tabGrid.gameObject, this.tabPrefab);
+					tab = collectTabObject.GetComponent<PayCheckTab>();
+					tab.InitTab(local.GetText("mission_collect_totaltap", new object[0]), this.totalCollectMissionData.GetRewardCount(configByControlId), EPayTabType.TotalCollect);
+					tab.onClick += new Action<PayCheckTab>(this.TabOnClick);
+					tab.SetTabState(EPayCheckTabState.Unselected);
+					this.payCheckTabs.Add(tab);
 				}
 			}
 			// The next lines turn the scroll panel's clip region into corner points and publish
