@@ -506,39 +506,39 @@ namespace TorreDor
 			this.localService = localServiceParam;
 			this.payCheckMissionData = paycheckdata;
 			this.totalCollectMissionData = collectdata;
-			int num = 0;
+			int missionValue = 0;
 			NGUITools.DestroyChildren(this.dailyGrid.transform);
-			List<IMissionConfig> list = new List<IMissionConfig>();
-			list.AddRange(missionConfigs.DailyMissionConfigs);
-			list.AddRange(missionConfigs.UnitedMissions);
-			foreach (IMissionConfig current in list)
+			List<IMissionConfig> missions = new List<IMissionConfig>();
+			missions.AddRange(missionConfigs.DailyMissionConfigs);
+			missions.AddRange(missionConfigs.UnitedMissions);
+			foreach (IMissionConfig current in missions)
 			{
-				num = missionData.GetMissionData(current.id);
+				missionValue = missionData.GetMissionData(current.id);
 				// Missions with goalType 17 are dropped once their value reaches 2000; every other
 				// mission always gets a row.
-				if (current.goalType != 17 || num < 2000)
+				if (current.goalType != 17 || missionValue < 2000)
 				{
 					GameObject gameObject = NGUITools.AddChild(this.dailyGrid.gameObject, this.missionPrefab);
 					gameObject.SetActive(true);
-					MissionItemView component = gameObject.GetComponent<MissionItemView>();
-					component.getAward = new Action<IMissionConfig, IReward>(this.OnGetAward);
-					component.LinkTo = new Action<IMissionConfig>(this.OnLinkClick);
+					MissionItemView rowView = gameObject.GetComponent<MissionItemView>();
+					rowView.getAward = new Action<IMissionConfig, IReward>(this.OnGetAward);
+					rowView.LinkTo = new Action<IMissionConfig>(this.OnLinkClick);
 					current.missionName = this.localService.GetText(current.missionKey, new object[0]);
 					// Rows with a value below 1000 get progressStr, and the rest get timeTitleStr.
-					component.SetMissionInfo(current, num, rewardDic.GetItemByID(current.packId), (num < 1000) ? this.progressStr : this.timeTitleStr);
+					rowView.SetMissionInfo(current, missionValue, rewardDic.GetItemByID(current.packId), (missionValue < 1000) ? this.progressStr : this.timeTitleStr);
                     // The name is the id plus 2000 below 1000, plus 1000 below 2000, else plus
                     // 3000. goalType 17 rows also get a leading "0", so id 4 at value 1200 becomes
                     // "01004".
-                    component.name = (current.id + ((num < 1000) ? 2000 : ((num < 2000) ? 1000 : 3000))).ToString();
+                    rowView.name = (current.id + ((missionValue < 1000) ? 2000 : ((missionValue < 2000) ? 1000 : 3000))).ToString();
 					if (current.goalType == 17)
 					{
-						component.name = "0" + component.name;
+						rowView.name = "0" + rowView.name;
 					}
 					this.missionDic[current.id] = gameObject;
 					// Rows with a value of 1000 or more are also collected in freshList.
-					if (num >= 1000)
+					if (missionValue >= 1000)
 					{
-						this.freshList.Add(component);
+						this.freshList.Add(rowView);
 					}
 					// dailyMissionNum counts rows built, not rows that can be claimed.
 					this.dailyMissionNum++;
@@ -551,16 +551,16 @@ namespace TorreDor
 			if (this.dailyGrid.gameObject.activeSelf)
 			{
 				List<Transform> childList = this.dailyGrid.GetChildList();
-				bool flag = true;
+				bool noActiveRow = true;
 				for (int i = 0; i < childList.Count; i++)
 				{
 					if (childList[i].gameObject.activeSelf)
 					{
-						flag = false;
+						noActiveRow = false;
 						break;
 					}
 				}
-				if (flag)
+				if (noActiveRow)
 				{
 					this.emptyNode.SetActive(true);
 				}
