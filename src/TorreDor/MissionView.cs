@@ -593,11 +593,11 @@ namespace TorreDor
 				return;
 			}
 			this.payCheckMissionData.SetMissionState(id, 2);
-			PayCheckMissionItemView component = this.paycheckMissionDic[id].GetComponent<PayCheckMissionItemView>();
-			component.getAward = null;
-            component.getBt.GetComponent<BoxCollider>().enabled = false;
-			component.getBt.GetComponentInChildren<UILabel>().text = this.localService.GetText("mission_already_get", new object[0]);
-			component.getBt.GetComponent<UISprite>().spriteName = "common_button_gray";
+			PayCheckMissionItemView rowView = this.paycheckMissionDic[id].GetComponent<PayCheckMissionItemView>();
+			rowView.getAward = null;
+            rowView.getBt.GetComponent<BoxCollider>().enabled = false;
+			rowView.getBt.GetComponentInChildren<UILabel>().text = this.localService.GetText("mission_already_get", new object[0]);
+			rowView.getBt.GetComponent<UISprite>().spriteName = "common_button_gray";
 			this.onGetPaycheckAward(itemconfig);
 			this.onRefreshMissionNum();
 			this.RefreshTabNum();
@@ -658,12 +658,12 @@ namespace TorreDor
 			{
 				int id = this.selectBoxItem.id;
 				this.totalCollectMissionData.SetMissionState(id, 2);
-				TotalCollectMissionItemView component = this.totalCollectMissionDic[id].GetComponent<TotalCollectMissionItemView>();
-				component.getAward = null;
-				component.addDiamond = null;
-                component.getBt.GetComponent<BoxCollider>().enabled = false;
-				component.getBt.GetComponentInChildren<UILabel>().text = this.localService.GetText("mission_already_get", new object[0]);
-				component.getBt.GetComponent<UISprite>().spriteName = "common_button_gray";
+				TotalCollectMissionItemView rowView = this.totalCollectMissionDic[id].GetComponent<TotalCollectMissionItemView>();
+				rowView.getAward = null;
+				rowView.addDiamond = null;
+                rowView.getBt.GetComponent<BoxCollider>().enabled = false;
+				rowView.getBt.GetComponentInChildren<UILabel>().text = this.localService.GetText("mission_already_get", new object[0]);
+				rowView.getBt.GetComponent<UISprite>().spriteName = "common_button_gray";
 				this.onGetCollectAward(this.selectBoxItem);
 				this.onRefreshMissionNum();
 				this.RefreshTotalCollect();
@@ -738,25 +738,25 @@ namespace TorreDor
 			{
 				this.missionDic[id].SetActive(false);
 			}
-			MissionItemView component = this.missionDic[id].GetComponent<MissionItemView>();
-			component.getAward = null;
-            component.getBt.GetComponent<BoxCollider>().enabled = false;
-			component.getBt.GetComponent<UISprite>().spriteName = "common_button_gray";
-			component.getLabel.gameObject.SetActive(false);
-			component.completeLabel.gameObject.SetActive(true);
+			MissionItemView rowView = this.missionDic[id].GetComponent<MissionItemView>();
+			rowView.getAward = null;
+            rowView.getBt.GetComponent<BoxCollider>().enabled = false;
+			rowView.getBt.GetComponent<UISprite>().spriteName = "common_button_gray";
+			rowView.getLabel.gameObject.SetActive(false);
+			rowView.completeLabel.gameObject.SetActive(true);
 			if (this.dailyGrid.gameObject.activeSelf)
 			{
 				List<Transform> childList = this.dailyGrid.GetChildList();
-				bool flag = true;
+				bool noActiveRow = true;
 				for (int i = 0; i < childList.Count; i++)
 				{
 					if (childList[i].gameObject.activeSelf)
 					{
-						flag = false;
+						noActiveRow = false;
 						break;
 					}
 				}
-				if (flag)
+				if (noActiveRow)
 				{
 					this.emptyNode.SetActive(true);
 				}
@@ -814,30 +814,30 @@ namespace TorreDor
 			}
 			base.StartCoroutine(base.DelayInvoke(delegate
 			{
-				IList<IMissionConfig> list;
+				IList<IMissionConfig> missions;
 				if (this.dailyGrid.gameObject.activeSelf)
 				{
-					list = this.missionConfigs.DailyMissionConfigs;
+					missions = this.missionConfigs.DailyMissionConfigs;
 				}
 				else
 				{
-					list = this.missionConfigs.MissionConfigs;
+					missions = this.missionConfigs.MissionConfigs;
 				}
-				int num = 0;
-				int num2 = 0;
-				foreach (IMissionConfig current in list)
+				int missionValue = 0;
+				int claimableCount = 0;
+				foreach (IMissionConfig current in missions)
 				{
-					num = this.missionData.GetMissionData(current.id);
-					if (num >= 1000 && num < 2000)
+					missionValue = this.missionData.GetMissionData(current.id);
+					if (missionValue >= 1000 && missionValue < 2000)
 					{
 						if (this.missionDic.ContainsKey(current.id))
 						{
 							this.missionDic[current.id].SetActive(false);
 						}
-						num2++;
+						claimableCount++;
 					}
 				}
-				if (num2 == 0)
+				if (claimableCount == 0)
 				{
 					return;
 				}
@@ -958,16 +958,16 @@ namespace TorreDor
 			if (this.dailyGrid.gameObject.activeSelf)
 			{
 				List<Transform> childList = this.dailyGrid.GetChildList();
-				bool flag = true;
+				bool noActiveRow = true;
 				for (int i = 0; i < childList.Count; i++)
 				{
 					if (childList[i].gameObject.activeSelf)
 					{
-						flag = false;
+						noActiveRow = false;
 						break;
 					}
 				}
-				if (flag)
+				if (noActiveRow)
 				{
 					this.emptyNode.SetActive(true);
 				}
