@@ -784,8 +784,7 @@ namespace TorreDor
 		{
 			this.lastFreshTime = Time.realtimeSinceStartup;
 			DateTime now = DateTime.Now;
-			string text = (23 - now.Hour).ToString("D2") + ":" + (59 - now.Minute).ToString("D2");
-			this.timeLabel.text = text;
+			this.timeLabel.text = (23 - now.Hour).ToString("D2") + ":" + (59 - now.Minute).ToString("D2");
 		}
 
 		/// <summary>
