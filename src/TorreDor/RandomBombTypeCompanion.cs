@@ -51,13 +51,13 @@ namespace TorreDor {
             int endIndex = 0;
             for (int i = 0; i < flyIndices.Count; i++) {
                 endIndex = flyIndices[i];
-                Entity item2 = board.GetItemAt(LayerId.Items, endIndex);
-                item2 = RemoveItem(endIndex);
-                initItem.Dispatch(item2, new_item, GetMoveStartIndex(),
+                Entity targetItem = board.GetItemAt(LayerId.Items, endIndex);
+                targetItem = RemoveItem(endIndex);
+                initItem.Dispatch(targetItem, new_item, GetMoveStartIndex(),
                     new InitItemOptionsVO() { initFromLevelData = false });
-                item2.AddComponent(CId.Companion_Skill_Add);
+                targetItem.AddComponent(CId.Companion_Skill_Add);
 
-                AddMoveAnimation(item2, endIndex, GetMoveDelay(i));
+                AddMoveAnimation(targetItem, endIndex, GetMoveDelay(i));
             }
         }
 
