@@ -31,14 +31,14 @@ namespace TorreDor {
             int endIndex = 0;
             for (int i = 0; i < flyIndices.Count; i++) {
                 endIndex = flyIndices[i];
-                Entity item2 = board.GetItemAt(LayerId.Items, endIndex);
+                Entity targetItem = board.GetItemAt(LayerId.Items, endIndex);
                 ColorId ration = EnumUtils.ParseEnum<ColorId>(ratio.ToString());
-                item2 = RemoveItem(endIndex);
-                itemFactory.InitColorGiftBox(item2, GetMoveStartIndex(), ration);
-                item2.AddComponent(CId.Companion_Skill_Add);
-                item2.AddComponent<SpawnSet>(CId.SpawnSet).spawnSetName = bomb_skill_name;
+                targetItem = RemoveItem(endIndex);
+                itemFactory.InitColorGiftBox(targetItem, GetMoveStartIndex(), ration);
+                targetItem.AddComponent(CId.Companion_Skill_Add);
+                targetItem.AddComponent<SpawnSet>(CId.SpawnSet).spawnSetName = bomb_skill_name;
 
-                AddMoveAnimation(item2, endIndex, GetMoveDelay(i));
+                AddMoveAnimation(targetItem, endIndex, GetMoveDelay(i));
             }
         }
 
