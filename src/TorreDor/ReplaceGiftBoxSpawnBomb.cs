@@ -30,15 +30,15 @@ namespace TorreDor {
             int endIndex = 0;
             for (int i = 0; i < flyIndices.Count; i++) {
                 endIndex = flyIndices[i];
-                Entity item2 = board.GetItemAt(LayerId.Items, endIndex);
+                Entity targetItem = board.GetItemAt(LayerId.Items, endIndex);
                 ColorId new_ratio = Alsanor.Utils.EnumUtils.ParseEnum<ColorId>(ratio.ToString());
-                item2 = RemoveItem(endIndex);
+                targetItem = RemoveItem(endIndex);
                 List<string> bomb_ids = new List<string>(bomb_skill_name.Split(','));
-                itemFactory.InitSpawnItemChangeType(item2, GetMoveStartIndex(), new_ratio);
-                item2.AddComponent(CId.Companion_Skill_Add);
-                item2.AddComponent<SpawnItemByChangeType>(CId.SpawnItemByChangeType).spawnItemIDs = bomb_ids;
+                itemFactory.InitSpawnItemChangeType(targetItem, GetMoveStartIndex(), new_ratio);
+                targetItem.AddComponent(CId.Companion_Skill_Add);
+                targetItem.AddComponent<SpawnItemByChangeType>(CId.SpawnItemByChangeType).spawnItemIDs = bomb_ids;
 
-                AddMoveAnimation(item2, endIndex, GetMoveDelay(i));
+                AddMoveAnimation(targetItem, endIndex, GetMoveDelay(i));
             }
         }
 
