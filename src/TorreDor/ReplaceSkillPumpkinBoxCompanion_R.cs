@@ -25,12 +25,12 @@ namespace TorreDor {
             int endIndex = 0;
             for (int i = 0; i < flyIndices.Count; i++) {
                 endIndex = flyIndices[i];
-                Entity item2 = board.GetItemAt(LayerId.Items, endIndex);
-                item2 = RemoveItem(endIndex);
-                itemFactory.InitPumpkinBox(item2, GetMoveStartIndex(), setName);
-                item2.AddComponent(CId.Companion_Skill_Add);
-                item2.AddComponent<SpawnSet>(CId.SpawnSet).spawnSetName = setName;
-                AddMoveAnimation(item2, endIndex, GetMoveDelay(i));
+                Entity targetItem = board.GetItemAt(LayerId.Items, endIndex);
+                targetItem = RemoveItem(endIndex);
+                itemFactory.InitPumpkinBox(targetItem, GetMoveStartIndex(), setName);
+                targetItem.AddComponent(CId.Companion_Skill_Add);
+                targetItem.AddComponent<SpawnSet>(CId.SpawnSet).spawnSetName = setName;
+                AddMoveAnimation(targetItem, endIndex, GetMoveDelay(i));
             }
         }
 
