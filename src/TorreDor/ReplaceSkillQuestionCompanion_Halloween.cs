@@ -31,14 +31,14 @@ namespace TorreDor {
             int endIndex = 0;
             for (int i = 0; i < flyIndices.Count; i++) {
                 endIndex = flyIndices[i];
-                Entity item2 = board.GetItemAt(LayerId.Items, endIndex);
+                Entity targetItem = board.GetItemAt(LayerId.Items, endIndex);
                 ColorId new_ratio = EnumUtils.ParseEnum<ColorId>(new_color.ToString());
-                item2 = RemoveItem(endIndex);
-                itemFactory.InitHalloweenQuestionBox(item2, GetMoveStartIndex(), new_ratio);
-                item2.AddComponent(CId.Companion_Skill_Add);
-                item2.AddComponent<SpawnSet>(CId.SpawnSet).spawnSetName = setName;
+                targetItem = RemoveItem(endIndex);
+                itemFactory.InitHalloweenQuestionBox(targetItem, GetMoveStartIndex(), new_ratio);
+                targetItem.AddComponent(CId.Companion_Skill_Add);
+                targetItem.AddComponent<SpawnSet>(CId.SpawnSet).spawnSetName = setName;
 
-                AddMoveAnimation(item2, endIndex, GetMoveDelay(i));
+                AddMoveAnimation(targetItem, endIndex, GetMoveDelay(i));
             }
         }
 
