@@ -26,13 +26,13 @@ namespace TorreDor {
             int endIndex = 0;
             for (int i = 0; i < flyIndices.Count; i++) {
                 endIndex = flyIndices[i];
-                Entity item2 = board.GetItemAt(LayerId.Items, endIndex);
+                Entity targetItem = board.GetItemAt(LayerId.Items, endIndex);
                 ColorId new_ratio = EnumUtils.ParseEnum<ColorId>(new_color.ToString());
-                item2 = RemoveItem(endIndex);
-                itemFactory.InitTravelQuestionBox(item2, GetMoveStartIndex(), new_ratio);
-                item2.AddComponent(CId.Companion_Skill_Add);
-                item2.AddComponent<SpawnSet>(CId.SpawnSet).spawnSetName = setName;
-                AddMoveAnimation(item2, endIndex, GetMoveDelay(i));
+                targetItem = RemoveItem(endIndex);
+                itemFactory.InitTravelQuestionBox(targetItem, GetMoveStartIndex(), new_ratio);
+                targetItem.AddComponent(CId.Companion_Skill_Add);
+                targetItem.AddComponent<SpawnSet>(CId.SpawnSet).spawnSetName = setName;
+                AddMoveAnimation(targetItem, endIndex, GetMoveDelay(i));
             }
         }
 
