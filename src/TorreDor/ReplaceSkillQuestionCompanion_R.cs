@@ -25,22 +25,22 @@ namespace TorreDor {
             int endIndex = 0;
             for (int i = 0; i < flyIndices.Count; i++) {
                 endIndex = flyIndices[i];
-                Entity item2 = board.GetItemAt(LayerId.Items, endIndex);
-                ItemColor item2_color = item2.GetComponent<ItemColor>(CId.ItemColor);
+                Entity targetItem = board.GetItemAt(LayerId.Items, endIndex);
+                ItemColor targetItemColor = targetItem.GetComponent<ItemColor>(CId.ItemColor);
                 ColorId color = ColorId.Color0;
-                if (item2_color != null) {
-                    color = item2_color.id;
+                if (targetItemColor != null) {
+                    color = targetItemColor.id;
                 }
                 else {
                     color = colors.GetRandColor();
                     //get random color
                 }
 
-                item2 = RemoveItem(endIndex);
-                itemFactory.InitQuestionBox(item2, GetMoveStartIndex(), color);
-                item2.AddComponent(CId.Companion_Skill_Add);
-                item2.AddComponent<SpawnSet>(CId.SpawnSet).spawnSetName = setName;
-                AddMoveAnimation(item2, endIndex, GetMoveDelay(i));
+                targetItem = RemoveItem(endIndex);
+                itemFactory.InitQuestionBox(targetItem, GetMoveStartIndex(), color);
+                targetItem.AddComponent(CId.Companion_Skill_Add);
+                targetItem.AddComponent<SpawnSet>(CId.SpawnSet).spawnSetName = setName;
+                AddMoveAnimation(targetItem, endIndex, GetMoveDelay(i));
             }
         }
 
