@@ -168,19 +168,19 @@ namespace TorreDor
 
 		public void OnGachaDone()
 		{
-			int num = 0;
+			int itemID = 0;
 			List<IEventGachaItem> newItemsOfPool = user.gachaData.GetNewItemsOfPool(eventGachaItemDic.GetGachaItemsByActivityId(activity.sendHeartActivityId));
 			if (newItemsOfPool.Count == 0)
 			{
 				return;
 			}
 			IEventGachaItem randomItemByList = eventGachaItemDic.GetRandomItemByList(newItemsOfPool);
-			num = randomItemByList.item_id;
+			itemID = randomItemByList.item_id;
 			if (randomItemByList.isMini != 1)
 			{
-				isNewItem = user.gachaData.IsNewItem(num);
-				user.gachaData.AddGachaItemOfPool(100, num);
-				IAvatarItem avatarItemByID = avatarItemDic.GetAvatarItemByID(num);
+				isNewItem = user.gachaData.IsNewItem(itemID);
+				user.gachaData.AddGachaItemOfPool(100, itemID);
+				IAvatarItem avatarItemByID = avatarItemDic.GetAvatarItemByID(itemID);
 				avatarItemByID.item_des = localizationService.GetText(avatarItemByID.item_des_key, new object[0]);
 				avatarID = avatarItemByID.GetAvatarID();
 				isNewAvatar = IsGachaNewAvatar(avatarID);
@@ -189,10 +189,10 @@ namespace TorreDor
 				if (isNewAvatar)
 				{
 					getNewAvatarSignal.Dispatch(avatarID);
-					int item = avatarID / CharacterConstants.CHARACTER_NUM_LIMIT * CharacterConstants.CHARACTER_NUM_LIMIT;
-					if (!uiState.avatarState.getNewAvatarID.Contains(item))
+					int baseAvatarID = avatarID / CharacterConstants.CHARACTER_NUM_LIMIT * CharacterConstants.CHARACTER_NUM_LIMIT;
+					if (!uiState.avatarState.getNewAvatarID.Contains(baseAvatarID))
 					{
-						uiState.avatarState.getNewAvatarID.Add(item);
+						uiState.avatarState.getNewAvatarID.Add(baseAvatarID);
 					}
 				}
 				string itemName = localizationService.GetText("gacha_get_new", new object[1]
@@ -203,16 +203,16 @@ namespace TorreDor
 				CaculateScoreUp(avatarID, view.newScoreLevel);
 				if (isNewItem)
 				{
-					user.myPageData.newItem = num;
+					user.myPageData.newItem = itemID;
 				}
 				ShowGachaEnd(avatarItemByID, itemName);
 				RefreshScorePanel();
 			}
 			else
 			{
-				user.miniLevelData.AddMapGachaMiniID(num);
-				ICharacterInfo characterInfo = characterInfoList.GetCharacterByMiniID(num);
-				IMiniChar miniCharByID = miniCharDic.getMiniCharByID(num);
+				user.miniLevelData.AddMapGachaMiniID(itemID);
+				ICharacterInfo characterInfo = characterInfoList.GetCharacterByMiniID(itemID);
+				IMiniChar miniCharByID = miniCharDic.getMiniCharByID(itemID);
 				miniCharByID.story_desc = localizationService.GetText(miniCharByID.story_key, new object[0]);
 				ISkill skillByID = skillDic.getSkillByID(miniCharByID.skill_id);
 				skillByID.detail = localizationService.GetText(skillByID.detailKey, new object[0]);
@@ -222,18 +222,18 @@ namespace TorreDor
 				if (isNewAvatar)
 				{
 					getNewAvatarSignal.Dispatch(avatarID);
-					int item2 = avatarID / CharacterConstants.CHARACTER_NUM_LIMIT * CharacterConstants.CHARACTER_NUM_LIMIT;
-					if (!uiState.avatarState.getNewAvatarID.Contains(item2))
+					int baseAvatarID = avatarID / CharacterConstants.CHARACTER_NUM_LIMIT * CharacterConstants.CHARACTER_NUM_LIMIT;
+					if (!uiState.avatarState.getNewAvatarID.Contains(baseAvatarID))
 					{
-						uiState.avatarState.getNewAvatarID.Add(item2);
+						uiState.avatarState.getNewAvatarID.Add(baseAvatarID);
 					}
 				}
-				string itemName2 = localizationService.GetText("gacha_get_new", new object[1]
+				string itemName = localizationService.GetText("gacha_get_new", new object[1]
 				{
 					localizationService.GetText(miniCharByID.minichar_name, new object[0])
 				});
 				updateGachaData.Dispatch();
-				ShowGachaEnd_Gacha(miniCharByID, skillByID, itemName2);
+				ShowGachaEnd_Gacha(miniCharByID, skillByID, itemName);
 			}
 			int sendAvatarCost = settings.sendAvatarCost;
 			if (user.avatarHeart >= sendAvatarCost)
@@ -244,7 +244,7 @@ namespace TorreDor
 			Dictionary<string, string> dictionary = new Dictionary<string, string>();
 			dictionary["type"] = "send_avatar_gacha";
 			dictionary["amount"] = 1.ToString();
-			dictionary["itemid"] = num.ToString();
+			dictionary["itemid"] = itemID.ToString();
 			pitaya.pushLog(dictionary);
 			RefreshCoinDiamond();
 			saveUserdata.Dispatch(false);
@@ -274,24 +274,24 @@ namespace TorreDor
 			List<int> itemIDOfAvatar = user.avatarData.GetItemIDOfAvatar(avatarID);
 			List<IAvatarItem> avatarGotItems = avatarItemDic.GetAvatarGotItems(itemIDOfAvatar);
 			IBuff buff = null;
-			int num = 0;
-			int num2 = 0;
-			int num3 = 0;
+			int scoreUpSum = 0;
+			int skillUpSum = 0;
+			int speedUpSum = 0;
 			for (int i = 0; i < avatarGotItems.Count; i++)
 			{
 				List<int> buffList = avatarGotItems[i].GetBuffList();
 				for (int j = 0; j < buffList.Count; j++)
 				{
 					buff = buffDic.getBuffById(buffList[j]);
-					num += buff.score_up;
-					num2 += buff.skill_up;
-					num3 += buff.speed_up;
+					scoreUpSum += buff.score_up;
+					skillUpSum += buff.skill_up;
+					speedUpSum += buff.speed_up;
 				}
 			}
 			scoreUp.Clear();
-			scoreUp.Add(num);
-			scoreUp.Add(num2);
-			scoreUp.Add(num3);
+			scoreUp.Add(scoreUpSum);
+			scoreUp.Add(skillUpSum);
+			scoreUp.Add(speedUpSum);
 		}
 
 		private void RefreshCoinDiamond()
@@ -329,7 +329,7 @@ namespace TorreDor
 			}
 			catch (Exception)
 			{
-				string text = "GachaMediator RefreshView ";
+				string logTag = "GachaMediator RefreshView ";
 				bool audioNull = audioService == null;
 				bool viewNull = view == null;
 				bool userNull = user == null;
@@ -338,7 +338,7 @@ namespace TorreDor
 				bool trackingNull = trackingService == null;
 				bool trackingPersistentNull = trackingNull || trackingService.persistentData == null;
 				bool trackingDataNull = trackingPersistentNull || trackingService.persistentData.data == null;
-				Log.Error(text, "audionnull->" + audioNull + ";viewnull->" + viewNull + ";usernull->" + userNull + ";usergachanull->" + userGachaNull + ";activitynull->" + activityNull + ";trackSernull->" + trackingNull + ";trackperdatanull->" + trackingPersistentNull + ";trackdatanull->" + trackingDataNull);
+				Log.Error(logTag, "audionnull->" + audioNull + ";viewnull->" + viewNull + ";usernull->" + userNull + ";usergachanull->" + userGachaNull + ";activitynull->" + activityNull + ";trackSernull->" + trackingNull + ";trackperdatanull->" + trackingPersistentNull + ";trackdatanull->" + trackingDataNull);
 			}
 		}
 
@@ -387,28 +387,28 @@ namespace TorreDor
 
 		private List<string> GetScoreUp(int itemID)
 		{
-			List<string> list = new List<string>();
+			List<string> scoreUpTexts = new List<string>();
 			IAvatarItem avatarItemByID = avatarItemDic.GetAvatarItemByID(itemID);
 			if (avatarItemByID == null)
 			{
-				return list;
+				return scoreUpTexts;
 			}
 			IBuff buff = null;
-			int num = 0;
-			int num2 = 0;
-			int num3 = 0;
+			int scoreUpSum = 0;
+			int skillUpSum = 0;
+			int speedUpSum = 0;
 			List<int> buffList = avatarItemByID.GetBuffList();
 			for (int i = 0; i < buffList.Count; i++)
 			{
 				buff = buffDic.getBuffById(buffList[i]);
-				num += buff.score_up;
-				num2 += buff.skill_up;
-				num3 += buff.speed_up;
+				scoreUpSum += buff.score_up;
+				skillUpSum += buff.skill_up;
+				speedUpSum += buff.speed_up;
 			}
-			list.Add(localizationService.GetText("avatarscreen_normal_score") + ": +" + num);
-			list.Add(localizationService.GetText("avatarscreen_skill_score") + ": +" + num2);
-			list.Add(localizationService.GetText("avatarscreen_skill_charge") + ": +" + num3);
-			return list;
+			scoreUpTexts.Add(localizationService.GetText("avatarscreen_normal_score") + ": +" + scoreUpSum);
+			scoreUpTexts.Add(localizationService.GetText("avatarscreen_skill_score") + ": +" + skillUpSum);
+			scoreUpTexts.Add(localizationService.GetText("avatarscreen_skill_charge") + ": +" + speedUpSum);
+			return scoreUpTexts;
 		}
 
 		private void OnNotEnoughHeart()
@@ -423,8 +423,8 @@ namespace TorreDor
 
 		private void CheckHasNewItem()
 		{
-			bool flag = user.gachaData.HasNewItemOfPool(eventGachaItemDic.GetGachaItemsByActivityId(activity.sendHeartActivityId));
-			view.SetSellUp(!flag);
+			bool hasNewItem = user.gachaData.HasNewItemOfPool(eventGachaItemDic.GetGachaItemsByActivityId(activity.sendHeartActivityId));
+			view.SetSellUp(!hasNewItem);
 		}
 
 		private void OnRefreshAvatar(string animtionType)
@@ -447,8 +447,8 @@ namespace TorreDor
 		private void OnSetAnnouncementPanel(GameObject announcementGrid, AnnouncementItem announcementItem)
 		{
 			List<IEventGachaItem> newItemsOfPool = user.gachaData.GetNewItemsOfPool(eventGachaItemDic.GetGachaItemsByActivityId(activity.sendHeartActivityId));
-			GameObject obj = NGUITools.AddChild(announcementGrid.gameObject, announcementItem.gameObject);
-			obj.GetComponent<AnnouncementItem>().InitItem_eventGacha(avatarItemDic, miniCharDic, newItemsOfPool);
+			GameObject announcementObject = NGUITools.AddChild(announcementGrid.gameObject, announcementItem.gameObject);
+			announcementObject.GetComponent<AnnouncementItem>().InitItem_eventGacha(avatarItemDic, miniCharDic, newItemsOfPool);
 		}
 
 		private void OnVedioAdFinish()
