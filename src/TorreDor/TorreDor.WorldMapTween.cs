@@ -61,20 +61,20 @@ namespace TorreDor
                 if (Mathf.Abs(this.fadeOutMap.transform.localPosition.x - this.fadeOutTargetPos.x) > 1f)
                 {
                     this.fadeOutMap.transform.localPosition = Vector3.Lerp(this.fadeOutMap.transform.localPosition, this.fadeOutTargetPos, Time.deltaTime * WorldMapTween.TWEEN_RATE);
-                    UIWidget component = this.fadeOutMap.GetComponent<UIWidget>();
-                    Color color = component.color;
+                    UIWidget widget = this.fadeOutMap.GetComponent<UIWidget>();
+                    Color color = widget.color;
                     // Alpha eases at 0.7 of the slide rate, so at 60 fps it drops about 23 percent
                     // of what remains each frame. It is not exactly 0 when the slide ends, so the
                     // finish branch forces it.
                     color.a = Mathf.Lerp(color.a, 0f, Time.deltaTime * WorldMapTween.TWEEN_RATE * 0.7f);
-                    component.color = color;
+                    widget.color = color;
                 }
                 else
                 {
-                    UIWidget component2 = this.fadeOutMap.GetComponent<UIWidget>();
-                    Color color2 = component2.color;
-                    color2.a = 0f;
-                    component2.color = color2;
+                    UIWidget widget = this.fadeOutMap.GetComponent<UIWidget>();
+                    Color color = widget.color;
+                    color.a = 0f;
+                    widget.color = color;
                     // With its layers reset, the finished page is parked one full width off screen
                     // and made opaque again: at +2048 when direction is above 0, at -2048
                     // otherwise.
@@ -87,8 +87,8 @@ namespace TorreDor
                     {
                         this.fadeOutMap.transform.localPosition = new Vector3(-WorldMapTween.HORIZONTAL_WIDTH, 0f, 0f);
                     }
-                    color2.a = 1f;
-                    component2.color = color2;
+                    color.a = 1f;
+                    widget.color = color;
                     this.fadeOutMap = null;
                 }
             }
@@ -97,17 +97,17 @@ namespace TorreDor
                 if (Mathf.Abs(this.fadeInMap.transform.localPosition.x - this.fadeInTargetPos.x) > 1f)
                 {
                     this.fadeInMap.transform.localPosition = Vector3.Lerp(this.fadeInMap.transform.localPosition, this.fadeInTargetPos, Time.deltaTime * WorldMapTween.TWEEN_RATE);
-                    UIWidget component3 = this.fadeInMap.GetComponent<UIWidget>();
-                    Color color3 = component3.color;
-                    color3.a = Mathf.Lerp(color3.a, 1f, Time.deltaTime * WorldMapTween.TWEEN_RATE * 0.7f);
-                    component3.color = color3;
+                    UIWidget widget = this.fadeInMap.GetComponent<UIWidget>();
+                    Color color = widget.color;
+                    color.a = Mathf.Lerp(color.a, 1f, Time.deltaTime * WorldMapTween.TWEEN_RATE * 0.7f);
+                    widget.color = color;
                 }
                 else
                 {
-                    UIWidget component4 = this.fadeInMap.GetComponent<UIWidget>();
-                    Color color4 = component4.color;
-                    color4.a = 1f;
-                    component4.color = color4;
+                    UIWidget widget = this.fadeInMap.GetComponent<UIWidget>();
+                    Color color = widget.color;
+                    color.a = 1f;
+                    widget.color = color;
                     this.ResetMapLayers(this.fadeInMap);
                     this.fadeInMap = null;
                     this.onFadeInTweenEnd();
@@ -129,8 +129,8 @@ namespace TorreDor
             WorldMapLayer[] componentsInChildren = map.GetComponentsInChildren<WorldMapLayer>();
             foreach (WorldMapLayer worldMapLayer in componentsInChildren)
             {
-                float num = map.transform.localPosition.x * worldMapLayer.offset_x;
-                worldMapLayer.transform.localPosition = new Vector3(worldMapLayer.initPostion.x + num, worldMapLayer.initPostion.y, worldMapLayer.initPostion.z);
+                float offsetX = map.transform.localPosition.x * worldMapLayer.offset_x;
+                worldMapLayer.transform.localPosition = new Vector3(worldMapLayer.initPostion.x + offsetX, worldMapLayer.initPostion.y, worldMapLayer.initPostion.z);
             }
         }
 
@@ -168,10 +168,10 @@ namespace TorreDor
         {
             try
             {
-                UIWidget component = map.GetComponent<UIWidget>();
-                Color color = component.color;
+                UIWidget widget = map.GetComponent<UIWidget>();
+                Color color = widget.color;
                 color.a = 0f;
-                component.color = color;
+                widget.color = color;
                 float x = (this.direction <= 0) ? WorldMapTween.TWEEN_SPAN : -200f;
                 map.transform.localPosition = new Vector3(x, 0f, 0f);
                 this.fadeInTargetPos = Vector3.zero;
@@ -190,12 +190,12 @@ namespace TorreDor
         {
             try
             {
-                UIWidget component = map.GetComponent<UIWidget>();
-                Color color = component.color;
+                UIWidget widget = map.GetComponent<UIWidget>();
+                Color color = widget.color;
                 color.a = 1f;
-                component.color = color;
-                float num = (this.direction <= 0) ? -200f : WorldMapTween.TWEEN_SPAN;
-                this.fadeOutTargetPos = new Vector3(map.transform.localPosition.x + num, 0f, 0f);
+                widget.color = color;
+                float offsetX = (this.direction <= 0) ? -200f : WorldMapTween.TWEEN_SPAN;
+                this.fadeOutTargetPos = new Vector3(map.transform.localPosition.x + offsetX, 0f, 0f);
                 this.fadeOutMap = map;
             }
             catch (Exception)
