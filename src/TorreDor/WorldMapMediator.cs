@@ -462,14 +462,14 @@ namespace TorreDor
 
             if (!string.IsNullOrEmpty(user.officialRankReward) && !user.HaveGetOfficialRankReward(user.GetCurrentOfficialRankActivity().over_time.Date.ToString("yyyyMMdd")))
             {
-                string[] array = user.officialRankReward.Split('&');
+                string[] rewardParts = user.officialRankReward.Split('&');
                 string oneday = ModelInstance.Instance.pitayaService.nowDate.ToString("yyyyMMdd");
-                if (oneday.CompareTo(array[1]) > 0 || ( oneday.CompareTo(array[1]) == 0 && ModelInstance.Instance.pitayaService.nowDate.Hour >= user.GetCurrentOfficialRankActivity().over_time.Hour))
+                if (oneday.CompareTo(rewardParts[1]) > 0 || ( oneday.CompareTo(rewardParts[1]) == 0 && ModelInstance.Instance.pitayaService.nowDate.Hour >= user.GetCurrentOfficialRankActivity().over_time.Hour))
                 {
-                    if (!string.IsNullOrEmpty(array[0]))
+                    if (!string.IsNullOrEmpty(rewardParts[0]))
                     {
-                        string[] array2 = array[0].Split(',');
-                        foreach (string mail in array2)
+                        string[] mailIds = rewardParts[0].Split(',');
+                        foreach (string mail in mailIds)
                         {
                             if (!string.IsNullOrEmpty(mail))
                             {
@@ -1232,14 +1232,14 @@ namespace TorreDor
                 int status = result.GetInt("status");
                 if (status == 200)
                 {
-                    int num = result.GetInt("content");
-                    user.curContinousLoginDay = num;
+                    int loginDays = result.GetInt("content");
+                    user.curContinousLoginDay = loginDays;
                     user.isFirstContinousLogin = true;
                 }
                 else if (status == 201)
                 {
-                    int num = result.GetInt("content");
-                    user.curContinousLoginDay = num;
+                    int loginDays = result.GetInt("content");
+                    user.curContinousLoginDay = loginDays;
                     user.isFirstContinousLogin = false;
                 }
             }
