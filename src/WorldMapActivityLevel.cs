@@ -28,39 +28,39 @@ public class WorldMapActivityLevel : WorldMapActivity
 		base.refreshActivity(pitayaService, activityConfig, userService, view, newActivityConfigList);
 		List<GameObject> currentEventWorldMaps = view.GetCurrentEventWorldMaps();
 		int maxShowMapCount = ModelInstance.Instance.acitivtyConfigService.GetMaxShowMapCount();
-		int num = ((maxShowMapCount >= currentEventWorldMaps.Count) ? currentEventWorldMaps.Count : maxShowMapCount);
+		int shownMapCount = ((maxShowMapCount >= currentEventWorldMaps.Count) ? currentEventWorldMaps.Count : maxShowMapCount);
 		List<int> hasBeenGetRewardLevelIDs = GetHasBeenGetRewardLevelIDs(activityConfig.currentEventMapId);
 		List<int> clearedLevelIDConditionLevelIDs = GetClearedLevelIDConditionLevelIDs(activityConfig.currentEventMapId);
-		for (int num2 = num - 1; num2 >= 0; num2--)
+		for (int mapIndex = shownMapCount - 1; mapIndex >= 0; mapIndex--)
 		{
-			Transform transform = currentEventWorldMaps[num2].transform.Find("nodes");
-			Transform transform2 = currentEventWorldMaps[num2].transform.Find("points");
-			for (int num3 = transform.childCount - 1; num3 >= 0; num3--)
+			Transform nodesRoot = currentEventWorldMaps[mapIndex].transform.Find("nodes");
+			Transform pointsRoot = currentEventWorldMaps[mapIndex].transform.Find("points");
+			for (int nodeIndex = nodesRoot.childCount - 1; nodeIndex >= 0; nodeIndex--)
 			{
-				Transform child = transform.GetChild(num3);
-				int num4 = child.name.ToInt(0) + LevelType.EVENT_AREAR_START_LEVEL;
-				if (transform2 != null)
+				Transform child = nodesRoot.GetChild(nodeIndex);
+				int levelID = child.name.ToInt(0) + LevelType.EVENT_AREAR_START_LEVEL;
+				if (pointsRoot != null)
 				{
-					transform2.transform.Find(child.name).gameObject.SetActive(ModelInstance.Instance.user.GetStars(num4 - 1) > 0);
+					pointsRoot.transform.Find(child.name).gameObject.SetActive(ModelInstance.Instance.user.GetStars(levelID - 1) > 0);
 				}
-				bool flag = clearedLevelIDConditionLevelIDs.Contains(num4);
-				bool flag2 = hasBeenGetRewardLevelIDs.Contains(num4);
-				if (flag)
+				bool isClearConditionLevel = clearedLevelIDConditionLevelIDs.Contains(levelID);
+				bool hasGotReward = hasBeenGetRewardLevelIDs.Contains(levelID);
+				if (isClearConditionLevel)
 				{
-					Transform transform3 = child.Find("open");
-					Transform transform4 = child.Find("close");
-					if (null != transform3 && transform4 != null)
+					Transform openNode = child.Find("open");
+					Transform closeNode = child.Find("close");
+					if (null != openNode && closeNode != null)
 					{
-						transform3.gameObject.SetActive(flag2);
-						transform4.gameObject.SetActive(!flag2);
-						if (transform2 != null)
+						openNode.gameObject.SetActive(hasGotReward);
+						closeNode.gameObject.SetActive(!hasGotReward);
+						if (pointsRoot != null)
 						{
-							transform2.transform.Find("star").GetComponent<UISprite>().spriteName = ((!flag2) ? "star_gray" : "star_yellow");
+							pointsRoot.transform.Find("star").GetComponent<UISprite>().spriteName = ((!hasGotReward) ? "star_gray" : "star_yellow");
 						}
 					}
 				}
 			}
-			LongChallengeLevelView componentInChildren = currentEventWorldMaps[num2].transform.GetComponentInChildren<LongChallengeLevelView>();
+			LongChallengeLevelView componentInChildren = currentEventWorldMaps[mapIndex].transform.GetComponentInChildren<LongChallengeLevelView>();
 			if (null != componentInChildren)
 			{
 				componentInChildren.RefreshView();
@@ -76,18 +76,18 @@ public class WorldMapActivityLevel : WorldMapActivity
 					{
 						continue;
 					}
-					int num5 = 0;
-					for (int num6 = item.startLevelId - 1; num6 < item.endLevelId; num6++)
+					int clearedCount = 0;
+					for (int levelIndex = item.startLevelId - 1; levelIndex < item.endLevelId; levelIndex++)
 					{
-						if (ModelInstance.Instance.user.GetStars(num6) <= 0)
+						if (ModelInstance.Instance.user.GetStars(levelIndex) <= 0)
 						{
 							break;
 						}
-						num5++;
+						clearedCount++;
 					}
-					if (num5 < item.endLevelId - item.startLevelId + 1)
+					if (clearedCount < item.endLevelId - item.startLevelId + 1)
 					{
-						ModelInstance.Instance.user.activityRewardMissionData.SetMissionData(item.id, num5);
+						ModelInstance.Instance.user.activityRewardMissionData.SetMissionData(item.id, clearedCount);
 					}
 					else if (ModelInstance.Instance.user.activityRewardMissionData.GetMissionState(item.id) == 0)
 					{
