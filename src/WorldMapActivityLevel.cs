@@ -122,15 +122,15 @@ public class WorldMapActivityLevel : WorldMapActivity
 		IActivityConfig acitivtyConfigService = ModelInstance.Instance.acitivtyConfigService;
 		IUser user = ModelInstance.Instance.user;
 		int currentEventMapId = acitivtyConfigService.currentEventMapId;
-		int num = 0;
-		int num2 = 0;
+		int clearedLevelCount = 0;
+		int totalStars = 0;
 		for (int i = LevelType.EVENT_AREAR_START_LEVEL; i <= LevelType.EVENT_AREAR_MAX_LEVEL; i++)
 		{
 			int stars = user.GetStars(i);
 			if (stars > 0)
 			{
-				num2 += stars;
-				num++;
+				totalStars += stars;
+				clearedLevelCount++;
 			}
 		}
 		foreach (NewActivityItemConfig item in newActivityConfigList.GetConfigListByActivityId(currentEventMapId))
@@ -138,9 +138,9 @@ public class WorldMapActivityLevel : WorldMapActivity
 			switch (item.type)
 			{
 			case 1:
-				if (num < item.levelCount)
+				if (clearedLevelCount < item.levelCount)
 				{
-					user.activityRewardMissionData.SetMissionData(item.id, num);
+					user.activityRewardMissionData.SetMissionData(item.id, clearedLevelCount);
 				}
 				else if (user.activityRewardMissionData.GetMissionState(item.id) == 0)
 				{
@@ -156,12 +156,12 @@ public class WorldMapActivityLevel : WorldMapActivity
 						{
 							break;
 						}
-						List<int> list2 = new List<int>();
-						for (int num5 = item.startLevelId - 1; num5 < item.endLevelId; num5++)
+						List<int> serialLevelIndices = new List<int>();
+						for (int levelIndex = item.startLevelId - 1; levelIndex < item.endLevelId; levelIndex++)
 						{
-							list2.Add(num5);
+							serialLevelIndices.Add(levelIndex);
 						}
-						int serialLevelState = ModelInstance.Instance.uIState.serialLevel.GetSerialLevelState(list2);
+						int serialLevelState = ModelInstance.Instance.uIState.serialLevel.GetSerialLevelState(serialLevelIndices);
 						if (serialLevelState == 0)
 						{
 							if (user.activityRewardMissionData.GetMissionState(item.id) == 0)
@@ -172,31 +172,31 @@ public class WorldMapActivityLevel : WorldMapActivity
 						}
 						else
 						{
-							int data2 = list2.IndexOf(serialLevelState);
-							user.activityRewardMissionData.SetMissionData(item.id, data2);
+							int serialProgress = serialLevelIndices.IndexOf(serialLevelState);
+							user.activityRewardMissionData.SetMissionData(item.id, serialProgress);
 						}
 					}
 					else
 					{
 						List<string> serialDoneData = user.activityRewardMissionData.GetSerialDoneData(currentEventMapId);
-						List<int> list3 = new List<int>();
-						for (int num6 = item.startLevelId - 1; num6 < item.endLevelId; num6++)
+						List<int> serialLevelIndices = new List<int>();
+						for (int levelIndex = item.startLevelId - 1; levelIndex < item.endLevelId; levelIndex++)
 						{
-							list3.Add(num6);
+							serialLevelIndices.Add(levelIndex);
 						}
-						if (HasEarnedAuto(serialDoneData, item.id, item.preMissionId) && ModelInstance.Instance.uIState.serialLevel.GetSerialLevelState(list3) == 0)
+						if (HasEarnedAuto(serialDoneData, item.id, item.preMissionId) && ModelInstance.Instance.uIState.serialLevel.GetSerialLevelState(serialLevelIndices) == 0)
 						{
 							user.activityRewardMissionData.SetMissionState(item.id, 2);
 							Debug.Log("~~~~~worldmapactivity 第二天");
 						}
-						else if (ModelInstance.Instance.uIState.serialLevel.IsFirstSerialLevelClear(list3[0]))
+						else if (ModelInstance.Instance.uIState.serialLevel.IsFirstSerialLevelClear(serialLevelIndices[0]))
 						{
 							user.activityRewardMissionData.SetMissionData(item.id, 0);
 						}
 						else
 						{
-							int serialLevelState2 = ModelInstance.Instance.uIState.serialLevel.GetSerialLevelState(list3);
-							if (serialLevelState2 == 0)
+							int serialLevelState = ModelInstance.Instance.uIState.serialLevel.GetSerialLevelState(serialLevelIndices);
+							if (serialLevelState == 0)
 							{
 								if (user.activityRewardMissionData.GetMissionState(item.id) == 0)
 								{
@@ -214,25 +214,25 @@ public class WorldMapActivityLevel : WorldMapActivity
 							}
 							else
 							{
-								int data = list3.IndexOf(serialLevelState2);
-								user.activityRewardMissionData.SetMissionData(item.id, data);
+								int serialProgress = serialLevelIndices.IndexOf(serialLevelState);
+								user.activityRewardMissionData.SetMissionData(item.id, serialProgress);
 							}
 						}
 					}
 				}
 				else if (!LevelType.IsLongChallengeLevel(item.startLevelId))
 				{
-					int num4 = 0;
-					for (int num7 = item.startLevelId - 1; num7 < item.endLevelId; num7++)
+					int starredLevelCount = 0;
+					for (int levelIndex = item.startLevelId - 1; levelIndex < item.endLevelId; levelIndex++)
 					{
-						if (user.GetStars(num7) > 0)
+						if (user.GetStars(levelIndex) > 0)
 						{
-							num4++;
+							starredLevelCount++;
 						}
 					}
-					if (num4 < item.endLevelId - item.startLevelId + 1)
+					if (starredLevelCount < item.endLevelId - item.startLevelId + 1)
 					{
-						user.activityRewardMissionData.SetMissionData(item.id, num4);
+						user.activityRewardMissionData.SetMissionData(item.id, starredLevelCount);
 					}
 					else if (user.activityRewardMissionData.GetMissionState(item.id) == 0)
 					{
@@ -241,9 +241,9 @@ public class WorldMapActivityLevel : WorldMapActivity
 				}
 				break;
 			case 4:
-				if (num2 < item.star)
+				if (totalStars < item.star)
 				{
-					user.activityRewardMissionData.SetMissionData(item.id, num2);
+					user.activityRewardMissionData.SetMissionData(item.id, totalStars);
 				}
 				else if (user.activityRewardMissionData.GetMissionState(item.id) == 0)
 				{
@@ -259,15 +259,15 @@ public class WorldMapActivityLevel : WorldMapActivity
 		List<NewActivityItemConfig> configListByActivityIdForRewardCount = newActivityConfigList.GetConfigListByActivityIdForRewardCount(currentEventMapId);
 		List<NewActivityItemConfig> configListByActivityRewardConfigs = newActivityConfigList.GetConfigListByActivityRewardConfigs(currentEventMapId);
 		int doneMissionNum = user.activityRewardMissionData.GetDoneMissionNum(configListByActivityIdForRewardCount);
-		foreach (NewActivityItemConfig item2 in configListByActivityRewardConfigs)
+		foreach (NewActivityItemConfig rewardConfig in configListByActivityRewardConfigs)
 		{
-			if (doneMissionNum < item2.rewardCount)
+			if (doneMissionNum < rewardConfig.rewardCount)
 			{
-				user.activityRewardMissionData.SetMissionData(item2.id, doneMissionNum);
+				user.activityRewardMissionData.SetMissionData(rewardConfig.id, doneMissionNum);
 			}
-			else if (user.activityRewardMissionData.GetMissionState(item2.id) == 0)
+			else if (user.activityRewardMissionData.GetMissionState(rewardConfig.id) == 0)
 			{
-				user.activityRewardMissionData.SetMissionData(item2.id, 1000001);
+				user.activityRewardMissionData.SetMissionData(rewardConfig.id, 1000001);
 			}
 		}
 	}
@@ -275,21 +275,21 @@ public class WorldMapActivityLevel : WorldMapActivity
 	private bool HasEarnedAuto(List<string> record, int missionid, int preid)
 	{
 		bool result = false;
-		List<string> list = new List<string>();
-		foreach (string item in record)
+		List<string> doneDates = new List<string>();
+		foreach (string recordEntry in record)
 		{
-			if (item.StartsWith(missionid + "_"))
+			if (recordEntry.StartsWith(missionid + "_"))
 			{
-				list.Add(item.Substring(item.IndexOf('_') + 1));
+				doneDates.Add(recordEntry.Substring(recordEntry.IndexOf('_') + 1));
 			}
 		}
-		if (list.Count == 0)
+		if (doneDates.Count == 0)
 		{
 			return false;
 		}
-		foreach (string item2 in list)
+		foreach (string doneDate in doneDates)
 		{
-			if (item2.CompareTo(DateTime.Now.ToString("yyyy-MM-dd")) >= 0)
+			if (doneDate.CompareTo(DateTime.Now.ToString("yyyy-MM-dd")) >= 0)
 			{
 				result = true;
 				break;
