@@ -308,67 +308,67 @@ public class WorldMapActivityLevel : WorldMapActivity
 
 	private List<ActivityConfig.ActivityMapData.PopupCondition> GetPopupCleardConditions()
 	{
-		List<ActivityConfig.ActivityMapData.PopupCondition> list = new List<ActivityConfig.ActivityMapData.PopupCondition>();
+		List<ActivityConfig.ActivityMapData.PopupCondition> clearedConditions = new List<ActivityConfig.ActivityMapData.PopupCondition>();
 		IActivityConfig acitivtyConfigService = ModelInstance.Instance.acitivtyConfigService;
 		IUser user = ModelInstance.Instance.user;
 		int currentEventMapId = acitivtyConfigService.currentEventMapId;
 		List<string> hasBeenClearedPopupIDs = GetHasBeenClearedPopupIDs(currentEventMapId);
 		ActivityConfig.ActivityMapData activityMapDataByID = acitivtyConfigService.GetActivityMapDataByID(currentEventMapId);
-		int num = 0;
-		int num2 = 0;
+		int clearedLevelCount = 0;
+		int totalStars = 0;
 		for (int i = LevelType.EVENT_AREAR_START_LEVEL; i <= LevelType.EVENT_AREAR_MAX_LEVEL; i++)
 		{
 			int stars = user.GetStars(i);
 			if (stars > 0)
 			{
-				num2 += stars;
-				num++;
+				totalStars += stars;
+				clearedLevelCount++;
 			}
 		}
-		foreach (KeyValuePair<string, ActivityConfig.ActivityMapData.PopupCondition> popupCondition2 in activityMapDataByID.popupConditions)
+		foreach (KeyValuePair<string, ActivityConfig.ActivityMapData.PopupCondition> popupConditionEntry in activityMapDataByID.popupConditions)
 		{
-			ActivityConfig.ActivityMapData.PopupCondition value = popupCondition2.Value;
-			int num3 = 0;
-			int num4 = 0;
-			string text = value.popupID.ToString();
+			ActivityConfig.ActivityMapData.PopupCondition value = popupConditionEntry.Value;
+			int metConditionCount = 0;
+			int conditionCount = 0;
+			string popupKey = value.popupID.ToString();
 			if (value.IsPopupConditionType(ActivityConfig.ActivityMapData.PopupCondition.ConditionType.CleardLevelIDRange) && LevelType.IsSerialLevel(value.clearedLevelIDRangeMin - 1))
 			{
-				text += DateTime.Now.ToString("yyyy-MM-dd");
+				popupKey += DateTime.Now.ToString("yyyy-MM-dd");
 			}
-			if (hasBeenClearedPopupIDs.Contains(text))
+			if (hasBeenClearedPopupIDs.Contains(popupKey))
 			{
 				continue;
 			}
 			if (value.IsPopupConditionType(ActivityConfig.ActivityMapData.PopupCondition.ConditionType.ClearedLevelCount))
 			{
-				if (value.clearedLevelCount <= num)
+				if (value.clearedLevelCount <= clearedLevelCount)
 				{
-					num3++;
+					metConditionCount++;
 				}
-				num4++;
+				conditionCount++;
 			}
 			if (value.IsPopupConditionType(ActivityConfig.ActivityMapData.PopupCondition.ConditionType.CollectionStarsCount))
 			{
-				if (value.collectionStarsCount <= num2)
+				if (value.collectionStarsCount <= totalStars)
 				{
-					num3++;
+					metConditionCount++;
 				}
-				num4++;
+				conditionCount++;
 			}
 			if (value.IsPopupConditionType(ActivityConfig.ActivityMapData.PopupCondition.ConditionType.CleardLevelIDRange))
 			{
 				if (IsClearedAllLevelByRange(value, value.clearedLevelIDRangeMin, value.clearedLevelIDRangeMax))
 				{
-					num3++;
+					metConditionCount++;
 				}
-				num4++;
+				conditionCount++;
 			}
-			if (num4 > 0 && num4 == num3)
+			if (conditionCount > 0 && conditionCount == metConditionCount)
 			{
-				list.Add(value);
+				clearedConditions.Add(value);
 			}
 		}
-		return list;
+		return clearedConditions;
 	}
 
 	private void OpenPopupViewWithPopupConditions(List<ActivityConfig.ActivityMapData.PopupCondition> conditions, ManagedViewEventSignal managedViewEvent, IUIState uiState)
