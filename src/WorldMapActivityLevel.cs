@@ -431,9 +431,9 @@ public class WorldMapActivityLevel : WorldMapActivity
 
 	private void AddDirectPopupReward(List<string> rewardID)
 	{
-		foreach (string item in rewardID)
+		foreach (string rewardIDText in rewardID)
 		{
-			if (int.TryParse(item, out var result))
+			if (int.TryParse(rewardIDText, out var result))
 			{
 				IReward itemByID = ModelInstance.Instance.rewardDic.GetItemByID(result);
 				OnReceiveAwardWithConfirm(itemByID);
@@ -458,61 +458,61 @@ public class WorldMapActivityLevel : WorldMapActivity
 		IBuyBoostsEnvironment buyBoostsEnvironment = ModelInstance.Instance.buyBoostsEnvironment;
 		BuyBoostsSignal buyBoost = ModelInstance.Instance.buyBoost;
 		IBoostPurchase boostPurchase = ModelInstance.Instance.boostPurchase;
-		int num = reward.num;
-		if (num < 0)
+		int rewardAmount = reward.num;
+		if (rewardAmount < 0)
 		{
-			num = -num;
+			rewardAmount = -rewardAmount;
 		}
 		if (reward.type == 0)
 		{
-			if (num > 999)
+			if (rewardAmount > 999)
 			{
-				num = 999;
+				rewardAmount = 999;
 			}
-			ResultData resultData = user.HandleCurrency(num, false, "MailR" + reward.id, 1L);
+			ResultData resultData = user.HandleCurrency(rewardAmount, false, "MailR" + reward.id, 1L);
 			pitayaService.syncEcnomicLaw(resultData, "MailR" + reward.id);
 		}
 		else if (reward.type == 1)
 		{
-			user.energy += num;
+			user.energy += rewardAmount;
 		}
 		else if (reward.type == 4)
 		{
-			user.friendPoint += num;
+			user.friendPoint += rewardAmount;
 		}
 		else if (reward.type == 5)
 		{
-			user.friendPoint += num;
+			user.friendPoint += rewardAmount;
 		}
 		else if (reward.type == 2)
 		{
-			ResultData resultData2 = user.HandleCoin(0, 0, num);
-			pitayaService.syncEcnomicLaw(resultData2, "MailR" + reward.id);
+			ResultData resultData = user.HandleCoin(0, 0, rewardAmount);
+			pitayaService.syncEcnomicLaw(resultData, "MailR" + reward.id);
 		}
 		else if (reward.type == 3)
 		{
-			user.gachaData.gachaTicket += num;
+			user.gachaData.gachaTicket += rewardAmount;
 		}
 		else if (Reward.IsSpecialTicket(reward.type))
 		{
-			user.gachaData.AddSpeiciTicket(reward.type, num);
+			user.gachaData.AddSpeiciTicket(reward.type, rewardAmount);
 		}
 		else if (reward.type == 21 || reward.type == 81 || reward.type == 78)
 		{
-			user.eventShopData.AddEventCurrency(reward.type, num);
+			user.eventShopData.AddEventCurrency(reward.type, rewardAmount);
 			updateEventCurrency.Dispatch();
 		}
 		else if (reward.type == 7)
 		{
-			user.add_heart_limit += num;
+			user.add_heart_limit += rewardAmount;
 		}
 		else if (reward.type == 9)
 		{
-			user.avatarHeart += num;
+			user.avatarHeart += rewardAmount;
 		}
 		else if (reward.type == 10)
 		{
-			user.reviveTicket += num;
+			user.reviveTicket += rewardAmount;
 		}
 		else if (RewardHelper.IsInfiniteHeart(reward.type))
 		{
@@ -533,7 +533,7 @@ public class WorldMapActivityLevel : WorldMapActivity
 			commonConfirmContext.Reset();
 			commonConfirmContext.descLabel = localizationService.GetText(reward.desc_key);
 			commonConfirmContext.icon = reward.icon;
-			commonConfirmContext.num = num;
+			commonConfirmContext.num = rewardAmount;
 			commonConfirmContext.btnLabel = localizationService.GetText("code_ok");
 			commonConfirmContext.state = 1;
 			managedViewEvent.Dispatch("!ShowCommonView");
@@ -548,25 +548,25 @@ public class WorldMapActivityLevel : WorldMapActivity
 			commonConfirmContext.Reset();
 			commonConfirmContext.descLabel = localizationService.GetText(reward.desc_key);
 			commonConfirmContext.icon = reward.icon;
-			commonConfirmContext.num = num;
+			commonConfirmContext.num = rewardAmount;
 			commonConfirmContext.btnLabel = localizationService.GetText("code_ok");
 			commonConfirmContext.state = 1;
 			managedViewEvent.Dispatch("!ShowCommonView");
 		}
 		else if (reward.type == 8)
 		{
-			int num2 = int.Parse(reward.item);
+			int avatarItemID = int.Parse(reward.item);
 			List<int> allItems = user.gachaData.GetAllItems();
-			if (num2 > 0 && !allItems.Contains(num2))
+			if (avatarItemID > 0 && !allItems.Contains(avatarItemID))
 			{
-				int themeIDByID = gachaItemDic.GetThemeIDByID(num2);
+				int themeIDByID = gachaItemDic.GetThemeIDByID(avatarItemID);
 				if (themeIDByID >= 0)
 				{
-					user.gachaData.AddGachaItemOfPool(themeIDByID, num2);
+					user.gachaData.AddGachaItemOfPool(themeIDByID, avatarItemID);
 				}
 				else
 				{
-					Debug.LogError("Mail avatar item has no pool ,item id is " + num2);
+					Debug.LogError("Mail avatar item has no pool ,item id is " + avatarItemID);
 				}
 			}
 		}
@@ -574,7 +574,7 @@ public class WorldMapActivityLevel : WorldMapActivity
 		{
 			buyBoostsEnvironment.completeHandler = null;
 			boostPurchase.type = (BoostType)reward.type;
-			buyBoost.Dispatch(num, false);
+			buyBoost.Dispatch(rewardAmount, false);
 		}
 		saveUser.Dispatch(false);
 		if (showConfirm)
@@ -582,7 +582,7 @@ public class WorldMapActivityLevel : WorldMapActivity
 			commonConfirmContext.Reset();
 			commonConfirmContext.descLabel = localizationService.GetText(reward.desc_key);
 			commonConfirmContext.icon = reward.icon;
-			commonConfirmContext.num = num;
+			commonConfirmContext.num = rewardAmount;
 			commonConfirmContext.btnLabel = localizationService.GetText("code_ok");
 			commonConfirmContext.state = 1;
 			managedViewEvent.Dispatch("!ShowCommonView");
