@@ -637,18 +637,18 @@ public class WorldMapActivityLevel : WorldMapActivity
 				value = new List<string>();
 				user.mapActivityPopupIDs.Add(acitivtyConfigService.currentEventMapId, value);
 			}
-			string text = popupCondition.popupID.ToString();
+			string popupKey = popupCondition.popupID.ToString();
 			if (popupCondition.IsPopupConditionType(ActivityConfig.ActivityMapData.PopupCondition.ConditionType.CleardLevelIDRange) && LevelType.IsSerialLevel(popupCondition.clearedLevelIDRangeMin - 1))
 			{
-				text += DateTime.Now.ToString("yyyy-MM-dd");
+				popupKey += DateTime.Now.ToString("yyyy-MM-dd");
 			}
-			if (value.Contains(text))
+			if (value.Contains(popupKey))
 			{
 				Debug.LogError("WorldMapActivityLevel SavePopupConditionsToUserData error: has added popup id=" + popupCondition.popupID);
 			}
 			else
 			{
-				value.Add(text);
+				value.Add(popupKey);
 			}
 		}
 		ModelInstance.Instance.saveUser.Dispatch(false);
@@ -668,34 +668,34 @@ public class WorldMapActivityLevel : WorldMapActivity
 	{
 		IActivityConfig acitivtyConfigService = ModelInstance.Instance.acitivtyConfigService;
 		_ = ModelInstance.Instance.user;
-		List<int> list = new List<int>();
+		List<int> rewardLevelIDs = new List<int>();
 		List<string> hasBeenClearedPopupIDs = GetHasBeenClearedPopupIDs(activityType);
 		for (int i = 0; i < hasBeenClearedPopupIDs.Count; i++)
 		{
 			ActivityConfig.ActivityMapData.PopupCondition popupConditionInfo = acitivtyConfigService.GetPopupConditionInfo(activityType, hasBeenClearedPopupIDs[i]);
 			if (popupConditionInfo != null && popupConditionInfo.IsPopupConditionType(ActivityConfig.ActivityMapData.PopupCondition.ConditionType.CleardLevelIDRange) && IsClearedAllLevelByRange(popupConditionInfo, popupConditionInfo.clearedLevelIDRangeMin, popupConditionInfo.clearedLevelIDRangeMax))
 			{
-				list.Add(popupConditionInfo.clearedLevelIDRangeMax);
+				rewardLevelIDs.Add(popupConditionInfo.clearedLevelIDRangeMax);
 			}
 		}
-		return list;
+		return rewardLevelIDs;
 	}
 
 	private List<int> GetClearedLevelIDConditionLevelIDs(int activityType)
 	{
-		List<int> list = new List<int>();
+		List<int> levelIDs = new List<int>();
 		Dictionary<string, ActivityConfig.ActivityMapData.PopupCondition> popupConditionsInfo = ModelInstance.Instance.acitivtyConfigService.GetPopupConditionsInfo(activityType);
 		if (popupConditionsInfo != null)
 		{
-			foreach (KeyValuePair<string, ActivityConfig.ActivityMapData.PopupCondition> item in popupConditionsInfo)
+			foreach (KeyValuePair<string, ActivityConfig.ActivityMapData.PopupCondition> popupConditionEntry in popupConditionsInfo)
 			{
-				if (item.Value.IsPopupConditionType(ActivityConfig.ActivityMapData.PopupCondition.ConditionType.CleardLevelIDRange))
+				if (popupConditionEntry.Value.IsPopupConditionType(ActivityConfig.ActivityMapData.PopupCondition.ConditionType.CleardLevelIDRange))
 				{
-					list.Add(item.Value.clearedLevelIDRangeMax);
+					levelIDs.Add(popupConditionEntry.Value.clearedLevelIDRangeMax);
 				}
 			}
 		}
-		return list;
+		return levelIDs;
 	}
 
 	private bool IsClearedAllLevelByRange(ActivityConfig.ActivityMapData.PopupCondition conditionInfo, int minLevelID, int maxLevelID)
