@@ -855,12 +855,12 @@ namespace TorreDor
 
         private void OnSetAnnouncementPanel(GameObject announcementGrid, AnnouncementItem announcementItem)
         {
-            GameObject annItem = NGUITools.AddChild(announcementGrid.gameObject, announcementItem.gameObject);
+            GameObject themeAnnouncement = NGUITools.AddChild(announcementGrid.gameObject, announcementItem.gameObject);
             int height = 0;
-            height += annItem.GetComponent<AnnouncementItem>().InitItem(true, avatarItemDic, height);
+            height += themeAnnouncement.GetComponent<AnnouncementItem>().InitItem(true, avatarItemDic, height);
 
-            GameObject annItem2 = NGUITools.AddChild(announcementGrid.gameObject, announcementItem.gameObject);
-            height += annItem2.GetComponent<AnnouncementItem>().InitItem(false, avatarItemDic, height);
+            GameObject itemAnnouncement = NGUITools.AddChild(announcementGrid.gameObject, announcementItem.gameObject);
+            height += itemAnnouncement.GetComponent<AnnouncementItem>().InitItem(false, avatarItemDic, height);
         }
     }
 }
