@@ -410,26 +410,25 @@ namespace TorreDor
 			}
 			// The next lines turn the scroll panel's clip region into corner points and publish
 			// them as the global shader vector clipRange. NGUI's finalClipRegion holds centre x, y
-			// and size z, w, so zero becomes the top-left corner and zero2 the bottom-right
-			// corner.
-			Vector3 zero = Vector3.zero;
-			Vector3 zero2 = Vector3.zero;
-			zero.x = this.scrollView.panel.finalClipRegion.x - this.scrollView.panel.finalClipRegion.z / 2f;
-			zero.y = this.scrollView.panel.finalClipRegion.y + this.scrollView.panel.finalClipRegion.w / 2f;
-			zero2.x = this.scrollView.panel.finalClipRegion.x + this.scrollView.panel.finalClipRegion.z / 2f;
-			zero2.y = this.scrollView.panel.finalClipRegion.y - this.scrollView.panel.finalClipRegion.w / 2f;
+			// and size z, w, from which the topLeft and bottomRight corners are worked out.
+			Vector3 topLeft = Vector3.zero;
+			Vector3 bottomRight = Vector3.zero;
+			topLeft.x = this.scrollView.panel.finalClipRegion.x - this.scrollView.panel.finalClipRegion.z / 2f;
+			topLeft.y = this.scrollView.panel.finalClipRegion.y + this.scrollView.panel.finalClipRegion.w / 2f;
+			bottomRight.x = this.scrollView.panel.finalClipRegion.x + this.scrollView.panel.finalClipRegion.z / 2f;
+			bottomRight.y = this.scrollView.panel.finalClipRegion.y - this.scrollView.panel.finalClipRegion.w / 2f;
 			// Both corners shift by the scroll view's local position and by fixed offsets of -100
 			// and -180. A region centred at 0,0 with size 600×800 and a local position of 0,0
 			// gives (-400, 220, 200, -580).
-			Vector4 vector = new Vector4(zero.x + this.scrollView.transform.localPosition.x - 100f, zero.y + this.scrollView.transform.localPosition.y - 180f, zero2.x + this.scrollView.transform.localPosition.x - 100f, zero2.y + this.scrollView.transform.localPosition.y - 180f);
+			Vector4 clipRange = new Vector4(topLeft.x + this.scrollView.transform.localPosition.x - 100f, topLeft.y + this.scrollView.transform.localPosition.y - 180f, bottomRight.x + this.scrollView.transform.localPosition.x - 100f, bottomRight.y + this.scrollView.transform.localPosition.y - 180f);
 			// Scales by the root scale and by the scale of the scroll view's fourth ancestor, so
 			// the scroll view must have at least four parents above it; a shorter chain throws.
-			vector = this.scrollView.transform.root.localScale.x * this.scrollView.transform.parent.parent.parent.parent.localScale.x * vector;
-			Debug.Log("pos = " + vector);
+			clipRange = this.scrollView.transform.root.localScale.x * this.scrollView.transform.parent.parent.parent.parent.localScale.x * clipRange;
+			Debug.Log("pos = " + clipRange);
 			// Both x values move by 2000, so the example above becomes (1600, 220, 2200, -580) at
 			// scale 1.
-			vector = new Vector4(2000f, 0f, 2000f, 0f) + vector;
-			Shader.SetGlobalVector("clipRange", vector);
+			clipRange = new Vector4(2000f, 0f, 2000f, 0f) + clipRange;
+			Shader.SetGlobalVector("clipRange", clipRange);
 			this.tabGrid.Reposition();
 		}
 
