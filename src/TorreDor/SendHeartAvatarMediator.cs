@@ -501,41 +501,41 @@ namespace TorreDor
 
 		private void RefreshAdView()
 		{
-			DateTime dateTime = pitaya.serverDate.AddSeconds(Time.realtimeSinceStartup - pitaya.gameTimeOfLastSynServer);
+			DateTime serverNow = pitaya.serverDate.AddSeconds(Time.realtimeSinceStartup - pitaya.gameTimeOfLastSynServer);
 			IAdConfig adConfig = adConfigDic.GetAdConfig(5);
 			if (string.IsNullOrEmpty(user.lastVedioAdDateTimeGacha))
 			{
-				view.SetVedioAdActive(true, dateTime, dateTime, false);
+				view.SetVedioAdActive(true, serverNow, serverNow, false);
 				return;
 			}
-			DateTime dateTime2 = pitaya.serverDate.AddDays(-2.0);
+			DateTime lastAdTime = pitaya.serverDate.AddDays(-2.0);
 			try
 			{
-				dateTime2 = DateTime.Parse(user.lastVedioAdDateTimeGacha);
+				lastAdTime = DateTime.Parse(user.lastVedioAdDateTimeGacha);
 			}
 			catch (Exception)
 			{
 			}
-			if (dateTime.ToString("yyyyMMdd") == dateTime2.ToString("yyyyMMdd"))
+			if (serverNow.ToString("yyyyMMdd") == lastAdTime.ToString("yyyyMMdd"))
 			{
 				if (user.lastVedioAdTimesGacha >= adConfig.times)
 				{
-					view.SetVedioAdActive(false, dateTime, dateTime, true);
+					view.SetVedioAdActive(false, serverNow, serverNow, true);
 					return;
 				}
-				DateTime dateTime3 = dateTime2.AddSeconds(adConfig.interval);
-				if (dateTime >= dateTime3)
+				DateTime nextAdTime = lastAdTime.AddSeconds(adConfig.interval);
+				if (serverNow >= nextAdTime)
 				{
-					view.SetVedioAdActive(true, dateTime, dateTime, false);
+					view.SetVedioAdActive(true, serverNow, serverNow, false);
 				}
 				else
 				{
-					view.SetVedioAdActive(true, dateTime, dateTime3, false);
+					view.SetVedioAdActive(true, serverNow, nextAdTime, false);
 				}
 			}
-			else if (dateTime < dateTime2)
+			else if (serverNow < lastAdTime)
 			{
-				view.SetVedioAdActive(false, dateTime, dateTime, true);
+				view.SetVedioAdActive(false, serverNow, serverNow, true);
 			}
 			else
 			{
@@ -544,7 +544,7 @@ namespace TorreDor
 				{
 					saveUser.Dispatch(false);
 				}, 0.2f);
-				view.SetVedioAdActive(true, dateTime, dateTime, false);
+				view.SetVedioAdActive(true, serverNow, serverNow, false);
 			}
 		}
 	}
