@@ -37,7 +37,7 @@ namespace TorreDor
 				int index = affectedIndices[i];
 				IList<Entity> itemsAt = board.GetItemsAt(index);
 				int j = 0;
-				for (int count2 = itemsAt.Count; j < count2; j++)
+				for (int itemCount = itemsAt.Count; j < itemCount; j++)
 				{
 					Entity entity = itemsAt[j];
 					if (!entity.HasComponent(CId.Empty))
@@ -65,7 +65,7 @@ namespace TorreDor
 			}
 			indexDistances.Sort((IndexDistance a, IndexDistance b) => a.distance.CompareTo(b.distance));
 			int j = 0;
-			for (int count2 = indexDistances.Count; j < count2; j++)
+			for (int distanceCount = indexDistances.Count; j < distanceCount; j++)
 			{
 				IndexDistance indexDistance = indexDistances[j];
 				indices[j] = indexDistance.index;
