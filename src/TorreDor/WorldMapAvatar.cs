@@ -115,16 +115,16 @@ namespace TorreDor
         {
             string path = "Prefabs/DHead/DHead_" + head_id.ToString();
 
-            var obj = UnityEngine.Object.Instantiate(ResourcesEx.LoadResourcesOrLocal(path) as GameObject);
-            obj.transform.SetParent(parent);
-            obj.transform.localPosition = Vector3.zero;
-            obj.transform.localScale = Vector3.one;
-            obj.gameObject.SetActive(true);
-            obj.name = head_id.ToString();
+            var avatarHead = UnityEngine.Object.Instantiate(ResourcesEx.LoadResourcesOrLocal(path) as GameObject);
+            avatarHead.transform.SetParent(parent);
+            avatarHead.transform.localPosition = Vector3.zero;
+            avatarHead.transform.localScale = Vector3.one;
+            avatarHead.gameObject.SetActive(true);
+            avatarHead.name = head_id.ToString();
             try
             {
-                var ske = obj.GetComponent<Spine.Unity.SkeletonAnimation>();
-                var mesh = obj.GetComponent<MeshRenderer>();
+                var ske = avatarHead.GetComponent<Spine.Unity.SkeletonAnimation>();
+                var mesh = avatarHead.GetComponent<MeshRenderer>();
                 mesh.sortingLayerName = "Default";
                 mesh.sortingOrder = 35;
                 ske.state.SetAnimation(0, "icon_animation", loop: true);
