@@ -23,15 +23,15 @@ namespace TorreDor
 
 		public void AddEffectPrefabToCache()
 		{
-			Transform transform = null;
+			Transform prefabTransform = null;
 			for(int i = 0; i < activatedEffects.Count; i++)
             {
 				for(int li = 0; li < activatedEffects[i].list.Count; li++)
                 {
-					transform = activatedEffects[i].list[li].transform;
-					if (transform.GetComponent<EffectView>().IsCached)
+					prefabTransform = activatedEffects[i].list[li].transform;
+					if (prefabTransform.GetComponent<EffectView>().IsCached)
 					{
-						GamePool.instance.AddPrefab(transform);
+						GamePool.instance.AddPrefab(prefabTransform);
 					}
 				}
             }
@@ -54,11 +54,11 @@ namespace TorreDor
 
 				if ((int)itemEvent.id < activatedEffects.Count)
 				{
-					ComponentEffectView.ListContainer list = activatedEffects[(int)itemEvent.id];
-					if (list.list.Count > 0)
+					ComponentEffectView.ListContainer effectContainer = activatedEffects[(int)itemEvent.id];
+					if (effectContainer.list.Count > 0)
 					{
-                        StartCoroutine(DelayEffect(itemEvent, list.list));
-						effectDuration = GetEffectDuration(list.list, itemEvent.options) + itemEvent.delay;
+                        StartCoroutine(DelayEffect(itemEvent, effectContainer.list));
+						effectDuration = GetEffectDuration(effectContainer.list, itemEvent.options) + itemEvent.delay;
 					}
 
 					if (ShouldCleanUpAfterRunning(itemEvent))
@@ -69,8 +69,8 @@ namespace TorreDor
 			}
 			catch (Exception)
 			{
-				var list = activatedEffects[(int)itemEvent.id];
-                Log.Error("ComponentEffectView OnEvent error is active " + this.gameObject.activeInHierarchy + " container " + list.ToString(), "");
+				var effectContainer = activatedEffects[(int)itemEvent.id];
+                Log.Error("ComponentEffectView OnEvent error is active " + this.gameObject.activeInHierarchy + " container " + effectContainer.ToString(), "");
 			}
 
 			return effectDuration;
@@ -169,16 +169,16 @@ namespace TorreDor
 			for(int i = 0; i < ids.Count; i++)
 			{
 				EffectId id = ids[i];
-				GameObject gameObject = _currentEffects[id];
-				if (gameObject != null)
+				GameObject runningEffect = _currentEffects[id];
+				if (runningEffect != null)
 				{
-					if(gameObject.GetComponent<EffectView>().IsCached)
+					if(runningEffect.GetComponent<EffectView>().IsCached)
 					{
-						GamePool.instance.Despawn(gameObject.transform, 0f);
+						GamePool.instance.Despawn(runningEffect.transform, 0f);
 					}
 					else
                     {
-						Destroy(gameObject);
+						Destroy(runningEffect);
                     }
 				}
 
