@@ -29,15 +29,15 @@ namespace TorreDor {
 					continue;
 				}
 
-				Entity item = board.GetItemAt(LayerId.Items, origin);
-				if (!IsMatchable(item, origin)) {
+				Entity originItem = board.GetItemAt(LayerId.Items, origin);
+				if (!IsMatchable(originItem, origin)) {
 					checkedIndices[origin] = true;
 					continue;
 				}
 
 				_potentialCombo.Clear();
 				_matchingNeighbors.Clear();
-				var colorId = item.GetComponent<ItemColor>(CId.ItemColor).id;
+				var colorId = originItem.GetComponent<ItemColor>(CId.ItemColor).id;
 				_matchingNeighbors.Push(origin);
 				while (_matchingNeighbors.Count > 0) {
 					int current = _matchingNeighbors.Pop();
