@@ -820,11 +820,11 @@ namespace TorreDor
         private void OnEntryUnlock()
         {
             int index = levelList.currentLevelIndex;
-            int current = user.maxLevelIndex <= settings.maxLevel - 1 ? user.maxLevelIndex : settings.maxLevel - 1;
-            index = index <= current ? index : current;
+            int maxLevelIndex = user.maxLevelIndex <= settings.maxLevel - 1 ? user.maxLevelIndex : settings.maxLevel - 1;
+            index = index <= maxLevelIndex ? index : maxLevelIndex;
             if (IsPinMapAfterCornerAnim(index))
             {
-                view.UpdateLevelProgress(index, current, user.levelStars.ToArray(), _animateUnlock, user.newLevelIndex, user.newLevelStars, user.max_lock_level);
+                view.UpdateLevelProgress(index, maxLevelIndex, user.levelStars.ToArray(), _animateUnlock, user.newLevelIndex, user.newLevelStars, user.max_lock_level);
                 RefreshAvatarHeart();
                 Loom.QueueOnMainThread(() =>
                 {
