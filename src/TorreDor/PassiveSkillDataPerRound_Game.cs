@@ -99,15 +99,15 @@ namespace TorreDor
 			var itemIds = user.avatarData.GetItemIDOfAvatar(user.avatarData.currentFightAvatarID);
 			if(itemIds != null)
 			{
-				var list = avatarItemDic.GetAvatarGotItems(itemIds);
-				for(int i = 0; i < list.Count; i++)
+				var avatarItems = avatarItemDic.GetAvatarGotItems(itemIds);
+				for(int i = 0; i < avatarItems.Count; i++)
 				{
-					var item = list[i];
-					if(item.skill_type == (int)SkillType.Passive)
+					var avatarItem = avatarItems[i];
+					if(avatarItem.skill_type == (int)SkillType.Passive)
 					{
-						avatarPassiveSkill.Add(item.skill_id);
-						avatarPassiveSkill.Add(item.skill_id_2);
-						avatarPassiveSkill.Add(item.skill_id_3);
+						avatarPassiveSkill.Add(avatarItem.skill_id);
+						avatarPassiveSkill.Add(avatarItem.skill_id_2);
+						avatarPassiveSkill.Add(avatarItem.skill_id_3);
 					}
 				}
 			}
@@ -576,12 +576,12 @@ namespace TorreDor
 		{
 			if(combo.center > 0)
 			{
-				var item = board.GetItemAt(LayerId.Items, combo.center);
-				var color = item.GetComponent<ItemColor>(CId.ItemColor);
+				var centerItem = board.GetItemAt(LayerId.Items, combo.center);
+				var color = centerItem.GetComponent<ItemColor>(CId.ItemColor);
 				if(color == null)
 					return;
 				
-				var bp = item.GetComponent<BoardPosition>(CId.BoardPosition);
+				var bp = centerItem.GetComponent<BoardPosition>(CId.BoardPosition);
 				if(bp == null)
 					return;
 				
@@ -594,7 +594,7 @@ namespace TorreDor
 						return;
 
 					//特殊道具创建在中央，如果本身不需要消除，下次消除时会生成道具
-					initItem.Dispatch(item, buff.param_3, bp.index, new InitItemOptionsVO {
+					initItem.Dispatch(centerItem, buff.param_3, bp.index, new InitItemOptionsVO {
 						initFromLevelData = false
 					});
 				}
@@ -616,9 +616,9 @@ namespace TorreDor
 				{
 					string bomb = GetRandomBomb();
 
-					var item = board.GetItemAt(LayerId.Items, combo.center);
+					var centerItem = board.GetItemAt(LayerId.Items, combo.center);
 					// 特殊道具创建在中央，如果本身不需要消除，下次消除时会生成道具
-					initItem.Dispatch(item, bomb, combo.center, new InitItemOptionsVO{
+					initItem.Dispatch(centerItem, bomb, combo.center, new InitItemOptionsVO{
 						initFromLevelData = false
 					});
 				}
@@ -659,7 +659,7 @@ namespace TorreDor
 		{
 			if(combo.center > 0)
 			{
-				var item = board.GetItemAt(LayerId.Items, combo.center);
+				var centerItem = board.GetItemAt(LayerId.Items, combo.center);
 				if(Random.Range(1,BASE) <=  buff.param_2)
 				{
 					//替换出现炸弹的炸弹类型为空，不出现
@@ -667,7 +667,7 @@ namespace TorreDor
 						return;
 
 					//特殊道具创建在中央，如果本身不需要消除，下次消除时会生成道具
-					initItem.Dispatch(item, buff.param_3, combo.center, new InitItemOptionsVO {
+					initItem.Dispatch(centerItem, buff.param_3, combo.center, new InitItemOptionsVO {
 						initFromLevelData = false
 					});
 				}
