@@ -71,12 +71,12 @@ namespace TorreDor
 			if ( start >= levelStar.Count )
 				return 0;
 			
-			int num = 0;
+			int starCount = 0;
 			for (int i = start; i < levelStar.Count && i < end; i++)
 			{
-				num = num + levelStar[i];
+				starCount = starCount + levelStar[i];
 			}
-			return num;
+			return starCount;
 		}
 
 		protected override void TearDown()
