@@ -160,11 +160,11 @@ namespace TorreDor
                 // The stunned-attack fields stay at zero and null when the boss has no such node.
                 if (json.HasKey(STUNNED_ATTACK_KEY))
                 {
-                    JSONNode obj = json.GetNode(STUNNED_ATTACK_KEY);
-                    bossData.stunned_attack_amount = obj.GetInt(AMOUNT_KEY);
-                    bossData.stunned_attack_interval = obj.GetInt(INTERVAL_KEY);
+                    JSONNode stunnedAttackNode = json.GetNode(STUNNED_ATTACK_KEY);
+                    bossData.stunned_attack_amount = stunnedAttackNode.GetInt(AMOUNT_KEY);
+                    bossData.stunned_attack_interval = stunnedAttackNode.GetInt(INTERVAL_KEY);
                     // Reads the set name under the same key as the top-level spawning sets array.
-                    bossData.stunned_attack_spawingset = obj.GetString(SPAWNING_SETS_KEY);
+                    bossData.stunned_attack_spawingset = stunnedAttackNode.GetString(SPAWNING_SETS_KEY);
                 }
 
                 // The boss is added before its attacks are read; the attacks list is filled
