@@ -30,14 +30,14 @@ namespace TorreDor
         {
             ISkill skill = this.skillDic.getSkillByID( this.companion.skillID );
 
-            int num = skill.param_1;
-            string str = skill.param_3;
+            int hitCount = skill.param_1;
+            string specialType = skill.param_3;
 
             IEnumerable<Entity> itemsWithComponent = this.board.FindItemsWithComponent(LayerId.Items, CId.ItemColor);
             var normalGems = new List<int>();
             this.GetNormalGems(itemsWithComponent, normalGems);
             var normalList = new List<int>();
-            this.AddFlyIndices(normalGems, normalList, num);
+            this.AddFlyIndices(normalGems, normalList, hitCount);
 
             int gemIndex = 0;
             for (int i = 0; i < normalList.Count; i++)
@@ -45,23 +45,23 @@ namespace TorreDor
                 gemIndex = normalList[i];
                 Entity gem = null;
                 gem = this.RemoveItem(gemIndex);
-                if (str == TYPE_BOMB)
+                if (specialType == TYPE_BOMB)
                 {
                     this.itemFactory.InitColorBomb(gem, this.GetMoveStartIndex(), ColorId.Color5);
                 }
-                else if(str == TYPE_BULLET)
+                else if(specialType == TYPE_BULLET)
                 {
                     this.itemFactory.InitColorBullet(gem, this.GetMoveStartIndex(), ColorId.Color4);
                 }
-                else if (str == TYPE_RAINBOW)
+                else if (specialType == TYPE_RAINBOW)
                 {
                     this.itemFactory.InitColorRainbow(gem, this.GetMoveStartIndex(), ColorId.Color0);
                 }
-                else if (str == TYPE_STAR)
+                else if (specialType == TYPE_STAR)
                 {
                     this.itemFactory.InitColorStar(gem, this.GetMoveStartIndex(),ColorId.Color3);
                 }
-                else if (str == TYPE_TRIBULLET)
+                else if (specialType == TYPE_TRIBULLET)
                 {
                     this.itemFactory.InitColorTribullet(gem, this.GetMoveStartIndex(), ColorId.Color2);
                 }
