@@ -30,8 +30,8 @@ namespace TorreDor
             {
                 this.skillType = CompanionTypeId.ColorCollect;
                 Entity initItem = this.board.GetItemAt(LayerId.Items, activatedIndex);
-                ColorId component = initItem.GetComponent<ItemColor>(CId.ItemColor).id;
-                List<int> list = new List<int>();
+                ColorId activatedColor = initItem.GetComponent<ItemColor>(CId.ItemColor).id;
+                List<int> hitIndices = new List<int>();
                 int count = this.board.count;
                 for (int index = 0; index < count; ++index)
                 {
@@ -39,17 +39,17 @@ namespace TorreDor
                     if (itemAt.HasComponent(CId.ItemColor))
                     {
                         ItemColor itemColor = itemAt.GetComponent<ItemColor>(CId.ItemColor);
-                        if (component == itemColor.id)
+                        if (activatedColor == itemColor.id)
                         {
                             this.hitAllLayers.Dispatch(index, false);
-                            list.Add(index);
+                            hitIndices.Add(index);
                         }
                     }
                 }
                 //设置闪电链
-                this.showLightningBoltEffectSignal.Dispatch(ItemEventId.ElectricBolt, initItem, list, component);
+                this.showLightningBoltEffectSignal.Dispatch(ItemEventId.ElectricBolt, initItem, hitIndices, activatedColor);
 
-                this.hitNeighbors.Dispatch(list, false);
+                this.hitNeighbors.Dispatch(hitIndices, false);
             }
         }
 
