@@ -56,12 +56,12 @@ namespace TorreDor
         private string GetReason()
         {
             string reason = "";
-            var list = this.uiFlow.screenStackHistory;
-            if (list != null && list.Count > 0)
+            var screenHistory = this.uiFlow.screenStackHistory;
+            if (screenHistory != null && screenHistory.Count > 0)
             {
-                for (int i = list.Count - 1; i >= 0; i--)
+                for (int i = screenHistory.Count - 1; i >= 0; i--)
                 {
-                    var name = list[i];
+                    var name = screenHistory[i];
                     // Checked in this order, so a name containing both "worldmap" and "extramoves"
                     // yields "World".
                     if (name.ToLower().Contains("worldmap"))
