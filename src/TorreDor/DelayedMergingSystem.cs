@@ -21,12 +21,12 @@ namespace TorreDor
 
         protected override void Process(Entity item)
         {
-            DelayedMerging component = item.GetComponent<DelayedMerging>(CId.DelayedMerging);
-            MergeStep currentStep = component.currentStep;
-            component.currentTime += timeTicker.delta;
+            DelayedMerging delayedMerging = item.GetComponent<DelayedMerging>(CId.DelayedMerging);
+            MergeStep currentStep = delayedMerging.currentStep;
+            delayedMerging.currentTime += timeTicker.delta;
             while (currentStep != null)
             {
-                if (!(component.currentTime >= currentStep.time))
+                if (!(delayedMerging.currentTime >= currentStep.time))
                 {
                     break;
                 }
@@ -56,7 +56,7 @@ namespace TorreDor
                     audioService.Play(AudioId.MergeSupergems);
 
                 }
-                currentStep = component.AdvanceToNextStep();
+                currentStep = delayedMerging.AdvanceToNextStep();
             }
             if (currentStep == null)
             {
