@@ -26,10 +26,10 @@ namespace TorreDor
 			}
 
 			ScreenPosition screenPosition = item.GetComponent<ScreenPosition>(CId.ScreenPosition);
-			int num = moving.targetIndex;
+			int targetIndex = moving.targetIndex;
 			moving.elapsed += (float)timeTicker.delta;
-			float targetScreenX = board.GetScreenX(board.GetGridX(num));
-			float targetScreenY = board.GetScreenY(board.GetGridY(num), board.GetGridX(num));
+			float targetScreenX = board.GetScreenX(board.GetGridX(targetIndex));
+			float targetScreenY = board.GetScreenY(board.GetGridY(targetIndex), board.GetGridX(targetIndex));
 			if (moving.elapsed >= moving.duration)
 			{
 				if (!moving.returnBack)
