@@ -434,8 +434,8 @@ namespace TorreDor
 				item.SetBGState(BuffItemStateController.BuffItemBGState.UnSelect);
 				if (skillItems != null)
 				{
-					var num = skillItems.Count;
-					if (i < num)
+					var skillItemCount = skillItems.Count;
+					if (i < skillItemCount)
 					{
 						var skillItem = skillItems[i];
 						item.SetBuffInfo(skillItem, false);
