@@ -70,14 +70,14 @@ namespace TorreDor
 
         private void InitObjectiveList()
         {
-            List<ObjectiveProgress> list = new List<ObjectiveProgress> ();
-            ReturnValue<string> text = new ReturnValue<string>();
+            List<ObjectiveProgress> objectiveProgress = new List<ObjectiveProgress> ();
+            ReturnValue<string> descriptionText = new ReturnValue<string>();
             // The signal's listeners fill the list and the text holder, which are read right after
             // the dispatch.
-            levelToObjectives.Dispatch (levelList.level, list, text);
+            levelToObjectives.Dispatch (levelList.level, objectiveProgress, descriptionText);
 
-            view.progress = list;
-            view.objectivesDescriptionText = text.value;
+            view.progress = objectiveProgress;
+            view.objectivesDescriptionText = descriptionText.value;
             
         }
 
