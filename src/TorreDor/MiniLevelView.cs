@@ -152,12 +152,12 @@ namespace TorreDor
 		GameObject GetMiniMCByID (int miniID, int state)
 		{
 			
-			GameObject obj = UnityEngine.Object.Instantiate (calmefen.ResourcesEx.LoadResourcesOrLocal ("Prefabs/Avatar/Mini/" + miniID + "_rescue") as GameObject);
-			SkeletonAnimation spineMc = obj.GetComponent<SkeletonAnimation> ();
+			GameObject miniAvatar = UnityEngine.Object.Instantiate (calmefen.ResourcesEx.LoadResourcesOrLocal ("Prefabs/Avatar/Mini/" + miniID + "_rescue") as GameObject);
+			SkeletonAnimation spineMc = miniAvatar.GetComponent<SkeletonAnimation> ();
 			if (spineMc != null) {
 				spineMc.skeleton.A = 0.0f;
 			}
-			return obj;
+			return miniAvatar;
 		}
 
 		public void SetLabels (string subTitle, string miniReward)
