@@ -311,10 +311,10 @@ namespace TorreDor {
             // Converts the world start point into the moves label's local space. The fly item is
             // created as a child of that label, so the local position puts it on the same screen
             // spot before it flies.
-            Vector3 vector = movesAmountLabel.transform.InverseTransformPoint(startPos);
+            Vector3 localStartPosition = movesAmountLabel.transform.InverseTransformPoint(startPos);
             AddMovesFlyItemView addMovesFlyItemView = NGUITools.AddChild(movesAmountLabel.gameObject, flyMovesItem).GetComponent<AddMovesFlyItemView>();
             addMovesFlyItemView.gameObject.SetActive(true);
-            addMovesFlyItemView.transform.localPosition = vector;
+            addMovesFlyItemView.transform.localPosition = localStartPosition;
             addMovesFlyItemView.Init(moves, round, updateGameUI);
         }
     }
