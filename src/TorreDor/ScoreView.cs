@@ -98,19 +98,19 @@ namespace TorreDor
 		void UpdateView ()
 		{
 			var stars = GetStarsByScore (_value);
-			float val;
+			float fillProgress;
 			if (stars < starCount) {
 				var starThresholdDown = stars > 0 ? _starThresholds [stars - 1] : 0;
 				var starThresholdUp = _starThresholds [stars];
 				var fraction = starThresholdUp > starThresholdDown ? ((_value - starThresholdDown) / (float)(starThresholdUp - starThresholdDown)) : 1;
 				var valueDown = stars > 0 ? _starPositions [stars - 1] : 0;
 				var valueUp = _starPositions [stars];
-				val = valueDown + (valueUp - valueDown) * fraction;
+				fillProgress = valueDown + (valueUp - valueDown) * fraction;
 			}
 			else{
-				val = 1;
+				fillProgress = 1;
 			}
-			bar.fillAmount = Mathf.Lerp (minProgressBarFill, maxProgressBarFill, val);
+			bar.fillAmount = Mathf.Lerp (minProgressBarFill, maxProgressBarFill, fillProgress);
 			progressLabel.text = Alsanor.NumberUtils.NumberHelpers.FormatToBetterNumber(Alsanor.NumberUtils.NumberHelpers.FormatWithThousandsSeparator (_value, _thousandsSeparator));
 		}
 	}
