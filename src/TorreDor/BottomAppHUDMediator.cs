@@ -306,9 +306,9 @@ namespace TorreDor
             {
                 String savedString = PlayerPrefs.GetString(EVENT_SAVE_PRE);
                 String[] todayString = eventOpenString.Split(new char[]{'|'});
-                foreach (var str in todayString)
+                foreach (var todayEvent in todayString)
                 {
-                    if (!savedString.Contains(str))
+                    if (!savedString.Contains(todayEvent))
                     {
                         return true;
                     }
@@ -449,16 +449,16 @@ namespace TorreDor
 
 
 			IReward reward = rewardDic.GetItemByID(item.rewardId);
-            int num = reward.num;
-            if(num < 0)
+            int rewardAmount = reward.num;
+            if(rewardAmount < 0)
             {
-                num = -num;
+                rewardAmount = -rewardAmount;
             }
 
             commonConfirmContext.Reset();
             commonConfirmContext.descLabel = localizationService.GetText (item.tips);
             commonConfirmContext.icon = reward.icon;
-            commonConfirmContext.num = num;
+            commonConfirmContext.num = rewardAmount;
             commonConfirmContext.btnLabel = localizationService.GetText ("code_ok");
             commonConfirmContext.state = CommonConfirmUIState.STATE_WITH_ICON;
 			managedViewEvent.Dispatch("!ShowCommonView");
@@ -771,9 +771,9 @@ namespace TorreDor
         }
 
 		private void OnUpdateWorldMapStartLevel(int mapStartLevel){
-			int num = GetStarsOfTheme (mapStartLevel);
+			int starCount = GetStarsOfTheme (mapStartLevel);
 			IThemeLevel theme = themeList.getThemeByLevel (mapStartLevel);
-			view.SetStarNum(num, theme, mapStartLevel);
+			view.SetStarNum(starCount, theme, mapStartLevel);
 		}
 
 		private int GetStarsOfTheme(int mapStartLevel){
