@@ -44,13 +44,13 @@ namespace TorreDor
 		{
 			if (children != null && children.Count > showNum)
 			{
-				int num = (int)(scrollview.panel.clipOffset.x / (scrollview.panel.width / 2f));
-				if (num == 0)
+				int scrolledChildCount = (int)(scrollview.panel.clipOffset.x / (scrollview.panel.width / 2f));
+				if (scrolledChildCount == 0)
 				{
 					preBtn.gameObject.SetActive(false);
 					nextBtn.gameObject.SetActive(true);
 				}
-				else if (num == children.Count - showNum)
+				else if (scrolledChildCount == children.Count - showNum)
 				{
 					preBtn.gameObject.SetActive(true);
 					nextBtn.gameObject.SetActive(false);
@@ -70,14 +70,14 @@ namespace TorreDor
 
 		public GameObject AddChild(GameObject child, string name)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(child);
-			gameObject.transform.SetParent(base.transform);
-			gameObject.transform.localPosition = new Vector3(width * children.Count, 0f, 0f);
-			gameObject.transform.localScale = new Vector3(1.2f, 1.2f, 1f);
-			children.Add(gameObject);
-			gameObject.name = name;
-			gameObject.SetActive(true);
-			return gameObject;
+			GameObject newChild = UnityEngine.Object.Instantiate(child);
+			newChild.transform.SetParent(base.transform);
+			newChild.transform.localPosition = new Vector3(width * children.Count, 0f, 0f);
+			newChild.transform.localScale = new Vector3(1.2f, 1.2f, 1f);
+			children.Add(newChild);
+			newChild.name = name;
+			newChild.SetActive(true);
+			return newChild;
 		}
 
 		public void ReSetCenter()
