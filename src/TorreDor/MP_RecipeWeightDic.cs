@@ -17,10 +17,10 @@ namespace TorreDor
 
         public IMP_RecipeWeight GetRecipeByAvatarID(int avatar_id, List<int> items)
         {
-            List<IMP_RecipeWeight> list = avatarRecipeDic[avatar_id];
-            for (int i = 0; i < list.Count; i++)
+            List<IMP_RecipeWeight> avatarRecipes = avatarRecipeDic[avatar_id];
+            for (int i = 0; i < avatarRecipes.Count; i++)
             {
-                IMP_RecipeWeight recipe = list[i];
+                IMP_RecipeWeight recipe = avatarRecipes[i];
                 if (IsRecipeOK(recipe, items))
                 {
                     return recipe;
