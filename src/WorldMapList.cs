@@ -130,11 +130,11 @@ public class WorldMapList : MonoBehaviour
                     }
                 }
             }
-            List<int> list = new List<int>();
-            list.AddRange(currentMapList.Keys);
-            for (int i = 0; i < list.Count; i++)
+            List<int> loadedMapNumbers = new List<int>();
+            loadedMapNumbers.AddRange(currentMapList.Keys);
+            for (int i = 0; i < loadedMapNumbers.Count; i++)
             {
-                int mapNumber = list[i];
+                int mapNumber = loadedMapNumbers[i];
                 if (!indexList.Contains(mapNumber))
                 {
                     RemoveMap(mapNumber);
