@@ -34,17 +34,17 @@ public class AnnouncementItem : MonoBehaviour {
 			this.title.text = iLocalizationService.GetText ("announcement_theme_title", new object[0]);
 			using (List<IThemeLevel>.Enumerator themeLevelEnumerator = iThemeLevelList.themeLevels.GetEnumerator ()) {
 				while (themeLevelEnumerator.MoveNext ()) {
-					IThemeLevel current = themeLevelEnumerator.Current;
+					IThemeLevel themeLevel = themeLevelEnumerator.Current;
 					float percent = 0f;
 					foreach (IGachaItem gachaItem in gachaItems) {
 						// A theme's chance is the sum of percent over the items whose theme_order
 						// equals its themeID. Themes whose sum is zero get no row.
-						if (current.themeID == gachaItem.theme_order) {
+						if (themeLevel.themeID == gachaItem.theme_order) {
 							percent += (float)gachaItem.percent;
 						}
 					}
 					if (percent != 0f) {
-						names += iLocalizationService.GetText (current.themeName_key, new object[0]);
+						names += iLocalizationService.GetText (themeLevel.themeName_key, new object[0]);
 						names += "\n";
 						// The stored percent is divided by 100 for display, so a stored 250 shows
 						// as 2.5%.
@@ -63,11 +63,11 @@ public class AnnouncementItem : MonoBehaviour {
 			});
 			using (List<IGachaItem>.Enumerator gachaItemEnumerator = gachaItems.GetEnumerator ()) {
 				while (gachaItemEnumerator.MoveNext ()) {
-					IGachaItem current = gachaItemEnumerator.Current;
-					if (current.percent != 0) {
-						names = names + iLocalizationService.GetText (avatarItemDic.GetAvatarItemByID (current.item_id).item_name, new object[0]);
+					IGachaItem gachaItem = gachaItemEnumerator.Current;
+					if (gachaItem.percent != 0) {
+						names = names + iLocalizationService.GetText (avatarItemDic.GetAvatarItemByID (gachaItem.item_id).item_name, new object[0]);
 						names += "\n";
-						float percent = (float)current.percent;
+						float percent = (float)gachaItem.percent;
 						percents = percents + percent / 100f + "%\n";
 						height += 48;
 					}
@@ -88,7 +88,7 @@ public class AnnouncementItem : MonoBehaviour {
 
 	public int InitItem_eventGacha(IAvatarItemDic avatarItemDic, IMiniCharDic miniCharDic, List<IEventGachaItem> items) {
 		ILocalizationService iLocalizationService = ModelInstance.Instance.localizationService;
-		List<IEventGachaItem> list = new List<IEventGachaItem>(items.ToArray());
+		List<IEventGachaItem> sortedItems = new List<IEventGachaItem>(items.ToArray());
 		string s1 = string.Empty;
 		string s2 = string.Empty;
 		int h1 = background.height;
@@ -96,17 +96,17 @@ public class AnnouncementItem : MonoBehaviour {
 
 		title.text = iLocalizationService.GetText("announcement_item_title");
 		
-		list.Sort((x, y) =>
+		sortedItems.Sort((x, y) =>
 		{
 			return x.percent > y.percent ? -1 : 1;
 		});
 
 		// The total includes every item, zero percents too.
-		foreach (var item in list) {
+		foreach (var item in sortedItems) {
 			total += item.percent;
 		}
 
-		foreach (var item in list) {
+		foreach (var item in sortedItems) {
 			if (item.percent != 0) {
 				// Items with isMini equal to 1 take their name from miniCharDic, and all others
 				// take it from avatarItemDic.
