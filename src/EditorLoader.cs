@@ -22,9 +22,9 @@ public class EditorLoader : MonoBehaviour {
 			yield return new WaitForSeconds(10f);
 			
 
-			GameObject obj = GameObject.FindGameObjectWithTag("IntroAnimation");
-			if (obj!=null){
-				Destroy(obj);
+			GameObject introAnimation = GameObject.FindGameObjectWithTag("IntroAnimation");
+			if (introAnimation!=null){
+				Destroy(introAnimation);
 			}
 		}
 	}
