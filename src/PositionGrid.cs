@@ -91,7 +91,7 @@ public class PositionGrid : MonoBehaviour
     //取出所有含有连续num个空位的position
     public List<AStartIndex> GetValidPositions(int num, List<int> forbiddenPos)
     {
-        List<AStartIndex> list = new List<AStartIndex>();
+        List<AStartIndex> validPositions = new List<AStartIndex>();
 
         for (int i = 0; i < index_keys.Count; i++)
         {
@@ -103,11 +103,11 @@ public class PositionGrid : MonoBehaviour
                 // Also rejects the run when any of the num names listed from this start in
                 // index_keys is forbidden.
                 if (IsContainForbiddenPos (i, num, forbiddenPos) == false) {
-                    list.Add (pos);
+                    validPositions.Add (pos);
                 }
             }
         }
-        return list;
+        return validPositions;
     }
 
     bool IsContainForbiddenPos(int start, int num, List<int> forbiddenPos)
@@ -165,12 +165,12 @@ public class PositionGrid : MonoBehaviour
 
     public AStartIndex GetRandomPosition(int num, List<int> forbiddenPos)
     {
-        List<AStartIndex> list = GetValidPositions(num, forbiddenPos);
-        if (list.Count == 0)
+        List<AStartIndex> validPositions = GetValidPositions(num, forbiddenPos);
+        if (validPositions.Count == 0)
             return null;
         // The upper bound is exclusive for ints, so every list entry can be picked.
-        int randomVal = UnityEngine.Random.Range(0, list.Count);
-        return list[randomVal];
+        int randomVal = UnityEngine.Random.Range(0, validPositions.Count);
+        return validPositions[randomVal];
     }
 
     public void RemovePosition(AStartIndex start, int num)
