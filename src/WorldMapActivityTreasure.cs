@@ -188,17 +188,17 @@ public class WorldMapActivityTreasure : WorldMapActivity {
     /// that doesn't resolve, so a gap ends the list early.
     /// </summary>
     private static List<GameObject> _findGameObjectByFormatString(GameObject root, string format, int beginIndex = 1) {
-        var current = new List<GameObject>();
+        var foundObjects = new List<GameObject>();
         int index = beginIndex;
         for (;;) {
             var target = root.transform.Find(string.Format(format, index));
             if(target == null) {
                 break;
             }
-            current.Add(target.gameObject);
+            foundObjects.Add(target.gameObject);
             ++index;
         }
-        return current;
+        return foundObjects;
     }
 #endregion
 }
