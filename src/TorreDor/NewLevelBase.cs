@@ -10,11 +10,11 @@ namespace TorreDor
 
         protected string CreateNewLevelId()
         {
-            var list = new System.Collections.Generic.List<String>();
+            var existingIds = new System.Collections.Generic.List<String>();
             for(var i = 0; i < levelList.levels.Count; i++)
             {
                 ILevel tmp = levelList.levels[i];
-                list.Add(tmp.id);
+                existingIds.Add(tmp.id);
             }
 
             String newId;
@@ -22,7 +22,7 @@ namespace TorreDor
             {
                 newId = Guid.NewGuid().ToString("N");
             } 
-            while (list.Contains(newId));
+            while (existingIds.Contains(newId));
 
             return newId;
         }
