@@ -34,12 +34,12 @@ namespace TorreDor{
 		
 		public int GetBuffNumByID( int id )
 		{
-			int num = 0;
+			int buffCount = 0;
 			
-			// TryGetValue leaves num at 0 for an id that is not held.
-			skillItems.TryGetValue( id , out num );
+			// TryGetValue leaves buffCount at 0 for an id that is not held.
+			skillItems.TryGetValue( id , out buffCount );
 			
-			return num;
+			return buffCount;
 		}
 		
 	}
