@@ -56,9 +56,9 @@ namespace TorreDor
         {
             for (int i = 0; i < unusedObjectives.Count; i++)
             {
-                var obj = unusedObjectives[i];
-                Destroy(obj.gameObject);
-                objectivesToDisplay.Remove(obj);
+                var unusedObjective = unusedObjectives[i];
+                Destroy(unusedObjective.gameObject);
+                objectivesToDisplay.Remove(unusedObjective);
             }
             unusedObjectives.Clear();
         }
@@ -120,20 +120,20 @@ namespace TorreDor
             float totalDistance = -distance;
             for (int i = 0; i < objectivesToDisplay.Count; i++)
             {
-                var obj = objectivesToDisplay[i];
-                UISprite sprite = obj.GetComponent<UISprite>();
+                var objectiveView = objectivesToDisplay[i];
+                UISprite sprite = objectiveView.GetComponent<UISprite>();
                 totalDistance += (sprite.width + distance);
             }
             float initX = -(totalDistance / 2);
             for (int i = 0; i < objectivesToDisplay.Count; i++)
             {
-                var obj = objectivesToDisplay[i];
-                UISprite sprite = obj.GetComponent<UISprite>();
-                var transform = sprite.transform;
+                var objectiveView = objectivesToDisplay[i];
+                UISprite sprite = objectiveView.GetComponent<UISprite>();
+                var spriteTransform = sprite.transform;
 
-                var localPos = transform.localPosition;
+                var localPos = spriteTransform.localPosition;
                 localPos.x = initX + sprite.width / 2f;
-                transform.localPosition = localPos;
+                spriteTransform.localPosition = localPos;
                 initX += (sprite.width + distance);
             }
         }
