@@ -18,12 +18,12 @@ namespace TorreDor
 
         protected override void InitSpecial(Entity item, int index)
         {
-            int num = this.skillDic.getSkillByID(this.companion.skillID).param_1;
+            int hitCount = this.skillDic.getSkillByID(this.companion.skillID).param_1;
             IEnumerable<Entity> itemsWithComponent = this.board.FindItemsWithComponent(LayerId.Items, CId.ItemColor);
             var normalGems = new List<int>();
             this.GetNormalGems(itemsWithComponent, normalGems);
             var normalList = new List<int>();
-            this.AddFlyIndices(normalGems, normalList, num);
+            this.AddFlyIndices(normalGems, normalList, hitCount);
 
             int gemIndex = 0;
             for (int i = 0; i < normalList.Count; i++)
