@@ -146,8 +146,8 @@ namespace TorreDor
 
 		void OnNewStarActivate(int starNum)
 		{
-			UIAnimationID num = (UIAnimationID)starNum;
-			playUIAnimationSignal.Dispatch(num);
+			UIAnimationID animationId = (UIAnimationID)starNum;
+			playUIAnimationSignal.Dispatch(animationId);
 		}
 
 
