@@ -98,8 +98,8 @@ namespace TorreDor
 		{
 			if (view.currentViewData != null && view.currentViewData.text != null)
 			{
-				string text = localizationService.GetText(view.currentViewData.text, Array.Empty<object>());
-				view.Show(text, view.currentViewData.position);
+				string tutorialText = localizationService.GetText(view.currentViewData.text, Array.Empty<object>());
+				view.Show(tutorialText, view.currentViewData.position);
 				if (view.currentViewData != null)
 					ExcuteSpecialMethod(view.currentViewData.specialMethod);
 			}
