@@ -135,8 +135,8 @@ namespace TorreDor
                 var level = new Level(settings,gameConfig,colors);
                 level.Update(levelData);
                 _levels.Add(level);
-                var num = levelData.GetInt(POSITION_KEY);
-                levelDic[num] = level;
+                var position = levelData.GetInt(POSITION_KEY);
+                levelDic[position] = level;
             }
             _levels.Sort((ILevel a, ILevel b) =>
             {
@@ -181,8 +181,8 @@ namespace TorreDor
                 var level = new Level (settings, gameConfig,colors);
                 level.Update (levelData);
                 _levels.Add (level);
-                var num = levelData.GetInt(POSITION_KEY);
-                levelDic[num] = level;
+                var position = levelData.GetInt(POSITION_KEY);
+                levelDic[position] = level;
             }
             _levels.Sort((ILevel a, ILevel b) =>
             {
