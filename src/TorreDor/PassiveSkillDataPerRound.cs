@@ -322,8 +322,8 @@ namespace TorreDor
 			}
 
 			entity.AddComponent (CId.Companion_Skill_Add);
-			var component = entity.AddComponent<WaitForEndTurnToReplace> (CId.WaitForEndTurnToReplace);
-			component.replaceIndex = 101;
+			var waitForEndTurnToReplace = entity.AddComponent<WaitForEndTurnToReplace> (CId.WaitForEndTurnToReplace);
+			waitForEndTurnToReplace.replaceIndex = 101;
 		}
 	}
 }
