@@ -263,10 +263,10 @@ namespace TorreDor
         /// layers.
         /// </summary>
         public void HitCollateralAllLayers(int index, bool destroy) {
-            IList<Entitas.Entity> list = CollectHittableItems(index, destroy);
-            for (int j = 0; j < list.Count; j++)
+            IList<Entitas.Entity> hittableItems = CollectHittableItems(index, destroy);
+            for (int j = 0; j < hittableItems.Count; j++)
             {
-                Entitas.Entity itemInSlot = list[j];
+                Entitas.Entity itemInSlot = hittableItems[j];
                 if (itemInSlot.HasComponent(CId.SpawnItem)) {
                     HitCollateral(itemInSlot, false);
                 } else {
@@ -292,10 +292,10 @@ namespace TorreDor
         }
         
         public void HitAllLayers(int index, bool destroy) {
-            IList<Entitas.Entity> list = CollectHittableItems(index, destroy);
-            for (int j = 0; j < list.Count; j++)
+            IList<Entitas.Entity> hittableItems = CollectHittableItems(index, destroy);
+            for (int j = 0; j < hittableItems.Count; j++)
             {
-                Entitas.Entity itemInSlot = list[j];
+                Entitas.Entity itemInSlot = hittableItems[j];
 
                 Hit(itemInSlot, destroy);
             }
