@@ -35,23 +35,23 @@ namespace TorreDor
                 return;
             }
 
-            var obj = calmefen.ResourcesEx.LoadResourcesOrLocal("Prefabs/UI/NGUI/Avatar_Unlock/" + avatarName) as GameObject;
-            if (obj == null)
+            var prefab = calmefen.ResourcesEx.LoadResourcesOrLocal("Prefabs/UI/NGUI/Avatar_Unlock/" + avatarName) as GameObject;
+            if (prefab == null)
             {
                 return;
             }
 
-            var item = Instantiate(obj);
-            if (item == null)
+            var unlockAnimation = Instantiate(prefab);
+            if (unlockAnimation == null)
             {
                 return;
             }
 
-            item.transform.SetParent(avatarNode);
+            unlockAnimation.transform.SetParent(avatarNode);
             // Unit scale and zero local position seat the copy at avatarNode's origin after
             // reparenting.
-            item.transform.localScale = Vector3.one;
-            item.transform.localPosition = Vector3.zero;
+            unlockAnimation.transform.localScale = Vector3.one;
+            unlockAnimation.transform.localPosition = Vector3.zero;
         }
 
         private void Replay(IGAFMovieClip mc_param)
