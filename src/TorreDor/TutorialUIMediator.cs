@@ -49,15 +49,15 @@ namespace TorreDor
 
 		protected override void WireUp()
 		{
-			ITutorialUIView obj = view;
-			obj.refreshLastStep = (Action)Delegate.Combine(obj.refreshLastStep, new Action(RefreshLastStep));
+			ITutorialUIView tutorialView = view;
+			tutorialView.refreshLastStep = (Action)Delegate.Combine(tutorialView.refreshLastStep, new Action(RefreshLastStep));
 			base.WireUp();
 		}
 
 		protected override void TearDown()
 		{
-			ITutorialUIView obj = view;
-			obj.refreshLastStep = (Action)Delegate.Remove(obj.refreshLastStep, new Action(RefreshLastStep));
+			ITutorialUIView tutorialView = view;
+			tutorialView.refreshLastStep = (Action)Delegate.Remove(tutorialView.refreshLastStep, new Action(RefreshLastStep));
 			base.TearDown();
 		}
 
@@ -82,8 +82,8 @@ namespace TorreDor
 		{
 			if (view.currentViewData != null && view.currentViewData.text != null)
 			{
-                string str = localizationService.GetText(view.currentViewData.text, Array.Empty<object>());
-                view.Show(str, view.currentViewData.position);
+                string tutorialText = localizationService.GetText(view.currentViewData.text, Array.Empty<object>());
+                view.Show(tutorialText, view.currentViewData.position);
 			}
 		}
 
