@@ -45,12 +45,12 @@ namespace TorreDor
 				return;
 			climber.shouldClimb = false;
 
-			var list = new List<int>(board.allIndices);
+			var boardIndices = new List<int>(board.allIndices);
 			var itemsMoved = new List<Entity>();
 
-			for (var i = 0; i < list.Count; i++)
+			for (var i = 0; i < boardIndices.Count; i++)
 			{
-				var index = list[i];
+				var index = boardIndices[i];
 				var item = board.GetItemAt(LayerId.Items, index);
 				if (!itemsMoved.Contains(item) && item.HasComponent(CId.Climbing) && !itemHelper.IsCoverConstrain(index))
 				{
@@ -74,13 +74,13 @@ namespace TorreDor
 		private IList<Neighbor> GetNeighbors(int index)
 		{
 			var neighbors = new List<Neighbor>();
-			var neighborss = new List<int>() {BoardNeighbors.NORTH };
+			var directions = new List<int>() {BoardNeighbors.NORTH };
 			
 			_upperDiagonals.Shuffle();
-			neighborss.AddRange(_upperDiagonals);
-			for (var i = 0; i < neighborss.Count; i++)
+			directions.AddRange(_upperDiagonals);
+			for (var i = 0; i < directions.Count; i++)
 			{
-				var direction = neighborss[i];
+				var direction = directions[i];
 				var neighborIndex = board.GetNeighborIndex(index, direction);
 				if (neighborIndex != -1 && !itemHelper.IsCoverConstrain(neighborIndex))
 				{
