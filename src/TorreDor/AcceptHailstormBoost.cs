@@ -60,12 +60,12 @@ namespace TorreDor
                 {
                     ColorId colorId = item.GetComponent<ItemColor>(CId.ItemColor).id;
                     
-                    IList<int> list;
-                    if (!colorMap.TryGetValue(colorId, out list))
+                    IList<int> colorIndices;
+                    if (!colorMap.TryGetValue(colorId, out colorIndices))
                     {
-                        colorMap[colorId] = list = new List<int>();
+                        colorMap[colorId] = colorIndices = new List<int>();
                     }
-                    list.Add(i);						
+                    colorIndices.Add(i);						
                 }
             }
 
@@ -80,8 +80,8 @@ namespace TorreDor
                     if (colorMap.TryGetValue(colorId, out indices))
                     {
                         indices.Shuffle();
-                        int count2 = condition.amount - objectiveColors[colorId];
-                        for (int k = 0, hitCount = Math.Min(indices.Count, count2); k < hitCount; k++)
+                        int remainingCount = condition.amount - objectiveColors[colorId];
+                        for (int k = 0, hitCount = Math.Min(indices.Count, remainingCount); k < hitCount; k++)
                         {
                             var index = indices[k];
                             if (!_hitableIndices.Contains(index))
@@ -94,10 +94,10 @@ namespace TorreDor
         }
         private void CollectIndicesForTypesObjectives(IDictionary<ItemTypeId, int> types)
         {
-            foreach (KeyValuePair<ItemTypeId, int> item in level.typeWinningConditions)
+            foreach (KeyValuePair<ItemTypeId, int> winningCondition in level.typeWinningConditions)
             {
-                ItemTypeId typeId = item.Key;
-                int requiredCount = item.Value + round.GetExtraWinningCondition(typeId);
+                ItemTypeId typeId = winningCondition.Key;
+                int requiredCount = winningCondition.Value + round.GetExtraWinningCondition(typeId);
                 int collectedCount = 0;
                 types.TryGetValue(typeId, out collectedCount);
                 if (collectedCount < requiredCount)
