@@ -43,8 +43,8 @@ namespace TorreDor
             foreach (int allIndex in board.allIndices)
             {
                 hitCollateral.Dispatch(allIndex, false);
-                var current = board.GetItemAt(LayerId.Items, allIndex);
-                if (current.HasComponent(CId.ItemColor))
+                var cellItem = board.GetItemAt(LayerId.Items, allIndex);
+                if (cellItem.HasComponent(CId.ItemColor))
                 {
                     itemCount++;
                 }
@@ -55,8 +55,8 @@ namespace TorreDor
             {
                 item.EnsureComponent(CId.ColorSweeping);
                 item.RemoveComponent(CId.Activated);
-                ItemType component = item.GetComponent<ItemType>(CId.ItemType);
-                objectives.AddType(component.id);
+                ItemType itemType = item.GetComponent<ItemType>(CId.ItemType);
+                objectives.AddType(itemType.id);
                 return;
             }
             item.EnsureComponent<RegisterObjective>(CId.RegisterObjective).amount = 1;
@@ -73,13 +73,13 @@ namespace TorreDor
         private ItemEvents.Event AddItemEven(Entity item, ItemEventId id, float delay = 0f)
         {
             ItemEvents itemEvents = item.EnsureComponent<ItemEvents>(CId.ItemEvents);
-            ItemEvents.Event event2 = new ItemEvents.Event
+            ItemEvents.Event itemEvent = new ItemEvents.Event
             {
                 id = id
             };
-            event2.delay = delay;
-            itemEvents.events.Add(event2);
-            return event2;
+            itemEvent.delay = delay;
+            itemEvents.events.Add(itemEvent);
+            return itemEvent;
         }
     }
 }
