@@ -193,12 +193,12 @@ NGUITools.SetActive(gameObject, true);
 
         private void DestroyIntroAnimation()
         {
-            GameObject obj;
-            obj = GameObject.FindGameObjectWithTag("IntroAnimation");
-            if (obj != null)
+            GameObject introAnimation;
+            introAnimation = GameObject.FindGameObjectWithTag("IntroAnimation");
+            if (introAnimation != null)
             {
-                GameObject.Destroy(obj);
-                obj = null;
+                GameObject.Destroy(introAnimation);
+                introAnimation = null;
             }
         }
 
