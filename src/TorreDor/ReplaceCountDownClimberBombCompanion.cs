@@ -16,22 +16,22 @@ namespace TorreDor
         protected override void InitSpecial(Entity item, int index)
         {
             var skill =skillDic.getSkillByID(this.companion.skillID);
-            int num = skill.param_1;
-            string str = skill.param_3;
+            int hitCount = skill.param_1;
+            string bombType = skill.param_3;
             int countDown = skill.param_2;
             IEnumerable<Entity> itemsWithComponent = this.board.FindItemsWithComponent(LayerId.Items, CId.ItemColor);
             var normalGems = new List<int>();
             this.GetNormalGems(itemsWithComponent, normalGems);
             var normalList = new List<int>();
             normalList.Add(index);
-            this.AddFlyIndices(normalGems, normalList, num);
+            this.AddFlyIndices(normalGems, normalList, hitCount);
             int gemIndex = 0;
             for (int i = 0; i < normalList.Count; i++)
             {
                 gemIndex = normalList[i];
                 Entity gem = null;
                 gem = this.RemoveItem(gemIndex);
-                this.itemFactory.InitCountdownClimberBomb(gem, this.GetMoveStartIndex(), str, countDown);
+                this.itemFactory.InitCountdownClimberBomb(gem, this.GetMoveStartIndex(), bombType, countDown);
                 gem.AddComponent(CId.Companion_Skill_Add);
                 this.AddMoveAnimation(gem, gemIndex, this.GetMoveDelay(i));
             }
