@@ -20,19 +20,19 @@ namespace TorreDor
 		{
 			if(bossProgressBar!=null)
 			{
-				float val = ((float)(progressItem.target - progressItem.collected) / (float)progressItem.target);
-				if (val != _currentProgress)
+				float progress = ((float)(progressItem.target - progressItem.collected) / (float)progressItem.target);
+				if (progress != _currentProgress)
 				{
-					_currentProgress = val;
-					val = Mathf.Lerp (MIN_BAR_PROGRESS, 1f, val);
+					_currentProgress = progress;
+					progress = Mathf.Lerp (MIN_BAR_PROGRESS, 1f, progress);
 					StopAllCoroutines ();
-					if (val < bossProgressBar.fillAmount && gameObject.activeInHierarchy)
+					if (progress < bossProgressBar.fillAmount && gameObject.activeInHierarchy)
 					{
-						StartCoroutine (AnimateProgress (bossProgressBar.fillAmount, val));
+						StartCoroutine (AnimateProgress (bossProgressBar.fillAmount, progress));
 					}
 					else
 					{
-						bossProgressBar.fillAmount = val;
+						bossProgressBar.fillAmount = progress;
 					}
 					avatarAnimation.Play ();
 					SetAvatarExpression ();
