@@ -111,11 +111,11 @@ namespace TorreDor
     {
       if (type == BoostType.ColorChanger)
       {
-        var current = companion.currentColor;
+        var companionColor = companion.currentColor;
         var colorCounts = GetColorCountsOnBoard();
-        if (IsNeededInObjectives(current))
+        if (IsNeededInObjectives(companionColor))
         {
-          return current;
+          return companionColor;
         }
         foreach (var other in colorCounts)
         {
@@ -125,9 +125,9 @@ namespace TorreDor
             return key;
           }
         }
-        if (colorCounts.ContainsKey(current))
+        if (colorCounts.ContainsKey(companionColor))
         {
-          return current;
+          return companionColor;
         }
         foreach (var other in colorCounts)
         {
