@@ -95,10 +95,10 @@ namespace TorreDor
 
         void OnRetry()
         {
-            var list = retryList;
+            var pendingRetries = retryList;
             retryList = new List<Action>();
 
-            foreach (var r in list)
+            foreach (var r in pendingRetries)
             {
                 if (r != null)
                 {
