@@ -49,10 +49,10 @@ namespace TorreDor
         {
             Dictionary<string, string> keyValueCollection = new Dictionary<string, string>();
             try{
-                var text = JsonMapper.ToObject<Dictionary<string, string>>(config);
-                if (text != null)
+                var translations = JsonMapper.ToObject<Dictionary<string, string>>(config);
+                if (translations != null)
                 {
-                    keyValueCollection = text;
+                    keyValueCollection = translations;
                     _map = keyValueCollection;
                     Log.Info("LOCALIZATION : SUCCESS");
                 }
@@ -81,10 +81,10 @@ namespace TorreDor
             {
                 try
                 {
-                    var text = JsonMapper.ToObject<Dictionary<string, string>>(textAsset.text);
+                    var translations = JsonMapper.ToObject<Dictionary<string, string>>(textAsset.text);
                     if (keyValueCollection != null)
                     {
-                        keyValueCollection = text;
+                        keyValueCollection = translations;
                         Log.Info("LOCALIZATION : SUCCESS");
                     }
                 }
