@@ -283,9 +283,9 @@ namespace TorreDor
 				string[] nameValuePairs = url.Substring(index + 1).Split(new char[] { '&' });
 				Dictionary<string, string> paramDictionary = new Dictionary<string, string>();
 
-				foreach (string current in nameValuePairs)
+				foreach (string nameValuePair in nameValuePairs)
 				{
-					string[] nameValue = current.Split(new char[] { '=' });
+					string[] nameValue = nameValuePair.Split(new char[] { '=' });
 					paramDictionary[nameValue[0]] = nameValue[1];
 				}
 
