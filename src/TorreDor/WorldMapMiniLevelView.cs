@@ -103,9 +103,9 @@ namespace TorreDor
 				return;
 			}
 			GameObject parent = UnityEngine.Object.Instantiate(calmefen.ResourcesEx.LoadResourcesOrLocal("Prefabs/UI/NGUI/WorldMap/Tip") as GameObject);
-			MiniStarTip component = parent.GetComponent<MiniStarTip>();
-			component.SetStarProgress(this._currentStarCount, this._totalStarCount, this._totalstars, this._starProgress);
-			component.transform.SetParent(this.tipParent);
+			MiniStarTip starTip = parent.GetComponent<MiniStarTip>();
+			starTip.SetStarProgress(this._currentStarCount, this._totalStarCount, this._totalstars, this._starProgress);
+			starTip.transform.SetParent(this.tipParent);
 			parent.transform.localPosition = Vector3.zero;
 			parent.transform.localScale = Vector3.one;
 		}
@@ -196,17 +196,17 @@ namespace TorreDor
 		{
 			for (int i = 0; i < progress.Length; i++)
 			{
-				UISprite uISprite2 = this.progress[i];
-				UISprite uISprite3 = this.progress_shadow[i];
+				UISprite progressSprite = this.progress[i];
+				UISprite shadowSprite = this.progress_shadow[i];
 				if (i < newState)
 				{
-					uISprite2.gameObject.SetActive(true);
-					uISprite3.gameObject.SetActive(false);
+					progressSprite.gameObject.SetActive(true);
+					shadowSprite.gameObject.SetActive(false);
 				}
 				else
 				{
-					uISprite2.gameObject.SetActive(false);
-					uISprite3.gameObject.SetActive(true);
+					progressSprite.gameObject.SetActive(false);
+					shadowSprite.gameObject.SetActive(true);
 				}
 			}
 		}
