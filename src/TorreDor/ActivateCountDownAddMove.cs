@@ -109,9 +109,9 @@ namespace TorreDor
                             //probability
                             int index_i = UnityEngine.Random.Range (0, countDownAddMoves.probability [2]);
                             int index_i_i = 0;
-                            foreach (var num in countDownAddMoves.probability) {
+                            foreach (var threshold in countDownAddMoves.probability) {
                                 index_i_i++;
-                                if (index_i <= num) {
+                                if (index_i <= threshold) {
                                     hitpoints_i = index_i_i;
                                     break;
                                 }
