@@ -1093,8 +1093,8 @@ namespace TorreDor
 			}
 			string[] curAppVersion = BuildEnvironmentConfig.current.appVersion.Split (new char[]{ '.' });
 			_activitys.Clear ();
-			JSONArray array = data.AsCollection ();
-			foreach (var jsonNode in array) {
+			JSONArray activityNodes = data.AsCollection ();
+			foreach (var jsonNode in activityNodes) {
 				var activity = new Activity ();
 				activity.Update (jsonNode);
 				if (!string.IsNullOrEmpty (activity.minVer)) {
@@ -1223,11 +1223,11 @@ namespace TorreDor
 			{
 				foreach (var value in _activityMaps.Values)
 				{
-                    foreach (var item in value.popupConditions.Values)
+                    foreach (var popupCondition in value.popupConditions.Values)
                     {
-                        if (item.IsPopupConditionType(ActivityMapData.PopupCondition.ConditionType.CleardLevelIDRange))
+                        if (popupCondition.IsPopupConditionType(ActivityMapData.PopupCondition.ConditionType.CleardLevelIDRange))
                         {
-                            if(item.clearedLevelIDRangeMin <= levelId && item.clearedLevelIDRangeMax >= levelId)
+                            if(popupCondition.clearedLevelIDRangeMin <= levelId && popupCondition.clearedLevelIDRangeMax >= levelId)
                             {
 								return value.ActivityID;
 							}
@@ -1314,8 +1314,8 @@ namespace TorreDor
 				return;
 			}
 			_activityMaps.Clear ();
-			JSONArray array = data ["activity_map"] as JSONArray;
-			foreach (var jsonNode in array) {
+			JSONArray activityMapNodes = data ["activity_map"] as JSONArray;
+			foreach (var jsonNode in activityMapNodes) {
 				int activityID = jsonNode ["activity_id"].AsInt ();
 				ActivityMapData mapData = new ActivityMapData ();
 				mapData.ActivityID = activityID;
