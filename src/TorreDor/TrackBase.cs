@@ -120,11 +120,11 @@ namespace TorreDor
 
 		private int GetStarsOfLevelRange()
 		{
-			List<int> list = user.levelStars;
+			List<int> levelStars = user.levelStars;
 			int total = 0;
-			for (int index = 0; index < list.Count; ++index)
+			for (int index = 0; index < levelStars.Count; ++index)
 			{
-				total += list[index];
+				total += levelStars[index];
 			}
 			return total;
 		}
