@@ -12,9 +12,9 @@ namespace TorreDor
 
     public List<IMP_AvatarWeight> GetAvatarsOfBg(int bg_id)
     {
-        List<IMP_AvatarWeight> list = avatarWeightDic[bg_id];
-        IMP_AvatarWeight[] newlist = new MP_AvatarWeight[list.Count];
-        list.CopyTo(newlist);
+        List<IMP_AvatarWeight> avatarWeights = avatarWeightDic[bg_id];
+        IMP_AvatarWeight[] newlist = new MP_AvatarWeight[avatarWeights.Count];
+        avatarWeights.CopyTo(newlist);
         return new List<IMP_AvatarWeight>(newlist);
     }
 
