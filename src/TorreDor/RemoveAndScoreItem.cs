@@ -128,13 +128,13 @@ namespace TorreDor {
 
                     if (item.HasComponent(CId.AddMovesByHit))
                     {
-                        AddMovesComponent component = item.EnsureComponent<AddMovesComponent>(CId.AddMoves);
+                        AddMovesComponent addMovesComponent = item.EnsureComponent<AddMovesComponent>(CId.AddMoves);
                         int boardIndex = item.GetComponent<BoardPosition>(CId.BoardPosition).index;
                         Vector2 addMovesUIPos = board.GetScreenPos (boardIndex);
                         addMovesUIPos.y += 1.4f;
                         Vector3 spawnPos = UICamera.mainCamera.ScreenToWorldPoint( Camera.main.WorldToScreenPoint(addMovesUIPos) );
                         spawnPos.z = 0f;
-                        addMovesFlyUI.Dispatch(spawnPos, component.moves, round, updateGameUI );
+                        addMovesFlyUI.Dispatch(spawnPos, addMovesComponent.moves, round, updateGameUI );
                         item.RemoveComponent(CId.AddMovesByHit);
                     }
 
