@@ -96,8 +96,8 @@ namespace TorreDor
 
             Transform nodeParent = nodes.transform;
 
-            WorldMapList list = transform.GetComponentInParent<WorldMapList>();
-            GameObject nodeTemplate = list.levelNode;
+            WorldMapList worldMapList = transform.GetComponentInParent<WorldMapList>();
+            GameObject nodeTemplate = worldMapList.levelNode;
 
             _levelViews = new WorldMapLevelView_New[nodeParent.childCount];
 
@@ -136,18 +136,18 @@ namespace TorreDor
                 levelNode.transform.localScale = Vector3.one;
 
                 int level = int.Parse(levelNode.name);
-                var picBubblePreb = GameObject.Instantiate(list.picBubblePreb);
-                var info1 = picBubblePreb.GetComponent<WorldMapBubbleInfo>();
+                var picBubblePreb = GameObject.Instantiate(worldMapList.picBubblePreb);
+                var picBubbleInfo = picBubblePreb.GetComponent<WorldMapBubbleInfo>();
                 picBubblePreb.SetActive(false);
                 picBubblePreb.transform.SetParent(levelNode.transform);
-                picBubblePreb.transform.localPosition = info1.bubbleOffset;
+                picBubblePreb.transform.localPosition = picBubbleInfo.bubbleOffset;
                 picBubblePreb.transform.localScale = Vector3.one;
                 //爱心奖励
-                var heartBubblePreb = GameObject.Instantiate(list.heartBubblePreb);
-                var info2 = heartBubblePreb.GetComponent<WorldMapBubbleInfo>();
+                var heartBubblePreb = GameObject.Instantiate(worldMapList.heartBubblePreb);
+                var heartBubbleInfo = heartBubblePreb.GetComponent<WorldMapBubbleInfo>();
                 heartBubblePreb.SetActive(false);
                 heartBubblePreb.transform.SetParent(levelNode.transform);
-                heartBubblePreb.transform.localPosition = info2.heartBubbleOffset;
+                heartBubblePreb.transform.localPosition = heartBubbleInfo.heartBubbleOffset;
                 heartBubblePreb.transform.localScale = Vector3.one;
 
                 beginNode = levelNode.GetComponent<WorldMapLevelView_New>();
@@ -157,7 +157,7 @@ namespace TorreDor
 
                 //添加关卡节点
                 beginNode.RewardNode = picBubblePreb;
-                beginNode.RewardSprite = info1.sprite;
+                beginNode.RewardSprite = picBubbleInfo.sprite;
                 beginNode.heartRewardNode = heartBubblePreb;
 
                 if (ANIMATION_INTERVAL != beginNode.ANIMATION_INTERVAL)
