@@ -247,14 +247,14 @@ namespace TorreDor
                     break;
 
                 case BuffTypeID.INIT_SKILL_CHARGE:
-                    var num = 0;
-                    num = buff.param_1;
-                    if (num > 0)
+                    var chargePercent = 0;
+                    chargePercent = buff.param_1;
+                    if (chargePercent > 0)
                     {
                         // param_1 is a percentage of the required charge: required 40 with param_1
                         // 25 gives 40 * 25 / 100 = 10 charge. A companion already Ready is left
                         // untouched; otherwise it is set to Charging before the charge is added.
-                        var charge_value = passiveSkillData._companion.requiredCharge * num / 100f;
+                        var charge_value = passiveSkillData._companion.requiredCharge * chargePercent / 100f;
                         if (passiveSkillData._companion.state != CompanionState.Ready)
                         {
                             passiveSkillData._companion.state = CompanionState.Charging;
@@ -266,13 +266,13 @@ namespace TorreDor
                     break;
 
                 case BuffTypeID.INIT_SKILL_CHARGE_AND_SPEED_UP:
-                    // num is the variable declared in the case above; switch sections share one
+                    // chargePercent is the variable declared in the case above; switch sections share one
                     // scope, so it is reused here and reassigned before use. The charge follows
                     // the same percentage rule.
-                    num = buff.param_1;
-                    if (num > 0)
+                    chargePercent = buff.param_1;
+                    if (chargePercent > 0)
                     {
-                        var charge_value = passiveSkillData._companion.requiredCharge * num / 100f;
+                        var charge_value = passiveSkillData._companion.requiredCharge * chargePercent / 100f;
                         if (passiveSkillData._companion.state != CompanionState.Ready)
                         {
                             passiveSkillData._companion.state = CompanionState.Charging;
@@ -297,17 +297,17 @@ namespace TorreDor
             {
                 ISkill skill = null;
                 var currentLevelIndex = levelList.currentLevelIndex;
-                var list = customLevelDic.GetItemByLevel(currentLevelIndex).stageItem;
-                Custem_Level_Item item = null;
+                var stageItems = customLevelDic.GetItemByLevel(currentLevelIndex).stageItem;
+                Custem_Level_Item stageItem = null;
                 var buff_param_3 = buff.param_3.Trim().Split('|');
-                // Example: param_3 "1|3" uses list[0] and list[2]. The loop stops at whichever
+                // Example: param_3 "1|3" uses stageItems[0] and stageItems[2]. The loop stops at whichever
                 // runs out first, the tokens or the stage items, and each token must parse as an
                 // integer from 1 to the list length, or int.Parse or the indexer throws.
-                for (int j = 0; j < buff_param_3.Length && j < list.Count; j++)
+                for (int j = 0; j < buff_param_3.Length && j < stageItems.Count; j++)
                 {
                     int index = int.Parse(buff_param_3[j]);
-                    item = list[index - 1];
-                    skill = skillDic.getSkillByID(item.item_id);
+                    stageItem = stageItems[index - 1];
+                    skill = skillDic.getSkillByID(stageItem.item_id);
                     // The boost type comes from the item's skill, and its free amount is set to 1,
                     // not added to.
                     user.boosts[(BoostType) skill.skill_type].freeAmount = 1;
