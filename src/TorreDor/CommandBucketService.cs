@@ -80,12 +80,12 @@ namespace TorreDor {
 				return;
 			}
 			
-			JSONArray array = JSON.Factory.CreateArray();
+			JSONArray serializedCommands = JSON.Factory.CreateArray();
 			foreach (SbsCommandData commandData in commands) {
-				array.Add(commandData.Serialize());
+				serializedCommands.Add(commandData.Serialize());
 			}
 			(pitaya as Pitaya.Services.PitayaService).readFinishedCallBack = null;
-			(pitaya as Pitaya.Services.PitayaService).WriteGmCommandToBucket(array);
+			(pitaya as Pitaya.Services.PitayaService).WriteGmCommandToBucket(serializedCommands);
 			commands.Clear();
 			uncompletedCommandsCount = 0;
 		}
@@ -106,8 +106,8 @@ namespace TorreDor {
 				commands = new List<SbsCommandData> ();
 			}
 			commands.Clear ();
-			foreach (JSONNode node2 in node.GetNode("data").AsCollection()) {
-				var command = _factory.CreateData(node2);
+			foreach (JSONNode commandNode in node.GetNode("data").AsCollection()) {
+				var command = _factory.CreateData(commandNode);
 				if (command != null) {
 					commands.Add (command);
 				}
