@@ -68,9 +68,9 @@ namespace TorreDor
 		/// </summary>
 		private void Clear()
 		{
-			foreach (PayCheckTab current in this.payCheckTabs)
+			foreach (PayCheckTab tab in this.payCheckTabs)
 			{
-				current.onClick -= new Action<PayCheckTab>(this.TabOnClick);
+				tab.onClick -= new Action<PayCheckTab>(this.TabOnClick);
 			}
 			this.payCheckTabs.Clear();
 			NGUITools.DestroyChildren(this.tabGrid.transform);
@@ -510,30 +510,30 @@ namespace TorreDor
 			List<IMissionConfig> missions = new List<IMissionConfig>();
 			missions.AddRange(missionConfigs.DailyMissionConfigs);
 			missions.AddRange(missionConfigs.UnitedMissions);
-			foreach (IMissionConfig current in missions)
+			foreach (IMissionConfig mission in missions)
 			{
-				missionValue = missionData.GetMissionData(current.id);
+				missionValue = missionData.GetMissionData(mission.id);
 				// Missions with goalType 17 are dropped once their value reaches 2000; every other
 				// mission always gets a row.
-				if (current.goalType != 17 || missionValue < 2000)
+				if (mission.goalType != 17 || missionValue < 2000)
 				{
-					GameObject gameObject = NGUITools.AddChild(this.dailyGrid.gameObject, this.missionPrefab);
-					gameObject.SetActive(true);
-					MissionItemView rowView = gameObject.GetComponent<MissionItemView>();
+					GameObject rowObject = NGUITools.AddChild(this.dailyGrid.gameObject, this.missionPrefab);
+					rowObject.SetActive(true);
+					MissionItemView rowView = rowObject.GetComponent<MissionItemView>();
 					rowView.getAward = new Action<IMissionConfig, IReward>(this.OnGetAward);
 					rowView.LinkTo = new Action<IMissionConfig>(this.OnLinkClick);
-					current.missionName = this.localService.GetText(current.missionKey, new object[0]);
+					mission.missionName = this.localService.GetText(mission.missionKey, new object[0]);
 					// Rows with a value below 1000 get progressStr, and the rest get timeTitleStr.
-					rowView.SetMissionInfo(current, missionValue, rewardDic.GetItemByID(current.packId), (missionValue < 1000) ? this.progressStr : this.timeTitleStr);
+					rowView.SetMissionInfo(mission, missionValue, rewardDic.GetItemByID(mission.packId), (missionValue < 1000) ? this.progressStr : this.timeTitleStr);
                     // The name is the id plus 2000 below 1000, plus 1000 below 2000, else plus
                     // 3000. goalType 17 rows also get a leading "0", so id 4 at value 1200 becomes
                     // "01004".
-                    rowView.name = (current.id + ((missionValue < 1000) ? 2000 : ((missionValue < 2000) ? 1000 : 3000))).ToString();
-					if (current.goalType == 17)
+                    rowView.name = (mission.id + ((missionValue < 1000) ? 2000 : ((missionValue < 2000) ? 1000 : 3000))).ToString();
+					if (mission.goalType == 17)
 					{
 						rowView.name = "0" + rowView.name;
 					}
-					this.missionDic[current.id] = gameObject;
+					this.missionDic[mission.id] = rowObject;
 					// Rows with a value of 1000 or more are also collected in freshList.
 					if (missionValue >= 1000)
 					{
@@ -823,14 +823,14 @@ namespace TorreDor
 				}
 				int missionValue = 0;
 				int claimableCount = 0;
-				foreach (IMissionConfig current in missions)
+				foreach (IMissionConfig mission in missions)
 				{
-					missionValue = this.missionData.GetMissionData(current.id);
+					missionValue = this.missionData.GetMissionData(mission.id);
 					if (missionValue >= 1000 && missionValue < 2000)
 					{
-						if (this.missionDic.ContainsKey(current.id))
+						if (this.missionDic.ContainsKey(mission.id))
 						{
-							this.missionDic[current.id].SetActive(false);
+							this.missionDic[mission.id].SetActive(false);
 						}
 						claimableCount++;
 					}
