@@ -43,7 +43,7 @@ namespace TorreDor
 
         public Dictionary<int,IAnimationLayer> GetFrameAnimation(List<int> itemIDs, int miniID)
         {
-            Dictionary<int, IAnimationLayer> dictionary = new Dictionary<int, IAnimationLayer>();
+            Dictionary<int, IAnimationLayer> frameLayers = new Dictionary<int, IAnimationLayer>();
 
             IAnimationLayer animationLayer = null;
 
@@ -52,7 +52,7 @@ namespace TorreDor
                 animationLayer = GetAnimationLayerByItemID(itemIDs[i]);
 
                 if (animationLayer != null)
-                    dictionary[animationLayer.layer] = animationLayer;
+                    frameLayers[animationLayer.layer] = animationLayer;
             }
 
             if (miniID > 0)
@@ -60,13 +60,13 @@ namespace TorreDor
                 animationLayer = GetAnimationLayerByItemID(miniID);
 
                 if (animationLayer != null)
-                    dictionary[animationLayer.layer] = animationLayer;
+                    frameLayers[animationLayer.layer] = animationLayer;
             }
 
             var bodyLayer = GetAnimationLayerByItemID(BODY_ITEM_ID);
-            dictionary[bodyLayer.layer] = bodyLayer;
+            frameLayers[bodyLayer.layer] = bodyLayer;
           
-            return dictionary;
+            return frameLayers;
         }
 
         public IAnimationLayer GetFlashAnimation()
