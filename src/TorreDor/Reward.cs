@@ -86,7 +86,7 @@ namespace TorreDor {
 
         // spacial reward form server
         public static bool IsSpecialTicket(int id) {
-            bool flag =
+            bool isSpecial =
                 id == (int)Reward.REWARD_TYPE.GACAH_TICKET_3001 ||
                 id == (int)Reward.REWARD_TYPE.GACAH_TICKET_3002 ||
                 id == (int)Reward.REWARD_TYPE.GACAH_TICKET_3003 ||
@@ -100,7 +100,7 @@ namespace TorreDor {
                 id == (int)Reward.REWARD_TYPE.GACHA_TICKE_3088 ||
                 id == (int)Reward.REWARD_TYPE.GACHA_TICKE_3084 ||
                 id == (int)Reward.REWARD_TYPE.GACHA_TICKE_3078;
-            return flag;
+            return isSpecial;
         }
     }
 
