@@ -38,9 +38,9 @@ namespace TorreDor
         {
             for (int i = 0; i < unusedObjectives.Count; i++)
             {
-                var obj = unusedObjectives[i];
-                Destroy(obj.gameObject);
-                objectivesToDisplay.Remove(obj);
+                var unusedObjective = unusedObjectives[i];
+                Destroy(unusedObjective.gameObject);
+                objectivesToDisplay.Remove(unusedObjective);
             }
             unusedObjectives.Clear();
         }
@@ -106,21 +106,21 @@ namespace TorreDor
             const float scale = 0.8f;
             for (int i = 0; i < objectivesToDisplay.Count; i++)
             {
-                var obj = objectivesToDisplay[i];
-                UISprite sprite = obj.GetComponent<UISprite>();
+                var objectiveView = objectivesToDisplay[i];
+                UISprite sprite = objectiveView.GetComponent<UISprite>();
                 totalDistance += (sprite.width * scale + distance * scale);
             }
             float initX = -(totalDistance / 2);
             for (int i = 0; i < objectivesToDisplay.Count; i++)
             {
-                var obj = objectivesToDisplay[i];
-                UISprite sprite = obj.GetComponent<UISprite>();
-                var transform = sprite.transform;
-                var localPos = transform.localPosition;
+                var objectiveView = objectivesToDisplay[i];
+                UISprite sprite = objectiveView.GetComponent<UISprite>();
+                var spriteTransform = sprite.transform;
+                var localPos = spriteTransform.localPosition;
                 localPos.x = initX + sprite.width*scale / 2;
-                transform.localPosition = localPos;
+                spriteTransform.localPosition = localPos;
                 initX += (sprite.width * scale + distance*scale);
-                obj.transform.localScale = new Vector3(scale, scale, 1);
+                objectiveView.transform.localScale = new Vector3(scale, scale, 1);
             }
         }
 
