@@ -54,8 +54,8 @@ namespace TorreDor
 
             _item.AddComponent(CId.Companion_Skill_Add);
             _item.AddComponent(CId.SpawnItem);
-            SpawnItemByType component = _item.AddComponent<SpawnItemByType>(CId.SpawnItemByType);
-            component.spawnItemID = bomb_skill_name;
+            SpawnItemByType spawnItemByType = _item.AddComponent<SpawnItemByType>(CId.SpawnItemByType);
+            spawnItemByType.spawnItemID = bomb_skill_name;
             AddMoveAnimation(_item, index, GetMoveDelay(0));
         }
     }
