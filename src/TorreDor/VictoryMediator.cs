@@ -519,22 +519,22 @@ namespace TorreDor
                             haveTenRateBox = serialVictoryBoxConfigList.IsGoldBox(boxId, 2);
                             haveFiftyRateBox = serialVictoryBoxConfigList.IsGoldBox(boxId, 1);
                             int boxCount = serialVictoryRewardConfigList.GetBoxCount(user.serialVectoryCount);
-                            List<SerialVictoryBoxItemConfig> list = serialVictoryBoxConfigList.GetConfigListByBoxId(boxId);
+                            List<SerialVictoryBoxItemConfig> boxItemConfigs = serialVictoryBoxConfigList.GetConfigListByBoxId(boxId);
                             for (int i = 0; i < boxCount; i++)
                             {
-                                var item = serialVictoryBoxConfigList.GetRandomItem(list);
-                                if (conterDic.ContainsKey(item)) { conterDic[item] += 1; }
-                                else { conterDic.Add(item, 1); }
+                                var boxItem = serialVictoryBoxConfigList.GetRandomItem(boxItemConfigs);
+                                if (conterDic.ContainsKey(boxItem)) { conterDic[boxItem] += 1; }
+                                else { conterDic.Add(boxItem, 1); }
                                 foreach (var kvp in conterDic)
                                 {
-                                    if (kvp.Key.CountLimit <= kvp.Value && list.Contains(kvp.Key))
+                                    if (kvp.Key.CountLimit <= kvp.Value && boxItemConfigs.Contains(kvp.Key))
                                     {
-                                        list.Remove(kvp.Key);
+                                        boxItemConfigs.Remove(kvp.Key);
                                     }
                                 }
                                 //奖励品
-                                if (!rewardStack.Contains(item)) { rewardStack.Push(item); }
-                                LocalMailData mailData = mailDic.GetMailByID(item.mailId);
+                                if (!rewardStack.Contains(boxItem)) { rewardStack.Push(boxItem); }
+                                LocalMailData mailData = mailDic.GetMailByID(boxItem.mailId);
                                 IReward reward = rewardDic.GetItemByID(mailData.reward_id);
                                 if (RewardHelper.IsInfiniteHeart(reward.type))
                                 {
@@ -545,19 +545,19 @@ namespace TorreDor
                                 //图标+数量
                                 if (!mailGetDic.ContainsKey(reward.icon))
                                 {
-                                    mailGetDic.Add(reward.icon, item.itemNum);
+                                    mailGetDic.Add(reward.icon, boxItem.itemNum);
                                 }
                                 else
-                                    mailGetDic[reward.icon] += item.itemNum;
+                                    mailGetDic[reward.icon] += boxItem.itemNum;
                                 //邮件暂存
                                 if (!RewardHelper.IsInfiniteHeart(reward.type))
                                 {
-                                    if (!mailStorageDic.ContainsKey(item.mailId))
+                                    if (!mailStorageDic.ContainsKey(boxItem.mailId))
                                     {
-                                        mailStorageDic.Add(item.mailId, item.itemNum);
+                                        mailStorageDic.Add(boxItem.mailId, boxItem.itemNum);
                                     }
                                     else
-                                        mailStorageDic[item.mailId] += item.itemNum;
+                                        mailStorageDic[boxItem.mailId] += boxItem.itemNum;
                                 }
                             }
                             //邮件发放
@@ -1317,15 +1317,15 @@ namespace TorreDor
             {
                 Dictionary<int, int> lists = uiState.victoryView.treasureBoxIDs;
             
-                List<int> list = new List<int>(lists.Keys);
-                list.Sort();
+                List<int> sortedBoxIds = new List<int>(lists.Keys);
+                sortedBoxIds.Sort();
                 
                 int boxType = 0;
                 int i = 1;
                 // 根据已读取的宝箱级别读取配置宝箱列表， 并在界面中的数据
-                for (int j = 0; j < list.Count; j++ )
+                for (int j = 0; j < sortedBoxIds.Count; j++ )
                 {
-                    int tBoxId = list[j];
+                    int tBoxId = sortedBoxIds[j];
                     boxType = TreasureBoxConstants.GetBoxIDType(levels.currentLevelIndex, tBoxId);
                     for (int l = 0; l < boxCounts; ++l)
                     {
