@@ -16,8 +16,8 @@ namespace TorreDor
 
         protected override void Process(Entity item)
         {
-            HandOverSubView component = item.GetComponent<HandOverSubView>(CId.HandOverView);
-            Entity targetItem = component.handOverTarget;
+            HandOverSubView handOverView = item.GetComponent<HandOverSubView>(CId.HandOverView);
+            Entity targetItem = handOverView.handOverTarget;
             ViewComponent viewComponent = targetItem.GetComponent<ViewComponent>(CId.ViewComponent);
             IComponentView targetView = viewComponent.view;
             if (targetView != null)
