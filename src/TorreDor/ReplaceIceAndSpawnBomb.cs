@@ -48,7 +48,7 @@ namespace TorreDor
 			string bomb = skill.param_3;
 			var ice = RemoveItem(index);
 
-			ColorId num = GetColorIdByAvatar ();
+			ColorId avatarColor = GetColorIdByAvatar ();
 
 			itemFactory.InitSkillIceCream (ice, GetMoveStartIndex (),false,2);
 			ice.AddComponent (CId.Companion_Skill_Add);
