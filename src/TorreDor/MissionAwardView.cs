@@ -45,21 +45,21 @@ namespace TorreDor
         public void GetAllAward()
         {
             NGUITools.DestroyChildren(rewardGrid.transform);
-            IList<IMissionConfig> list;
+            IList<IMissionConfig> missions;
             if (isDailyMission)
             {
-                list = missionConfigs.DailyMissionConfigs;
+                missions = missionConfigs.DailyMissionConfigs;
             }
             else
             {
-                list = missionConfigs.MissionConfigs;
+                missions = missionConfigs.MissionConfigs;
             }
 
             int missionState = 0;
             int getCount = 0;
-            for (int i = 0; i < list.Count; i++)
+            for (int i = 0; i < missions.Count; i++)
             {
-                IMissionConfig mission = list[i];
+                IMissionConfig mission = missions[i];
                 missionState = missionData.GetMissionData(mission.id);
                 if (missionState >= 1000 && missionState < 2000)
                 {
