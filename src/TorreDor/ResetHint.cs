@@ -22,8 +22,8 @@ namespace TorreDor {
 		}
 
 		void ResetEffects(Entitas.Entity item) {
-			var component = item.GetComponent<ViewComponent>(CId.ViewComponent);
-			if(component != null && component.view != null){
+			var viewComponent = item.GetComponent<ViewComponent>(CId.ViewComponent);
+			if(viewComponent != null && viewComponent.view != null){
 				var itemEvents = item.EnsureComponent<ItemEvents>(CId.ItemEvents);
 				ItemEvents.Event ev = new ItemEvents.Event();
 				ev.id = ItemEventId.Idle;
