@@ -50,7 +50,7 @@ namespace TorreDor
 			pooledObjects = new List<GameObject>[objectPrefabs.Length];
 
 			int index = 0;
-			foreach (GameObject obj in objectPrefabs)
+			foreach (GameObject prefab in objectPrefabs)
 			{
 				pooledObjects[index] = new List<GameObject>();
 
@@ -63,8 +63,8 @@ namespace TorreDor
 
 				for (int n = 0; n < bufferAmount; n++)
 				{
-					GameObject newObj = Instantiate(obj);
-					newObj.name = obj.name;
+					GameObject newObj = Instantiate(prefab);
+					newObj.name = prefab.name;
 					PoolObject(newObj);
 				}
 
