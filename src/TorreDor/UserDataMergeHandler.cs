@@ -79,7 +79,7 @@ namespace TorreDor
         {
             var localArray  = localDict.GetCollection("levelScores", null);
             var serverArray = serverDict.GetCollection("levelScores", null);
-            var list        = new List<int>();
+            var mergedScores        = new List<int>();
             for (int i = 0; i < localArray.Count || i < serverArray.Count; i++)
             {
                 int score;
@@ -95,16 +95,16 @@ namespace TorreDor
                 {
                     score = Math.Max(serverArray[i].AsInt(), localArray[i].AsInt());
                 }
-                list.Add(score);
+                mergedScores.Add(score);
             }
-            return list;
+            return mergedScores;
         }
 
         private List<int> MergeLevelStars(JSONNode localDict, JSONNode serverDict)
         {
             var localArray  = localDict.GetCollection("levelStars", null);
             var serverArray = serverDict.GetCollection("levelStars", null);
-            var list        = new List<int>();
+            var mergedStars        = new List<int>();
             for (int i = 0; i < localArray.Count || i < serverArray.Count; i++)
             {
                 int star;
@@ -120,9 +120,9 @@ namespace TorreDor
                 {
                     star = Math.Max(serverArray[i].AsInt(), localArray[i].AsInt());
                 }
-                list.Add(star);
+                mergedStars.Add(star);
             }
-            return list;
+            return mergedStars;
         }
     }
 }
