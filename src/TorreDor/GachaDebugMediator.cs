@@ -99,16 +99,16 @@ namespace TorreDor
                 CheckPoint();
             }
 
-            List<KeyValuePair<int, int>> list = new List<KeyValuePair<int, int>>(item_num_map);
+            List<KeyValuePair<int, int>> itemCounts = new List<KeyValuePair<int, int>>(item_num_map);
             // Sorts by count, highest first. List.Sort is unstable, so items with equal counts
             // come out in no fixed order.
-            list.Sort(delegate (KeyValuePair<int, int> s1, KeyValuePair<int, int> s2)
+            itemCounts.Sort(delegate (KeyValuePair<int, int> s1, KeyValuePair<int, int> s2)
             {
                 return s2.Value.CompareTo(s1.Value);
             });
 
             string content = "";
-            foreach (KeyValuePair<int, int> each in list)
+            foreach (KeyValuePair<int, int> each in itemCounts)
             {
                 content += each.Key.ToString();
                 content += "\t";
