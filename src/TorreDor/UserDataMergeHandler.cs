@@ -79,7 +79,7 @@ namespace TorreDor
         {
             var localArray  = localDict.GetCollection("levelScores", null);
             var serverArray = serverDict.GetCollection("levelScores", null);
-            var mergedScores        = new List<int>();
+            var mergedScores = new List<int>();
             for (int i = 0; i < localArray.Count || i < serverArray.Count; i++)
             {
                 int score;
@@ -104,7 +104,7 @@ namespace TorreDor
         {
             var localArray  = localDict.GetCollection("levelStars", null);
             var serverArray = serverDict.GetCollection("levelStars", null);
-            var mergedStars        = new List<int>();
+            var mergedStars = new List<int>();
             for (int i = 0; i < localArray.Count || i < serverArray.Count; i++)
             {
                 int star;
