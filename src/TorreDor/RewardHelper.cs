@@ -71,13 +71,13 @@ namespace TorreDor
             var hadAvatarlist = user.avatarData.GetAllAvatarIDByItem();
             var hadMinilist = user.miniLevelData.GetAllMini();
             var allAvataList = characterInfoList.GetAllAvatarID(hadAvatarlist, hadMinilist);
-            bool flag = false;
+            bool isNewAvatar = false;
             if (allAvataList.Contains(character.id) == false)
             {
-                flag = true;
+                isNewAvatar = true;
                 getNewAvatarSignal.Dispatch(character.id);
             }
-            return flag;
+            return isNewAvatar;
         }
 
         void OnReceiveMiniWitConfim(IEventShopItem shopItem, bool showConfirm = true)
@@ -409,8 +409,8 @@ namespace TorreDor
         public void Update(JSONNode data)
         {
             serialVicBoxItemDatas.Clear();
-            var array = data.GetCollection("content");
-            foreach (JSONNode itemNode in array)
+            var contentNodes = data.GetCollection("content");
+            foreach (JSONNode itemNode in contentNodes)
             {
                 SerialVictoryBoxItemConfig item = new SerialVictoryBoxItemConfig();
                 item.Update(itemNode);
@@ -519,8 +519,8 @@ namespace TorreDor
         public void Update(JSONNode data)
         {
             SerialVicPiciDatas.Clear();
-            var array = data.GetCollection("content");
-            foreach (JSONNode itemNode in array)
+            var contentNodes = data.GetCollection("content");
+            foreach (JSONNode itemNode in contentNodes)
             {
                 SerialVictoryPiciItemConfig item = new SerialVictoryPiciItemConfig();
                 item.Update(itemNode);
@@ -619,9 +619,9 @@ namespace TorreDor
             }
             string item_value = data.GetString("item_value");
             string[] levelnum = item_value.Split('|');
-            foreach (var item in levelnum)
+            foreach (var levelRange in levelnum)
             {
-                string[] itemstr = item.Split(',');
+                string[] itemstr = levelRange.Split(',');
                 if (itemstr.Length == 2)
                 {
 
@@ -649,8 +649,8 @@ namespace TorreDor
         public void Update(JSONNode data)
         {
             serialVicRewardDatas.Clear();
-            var array = data.GetCollection("content");
-            foreach (JSONNode itemNode in array)
+            var contentNodes = data.GetCollection("content");
+            foreach (JSONNode itemNode in contentNodes)
             {
                 SerialVictoryRewardItemConfig item = new SerialVictoryRewardItemConfig();
                 item.Update(itemNode);
@@ -959,41 +959,41 @@ namespace TorreDor
             _noticeList.Clear();
             try
             {
-                var array = data.GetCollection("content");
-                foreach (JSONNode itemNode in array)
+                var contentNodes = data.GetCollection("content");
+                foreach (JSONNode itemNode in contentNodes)
                 {
-                    INotice item = new Notice();
-                    item.Update(itemNode);
-                    if (item.platform == 2)
+                    INotice notice = new Notice();
+                    notice.Update(itemNode);
+                    if (notice.platform == 2)
                     {
                         continue;
                     }
-                    if (!string.IsNullOrEmpty(item.lang) && item.lang != language)
+                    if (!string.IsNullOrEmpty(notice.lang) && notice.lang != language)
                     {
                         continue;
                     }
-                    if(!IsVersionAvailable(item.version_min,item.version_max))
+                    if(!IsVersionAvailable(notice.version_min,notice.version_max))
                     {
                         continue;
                     }
-                    if (item.pop_up)
+                    if (notice.pop_up)
                     {
-                        if (item.start_time > serverDateNow || item.over_time < serverDateNow
-                            || _skipList.Contains(item.id))
+                        if (notice.start_time > serverDateNow || notice.over_time < serverDateNow
+                            || _skipList.Contains(notice.id))
                         {
-                            item.pop_up = false;
+                            notice.pop_up = false;
                         }
                     }
 
-                    if (item.pop_up)
+                    if (notice.pop_up)
                     {
-                        if (unlock_level > item.unlock_level)
+                        if (unlock_level > notice.unlock_level)
                         {
-                            unlock_level = item.unlock_level;
+                            unlock_level = notice.unlock_level;
                         }
                     }
-                    pop_up |= item.pop_up;
-                    _noticeList.Add(item);
+                    pop_up |= notice.pop_up;
+                    _noticeList.Add(notice);
                 }
                 var sorted = from items in _noticeList orderby items.order select items;
                 _noticeList = sorted.ToList();
