@@ -61,7 +61,7 @@ namespace TorreDor
         private void SetEnergyRefilledNotification()
         {
             var action = localizationService.GetText("notification_action");
-            var text = GetText("energyrefilled");
+            var bodyText = GetText("energyrefilled");
             int currentTime = Alsanor.ThreadSafe.Time.EpochTime();
 
             int timeNow = user.nextEnergyAt - currentTime;
@@ -82,7 +82,7 @@ namespace TorreDor
         private void SetFullLivesNotification()
         {
             var action = localizationService.GetText("notification_action");
-            var text = GetText("noliveslost");
+            var bodyText = GetText("noliveslost");
             var time = Alsanor.ThreadSafe.Time.Now();
             // Lives are already full, so the target is simply one hour from now.
             time = time.AddHours(1);
@@ -91,7 +91,7 @@ namespace TorreDor
         private void SetRefilledLivesNotification()
         {
             var action = localizationService.GetText("notification_action");
-            var text = GetText("livesrefilled");
+            var bodyText = GetText("livesrefilled");
             int currentTime = Alsanor.ThreadSafe.Time.EpochTime();
 
             int timeNow = user.nextLiveAt - currentTime;
@@ -113,7 +113,7 @@ namespace TorreDor
                 var d = day > 30 ? 30 : day;
                 string textid = "noactivity_" + d;
 
-                var text = GetText(textid);
+                var bodyText = GetText(textid);
                 // Each reminder lands one hour short of the whole day count: day 1 gives 23 hours,
                 // day 7 gives 167.
                 int hours = day * 24 - 1;
