@@ -120,20 +120,20 @@ namespace TorreDor
 
             foreach (var child in animation_collection)
             {
-                var item = new AvatarAnimation();
-                item.Update(child);
-                animations[item.id] = item;
+                var animation = new AvatarAnimation();
+                animation.Update(child);
+                animations[animation.id] = animation;
 
 
-                if (avatar_animations_map.ContainsKey(item.avatar))
+                if (avatar_animations_map.ContainsKey(animation.avatar))
                 {
-                    avatar_animations_map[item.avatar].Add(item);
+                    avatar_animations_map[animation.avatar].Add(animation);
                 }
                 else
                 {
                     var list = new List<IAvatarAnimation>();
-                    list.Add(item);
-                    avatar_animations_map[item.avatar] = list;
+                    list.Add(animation);
+                    avatar_animations_map[animation.avatar] = list;
                 }
             }
         }
