@@ -198,12 +198,12 @@ namespace TorreDor
 		}
 
 		void RefreshLevelProgress(){
-			List<int> list = GetLevelScoreState(user.miniLevelData.GetLevelScoresByID(user.miniLevelData.currentMiniID));
-			view.SetMiniLevelsProgress(list);
+			List<int> scoreStates = GetLevelScoreState(user.miniLevelData.GetLevelScoresByID(user.miniLevelData.currentMiniID));
+			view.SetMiniLevelsProgress(scoreStates);
 		}
 
 		List<int> GetLevelScoreState(List<int> miniLevelScore){
-			List<int> list = new List<int>();
+			List<int> scoreStates = new List<int>();
 			for (int i = 0; i < 3; i++)
 			{
 				int state = -1;
@@ -214,9 +214,9 @@ namespace TorreDor
 				}else{
 					state = -1;
 				}
-				list.Add(state);
+				scoreStates.Add(state);
 			}
-			return list;
+			return scoreStates;
 		}
  
 		public void OnSwitcAvatar(){
@@ -317,19 +317,19 @@ namespace TorreDor
 		//刷新已选道具图片
 		void RefeshBuffItems(ICustomLevel custom_level){
 
-			List<Custem_Level_Item> list = null;
+			List<Custem_Level_Item> buffItems = null;
 
 			if(custom_level!=null){
-				list = prepareItem;
+				buffItems = prepareItem;
 
-				for(int i = 0;i<list.Count;i++){
-					Custem_Level_Item item = list[i];
+				for(int i = 0;i<buffItems.Count;i++){
+					Custem_Level_Item item = buffItems[i];
 					item.isFree = IsFreeBuff(item.item_id);
-					int num = user.bagpack.GetBuffNumByID(item.item_id);
+					int ownedCount = user.bagpack.GetBuffNumByID(item.item_id);
 					if(item.item_id >0){
 						IBuff buff = buffDic.getBuffById(item.item_id);
 						item.item_icon = buff.icon;
-						item.num = num;
+						item.num = ownedCount;
 						item.item_desc = localizationService.GetText(buff.buff_desc);
 					}
 					if(item.item_id == 10006 && GetAddScoreStatus(levelList.currentLevelIndex)){
@@ -340,14 +340,14 @@ namespace TorreDor
 				}
 			}
 
-			if(list.Count < 3  && list.Count > 0){
+			if(buffItems.Count < 3  && buffItems.Count > 0){
                 commonTutorialSignal.Dispatch("buy_item_tutorial");
-			}else if(list.Count == 3 && levelList.currentLevelIndex < 30){
+			}else if(buffItems.Count == 3 && levelList.currentLevelIndex < 30){
 				commonTutorialSignal.Dispatch("luckybonus_tutorial");
 			}
 
 			view.itemdesc = localizationService.GetText("UI_prepare_pickitem");
-			view.SetSkillItem (list);
+			view.SetSkillItem (buffItems);
 
 			view.currency = user.currency;
 			view.castCurrency = 0;
@@ -473,10 +473,10 @@ namespace TorreDor
 							currency_type = item.costtype==1 ? "diamonds" : "coins"
 						};							
 						trackBoostSignal.Dispatch(trackParams); 
-						Dictionary<string,string> dictionary = new Dictionary<string, string>();
-						dictionary["type"] = buff == null ? "" : buff.tracking_name;
-						dictionary["amount"] = 1.ToString();
-						pitaya.pushLog(dictionary);
+						Dictionary<string,string> logParams = new Dictionary<string, string>();
+						logParams["type"] = buff == null ? "" : buff.tracking_name;
+						logParams["amount"] = 1.ToString();
+						pitaya.pushLog(logParams);
 					}
 				}
 			} 
@@ -498,15 +498,15 @@ namespace TorreDor
 		Custem_Level_Item GetDiceItem(int item_id){
 
 			if(item_id<=0)return null;
-			Custem_Level_Item item = new Custem_Level_Item(); 
+			Custem_Level_Item diceItem = new Custem_Level_Item(); 
 
 			IBuff buff = buffDic.getBuffById(item_id);
-			item.item_id = buff.id;
-			item.item_desc = ModelInstance.Instance.localizationService.GetText(buff.buff_desc);
-			item.num = 1;
-			item.item_name = ModelInstance.Instance.localizationService.GetText(buff.buff_name);
-			item.item_icon = buff.icon;
-			return item;
+			diceItem.item_id = buff.id;
+			diceItem.item_desc = ModelInstance.Instance.localizationService.GetText(buff.buff_desc);
+			diceItem.num = 1;
+			diceItem.item_name = ModelInstance.Instance.localizationService.GetText(buff.buff_name);
+			diceItem.item_icon = buff.icon;
+			return diceItem;
 		}
 
 		void StartGameEnergySystem()
