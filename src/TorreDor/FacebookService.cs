@@ -401,7 +401,7 @@ namespace TorreDor
 
 		public List<FacebookUser> GetUsersWithScoresForLevel(int levelIndex)
 		{
-			var list = new List<FacebookUser>();
+			var usersWithScores = new List<FacebookUser>();
 
 			for (int i = 0; i < usersPlayingGame.Count; i++)
 			{
@@ -410,11 +410,11 @@ namespace TorreDor
 				// A friend is left out if they have no cached picture or no score for the level.
 				if (user.HasScoreForLevel(levelIndex) && _imageCachingService.HasImage(user.imageId))
 				{
-					list.Add(user);
+					usersWithScores.Add(user);
 				}
 			}
 
-			return list;
+			return usersWithScores;
 		}
 
 		public void SavePersistentData()
