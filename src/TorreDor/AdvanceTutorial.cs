@@ -163,14 +163,14 @@ namespace TorreDor
         {
             for (int index = 0; index < board.count; index++)
             {
-                Entitas.Entity current = board.GetItemAt(LayerId.Tutorial, index);
+                Entitas.Entity tutorialItem = board.GetItemAt(LayerId.Tutorial, index);
                 if (step != null)
                 {
-                    SetTutorialItem(index, step, current);
+                    SetTutorialItem(index, step, tutorialItem);
                 }
-                else if (current != null)
+                else if (tutorialItem != null)
                 {
-                    RemoveTutorialItem(index, current);
+                    RemoveTutorialItem(index, tutorialItem);
                 }
             }
         }
@@ -199,7 +199,7 @@ namespace TorreDor
 
         private IList<Vector2F> ToScreenPositions(IList<Vector2<int>> helpingHand)
         {
-            List<Vector2F> list = new List<Vector2F>();
+            List<Vector2F> screenPositions = new List<Vector2F>();
             for (int i = 0, iLen = helpingHand.Count; i < iLen; i++)
             {
                 Vector2<int> pos = helpingHand[i];
@@ -208,9 +208,9 @@ namespace TorreDor
                     x = board.GetScreenX(pos.x),
                     y = board.GetScreenY(pos.y, pos.x)
                 };
-                list.Add(next);
+                screenPositions.Add(next);
             }
-            return list;
+            return screenPositions;
         }
     }
 }
