@@ -24,17 +24,17 @@ namespace TorreDor {
 		public MoveTutorialStepDelegate moveStepDelegate { get; set; }
 
 		public override void Execute() {
-			var list = new List<ITutorial>();
+			var levelTutorials = new List<ITutorial>();
 			// A null string adds nothing; otherwise, e.g., two comma-separated names yield two
 			// tutorials, each given the map items and the step delegate.
 			if(currentLevelConfig.tutorialString != null) {
 				foreach(var str in currentLevelConfig.tutorialString.Split(',')) {
 					var tut = new TiledTutorial(TiledTutorial.ToTiledType(str), map.GetItemList(), moveStepDelegate);
-					list.Add(tut);
+					levelTutorials.Add(tut);
 				}
 			}
 
-			tutorials.AddRange(list);
+			tutorials.AddRange(levelTutorials);
 		}
 	}
 }
