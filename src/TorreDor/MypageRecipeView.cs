@@ -45,20 +45,20 @@ namespace TorreDor {
 
         GameObject GetAvatarByID(int id)
         {
-           var obj = calmefen.ResourcesEx.LoadResourcesOrLocal("Prefabs/Avatar/" + id) as GameObject;
-            var ins = GameObject.Instantiate(obj);
+           var avatarPrefab = calmefen.ResourcesEx.LoadResourcesOrLocal("Prefabs/Avatar/" + id) as GameObject;
+            var ins = GameObject.Instantiate(avatarPrefab);
             return ins;
         }
 
 
 
         public void AddRecipe(int recipeID, List<string> itemIcons, bool isRecipOK,int avatarID,List<int> items,int miniID,IAvatarAnimation animation,string desc) {
-            var item = CreateItem(itemObj);
+            var recipeObject = CreateItem(itemObj);
 
-            item.transform.localScale = Vector3.one;
-            grid.AddChild(item.transform);
-            item.transform.localScale = Vector3.one;
-            MyPage_Recipe_Item myitem = item.transform.GetComponent<MyPage_Recipe_Item>();
+            recipeObject.transform.localScale = Vector3.one;
+            grid.AddChild(recipeObject.transform);
+            recipeObject.transform.localScale = Vector3.one;
+            MyPage_Recipe_Item myitem = recipeObject.transform.GetComponent<MyPage_Recipe_Item>();
             myitem.SetIcons(itemIcons);
             myitem.recipeID = recipeID;
             myitem.isRecipeAniOK = isRecipOK;
@@ -79,10 +79,10 @@ namespace TorreDor {
 
         public void OnClickRecipe(GameObject obj)
         {
-           var item = obj.GetComponent<MyPage_Recipe_Item>();
-            clickRecipeID = item.recipeID;
-            clickRecipeOK = item.isRecipeAniOK;
-            if (!item.isRecipeAniOK)
+           var recipeItem = obj.GetComponent<MyPage_Recipe_Item>();
+            clickRecipeID = recipeItem.recipeID;
+            clickRecipeOK = recipeItem.isRecipeAniOK;
+            if (!recipeItem.isRecipeAniOK)
             {
                 return;
             }
