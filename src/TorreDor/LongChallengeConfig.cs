@@ -35,18 +35,18 @@ namespace TorreDor
 		public void Update(JSONNode data)
 		{
 			_longchallengeInfos.Clear();
-			var list = data.GetCollection("content") as JSONArray;
-			foreach (var item in list)
+			var contentNodes = data.GetCollection("content") as JSONArray;
+			foreach (var challengeNode in contentNodes)
 			{
 				var info = new LongChallengeInfo();
-				info.activityID = item.GetInt("activity_id");
-				info.longchallengeID = item.GetInt("longchallenges_id");
+				info.activityID = challengeNode.GetInt("activity_id");
+				info.longchallengeID = challengeNode.GetInt("longchallenges_id");
 				// The "|"-separated level string becomes an int array, so "1001|1003|1002" yields
 				// [1001,1003,1002].
-				info.levels = ExtensionString.Split(item.GetString("levels"), "|").ToArrayConvert<string, int>();
-				info.unlockNeedStars = item.GetInt("stars");
-                info.reawrdMailIDs = ExtensionString.Split(item.GetString("reward_mails_id"), ",");
-                info.popupPictureFileName = item.GetString("popup_picture");
+				info.levels = ExtensionString.Split(challengeNode.GetString("levels"), "|").ToArrayConvert<string, int>();
+				info.unlockNeedStars = challengeNode.GetInt("stars");
+                info.reawrdMailIDs = ExtensionString.Split(challengeNode.GetString("reward_mails_id"), ",");
+                info.popupPictureFileName = challengeNode.GetString("popup_picture");
 
 				// With the example levels, min becomes 1001 and max 1003. With no levels, min
 				// stays int.MaxValue and max stays int.MinValue.
