@@ -15,10 +15,10 @@ namespace TorreDor {
             var temp = _item.AddComponent<DelayMovesShooting>(CId.DelayMovesShooting);
             temp.deltaMoves = 3;
             companion.remainingMoves = 3;
-            BoardItemLayer component = _item.EnsureComponent<BoardItemLayer>(CId.BoardItemLayer);
-            component.id = LayerId.Items;
-            component.color = null;
-            component.cullingLayer = 0;
+            BoardItemLayer itemLayer = _item.EnsureComponent<BoardItemLayer>(CId.BoardItemLayer);
+            itemLayer.id = LayerId.Items;
+            itemLayer.color = null;
+            itemLayer.cullingLayer = 0;
             _item.EnsureComponent(CId.UpdateLayer);
             _item.RemoveComponent(CId.Swappable);
             _item.RemoveComponent(CId.AlwaysSwappable);
