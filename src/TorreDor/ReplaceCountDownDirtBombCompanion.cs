@@ -16,7 +16,7 @@ namespace TorreDor
         protected override void InitSpecial(Entity item, int index)
         {
             var skill = this.skillDic.getSkillByID(this.companion.skillID);
-            int num = skill.param_1;
+            int bombCount = skill.param_1;
             string str = skill.param_3;
             int countDown = skill.param_2;
             IEnumerable<Entity> itemsWithComponent = this.board.FindItemsWithComponent(LayerId.Items, CId.ItemColor);
@@ -24,7 +24,7 @@ namespace TorreDor
             this.GetNormalGems(itemsWithComponent, normalGems);
             var normalList = new List<int>();
             normalList.Add(index);
-            this.AddFlyIndices(normalGems, normalList, num);
+            this.AddFlyIndices(normalGems, normalList, bombCount);
             int gemIndex = 0;
             for (int i = 0; i < normalList.Count; i++)
             {
