@@ -216,8 +216,8 @@ namespace TorreDor
 			itemEvents.events.Add(eventData);
 			if (item.HasComponent(CId.ShootingDirection))
 			{
-				var direction2 = item.GetComponent<ShootingDirection>(CId.ShootingDirection);
-				direction2.direction = direction;
+				var shootingDirection = item.GetComponent<ShootingDirection>(CId.ShootingDirection);
+				shootingDirection.direction = direction;
 			}
 		}
 
@@ -301,9 +301,9 @@ namespace TorreDor
 			var handleIsAlwaysSwappable = item.HasComponent(CId.AlwaysSwappable);
 			if (handleIsAlwaysSwappable && !hasBlockEdge)
 			{
-				var component = item.AddComponent<Activated>(CId.Activated);
-				component.fromIndex = fromIndex;
-				component.color = GetColor(fromIndex);
+				var activated = item.AddComponent<Activated>(CId.Activated);
+				activated.fromIndex = fromIndex;
+				activated.color = GetColor(fromIndex);
 			}
 			return handleIsAlwaysSwappable;
 		}
