@@ -155,15 +155,15 @@ namespace TorreDor {
 					premoveIndicies.Add(possibleMove.move.origin);
 					redundantCombo++;
 				} else {
-					foreach (var item in combo.items) {
+					foreach (var itemIndex in combo.items) {
 						//Check if the item is in the possible move.
 						//If it is then add the index of the target. When the combo is done no need to look at where that item is
-						if (possibleMove.move.origin == item) {
+						if (possibleMove.move.origin == itemIndex) {
 							premoveIndicies.Add(possibleMove.move.target);
-						} else if (possibleMove.move.target == item) {
+						} else if (possibleMove.move.target == itemIndex) {
 							premoveIndicies.Add(possibleMove.move.origin);
 						} else {
-							premoveIndicies.Add(item);
+							premoveIndicies.Add(itemIndex);
 						}
 					}
 				}
@@ -194,22 +194,22 @@ namespace TorreDor {
 		}
 
 		public static bool ScrambledEquals<T>(IEnumerable<T> list1, IEnumerable<T> list2) {
-			var dictionary = new Dictionary<T, int>();
+			var itemCounts = new Dictionary<T, int>();
 			foreach (var item in list1) {
-				if (dictionary.ContainsKey(item)) {
-					dictionary[item]++;
+				if (itemCounts.ContainsKey(item)) {
+					itemCounts[item]++;
 				} else {
-					dictionary.Add(item, 1);
+					itemCounts.Add(item, 1);
 				}
 			}
 			foreach (var item in list2) {
-				if (dictionary.ContainsKey(item)) {
-					dictionary[item]--;
+				if (itemCounts.ContainsKey(item)) {
+					itemCounts[item]--;
 				} else {
 					return false;
 				}
 			}
-			foreach (var count in dictionary.Values) {
+			foreach (var count in itemCounts.Values) {
 				if (count != 0)
 					return false;
 			}
