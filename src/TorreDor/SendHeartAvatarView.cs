@@ -253,8 +253,8 @@ namespace TorreDor
 
         private GameObject GetAvatarByID(int id)
         {
-            GameObject obj = GameObject.Instantiate(calmefen.ResourcesEx.LoadResourcesOrLocal("Prefabs/Avatar/" + id.ToString()) as GameObject);
-            return obj;
+            GameObject avatarObject = GameObject.Instantiate(calmefen.ResourcesEx.LoadResourcesOrLocal("Prefabs/Avatar/" + id.ToString()) as GameObject);
+            return avatarObject;
         }
 
         public void RefreshAvatar(ICharacterInfo avatar, List<int> items, int miniID, IAvatarAnimation animation)
