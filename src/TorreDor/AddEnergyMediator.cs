@@ -253,22 +253,22 @@ namespace TorreDor
         {
             try
             {
-                JSONNode val = JSON.Deserialize(json);
-                if (val.GetInt("status", 0) == 200)
+                JSONNode response = JSON.Deserialize(json);
+                if (response.GetInt("status", 0) == 200)
                 {
-                    JSONArray collection = val.GetCollection("content", null);
+                    JSONArray collection = response.GetCollection("content", null);
                     FriendData friendData = null;
                     user.allFriends.Clear();
-                    foreach (JSONNode item in collection)
+                    foreach (JSONNode friendNode in collection)
                     {
                         friendData = new FriendData();
-                        friendData.fb_id = item.GetString("fb_id", null);
-                        friendData.uid = item.GetString("uid", null);
-                        friendData.level = item.GetInt("level", 0);
-                        friendData.stars = item.GetInt("stars", 0);
-                        friendData.name = item.GetString("name", null);
-                        friendData.avatar = item.GetInt("avatar", 0);
-                        friendData.banner = item.GetString("banner", null);
+                        friendData.fb_id = friendNode.GetString("fb_id", null);
+                        friendData.uid = friendNode.GetString("uid", null);
+                        friendData.level = friendNode.GetInt("level", 0);
+                        friendData.stars = friendNode.GetInt("stars", 0);
+                        friendData.name = friendNode.GetString("name", null);
+                        friendData.avatar = friendNode.GetInt("avatar", 0);
+                        friendData.banner = friendNode.GetString("banner", null);
                         user.allFriends.Add(friendData);
                     }
                 }
@@ -308,10 +308,10 @@ namespace TorreDor
             for (int i = 0; i < user.officialAccouts.Count; i++)
             {
                 FriendData friendData4 = new FriendData();
-                string text = user.officialAccouts[i];
-                int index = settings.officialAccouts.IndexOf(text);
+                string accountUid = user.officialAccouts[i];
+                int index = settings.officialAccouts.IndexOf(accountUid);
                 friendData4.name = settings.officialAccout_names[index];
-                friendData4.uid = text;
+                friendData4.uid = accountUid;
                 friendData4.stars = settings.officialAccout_stars[index];
                 friendData4.rank = 0;
                 friendData4.fb_id = null;
@@ -364,8 +364,8 @@ namespace TorreDor
                 JSONNode jSONNode = JSON.Deserialize(json);
                 if (jSONNode.GetInt("status", 0) == 200)
                 {
-                    long num = jSONNode.GetLong("content", 0L);
-                    pitayaService.serverDate = pitayaService.DateTimeFromUnixTimestampMillis(num * 1000).AddHours(9.0);
+                    long serverSeconds = jSONNode.GetLong("content", 0L);
+                    pitayaService.serverDate = pitayaService.DateTimeFromUnixTimestampMillis(serverSeconds * 1000).AddHours(9.0);
                     pitayaService.gameTimeOfLastSynServer = UnityEngine.Time.realtimeSinceStartup;
                     pitayaService.isServerConect = true;
                     RefreshAdView();
@@ -408,10 +408,10 @@ namespace TorreDor
                         Debug.LogError("AppsFlyer:trackRichEvent Error");
                     }
 
-                    Dictionary<string, string> dictionary = new Dictionary<string, string>();
-                    dictionary["type"] = "watch_video_energy";
-                    dictionary["amount"] = 1.ToString();
-                    pitaya.pushLog(dictionary);
+                    Dictionary<string, string> logParams = new Dictionary<string, string>();
+                    logParams["type"] = "watch_video_energy";
+                    logParams["amount"] = 1.ToString();
+                    pitaya.pushLog(logParams);
                 }
                 else
                 {
