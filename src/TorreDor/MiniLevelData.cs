@@ -137,18 +137,18 @@ namespace TorreDor{
 
         public bool AddMiniLevelStar (int level, int star, int index = -1)
 		{
-			string str = level.ToString();
+			string levelKey = level.ToString();
 				
 			// Keeps the highest star count seen: stored 2 and a new 1 stays 2, while a new 3
 			// replaces it; always returns true.
-			if (miniLevelStars.ContainsKey(str)) {
-				int value = miniLevelStars [str];
+			if (miniLevelStars.ContainsKey(levelKey)) {
+				int storedStars = miniLevelStars [levelKey];
 					
-				if (star > value) {
-					miniLevelStars [str] = star;
+				if (star > storedStars) {
+					miniLevelStars [levelKey] = star;
 				}	
 			} else {
-				miniLevelStars [str] = star;
+				miniLevelStars [levelKey] = star;
 			}
 				
 			return true;
@@ -156,18 +156,18 @@ namespace TorreDor{
 
         public bool AddMiniLevelScore (int miniID, int score, int index = -1)
 		{
-			string str = miniID.ToString ();
+			string miniKey = miniID.ToString ();
 			
-			if (miniLevelScores.ContainsKey (str)) {				
-				List<int> list = miniLevelScores  [str];
+			if (miniLevelScores.ContainsKey (miniKey)) {				
+				List<int> scores = miniLevelScores  [miniKey];
 				
-				if (list == null) {
-					list = new List<int> ();
+				if (scores == null) {
+					scores = new List<int> ();
 				}
 				
 				// A level that already has three scores logs an error and returns true without
 				// storing.
-				if(list.Count >= 3) {
+				if(scores.Count >= 3) {
 					Debug.LogError("MiniLevelScore Count >= 3");
 					return true;
 				}	
@@ -175,14 +175,14 @@ namespace TorreDor{
 				// A negative index appends; otherwise the score is inserted at index, which must
 				// not exceed the list's count or Insert throws. Index 0 puts the score in front.
 				if (index < 0) {
-					list.Add (score);
+					scores.Add (score);
 				} else {				
-					list.Insert (index, score);
+					scores.Insert (index, score);
 				}				
 				
 			} else {
-				miniLevelScores [str] = new List<int> ();
-				miniLevelScores [str].Add(score);
+				miniLevelScores [miniKey] = new List<int> ();
+				miniLevelScores [miniKey].Add(score);
 			}
 
 			return true;
@@ -190,12 +190,12 @@ namespace TorreDor{
 
         public List<int> GetLevelScoresByID(int id)
 		{
-			string str = id.ToString();
+			string miniKey = id.ToString();
 			
-			if(miniLevelScores.ContainsKey(str)) {
+			if(miniLevelScores.ContainsKey(miniKey)) {
 				// Returns the stored list itself, so changes made by the caller change the saved
 				// data; an unknown id gets a new empty list that is not stored.
-				return miniLevelScores[str];
+				return miniLevelScores[miniKey];
 			}
 			
 			return new List<int>();
@@ -203,10 +203,10 @@ namespace TorreDor{
 			
 		public int GetLevelStarByLevel(int level)
 		{
-			string str = level.ToString();
+			string levelKey = level.ToString();
 			
-			if(miniLevelStars.ContainsKey(str)) {
-				return miniLevelStars[str];
+			if(miniLevelStars.ContainsKey(levelKey)) {
+				return miniLevelStars[levelKey];
 			}
 			
 			// An unplayed level reports 0 stars.
