@@ -119,10 +119,10 @@ namespace TorreDor
             //判断能要显示的物件，不显示的要退出列表
             for (int i = 0; i < view.selectItems.Count; i++)
             {
-                int item = view.selectItems[i];
-                if (!itemsOfBg.Contains(item))
+                int selectedItemID = view.selectItems[i];
+                if (!itemsOfBg.Contains(selectedItemID))
                 {
-                    view.selectItems.Remove(item);
+                    view.selectItems.Remove(selectedItemID);
                     i--;
                 }
             }
@@ -265,14 +265,14 @@ namespace TorreDor
                         int affect_avatar2 = 0;
                         int affect_weight_1 = 0;
                         int affect_weight_2 = 0;
-                        int item = 0;
+                        int itemID = 0;
                         for (int j = 0; j < iTems.Count; j++)
                         {
-                            item = iTems[j];
-                            affect_avatar1 = itemWeightDic.GetItemWeight(item).avatar_1;
-                            affect_avatar2 = itemWeightDic.GetItemWeight(item).avatar_2;
-                            affect_weight_1 = itemWeightDic.GetItemWeight(item).avatar_weight_1;
-                            affect_weight_2 = itemWeightDic.GetItemWeight(item).avatar_weight_2;
+                            itemID = iTems[j];
+                            affect_avatar1 = itemWeightDic.GetItemWeight(itemID).avatar_1;
+                            affect_avatar2 = itemWeightDic.GetItemWeight(itemID).avatar_2;
+                            affect_weight_1 = itemWeightDic.GetItemWeight(itemID).avatar_weight_1;
+                            affect_weight_2 = itemWeightDic.GetItemWeight(itemID).avatar_weight_2;
                             AddItemPercent(affect_avatar1, affect_weight_1, avatar_percent_map);//增加item影响的角色出现百分比
                             AddItemPercent(affect_avatar2, affect_weight_2, avatar_percent_map);//增加item影响的角色出现百分比
                         }
@@ -499,8 +499,8 @@ namespace TorreDor
                 else
                 {
                     List<int> temItems = new List<int>();
-                    int item = items[UnityEngine.Random.Range(0, items.Count)];
-                    temItems.Add(item);
+                    int randomItemID = items[UnityEngine.Random.Range(0, items.Count)];
+                    temItems.Add(randomItemID);
                     AddToExcludeItems(temItems);
                     return new KeyValuePair<List<int>, IMP_RecipeWeight>(temItems, null);
                 }
@@ -604,16 +604,16 @@ namespace TorreDor
         {
             IMP_RecipeWeight recipe = reciepDic.GetRecipeByID(recipeID);
             IReward cReward = rewardDic.GetItemByID(recipe.prize_id);
-            int num = cReward.num;
-            if (num < 0) num = -num;
+            int rewardAmount = cReward.num;
+            if (rewardAmount < 0) rewardAmount = -rewardAmount;
 
             if (cReward.type == (int)Reward.REWARD_TYPE.DIAMOND)//得到金币
             {
-                if (num > 999)
+                if (rewardAmount > 999)
                 {
-                    num = 999;
+                    rewardAmount = 999;
                 }
-                pitaya.syncEcnomicLaw(user.HandleCurrency(cReward.num, false, "MypageR" + num, 1), "MypageR" + num, null);
+                pitaya.syncEcnomicLaw(user.HandleCurrency(cReward.num, false, "MypageR" + rewardAmount, 1), "MypageR" + rewardAmount, null);
             }
             else if (cReward.type == (int)Reward.REWARD_TYPE.HEART)
             {
@@ -624,11 +624,11 @@ namespace TorreDor
             updateUI.Dispatch();
             commonConfirmContext.Reset();
             cReward.desc = localizationService.GetText(cReward.desc_key);
-            var realDesc = String.Format(cReward.desc, num.ToString());
+            var realDesc = String.Format(cReward.desc, rewardAmount.ToString());
             commonConfirmContext.descLabel = localizationService.GetText("mypage_reward_des");
             commonConfirmContext.titleLabel = localizationService.GetText("mypage_reward_title");
             commonConfirmContext.icon = cReward.icon;
-            commonConfirmContext.num = num;
+            commonConfirmContext.num = rewardAmount;
 
             commonConfirmContext.btnLabel = localizationService.GetText("code_ok");
             commonConfirmContext.state = 1;
@@ -647,10 +647,10 @@ namespace TorreDor
                     saveUser.Dispatch(true);
                     updateUI.Dispatch();
                     commonConfirmContext.Reset();
-                    int num = cReward.num;
+                    int rewardAmount = cReward.num;
 
                     cReward.desc = localizationService.GetText(cReward.desc_key);
-                    var realDesc = String.Format(cReward.desc, num.ToString());
+                    var realDesc = String.Format(cReward.desc, rewardAmount.ToString());
                     commonConfirmContext.descLabel = localizationService.GetText("mypage_reward_des");
                     commonConfirmContext.titleLabel = localizationService.GetText("mypage_reward_title");
                     commonConfirmContext.icon = cReward.icon;
