@@ -40,11 +40,11 @@ namespace TorreDor
         public void Update(JSONNode data)
         {
             DicLoveRewardConfig.Clear();
-            var list = data.GetCollection("content") as JSONArray;
-            foreach (var item in list)
+            var contentNodes = data.GetCollection("content") as JSONArray;
+            foreach (var configNode in contentNodes)
             {
                 ILoveRewardConfig _config = new LoveRewardConfig();
-                _config.Update(item);
+                _config.Update(configNode);
                 DicLoveRewardConfig[_config.num] = _config;
             }
         }
