@@ -27,9 +27,9 @@ namespace TorreDor
 
                 if (settings.rotateCannonRandomly)
                 {
-                    List<int> list = new List<int> { 0, 1, 2, 3, 4, 5};
-                    list.Remove(rot.direction);
-                    rot.direction = list[Alsanor.Utils.SeededRandom.NextInt(5)];
+                    List<int> otherDirections = new List<int> { 0, 1, 2, 3, 4, 5};
+                    otherDirections.Remove(rot.direction);
+                    rot.direction = otherDirections[Alsanor.Utils.SeededRandom.NextInt(5)];
 
                 }
                 else
