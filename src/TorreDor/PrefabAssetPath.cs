@@ -197,11 +197,11 @@ namespace TorreDor
 
 		public static GameObject GetInstance( string path , Transform parent)
 		{
-			var obj = GameObject.Instantiate( ResourcesEx.LoadResourcesOrLocal(path) as GameObject);
-			obj.transform.SetParent(parent);
-			obj.transform.localPosition = Vector3.zero;
-			obj.transform.localScale = Vector3.one;
-			return obj;
+			var instance = GameObject.Instantiate( ResourcesEx.LoadResourcesOrLocal(path) as GameObject);
+			instance.transform.SetParent(parent);
+			instance.transform.localPosition = Vector3.zero;
+			instance.transform.localScale = Vector3.one;
+			return instance;
 		}
     }
 }
