@@ -513,16 +513,16 @@ namespace TorreDor
         private void OnReceiveAwardWithConfirm(MailData mailData, bool showConfirm)
         {
             IReward reward = mailData.reward;
-			int num = reward.num;
-			if(num < 0)
+			int rewardAmount = reward.num;
+			if(rewardAmount < 0)
 			{
-				num = -num;
+				rewardAmount = -rewardAmount;
 			}
             if (mailData.local)
             {
 				if(mailData.num > 0)
 				{
-					num = mailData.num;
+					rewardAmount = mailData.num;
 				}
                 user.RemoveLocalMail(mailData.mid);
                 string[] mid = mailData.mid.Trim().Split(new char[] { '&' });
@@ -536,53 +536,53 @@ namespace TorreDor
             }
             if (reward.type == (int)Reward.REWARD_TYPE.DIAMOND)
 			{
-				if(num > 999)
+				if(rewardAmount > 999)
 				{
-					num = 999;
+					rewardAmount = 999;
 				}
-                pitaya.syncEcnomicLaw(user.HandleCurrency(num, false, "MailR" + reward.id), "MailR" + reward.id);
+                pitaya.syncEcnomicLaw(user.HandleCurrency(rewardAmount, false, "MailR" + reward.id), "MailR" + reward.id);
             }
 			else if(reward.type == (int)Reward.REWARD_TYPE.HEART)
 			{
-				user.energy += num;
+				user.energy += rewardAmount;
 			}
 			else if(reward.type == (int)Reward.REWARD_TYPE.MAIL_FRIEND_POINT)
             {
-                user.friendPoint += num;
+                user.friendPoint += rewardAmount;
             }
             else if(reward.type == (int)Reward.REWARD_TYPE.MAIl_FB_FRIEND_POINT)
             {
-                user.friendPoint += num;
+                user.friendPoint += rewardAmount;
             }
             else if (reward.type == (int)Reward.REWARD_TYPE.COIN)
 			{
-                pitaya.syncEcnomicLaw(user.HandleCoin(0, 0, num, "", 0), "MailR" + reward.id);
+                pitaya.syncEcnomicLaw(user.HandleCoin(0, 0, rewardAmount, "", 0), "MailR" + reward.id);
 			}
 			else if (reward.type == (int)Reward.REWARD_TYPE.GACHA_TICKET)
 			{
-				user.gachaData.gachaTicket += num;
+				user.gachaData.gachaTicket += rewardAmount;
 			}
             else if (Reward.IsSpecialTicket(reward.type))
             {
-                user.gachaData.AddSpeiciTicket(reward.type, num);
+                user.gachaData.AddSpeiciTicket(reward.type, rewardAmount);
             }
             else if(reward.type == 21 || reward.type == 81 ||
 				reward.type == 78)
             {
-                user.eventShopData.AddEventCurrency(reward.type, num);
+                user.eventShopData.AddEventCurrency(reward.type, rewardAmount);
                 updateEventCurrency.Dispatch();
             }
 			else if(reward.type == (int)Reward.REWARD_TYPE.ADD_HEART_LIMIT)
 			{
-				user.add_heart_limit += num;
+				user.add_heart_limit += rewardAmount;
 			}
 			else if(reward.type == (int)Reward.REWARD_TYPE.AVATAR_HEART)
 			{
-				user.avatarHeart += num;
+				user.avatarHeart += rewardAmount;
 			}
 			else if(reward.type == (int)Reward.REWARD_TYPE.REVIVE_TICKET)
             {
-                user.reviveTicket += num;
+                user.reviveTicket += rewardAmount;
             }
             else if(RewardHelper.IsInfiniteHeart(reward.type))
             {
@@ -603,7 +603,7 @@ namespace TorreDor
                 commonConfirmContext.Reset();
 				commonConfirmContext.descLabel = localizationService.GetText(reward.desc_key);
 				commonConfirmContext.icon = reward.icon;
-				commonConfirmContext.num = num;
+				commonConfirmContext.num = rewardAmount;
                 commonConfirmContext.btnLabel = localizationService.GetText("code_ok");
                 commonConfirmContext.state = 1;
                 managedViewEvent.Dispatch("!ShowCommonView");	
@@ -618,7 +618,7 @@ namespace TorreDor
                 commonConfirmContext.Reset();
                 commonConfirmContext.descLabel = localizationService.GetText(reward.desc_key);
                 commonConfirmContext.icon = reward.icon;
-                commonConfirmContext.num = num;
+                commonConfirmContext.num = rewardAmount;
                 commonConfirmContext.btnLabel = localizationService.GetText("code_ok");
                 commonConfirmContext.state = 1;
                 managedViewEvent.Dispatch("!ShowCommonView");
@@ -642,7 +642,7 @@ namespace TorreDor
                 buyBoostsEnvironment.completeHandler = null;
                 boostPurchase.type = (BoostType)reward.type;
                
-                buyBoost.Dispatch(num, false);
+                buyBoost.Dispatch(rewardAmount, false);
             }
             saveUser.Dispatch(false);
             if(!showConfirm)
@@ -652,7 +652,7 @@ namespace TorreDor
             commonConfirmContext.Reset();
 			commonConfirmContext.descLabel = localizationService.GetText(reward.desc_key);
 			commonConfirmContext.icon = reward.icon;
-			commonConfirmContext.num = num;
+			commonConfirmContext.num = rewardAmount;
             commonConfirmContext.btnLabel = localizationService.GetText("code_ok");
             commonConfirmContext.state = 1;
             managedViewEvent.Dispatch("!ShowCommonView");
@@ -662,16 +662,16 @@ namespace TorreDor
 		private void OnReceiveAwardOnAll(MailData mailData, Dictionary<string, int> rewards)
 		{
             IReward reward = mailData.reward;
-			int num = reward.num;
-			if(num < 0)
+			int rewardAmount = reward.num;
+			if(rewardAmount < 0)
 			{
-				num = -num;
+				rewardAmount = -rewardAmount;
 			}
             if (mailData.local)
             {
 				if(mailData.num > 0)
 				{
-					num = mailData.num;
+					rewardAmount = mailData.num;
 				}
                 user.RemoveLocalMail(mailData.mid);
                 string[] mid = mailData.mid.Trim().Split(new char[] { '&' });
@@ -685,53 +685,53 @@ namespace TorreDor
             }
             if (reward.type == (int)Reward.REWARD_TYPE.DIAMOND)
 			{
-				if(num > 999)
+				if(rewardAmount > 999)
 				{
-					num = 999;
+					rewardAmount = 999;
 				}
-                pitaya.syncEcnomicLaw(user.HandleCurrency(num, false, "MailR" + reward.id), "MailR" + reward.id);
+                pitaya.syncEcnomicLaw(user.HandleCurrency(rewardAmount, false, "MailR" + reward.id), "MailR" + reward.id);
             }
 			else if(reward.type == (int)Reward.REWARD_TYPE.HEART)
 			{
-				user.energy += num;
+				user.energy += rewardAmount;
 			}
 			else if(reward.type == (int)Reward.REWARD_TYPE.MAIL_FRIEND_POINT)
             {
-                user.friendPoint += num;
+                user.friendPoint += rewardAmount;
             }
             else if(reward.type == (int)Reward.REWARD_TYPE.MAIl_FB_FRIEND_POINT)
             {
-                user.friendPoint += num;
+                user.friendPoint += rewardAmount;
             }
             else if (reward.type == (int)Reward.REWARD_TYPE.COIN)
 			{
-                pitaya.syncEcnomicLaw(user.HandleCoin(0, 0, num, "", 0), "MailR" + reward.id);
+                pitaya.syncEcnomicLaw(user.HandleCoin(0, 0, rewardAmount, "", 0), "MailR" + reward.id);
 			}
 			else if (reward.type == (int)Reward.REWARD_TYPE.GACHA_TICKET)
 			{
-				user.gachaData.gachaTicket += num;
+				user.gachaData.gachaTicket += rewardAmount;
 			}
             else if (Reward.IsSpecialTicket(reward.type))
             {
-                user.gachaData.AddSpeiciTicket(reward.type, num);
+                user.gachaData.AddSpeiciTicket(reward.type, rewardAmount);
             }
             else if(reward.type == 21 || reward.type == 81 ||
 				reward.type == 78)
             {
-                user.eventShopData.AddEventCurrency(reward.type, num);
+                user.eventShopData.AddEventCurrency(reward.type, rewardAmount);
                 updateEventCurrency.Dispatch();
             }
 			else if(reward.type == (int)Reward.REWARD_TYPE.ADD_HEART_LIMIT)
 			{
-				user.add_heart_limit += num;
+				user.add_heart_limit += rewardAmount;
 			}
 			else if(reward.type == (int)Reward.REWARD_TYPE.AVATAR_HEART)
 			{
-				user.avatarHeart += num;
+				user.avatarHeart += rewardAmount;
 			}
 			else if(reward.type == (int)Reward.REWARD_TYPE.REVIVE_TICKET)
             {
-                user.reviveTicket += num;
+                user.reviveTicket += rewardAmount;
             }
             else if(RewardHelper.IsAvatarHead(reward.type))
             {
@@ -770,15 +770,15 @@ namespace TorreDor
                 buyBoostsEnvironment.completeHandler = null;
                 boostPurchase.type = (BoostType)reward.type;
                
-                buyBoost.Dispatch(num, false);
+                buyBoost.Dispatch(rewardAmount, false);
             }
 			if(rewards.ContainsKey(reward.icon))
 			{
-				rewards[reward.icon] += num;
+				rewards[reward.icon] += rewardAmount;
 			}
 			else
 			{
-				rewards.Add(reward.icon, num);
+				rewards.Add(reward.icon, rewardAmount);
 			}
 
         }
@@ -787,7 +787,7 @@ namespace TorreDor
         {
             ISkill skill = skillDic.getSkillByID((int)type);
 
-            int num = user.boosts[type].amount;
+            int boostAmount = user.boosts[type].amount;
 
             TrackBoosts.TrackBoostData data = new TrackBoosts.TrackBoostData
             {
@@ -842,9 +842,9 @@ namespace TorreDor
                     JSONNode result = JSON.Deserialize(json);
                     if (result.GetInt("status", 0) == 200)
                     {
-                        List<MailData> list = new List<MailData>();
-						list.Add(GetMail(mid));
-						DeleteSendHeartMail(mid, list);
+                        List<MailData> mailsToDelete = new List<MailData>();
+						mailsToDelete.Add(GetMail(mid));
+						DeleteSendHeartMail(mid, mailsToDelete);
                     }
                 }
                 catch (Exception e)
@@ -933,12 +933,12 @@ namespace TorreDor
                         JSONArray mails = result.GetCollection("content", null);
                         MailData mailData = null;
 						string type = "";
-                        foreach (JSONNode item in mails)
+                        foreach (JSONNode mailNode in mails)
                         {
-							type = item.GetString("type", null);
+							type = mailNode.GetString("type", null);
 							if("reward" == type)
 							{
-								mailData = GetLocalMail(item.GetString("local_mid", "null") + "&" + 0);
+								mailData = GetLocalMail(mailNode.GetString("local_mid", "null") + "&" + 0);
                                 if(mailData == null)
                                 {
                                     continue;
@@ -948,9 +948,9 @@ namespace TorreDor
                             {
                                 mailData = new MailData();
                                 mailData.type = type;
-								mailData.opened = item.GetBoolean("opened", false);
-                                mailData.sender = item.GetString("sender", null);
-								mailData.name = item.GetString("name", null);
+								mailData.opened = mailNode.GetBoolean("opened", false);
+                                mailData.sender = mailNode.GetString("sender", null);
+								mailData.name = mailNode.GetString("name", null);
 								if(string.IsNullOrEmpty(mailData.name))
 								{
 									mailData.name = DEFAULT_NAME;
@@ -958,15 +958,15 @@ namespace TorreDor
 								mailData.name += " " + localizationService.GetText("friend_name_suffix");
 								mailData.showName = GetNameByMailType(mailData.type, mailData.name);
 								mailData.desc = GetDescByType(mailData.type, mailData.name);
-                                mailData.avatar = item.GetString("avatar", null);
-                                mailData.num = item.GetInt("num", 0);
-								mailData.giftJson = item.GetString("gift", "{\"type\":0,\"amount\":0}");
+                                mailData.avatar = mailNode.GetString("avatar", null);
+                                mailData.num = mailNode.GetInt("num", 0);
+								mailData.giftJson = mailNode.GetString("gift", "{\"type\":0,\"amount\":0}");
 							}
 							
 							mailData.type = type;
                             mailData.local = false;
-                            mailData.mid = item.GetString("mid", null);
-							mailData.time = item.GetInt("time", 0);
+                            mailData.mid = mailNode.GetString("mid", null);
+							mailData.time = mailNode.GetInt("time", 0);
 							mailList.Add(mailData);
                         }
 
@@ -1020,12 +1020,12 @@ namespace TorreDor
 						JSONArray mails = result.GetCollection("content", null);
 						MailData mailData = null;
 						string type = "";
-						foreach (JSONNode item in mails)
+						foreach (JSONNode mailNode in mails)
 						{
-							type = item.GetString("type", null);
+							type = mailNode.GetString("type", null);
 							if("reward" == type)
 							{
-								mailData = GetLocalMail(item.GetString("local_mid", "null") + "&" + 0);
+								mailData = GetLocalMail(mailNode.GetString("local_mid", "null") + "&" + 0);
 								if(mailData == null)
 								{
 									continue;
@@ -1035,9 +1035,9 @@ namespace TorreDor
 							{
                                 mailData = new MailData();
 								mailData.type = type;
-								mailData.opened = item.GetBoolean("opened", false);
-								mailData.sender = item.GetString("sender", null);
-								mailData.name = item.GetString("name", null);
+								mailData.opened = mailNode.GetBoolean("opened", false);
+								mailData.sender = mailNode.GetString("sender", null);
+								mailData.name = mailNode.GetString("name", null);
 								if(string.IsNullOrEmpty(mailData.name))
 								{
 									mailData.name = DEFAULT_NAME;
@@ -1045,14 +1045,14 @@ namespace TorreDor
 								mailData.name += " " + localizationService.GetText("friend_name_suffix");
 								mailData.showName = GetNameByMailType(mailData.type, mailData.name);
 								mailData.desc = GetDescByType(mailData.type, mailData.name);
-                                mailData.avatar = item.GetString("avatar", null);
-                                mailData.num = item.GetInt("num", 0);
-								mailData.giftJson = item.GetString("gift", "{\"type\":0,\"amount\":0}");
+                                mailData.avatar = mailNode.GetString("avatar", null);
+                                mailData.num = mailNode.GetInt("num", 0);
+								mailData.giftJson = mailNode.GetString("gift", "{\"type\":0,\"amount\":0}");
 							}
 							mailData.type = type;
 							mailData.local = false;
-							mailData.mid = item.GetString("mid", null);
-							mailData.time = item.GetInt("time", 0);
+							mailData.mid = mailNode.GetString("mid", null);
+							mailData.time = mailNode.GetInt("time", 0);
 							mailList.Add(mailData);
 						}
 
