@@ -241,11 +241,11 @@ namespace TorreDor
 				user.avatarHeart -= sendAvatarCost;
 				view.avatarHeart = user.avatarHeart;
 			}
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
-			dictionary["type"] = "send_avatar_gacha";
-			dictionary["amount"] = 1.ToString();
-			dictionary["itemid"] = itemID.ToString();
-			pitaya.pushLog(dictionary);
+			Dictionary<string, string> logParams = new Dictionary<string, string>();
+			logParams["type"] = "send_avatar_gacha";
+			logParams["amount"] = 1.ToString();
+			logParams["itemid"] = itemID.ToString();
+			pitaya.pushLog(logParams);
 			RefreshCoinDiamond();
 			saveUserdata.Dispatch(false);
 		}
@@ -481,10 +481,10 @@ namespace TorreDor
 				{
 					AdService.Instance.PlayAd("AddHeart");
 				}, 0.2f);
-				Dictionary<string, string> dictionary = new Dictionary<string, string>();
-				dictionary["type"] = "send_avatar_ad";
-				dictionary["amount"] = 1.ToString();
-				pitaya.pushLog(dictionary);
+				Dictionary<string, string> logParams = new Dictionary<string, string>();
+				logParams["type"] = "send_avatar_ad";
+				logParams["amount"] = 1.ToString();
+				pitaya.pushLog(logParams);
 			}
 			else
 			{
