@@ -28,8 +28,8 @@ namespace TorreDor
 			set
 			{
 				_progress = value;
-				var val = Mathf.FloorToInt (maxWidth * progress);
-				_targetWidth = Mathf.Min (val, maxWidth);
+				var progressWidth = Mathf.FloorToInt (maxWidth * progress);
+				_targetWidth = Mathf.Min (progressWidth, maxWidth);
 				_isVisible = !hideZero || progress != 0;
 			}
 		}
