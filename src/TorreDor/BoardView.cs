@@ -47,17 +47,17 @@ namespace TorreDor
       }
       view.name = prefabKey_str + id;
 
-      var component = view.GetComponent<ComponentView>();
+      var componentView = view.GetComponent<ComponentView>();
       var spiderComponent = view.GetComponent<SpiderComponentView>();
-      if (component == null && spiderComponent == null)
+      if (componentView == null && spiderComponent == null)
       {
-        component = view.AddComponent<ComponentView>();
+        componentView = view.AddComponent<ComponentView>();
       }
 
-      if (component != null)
+      if (componentView != null)
       {
-        component.SetToInitalState();
-        return component;
+        componentView.SetToInitalState();
+        return componentView;
       }
       else if (spiderComponent != null)
       {
