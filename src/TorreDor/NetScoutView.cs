@@ -155,22 +155,22 @@ namespace TorreDor
 		private void ResetState(GameObject obj)
 		{
 			obj.transform.localScale = Vector3.one;
-			UIWidget component = obj.GetComponent<UIWidget>();
-			if ((bool)component)
+			UIWidget widget = obj.GetComponent<UIWidget>();
+			if ((bool)widget)
 			{
-				component.color = Color.white;
+				widget.color = Color.white;
 			}
 		}
 
 		private void TriggerAnimation(GameObject obj, string trigger)
 		{
-			Animator component = obj.GetComponent<Animator>();
-			if (!(component == null))
+			Animator animator = obj.GetComponent<Animator>();
+			if (!(animator == null))
 			{
 				obj.SetActive(value: true);
-				component.ResetTrigger(ANIMATION_STATE_TRIGGER_HIDE);
-				component.ResetTrigger(ANIMATION_STATE_TRIGGER_SHOW);
-				component.SetTrigger(trigger);
+				animator.ResetTrigger(ANIMATION_STATE_TRIGGER_HIDE);
+				animator.ResetTrigger(ANIMATION_STATE_TRIGGER_SHOW);
+				animator.SetTrigger(trigger);
 			}
 		}
 
