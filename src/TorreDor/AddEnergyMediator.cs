@@ -279,47 +279,47 @@ namespace TorreDor
             }
             if (!string.IsNullOrEmpty(user.officalAcount1))
             {
-                FriendData friendData2 = new FriendData();
-                friendData2.name = settings.officalAccout1_name;
-                friendData2.uid = user.officalAcount1;
-                friendData2.stars = settings.officalAccout1_star;
-                friendData2.rank = 0;
-                friendData2.fb_id = null;
-                friendData2.level = settings.officalAccout1_level;
-                friendData2.is_local = false;
-                friendData2.avatar = settings.officalAccout1_avatar;
-                friendData2.banner = settings.officialAccout1_bg;
-                user.allFriends.Insert(0, friendData2);
+                FriendData officialFriend = new FriendData();
+                officialFriend.name = settings.officalAccout1_name;
+                officialFriend.uid = user.officalAcount1;
+                officialFriend.stars = settings.officalAccout1_star;
+                officialFriend.rank = 0;
+                officialFriend.fb_id = null;
+                officialFriend.level = settings.officalAccout1_level;
+                officialFriend.is_local = false;
+                officialFriend.avatar = settings.officalAccout1_avatar;
+                officialFriend.banner = settings.officialAccout1_bg;
+                user.allFriends.Insert(0, officialFriend);
             }
             if (!string.IsNullOrEmpty(user.officalAcount2))
             {
-                FriendData friendData3 = new FriendData();
-                friendData3.name = settings.officalAccout2_name;
-                friendData3.uid = user.officalAcount2;
-                friendData3.stars = settings.officalAccout2_star;
-                friendData3.rank = 0;
-                friendData3.fb_id = null;
-                friendData3.level = settings.officalAccout2_level;
-                friendData3.is_local = false;
-                friendData3.avatar = settings.officalAccout2_avatar;
-                friendData3.banner = settings.officialAccout2_bg;
-                user.allFriends.Insert(0, friendData3);
+                FriendData officialFriend = new FriendData();
+                officialFriend.name = settings.officalAccout2_name;
+                officialFriend.uid = user.officalAcount2;
+                officialFriend.stars = settings.officalAccout2_star;
+                officialFriend.rank = 0;
+                officialFriend.fb_id = null;
+                officialFriend.level = settings.officalAccout2_level;
+                officialFriend.is_local = false;
+                officialFriend.avatar = settings.officalAccout2_avatar;
+                officialFriend.banner = settings.officialAccout2_bg;
+                user.allFriends.Insert(0, officialFriend);
             }
             for (int i = 0; i < user.officialAccouts.Count; i++)
             {
-                FriendData friendData4 = new FriendData();
+                FriendData officialFriend = new FriendData();
                 string accountUid = user.officialAccouts[i];
                 int index = settings.officialAccouts.IndexOf(accountUid);
-                friendData4.name = settings.officialAccout_names[index];
-                friendData4.uid = accountUid;
-                friendData4.stars = settings.officialAccout_stars[index];
-                friendData4.rank = 0;
-                friendData4.fb_id = null;
-                friendData4.level = settings.officialAccout_levels[index];
-                friendData4.is_local = false;
-                friendData4.avatar = settings.officialAccout_avatars[index];
-                friendData4.banner = settings.officialAccouts_bg[index];
-                user.allFriends.Insert(0, friendData4);
+                officialFriend.name = settings.officialAccout_names[index];
+                officialFriend.uid = accountUid;
+                officialFriend.stars = settings.officialAccout_stars[index];
+                officialFriend.rank = 0;
+                officialFriend.fb_id = null;
+                officialFriend.level = settings.officialAccout_levels[index];
+                officialFriend.is_local = false;
+                officialFriend.avatar = settings.officialAccout_avatars[index];
+                officialFriend.banner = settings.officialAccouts_bg[index];
+                user.allFriends.Insert(0, officialFriend);
             }
             if (user.allFriends == null || user.allFriends.Count == 0)
             {
@@ -361,10 +361,10 @@ namespace TorreDor
         {
             try
             {
-                JSONNode jSONNode = JSON.Deserialize(json);
-                if (jSONNode.GetInt("status", 0) == 200)
+                JSONNode response = JSON.Deserialize(json);
+                if (response.GetInt("status", 0) == 200)
                 {
-                    long serverSeconds = jSONNode.GetLong("content", 0L);
+                    long serverSeconds = response.GetLong("content", 0L);
                     pitayaService.serverDate = pitayaService.DateTimeFromUnixTimestampMillis(serverSeconds * 1000).AddHours(9.0);
                     pitayaService.gameTimeOfLastSynServer = UnityEngine.Time.realtimeSinceStartup;
                     pitayaService.isServerConect = true;
