@@ -346,11 +346,11 @@ namespace TorreDor
 		{
 			try
 			{
-				JSONNode jSONNode = JSON.Deserialize(json);
-				if (jSONNode.GetInt("status", 0) == 200)
+				JSONNode response = JSON.Deserialize(json);
+				if (response.GetInt("status", 0) == 200)
 				{
-					long @long = jSONNode.GetLong("content", 0L);
-					pitaya.serverDate = pitaya.DateTimeFromUnixTimestampMillis(@long * 1000).AddHours(9.0);
+					long serverSeconds = response.GetLong("content", 0L);
+					pitaya.serverDate = pitaya.DateTimeFromUnixTimestampMillis(serverSeconds * 1000).AddHours(9.0);
 					pitaya.gameTimeOfLastSynServer = Time.realtimeSinceStartup;
 					pitaya.isServerConect = true;
 					RefreshAdView();
