@@ -50,9 +50,9 @@ namespace TorreDor
             var item = NGUITools.AddChild(themeScrollView.gameObject, themeItemPrefab);
             // Each item is named after its level, so OnJumTo can find it again by comparing names.
             item.name = level.ToString();
-            var uIThemeItem = item.GetComponent<ThemeItem>();
-            uIThemeItem.SetData(themeName, textureName, currentstar, totalstar, level);
-            uIThemeItem.SetState(isSelected);
+            var themeItem = item.GetComponent<ThemeItem>();
+            themeItem.SetData(themeName, textureName, currentstar, totalstar, level);
+            themeItem.SetState(isSelected);
             item.transform.localPosition += new Vector3(level, 0, 0);
         }
 
