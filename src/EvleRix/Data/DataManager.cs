@@ -404,13 +404,13 @@ namespace EvleRix.Data
         public void Event(string eventId, Dictionary<string, object> eventAssist)
         {
             CheckCustomEventParam(eventId, eventAssist);
-            PermanentDataManager local2 = PermanentDataManager.Instance;
-            CustomEvent event1 = new CustomEvent();
-            event1 = local2.SetEventCommonData(event1);
-            event1.eventid = eventId;
-            event1.event_data = eventAssist;
-            event1.event_time = local2.GetMillisecond();
-            WebRequestManager.Insatnce.PushEvent("event", event1, local2.GetSdkVersion());
+            PermanentDataManager permanentData = PermanentDataManager.Instance;
+            CustomEvent customEvent = new CustomEvent();
+            customEvent = permanentData.SetEventCommonData(customEvent);
+            customEvent.eventid = eventId;
+            customEvent.event_data = eventAssist;
+            customEvent.event_time = permanentData.GetMillisecond();
+            WebRequestManager.Insatnce.PushEvent("event", customEvent, permanentData.GetSdkVersion());
         }
         /// <summary>
         /// Market
