@@ -305,13 +305,13 @@ namespace EvleRix.Data
         public void SetLevel(int level, string levelType)
         {
             CheckLevelParam(level, levelType);
-            PermanentDataManager local1 = PermanentDataManager.Instance;
-            local1.SetLevel(level, levelType);
-            LevelEvent event1 = new LevelEvent();
-            event1 = local1.SetLevelEvent(event1);
-            event1.level = level;
-            event1.level_type = levelType;
-            WebRequestManager.Insatnce.PushEvent("level", event1, local1.GetSdkVersion());
+            PermanentDataManager permanentData = PermanentDataManager.Instance;
+            permanentData.SetLevel(level, levelType);
+            LevelEvent levelEvent = new LevelEvent();
+            levelEvent = permanentData.SetLevelEvent(levelEvent);
+            levelEvent.level = level;
+            levelEvent.level_type = levelType;
+            WebRequestManager.Insatnce.PushEvent("level", levelEvent, permanentData.GetSdkVersion());
         }
         /// <summary>
         /// 设备
@@ -322,10 +322,10 @@ namespace EvleRix.Data
             {
                 throw new Exception("please call init method at first");
             }
-            PermanentDataManager local1 = PermanentDataManager.Instance;
-            DeviceEvent event1 = new DeviceEvent();
-            event1 = local1.SetDeviceEvent(event1);
-            WebRequestManager.Insatnce.PushEvent("device", event1, local1.GetSdkVersion());
+            PermanentDataManager permanentData = PermanentDataManager.Instance;
+            DeviceEvent deviceEvent = new DeviceEvent();
+            deviceEvent = permanentData.SetDeviceEvent(deviceEvent);
+            WebRequestManager.Insatnce.PushEvent("device", deviceEvent, permanentData.GetSdkVersion());
         }
         /// <summary>
         /// 转化
@@ -334,11 +334,11 @@ namespace EvleRix.Data
         public void StartUp(string conversionKey)
         {
             CheckStartUpParam(conversionKey);
-            PermanentDataManager local1 = PermanentDataManager.Instance;
-            StartUpEvent event1 = new StartUpEvent();
-            event1 = local1.SetStartUpEvent(event1);
-            event1.key = conversionKey;
-            WebRequestManager.Insatnce.PushEvent("startup", event1, local1.GetSdkVersion());
+            PermanentDataManager permanentData = PermanentDataManager.Instance;
+            StartUpEvent startUpEvent = new StartUpEvent();
+            startUpEvent = permanentData.SetStartUpEvent(startUpEvent);
+            startUpEvent.key = conversionKey;
+            WebRequestManager.Insatnce.PushEvent("startup", startUpEvent, permanentData.GetSdkVersion());
         }
         /// <summary>
         /// token
@@ -352,17 +352,17 @@ namespace EvleRix.Data
         public void Token(long itemAmount, bool isIncrease, string itemName, long alterQuantity, bool isFree)
         {
             CheckTokenParam(itemAmount, itemName, alterQuantity);
-            PermanentDataManager local1 = PermanentDataManager.Instance;
-            TokenEvent event1 = new TokenEvent();
-            event1 = local1.SetEventCommonData(event1);
-            event1.tokenid = local1.GenerateTokenId();
-            event1.key = "token";
-            event1.quantity = itemAmount;
-            event1.operate = isIncrease ? "increase" : "decrease";
-            event1.alter_key = itemName;
-            event1.alter_quantity = alterQuantity;
-            event1.free = isFree ? 1 : 0;
-            WebRequestManager.Insatnce.PushEvent("token", event1, local1.GetSdkVersion());
+            PermanentDataManager permanentData = PermanentDataManager.Instance;
+            TokenEvent tokenEvent = new TokenEvent();
+            tokenEvent = permanentData.SetEventCommonData(tokenEvent);
+            tokenEvent.tokenid = permanentData.GenerateTokenId();
+            tokenEvent.key = "token";
+            tokenEvent.quantity = itemAmount;
+            tokenEvent.operate = isIncrease ? "increase" : "decrease";
+            tokenEvent.alter_key = itemName;
+            tokenEvent.alter_quantity = alterQuantity;
+            tokenEvent.free = isFree ? 1 : 0;
+            WebRequestManager.Insatnce.PushEvent("token", tokenEvent, permanentData.GetSdkVersion());
         }
         /// <summary>
         /// 账户登录
@@ -381,20 +381,20 @@ namespace EvleRix.Data
         {
             CheckLoginParam(accountId, accountType, serverName, level,
                 customizeLevel1, customizeLevel2, customizeLevel3, customizeLevel4);
-            PermanentDataManager local1 = PermanentDataManager.Instance;
-            local1.SetAccountID(accountId);
-            local1.SetLevel(level, "level1");
-            local1.SetLevel(customizeLevel1, "level2");
-            local1.SetLevel(customizeLevel2, "level3");
-            local1.SetLevel(customizeLevel3, "level4");
-            local1.SetLevel(customizeLevel4, "level5");
-            local1.SetGameServer(serverName);
-            local1.SetAccountType(accountType);
-            LoginEvent event1 = new LoginEvent();
-            event1 = local1.SetEventCommonData(event1);
-            event1.account = accountId;
-            event1.account_type = accountType;
-            WebRequestManager.Insatnce.PushEvent("login", event1, local1.GetSdkVersion());
+            PermanentDataManager permanentData = PermanentDataManager.Instance;
+            permanentData.SetAccountID(accountId);
+            permanentData.SetLevel(level, "level1");
+            permanentData.SetLevel(customizeLevel1, "level2");
+            permanentData.SetLevel(customizeLevel2, "level3");
+            permanentData.SetLevel(customizeLevel3, "level4");
+            permanentData.SetLevel(customizeLevel4, "level5");
+            permanentData.SetGameServer(serverName);
+            permanentData.SetAccountType(accountType);
+            LoginEvent loginEvent = new LoginEvent();
+            loginEvent = permanentData.SetEventCommonData(loginEvent);
+            loginEvent.account = accountId;
+            loginEvent.account_type = accountType;
+            WebRequestManager.Insatnce.PushEvent("login", loginEvent, permanentData.GetSdkVersion());
         }
         /// <summary>
         /// 自定义事件
@@ -424,16 +424,16 @@ namespace EvleRix.Data
         public void Market(string marketId, long quantity, bool isIncrease, string productKey, long productCount, bool isFree)
         {
             CheckMarketEventParam(marketId, quantity, productKey, productCount);
-            PermanentDataManager local1 = PermanentDataManager.Instance;
-            MarketEvent event1 = new MarketEvent();
-            event1.marketid = marketId;
-            event1.quantity = quantity;
-            event1.operate = isIncrease ? "increase" : "decrease";
-            event1.alter_key = productKey;
-            event1.alter_quantity = productCount;
-            event1.free = isFree ? 1 : 0;
-            event1 = local1.SetEventCommonData(event1);
-            WebRequestManager.Insatnce.PushEvent("market", event1, local1.GetSdkVersion());
+            PermanentDataManager permanentData = PermanentDataManager.Instance;
+            MarketEvent marketEvent = new MarketEvent();
+            marketEvent.marketid = marketId;
+            marketEvent.quantity = quantity;
+            marketEvent.operate = isIncrease ? "increase" : "decrease";
+            marketEvent.alter_key = productKey;
+            marketEvent.alter_quantity = productCount;
+            marketEvent.free = isFree ? 1 : 0;
+            marketEvent = permanentData.SetEventCommonData(marketEvent);
+            WebRequestManager.Insatnce.PushEvent("market", marketEvent, permanentData.GetSdkVersion());
         }
         /// <summary>
         /// Mission Overview
@@ -444,14 +444,14 @@ namespace EvleRix.Data
         public void Mission(string taskId, string taskProcess, string reason)
         {
             CheckTaskOverviewParam(taskId, taskProcess, reason);
-            PermanentDataManager local1 = PermanentDataManager.Instance;
-            MissionEvent event1 = new MissionEvent();
-            event1.missionid = taskId;
-            event1.reason = reason;
-            event1.operate = taskProcess;
-            event1.sequence = local1.GetSequenceID();
-            event1 = local1.SetEventCommonData(event1);
-            WebRequestManager.Insatnce.PushEvent("mission", event1, local1.GetSdkVersion());
+            PermanentDataManager permanentData = PermanentDataManager.Instance;
+            MissionEvent missionEvent = new MissionEvent();
+            missionEvent.missionid = taskId;
+            missionEvent.reason = reason;
+            missionEvent.operate = taskProcess;
+            missionEvent.sequence = permanentData.GetSequenceID();
+            missionEvent = permanentData.SetEventCommonData(missionEvent);
+            WebRequestManager.Insatnce.PushEvent("mission", missionEvent, permanentData.GetSdkVersion());
         }
         /// <summary>
         /// Mission Detail
@@ -461,12 +461,12 @@ namespace EvleRix.Data
         public void MissionProcess(string taskId, Dictionary<string, object> taskAssist)
         {
             CheckMissionProcessParam(taskId, taskAssist);
-            PermanentDataManager local1 = PermanentDataManager.Instance;
-            MissionProcessEvent event1 = new MissionProcessEvent();
-            event1.missionid = taskId;
-            event1.mission_data = taskAssist;
-            event1 = local1.SetEventCommonData(event1);
-            WebRequestManager.Insatnce.PushEvent("process", event1, local1.GetSdkVersion());
+            PermanentDataManager permanentData = PermanentDataManager.Instance;
+            MissionProcessEvent missionProcessEvent = new MissionProcessEvent();
+            missionProcessEvent.missionid = taskId;
+            missionProcessEvent.mission_data = taskAssist;
+            missionProcessEvent = permanentData.SetEventCommonData(missionProcessEvent);
+            WebRequestManager.Insatnce.PushEvent("process", missionProcessEvent, permanentData.GetSdkVersion());
         }
 
         /// <summary>
@@ -474,10 +474,10 @@ namespace EvleRix.Data
         /// </summary>
         private void HeartBeat()
         {
-            PermanentDataManager local1 = PermanentDataManager.Instance;
-            CommonEvent event1 = new CommonEvent();
-            event1 = local1.SetEventCommonData(event1);
-            WebRequestManager.Insatnce.PushEvent("tick", event1, local1.GetSdkVersion());
+            PermanentDataManager permanentData = PermanentDataManager.Instance;
+            CommonEvent commonEvent = new CommonEvent();
+            commonEvent = permanentData.SetEventCommonData(commonEvent);
+            WebRequestManager.Insatnce.PushEvent("tick", commonEvent, permanentData.GetSdkVersion());
         }
         private void CheckChageParam(string orderId, string itemID,
                 double price, string currencyType, string paymentType)
