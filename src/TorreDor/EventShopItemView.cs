@@ -225,9 +225,9 @@ namespace TorreDor
         /// </summary>
         void AddAvatarMaxTo(int head_id, Transform parent)
         {
-            string str = "Prefabs/DHead/DHead_" + head_id.ToString();
+            string path = "Prefabs/DHead/DHead_" + head_id.ToString();
 
-            GameObject role = UnityEngine.Object.Instantiate(ResourcesEx.LoadResourcesOrLocal(str) as GameObject);
+            GameObject role = UnityEngine.Object.Instantiate(ResourcesEx.LoadResourcesOrLocal(path) as GameObject);
             role.transform.SetParent(parent);
             role.transform.localPosition = Vector3.zero;
             role.transform.localScale = Vector3.one;
@@ -245,7 +245,7 @@ namespace TorreDor
             }
             catch (Exception)
             {
-                Log.Error("DynHead spine animation " + str, "");
+                Log.Error("DynHead spine animation " + path, "");
             }
         }
 
