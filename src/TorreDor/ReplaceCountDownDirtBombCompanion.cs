@@ -17,7 +17,7 @@ namespace TorreDor
         {
             var skill = this.skillDic.getSkillByID(this.companion.skillID);
             int bombCount = skill.param_1;
-            string str = skill.param_3;
+            string bombType = skill.param_3;
             int countDown = skill.param_2;
             IEnumerable<Entity> itemsWithComponent = this.board.FindItemsWithComponent(LayerId.Items, CId.ItemColor);
             var normalGems = new List<int>();
@@ -31,7 +31,7 @@ namespace TorreDor
                 gemIndex = normalList[i];
                 Entity gem = null;
                 gem = this.RemoveItem(gemIndex);
-                this.itemFactory.InitCountDownBomb(gem, this.GetMoveStartIndex(), str, countDown);
+                this.itemFactory.InitCountDownBomb(gem, this.GetMoveStartIndex(), bombType, countDown);
                 gem.AddComponent(CId.Companion_Skill_Add);
                 this.AddMoveAnimation(gem, gemIndex, this.GetMoveDelay(i));
             }
