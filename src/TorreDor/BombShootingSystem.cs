@@ -39,22 +39,22 @@ namespace TorreDor
 			animationHelper.AddDelayedAnimation(index, indices, settings.bulletAnimationDelay);
 			Shoot(index, indices, hitOriginalPosition: true);
 			ItemEvents itemEvents = item.EnsureComponent<ItemEvents>(CId.ItemEvents);
-			ItemEvents.Event @event = new ItemEvents.Event
+			ItemEvents.Event activatedEvent = new ItemEvents.Event
 			{
 				id = ItemEventId.Activated
 			};
-			@event.options["directions"] = new int[1] { direction };
-			@event.options["triple"] = true;
-			AddExcludeDirs(@event, index, direction, 0);
+			activatedEvent.options["directions"] = new int[1] { direction };
+			activatedEvent.options["triple"] = true;
+			AddExcludeDirs(activatedEvent, index, direction, 0);
 			if (leftIndices.Count > 0)
 			{
-				AddExcludeDirs(@event, leftIndices[0], direction, -1);
+				AddExcludeDirs(activatedEvent, leftIndices[0], direction, -1);
 			}
 			if (rightIndices.Count > 0)
 			{
-				AddExcludeDirs(@event, rightIndices[0], direction, 1);
+				AddExcludeDirs(activatedEvent, rightIndices[0], direction, 1);
 			}
-			itemEvents.events.Add(@event);
+			itemEvents.events.Add(activatedEvent);
 			item.AddComponent<PlaySound>(CId.PlaySound).audioId = AudioId.Bulletbomb;
 			item.EnsureComponent<Damage>(CId.Damage).destroy = true;
 			if (itemHelper.IsStoneBomb(item))
