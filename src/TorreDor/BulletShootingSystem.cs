@@ -44,14 +44,14 @@ namespace TorreDor
 			animationHelper.AddDelayedAnimation(index, indices, settings.bulletAnimationDelay, baseDelay);
 			Shoot(index, indices, hitOriginalPosition: true);
 			ItemEvents itemEvents = item.EnsureComponent<ItemEvents>(CId.ItemEvents);
-			ItemEvents.Event @event = new ItemEvents.Event
+			ItemEvents.Event activatedEvent = new ItemEvents.Event
 			{
 				id = ItemEventId.Activated
 			};
-			@event.options["directions"] = new int[1] { direction };
-			@event.delay = baseDelay;
-			AddExcludeDirs(@event, index, direction);
-			itemEvents.events.Add(@event);
+			activatedEvent.options["directions"] = new int[1] { direction };
+			activatedEvent.delay = baseDelay;
+			AddExcludeDirs(activatedEvent, index, direction);
+			itemEvents.events.Add(activatedEvent);
 			PlaySound playSound = item.AddComponent<PlaySound>(CId.PlaySound);
 			playSound.audioId = AudioId.Bullet;
 			playSound.delay = baseDelay;
