@@ -42,17 +42,17 @@ namespace TorreDor
 			animationHelper.AddDelayedAnimation(index, indices, settings.bulletAnimationDelay, baseDelay);
 			Shoot(index, indices, hitOriginalPosition: false);
 			ItemEvents itemEvents = item.EnsureComponent<ItemEvents>(CId.ItemEvents);
-			ItemEvents.Event @event = itemEvents.GetEventByID(ItemEventId.Activated);
-			if (@event == null)
+			ItemEvents.Event activatedEvent = itemEvents.GetEventByID(ItemEventId.Activated);
+			if (activatedEvent == null)
 			{
-				@event = new ItemEvents.Event
+				activatedEvent = new ItemEvents.Event
 				{
 					id = ItemEventId.Activated
 				};
-				itemEvents.events.Add(@event);
+				itemEvents.events.Add(activatedEvent);
 			}
-			@event.options["directions"] = new int[1] { direction };
-			@event.delay = baseDelay;
+			activatedEvent.options["directions"] = new int[1] { direction };
+			activatedEvent.delay = baseDelay;
 			bool readyToRemove = true;
 			if (item.HasComponent(CId.DelayMovesToRemove))
 			{
