@@ -49,8 +49,8 @@ namespace TorreDor
             }
             if (_introAnimation == null)
             {
-                UnityEngine.Object gameObject = calmefen.ResourcesEx.LoadResourcesOrLocal("Prefabs/Intro/IntroAnimation");
-                _introAnimation = UnityEngine.Object.Instantiate(gameObject) as GameObject;
+                UnityEngine.Object introPrefab = calmefen.ResourcesEx.LoadResourcesOrLocal("Prefabs/Intro/IntroAnimation");
+                _introAnimation = UnityEngine.Object.Instantiate(introPrefab) as GameObject;
                 _introAnimation.SetActive(true);
             }
             _introAnimation.SetActive(true);
