@@ -31,8 +31,8 @@ public class WorldMapActivitySpecialLevel : WorldMapActivity {
 	private readonly string KEY_CLEAR_ALL_LEVEL = "ClearAllLevel";
 
     /// <summary>
-    /// Weekday number from GetWeekOfIndex, 1 for Monday through 7 for Sunday, used directly as an
-    /// index into _LevelsInfo.
+    /// Weekday number from GetWeekOfIndex less one, 0 for Monday through 6 for Sunday, as an index
+    /// into _LevelsInfo.
     /// </summary>
     protected int _SpecialLevelIndex = 0;
 #endregion
@@ -88,7 +88,7 @@ public class WorldMapActivitySpecialLevel : WorldMapActivity {
 			Log.Error ("_LevelsInfo length is not enough !");
 			return;
 		}
-        _SpecialLevelIndex = iWeek;
+        _SpecialLevelIndex = iWeek - 1;
         bool bCheckActivityTime = false;
         // A stored time of zero or less means there has been no refresh yet. Otherwise only a
         // change of calendar day counts, so repeated refreshes on one day keep the first stamp.
@@ -137,7 +137,7 @@ public class WorldMapActivitySpecialLevel : WorldMapActivity {
 		bool isNeedBreakRosk = false;
         int mapId = ModelInstance.Instance.acitivtyConfigService.currentEventMapId;
         var data = ModelInstance.Instance.acitivtyConfigService.GetActivityMapDataByID(mapId);
-        if(data != null) {
+        if(data == null) {
             TorreDor.Log.Error("WorldMapActivitySpecialLevel checkClearLevelReward error: can't get activit config by event map id=" + mapId);
             return;
         }
@@ -145,7 +145,7 @@ public class WorldMapActivitySpecialLevel : WorldMapActivity {
 		if(levelService.currentLevelIndex == _LevelsInfo[_SpecialLevelIndex].levelIdSpecial) {
             int iWeek = GetWeekOfIndex(pitayaService.serverDate.DayOfWeek);
 			int levelInexIndex = _getIndexByLevelId(levelService.currentLevelIndex, true);
-			if(iWeek == levelInexIndex) {
+			if(iWeek - 1 == levelInexIndex) {
 				isNeedBreakRosk = true;
 			}
 		} else {

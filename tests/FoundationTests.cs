@@ -76,6 +76,20 @@ namespace TorreDor.Tests
             Assert.Equal(draws, new[] { SeededRandom.NextInt(100), SeededRandom.NextInt(100) });
         }
 
+        // The colour a cannon or question box made from an uncoloured item takes: any of the six gem colours.
+        [Fact]
+        public void ARandomGemColourCanBeAnyOfTheSix()
+        {
+            var colors = new Colors();
+            var drawn = new HashSet<ColorId>();
+            for (var i = 0; i < 200; i++)
+            {
+                drawn.Add(colors.GetRandColor());
+            }
+
+            Assert.True(drawn.SetEquals(colors.allColors));
+        }
+
         [Fact]
         public void EasingEquationsOfAMoveStartEndAndTurnBack()
         {

@@ -451,5 +451,23 @@ namespace TorreDor.Tests
             Assert.Equal(0, user.boosts[BoostType.TileClear].amount);
             Assert.Equal(1, app.GetInstance<IRoundStats>().boostsUsed[BoostType.TileClear]);
         }
+
+        // A stage item whose skill is a companion's (skill 8, BombClassic) is used up as the other boosts are.
+        [Fact]
+        public void AnOwnedCompanionBoostPlayedOnATileIsUsedUp()
+        {
+            var app = AppStart.StartOnMap(AppStart.NewSave());
+            var user = app.GetInstance<IUser>();
+            app.GetInstance<ICustomLevelDic>().GetItemByLevel(0).stageItem[0].item_id = 8;
+            user.boosts[BoostType.BombClassic].amount = 1;
+            var game = TapTheFirstBoost(app);
+            Assert.Equal(BoostType.BombClassic, game.GetInstance<IBoost>().type);
+
+            game.GetInstance<HandleTapInputSignal>().Dispatch(30);
+            Boot.Run(30);
+
+            Assert.Equal(0, user.boosts[BoostType.BombClassic].amount);
+            Assert.Equal(1, app.GetInstance<IRoundStats>().boostsUsed[BoostType.BombClassic]);
+        }
     }
 }

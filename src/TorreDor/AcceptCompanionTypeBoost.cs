@@ -63,7 +63,7 @@ namespace TorreDor
             int targetIndex = this.boost.GetSelectionAt(0);
             
             var shuffleBoardVO = new ReturnValue<bool>();
-            shuffleBoardVO.value = false;
+            shuffleBoardVO.value = true;
             switch (boostType)
             {
                 case BoostType.ColorChanger:

@@ -61,7 +61,11 @@ namespace TorreDor
             {
                 view.Set(true, tutorialStep.arrowPosition);
             }
-            else if (!showCompanionArrow)
+            else if (showCompanionArrow)
+            {
+                view.Set(true, ArrowPostion.Companion);
+            }
+            else
             {
                 view.Set(false, ArrowPostion.None);
             }

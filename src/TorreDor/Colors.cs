@@ -90,7 +90,7 @@ namespace TorreDor
 
         public ColorId GetRandColor()
         {
-            int count = allColors.Count - 1;
+            int count = allColors.Count;
             int randomIndex = UnityEngine.Random.Range(0, count);
             return allColors[randomIndex];
         }

@@ -58,6 +58,9 @@ namespace TorreDor
         public IRewardDic rewardDic { get; set; }
 
         [Inject]
+        public IRewardHelper rewardHelper { get; set; }
+
+        [Inject]
         public UpdateAppUISignal updateUI { get; set; }
 
         [Inject]
@@ -644,6 +647,7 @@ namespace TorreDor
                 if (rewardID > 0)
                 {
                     IReward cReward = rewardDic.GetItemByID(rewardID);
+                    rewardHelper.AddRewardByID(rewardID);
                     saveUser.Dispatch(true);
                     updateUI.Dispatch();
                     commonConfirmContext.Reset();

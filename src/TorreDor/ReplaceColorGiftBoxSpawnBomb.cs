@@ -13,7 +13,7 @@ namespace TorreDor {
         }
 
         protected override void InitSpecial(Entity item, int index) {
-            ISkill skill = skillDic.getSkillByID(147);
+            ISkill skill = skillDic.getSkillByID(companion.skillID);
             var count = skill.param_1;
             int ratio = skill.param_2;
             string bomb_skill_name = skill.param_3;
